@@ -1,0 +1,28 @@
+namespace Peldatia.FirmWare
+{
+	public class PatchAssetInfo
+	{
+		public uint version;
+
+		public uint size;
+
+		/// <summary>
+		/// Copy constructor; other must not be null.
+		/// </summary>
+		public PatchAssetInfo(PatchAssetInfo other)
+		{
+			version = other.version;
+			size = other.size;
+		}
+
+		public PatchAssetInfo(uint version, uint size)
+		{
+			this.version = version;
+			this.size = size;
+		}
+
+		public PatchAssetInfo()
+		{
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Peldatia.Framework
+{
+    public class SceneRoot : MonoBehaviour
+    {
+    }
+}
