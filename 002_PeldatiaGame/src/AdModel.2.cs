@@ -943,7 +943,7 @@ namespace Peldatia.Game
                 // callback does not create another.
                 _adCarItems.TryAdd(adId, null);
                 EntityManager.CreatEntity(
-                    adCfg.rewardType == eAdRewardType.Patients ? Peldatia.Game.Entity.EntityType.CarPatient : Peldatia.Game.Entity.EntityType.CarMoney,
+                    adCfg.rewardType == eAdRewardType.Patients ? Peldatia.Game.Entity.EntityType.AdBus : Peldatia.Game.Entity.EntityType.AdCar,
                     path, adCfg.id, (code, e) =>
                     {
                         if (e != null)
@@ -968,7 +968,7 @@ namespace Peldatia.Game
                                     if (adCar is EntityAdBus {IsCreating: true})
                                         return;
 
-                                    AudioT.PlayGeneralAudio(4, AudioChannel.UI, 1);
+                                    AudioT.PlayGeneralAudio(4, AudioChannel.Ui, 1);
                                     if (!ControllerManager.SystemIsOpened(SystemEntry.AdViewController))
                                     {
                                         ControllerManager.OpenSystem(SystemEntry.AdViewController,
@@ -1094,7 +1094,7 @@ namespace Peldatia.Game
                         var aId = (int) itemEvent.adId;
                         msg.SetAdBtnAction(() =>
                         {
-                            AudioT.PlayGeneralAudio(4, AudioChannel.UI, 1);
+                            AudioT.PlayGeneralAudio(4, AudioChannel.Ui, 1);
                             if (!ControllerManager.SystemIsOpened(SystemEntry.AdViewController))
                             {
                                 ControllerManager.OpenSystem(SystemEntry.AdViewController, aId);
@@ -1120,7 +1120,7 @@ namespace Peldatia.Game
                             if (!cgInfo.cgController.IsPause())
                                 return;
 
-                            AudioT.PlayGeneralAudio(4, AudioChannel.UI, 1);
+                            AudioT.PlayGeneralAudio(4, AudioChannel.Ui, 1);
                             if (!ControllerManager.SystemIsOpened(SystemEntry.AdViewController))
                             {
                                 ControllerManager.OpenSystem(SystemEntry.AdViewController,

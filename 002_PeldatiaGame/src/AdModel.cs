@@ -4,7 +4,6 @@ using Peldatia.Framework;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using ProtoBuf;
-using SimpleJSON;
 using UnityEngine;
 
 namespace Peldatia.Game

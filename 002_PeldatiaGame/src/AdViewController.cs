@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using Peldatia.Base;
-using Peldatia.Common;
 using Peldatia.FirmWare;
 using Peldatia.Framework;
 using Peldatia.Game.Tables;
-using UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -107,7 +105,7 @@ namespace Peldatia.Game
         {
             _uiAdView.btn_realClose.onPointerClick += (EventAdaptor _, PointerEventData _) =>
             {
-                AudioT.PlayGeneralAudio(4, AudioChannel.Audio3);
+                AudioT.PlayGeneralAudio(4, AudioChannel.Ui);
                 ControllerManager.ExitSystem(SystemEntry.AdViewController);
             };
 
@@ -115,7 +113,7 @@ namespace Peldatia.Game
             _uiAdView.btn_close.onPointerClick += (EventAdaptor _, PointerEventData _) =>
             {
                 _realClose = false;
-                AudioT.PlayGeneralAudio(4, AudioChannel.Audio3);
+                AudioT.PlayGeneralAudio(4, AudioChannel.Ui);
                 ControllerManager.ExitSystem(SystemEntry.AdViewController);
             };
 
@@ -125,7 +123,7 @@ namespace Peldatia.Game
 
             _uiAdView.btn_noAd.onPointerClick += (EventAdaptor _, PointerEventData _) =>
             {
-                AudioT.PlayGeneralAudio(4, AudioChannel.Audio3);
+                AudioT.PlayGeneralAudio(4, AudioChannel.Ui);
                 if (!ControllerManager.SystemIsOpened(SystemEntry.ShopController))
                 {
                     ControllerManager.OpenSystem(SystemEntry.ShopController, 0);
@@ -144,7 +142,7 @@ namespace Peldatia.Game
 
             // The reward is read once per display. Both claim paths pay from this cached value,
             // not from a fresh query.
-            _adIncome = _adModel.GetAdReward(_adId).Award;
+            _adIncome = _adModel.GetAdReward(_adId).reward;
             // By default the diamond reward equals the ad reward. Only the cash-currency and
             // patient paths below can change the displayed diamond amount.
             _diamondIncome = _adIncome;
@@ -152,7 +150,7 @@ namespace Peldatia.Game
 
             _uiAdView.langtx_adName.lang = adCfg.eventName;
 
-            LoaderMgr.LoadAsync(adCfg.bigIcon, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.BUILTIN_LOADER, LoaderMgr.Priority.V_HIGHT, false, (code, obj) =>
+            LoaderMgr.LoadAsync(adCfg.bigIcon, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.UI, LoaderMgr.Priority.HIGHT_PRIORITY, false, (code, obj) =>
             {
                 if (obj != null)
                 {
@@ -163,7 +161,7 @@ namespace Peldatia.Game
                     _uiAdView.raw_icon.texture = texture;
                 }
             });
-            LoaderMgr.LoadAsync(itemCfg.big_icon, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.BUILTIN_LOADER, LoaderMgr.Priority.V_HIGHT, false, (code, obj) =>
+            LoaderMgr.LoadAsync(itemCfg.big_icon, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.UI, LoaderMgr.Priority.HIGHT_PRIORITY, false, (code, obj) =>
             {
                 if (obj != null)
                 {
@@ -241,7 +239,7 @@ namespace Peldatia.Game
         /// </summary>
         void GetAdReward(EventAdaptor adaptor, PointerEventData data)
         {
-            AudioT.PlayGeneralAudio(4, AudioChannel.Audio3);
+            AudioT.PlayGeneralAudio(4, AudioChannel.Ui);
 
             // Disables the clicked button while the ad plays, so a second tap cannot start another
             // ad.
@@ -307,7 +305,7 @@ namespace Peldatia.Game
                     ControllerManager.ExitSystem(SystemEntry.AdViewController);
                     _adIncome = 0;
                     _adModel.SetAdReward(_adId, 0, 0);
-                    AudioT.PlayGeneralAudio(5, AudioChannel.Audio3);
+                    AudioT.PlayGeneralAudio(5, AudioChannel.Ui);
                     EventCollection.GetAdRewardEvent.eAdRewardType = adCfg.rewardType;
                     EventEmitter.Emit(EventCollection.GetAdRewardEvent);
                 }
@@ -323,7 +321,7 @@ namespace Peldatia.Game
         /// </summary>
         void GetMaxReward(EventAdaptor adaptor, PointerEventData data)
         {
-            AudioT.PlayGeneralAudio(4, AudioChannel.Audio3);
+            AudioT.PlayGeneralAudio(4, AudioChannel.Ui);
 
             var adCfg = Table<tAD>.FindItemByID(_adId);
             if (adCfg.rewardType == eAdRewardType.Patients && _busType != eBusType.StationBus)
@@ -406,7 +404,7 @@ namespace Peldatia.Game
                 ControllerManager.ExitSystem(SystemEntry.AdViewController);
                 _adIncome = 0;
                 _adModel.SetAdReward(_adId, 0, 0);
-                AudioT.PlayGeneralAudio(5, AudioChannel.Audio3);
+                AudioT.PlayGeneralAudio(5, AudioChannel.Ui);
                 EventCollection.GetAdRewardEvent.eAdRewardType = adCfg.rewardType;
                 EventEmitter.Emit(EventCollection.GetAdRewardEvent);
             }
@@ -535,7 +533,7 @@ namespace Peldatia.Game
                 _effect.Free();
                 _effect = null;
             }
-            EffectManager.CreateEffect(_effectPath, LayerDefine.UI, LoaderMgr.Priority.NORMAL, false, true, autoPlay: false, overrideSort: true, (effect) =>
+            EffectManager.CreateEffect(_effectPath, LayerDefine.UI, LoaderMgr.Priority.EFFECT, false, true, false, true, (effect) =>
             {
                 if (effect != null)
                 {
@@ -595,7 +593,7 @@ namespace Peldatia.Game
         {
             _uiCashStationView.btn_close.onPointerClick += (EventAdaptor _, PointerEventData _) =>
             {
-                AudioT.PlayGeneralAudio(4, AudioChannel.Audio3);
+                AudioT.PlayGeneralAudio(4, AudioChannel.Ui);
                 ControllerManager.ExitSystem(SystemEntry.AdViewController);
             };
 
@@ -605,7 +603,7 @@ namespace Peldatia.Game
 
             _uiCashStationView.btn_noAd.onPointerClick += (EventAdaptor _, PointerEventData _) =>
             {
-                AudioT.PlayGeneralAudio(4, AudioChannel.Audio3);
+                AudioT.PlayGeneralAudio(4, AudioChannel.Ui);
                 if (!ControllerManager.SystemIsOpened(SystemEntry.ShopController))
                 {
                     ControllerManager.OpenSystem(SystemEntry.ShopController, 0);
@@ -623,7 +621,7 @@ namespace Peldatia.Game
             var adCfg = Table<tAD>.FindItemByID(_adId);
             var itemCfg = Table<tItem>.FindItemByID(adCfg.rewardId);
 
-            _adIncome = _adModel.GetAdReward(_adId).Award;
+            _adIncome = _adModel.GetAdReward(_adId).reward;
             _diamondIncome = _adIncome;
             // Station openings always claim as the station bus. This skips the ad-bus check and
             // fixes which price and count are used.
@@ -897,7 +895,7 @@ namespace Peldatia.Game
 
             // Releases the previously loaded icon before starting a new load.
             ClearAdIcon();
-            LoaderMgr.LoadAsync(adCfg.bigIcon, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.BUILTIN_LOADER, LoaderMgr.Priority.V_HIGHT, false, (code, obj) =>
+            LoaderMgr.LoadAsync(adCfg.bigIcon, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.UI, LoaderMgr.Priority.HIGHT_PRIORITY, false, (code, obj) =>
             {
                 if (obj != null)
                 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Peldatia.FirmWare;
 using Peldatia.Framework;
-using Peldatia.Framework.Utils;
 using Peldatia.Game.Tables;
 using UnityEngine;
 

@@ -8,7 +8,7 @@ namespace Peldatia.Game
 {
     public static class AudioT
     {
-        public static ulong PlayGeneralAudio(uint id, AudioChannel channel = AudioChannel.SOUND, int loop = 1)
+        public static ulong PlayGeneralAudio(uint id, AudioChannel channel = AudioChannel.SceneEffect, int loop = 1)
         {
             var audioRes = Table<tAudioRes>.FindItemByID(id);
             // 0 is returned when the id is not found in the table.
@@ -21,7 +21,7 @@ namespace Peldatia.Game
             return handle;
         }
 
-        public static void PlayGeneralAudio(tAudioRes cfg, AudioChannel channel = AudioChannel.SOUND)
+        public static void PlayGeneralAudio(tAudioRes cfg, AudioChannel channel = AudioChannel.SceneEffect)
         {
             AudioManager.PlaySound(cfg.path, channel);
         }
@@ -43,11 +43,11 @@ namespace Peldatia.Game
         /// <param name="state"> 游戏内音效的开启状态，传值为true 是开启游戏内音效，传值为false 是关闭游戏内音效</param>
         public static void SetEffectChannelState(bool state)
         {
-            // Every channel except MUSIC counts as sound effects, so channels added to the enum
+            // Every channel except Background counts as sound effects, so channels added to the enum
             // later are included too.
             foreach (AudioChannel channel in System.Enum.GetValues(typeof(AudioChannel)))
             {
-                if (channel != AudioChannel.MUSIC)
+                if (channel != AudioChannel.Background)
                 {
                     AudioManager.SetChannelActivate(channel, state);
                 }
@@ -60,15 +60,15 @@ namespace Peldatia.Game
         /// <param name="state">背景音乐的开启状态，传值为true 是开启背景音乐，传值为false 是关闭背景音乐</param>
         public static void SetBgChannelState(bool state)
         {
-            AudioManager.SetChannelActivate(AudioChannel.MUSIC, state);
+            AudioManager.SetChannelActivate(AudioChannel.Background, state);
         }
 
         public static void PlayBGM(uint id)
         {
-            AudioManager.StopChannel(AudioChannel.MUSIC);
+            AudioManager.StopChannel(AudioChannel.Background);
             // When playback ends, the callback calls PlayBGM again with the same id, so the music
             // loops until the channel is stopped.
-            AudioManager.PlaySound(Table<tAudioRes>.FindItemByID(id).path, AudioChannel.MUSIC, 1, () =>
+            AudioManager.PlaySound(Table<tAudioRes>.FindItemByID(id).path, AudioChannel.Background, 1, () =>
             {
                 PlayBGM(id);
             });

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Peldatia.FirmWare;
 using Peldatia.Framework;
+using Peldatia.Game.Tables;
 using UnityEngine;
 
 namespace Peldatia.Game
@@ -309,7 +311,7 @@ namespace Peldatia.Game
             if (purchase)
             {
                 SendItemChangeEvent(curId, _bagModel.GetItemCount(curId), originCount);
-                if (Table<tItem>.FindItemByID(curId).belong == (int)EItemBelong.UseGiveItem)
+                if (Table<tItem>.FindItemByID(curId).belong == 1) // belong 1: an item used on receipt (UseGiveItem)
                 {
                     UseItem(curId, count);
                 }
@@ -325,7 +327,7 @@ namespace Peldatia.Game
         {
             if (!_itemIds.TryGetValue(type,out _))
             {
-                ULogger.Error($"type {type} is not exist");
+                ULogger.Error(0, $"type {type} is not exist");
                 return 0;
             }
 
@@ -341,7 +343,7 @@ namespace Peldatia.Game
         {
             if (!_itemIds.TryGetValue(type,out _))
             {
-                ULogger.Error($"type {type} is not exist");
+                ULogger.Error(0, $"type {type} is not exist");
                 return 0;
             }
 

@@ -1,11 +1,11 @@
 using Peldatia.Framework;
+using Peldatia.Framework.Common;
 using Peldatia.Game;
-using Peldatia.Game.EventArgs;
 using Peldatia.Game.Tables;
 using Peldatia.FirmWare;
 using System.Collections.Generic;
 using UnityEngine;
-using static EnumDefine;
+using static Peldatia.Game.EnumDefine;
 
 namespace Peldatia.Game
 {
@@ -90,7 +90,7 @@ namespace Peldatia.Game
                         var managers = tShopEmployee.FinItemsByMatch(conditions_M);
                         if (managers == null || managers.Length == 0)
                         {
-                            ULogger.Error((int)ErrorType.Play,$"经理没有对应的ItemId:{id}");
+                            ULogger.Error(ULogModule.None,$"经理没有对应的ItemId:{id}");
                         }
                         else
                         {
@@ -122,7 +122,7 @@ namespace Peldatia.Game
                         #endregion
                         break;
                     default:
-                        ULogger.Error((int)ErrorType.Play, $"未支持的资源类型，确认是否类型配置错误");
+                        ULogger.Error(ULogModule.None, $"未支持的资源类型，确认是否类型配置错误");
                         // Unsupported types return without emitting the update event; an unknown
                         // item id still falls through and emits with addValue 0.
                         return;
@@ -228,7 +228,7 @@ namespace Peldatia.Game
             // balance.
             if (count == 0)
             {
-                ULogger.Error((int)ErrorType.Play,$"不能消耗0数量的道具:{id}");
+                ULogger.Error(ULogModule.None,$"不能消耗0数量的道具:{id}");
                 return false;
             }
             if (id == 1)
@@ -258,7 +258,7 @@ namespace Peldatia.Game
             // Id 0 is treated as invalid and logged rather than looked up.
             if (itemId == 0)
             {
-                ULogger.Error((int)ErrorType.Play,$"id 错误 {itemId}");
+                ULogger.Error(ULogModule.None,$"id 错误 {itemId}");
                 return 0;
             }
             var itemCfg = tItem.FindItemByID(itemId);
@@ -286,7 +286,7 @@ namespace Peldatia.Game
                     }
                     return BagData.currencys[itemId].Value;
                 default:
-                    ULogger.Log((int)ErrorType.Play, $"未支持的取数量道具类型{itemId}");
+                    ULogger.Log(ULogModule.None, $"未支持的取数量道具类型{itemId}");
                     return 0;
             }
         }

@@ -39,7 +39,7 @@ namespace Peldatia.Game
                     
                     _uIBtnTipsView.btnCancel.onPointerClick += (x, y) =>
                     {
-                        AudioT.PlayGeneralAudio(4U, AudioChannel.SE);
+                        AudioT.PlayGeneralAudio(4U, AudioChannel.Ui);
                         
                         if (_uIBtnTipsView!=null && _uIBtnTipsView.IsShowed)
                         {
@@ -50,7 +50,7 @@ namespace Peldatia.Game
                     };
                     _uIBtnTipsView.btnQuit.onPointerClick += (x, y) =>
                     {
-                        AudioT.PlayGeneralAudio(4U, AudioChannel.SE);
+                        AudioT.PlayGeneralAudio(4U, AudioChannel.Ui);
                         if (_uIBtnTipsView!=null && _uIBtnTipsView.IsShowed)
                         {
                             _uIBtnTipsView.btnYes.ClearEvent();
@@ -85,7 +85,7 @@ namespace Peldatia.Game
             // it, and the button cannot be reached.
             _uIBtnTipsView.btnYes.gameObject.SetActivate(btnTipsEvent.Param.action != null);
             Peldatia.Framework.UIManager.ShowView(_uIBtnTipsView.Uuid);
-            AudioT.PlayGeneralAudio(14U, AudioChannel.SE);
+            AudioT.PlayGeneralAudio(14U, AudioChannel.Ui);
             Peldatia.Framework.UIManager.UnlockInput();
         }
         public void HideTips(EventAdaptor a, PointerEventData p)

@@ -179,7 +179,7 @@ public class BuildFasterController : Controller
     {
         // Ticks once per second with game-time scaling, with no practical limit on repeats; it is
         // stopped in OnExited.
-        _buildTimeTick = TimerMgr.StartTimeTick(0, startCb: null, onTicked: UpdateBuildTime, endCb: null, repeatNum: int.MaxValue, dt: 1f, ignoreTimeScale: false, _real: false);
+        _buildTimeTick = TimerMgr.StartTimeTick(0, null, UpdateBuildTime, null, int.MaxValue, 1f, false, false);
     }
 
     private void CancelBuildTimeTick()
@@ -227,8 +227,8 @@ public class BuildFasterController : Controller
         // closes the view.
         _leftTime                                    = _openWay switch
         {
-            BuildViewOpenWay.Region => _regionData.buildTimer,
-            BuildViewOpenWay.Room   => _roomData.buildTimer,
+            BuildViewOpenWay.Region => (long)_regionData.buildTimer,
+            BuildViewOpenWay.Room   => (long)_roomData.buildTimer,
             _                       => 0
         };
         _builderNum = _openWay switch
@@ -252,7 +252,7 @@ public class BuildFasterController : Controller
                 var config                = Table<tRegion>.FindItemByID(_regionData.regionId);
                 _power                    = config.build_power;
                 _water                    = config.build_water;
-                _leftTime                 = _regionData.buildTimer;
+                _leftTime                 = (long)_regionData.buildTimer;
                 // For regions the full time comes from build_time, and for rooms it comes from
                 // unlock_times; both are used as the slider's denominator.
                 _buildFinishTime          = config.build_time;
@@ -267,7 +267,7 @@ public class BuildFasterController : Controller
                 var config                = Table<tRoom>.FindItemByID(_roomData.roomId);
                 _power                    = config.build_power;
                 _water                    = config.build_water;
-                _leftTime                 = _roomData.buildTimer;
+                _leftTime                 = (long)_roomData.buildTimer;
                 _buildFinishTime          = config.unlock_times;
                 _abilityDesc              = config.upgrade_desc;
                 _abilityIcon              = config.upgrade_icon;
@@ -332,7 +332,7 @@ public class BuildFasterController : Controller
     {
         ReleaseRawIcon();
         _iconPath = iconName;
-        LoaderMgr.LoadAsync(_iconPath, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.Pic, LoaderMgr.Priority.Low, false,
+        LoaderMgr.LoadAsync(_iconPath, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.UI, LoaderMgr.Priority.LOW_PRIORITY, false,
             (code, obj) =>
             {
                 if (code == 0)
@@ -370,8 +370,8 @@ public class BuildFasterController : Controller
         // The cost is the _diamond worked out at the last refresh, which can be up to one tick
         // old.
         if (!BagController.TryPurchase(_openWay == BuildViewOpenWay.Region
-                                           ? ItemChangeWay.BuildFalterBuyRegion
-                                           : ItemChangeWay.BuildFalterBuyRoom, BagController.GetDiamondSourceId(), _diamond)) return;
+                                           ? ItemChangeWay.UnlockRegion
+                                           : ItemChangeWay.UnlockRoom, BagController.GetDiamondSourceId(), _diamond)) return;
         switch (_openWay)
         {
             case BuildViewOpenWay.Region:

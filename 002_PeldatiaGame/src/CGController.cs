@@ -149,8 +149,8 @@ namespace Peldatia.Game
                 funs.Add(cb =>
                 {
                     LoaderMgr.LoadAsync(assetInfo.assetPath, LoadingSetting.Instance.GetLoadAppearence,
-                        LoaderMgr.Channel.Other, LoaderMgr.Priority.Normal,
-                        complete: (code, assetsObject) =>
+                        LoaderMgr.Channel.Generic, LoaderMgr.Priority.SCENE_DATA, false,
+                        (code, assetsObject) =>
                         {
                             var go = GameObject.Instantiate(assetsObject) as GameObject;
                             var parent = transform.Find(assetInfo.parentPath);

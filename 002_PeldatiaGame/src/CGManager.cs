@@ -64,8 +64,8 @@ namespace Peldatia.Game
             cgDict.Add(cgAssetName, cgInfo);
 
             LoaderMgr.LoadAsync($"{cgAssetName}", LoadingSetting.Instance.GetLoadAppearence,
-                LoaderMgr.Channel.Other, LoaderMgr.Priority.Normal,
-                complete: (code, assetsObject) =>
+                LoaderMgr.Channel.Generic, LoaderMgr.Priority.SCENE_DATA, false,
+                (code, assetsObject) =>
                 {
                     var cg = GameObject.Instantiate(assetsObject) as GameObject;
                     cg.name = cgAssetName;

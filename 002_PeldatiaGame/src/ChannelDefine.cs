@@ -17,8 +17,8 @@ namespace Peldatia.Game
         
         private static Dictionary<ABTestChannel, string> TableDir = new()
         {
-            { ABTestChannel.ChannelDefault, "table" },
-            { ABTestChannel.ChannelA, "table" },
+            { ABTestChannel.Release, "table" },
+            { ABTestChannel.Atest, "table" },
         };
 
         private static ABTestChannel _localChannel;
@@ -34,9 +34,9 @@ namespace Peldatia.Game
         public static void InitChannel()
         {
             // Builds with the default channel always use it and store nothing.
-            if (PackageSetting.Instance.ABTestChannel == ABTestChannel.ChannelDefault)
+            if (PackageSetting.Instance.ABTestChannel == ABTestChannel.Release)
             {
-                _localChannel = ABTestChannel.ChannelDefault;
+                _localChannel = ABTestChannel.Release;
                 return;
             }
             // A stored channel is kept so a player stays in the same test group across sessions.

@@ -114,6 +114,7 @@ namespace Peldatia.Game.Tables
         PatientReachNursingRoom = 4,
         NurseStartClamdown = 5,
         NurseEndClamdown = 6,
+        NewspaperClick = 7,//点击场景中的报纸打开日报
     }
 
     public enum SceneEventType

@@ -158,12 +158,12 @@ namespace Peldatia.Game
                 return;
             if (string.IsNullOrEmpty(data.TableKey))
             {
-                ULogger.Error(string.Format("数据key为空：{0}", data));
+                ULogger.Error(0, string.Format("数据key为空：{0}", data));
                 return;
             }
-            ULogger.Log(string.Format("保存数据:{0}", data.GetType()));
+            ULogger.Log(0, string.Format("保存数据:{0}", data.GetType()));
 
-            string saveLite = data.ToProtobuf<DataTableBase>();
+            byte[] saveLite = data.ToProtobuf<DataTableBase>();
             var ency = DataEncryExtension.EncryData(saveLite);
             PlayerPrefs.SetString(data.TableKey, ency);
         }
@@ -179,7 +179,7 @@ namespace Peldatia.Game
                 return;
             if (string.IsNullOrEmpty(data.TableKey))
             {
-                ULogger.Error(string.Format("数据key为空：{0}", data));
+                ULogger.Error(0, string.Format("数据key为空：{0}", data));
                 return;
             }
             string saveLite = data.ToProtobufString();

@@ -8,7 +8,7 @@ using Peldatia.FirmWare;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using TMPro;
-using static EnumDefine;
+using static Peldatia.Game.EnumDefine;
 
 namespace Peldatia.Game
 {
@@ -93,7 +93,7 @@ namespace Peldatia.Game
         {
             _uiDailyReportView.btn_close.onPointerClick += (TempObj, data) =>
             {
-                AudioT.PlayGeneralAudio(4,ASEnum.Lobby_Button_Click0);
+                AudioT.PlayGeneralAudio(4,AudioChannel.Ui);
                 ControllerManager.ExitSystem(SystemEntry.DailyReportController);
             };
         }

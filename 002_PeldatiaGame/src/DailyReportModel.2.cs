@@ -97,7 +97,7 @@ namespace Peldatia.Game
         {
             // A report is compiled at most once per game day, so an hour event and a skip event
             // reaching 7 o'clock on the same day produce one record.
-            if (_lastRecordDay == GameTimerManager.Instance.GetGameTime().gameTimeDays)
+            if (_lastRecordDay == GameTimerManager.Instance.GetGameTime().day)
             {
                 return;
             }
@@ -112,7 +112,7 @@ namespace Peldatia.Game
             SetMailBox();
             // Set after recording so DoRecord's guard repeats none of the work within the same
             // game day.
-            _lastRecordDay = GameTimerManager.Instance.GetGameTime().gameTimeDays;
+            _lastRecordDay = GameTimerManager.Instance.GetGameTime().day;
             if (!_dailyReportData.hasFirstRecord)
             {
                 _dailyReportData.hasFirstRecord = true;
@@ -464,10 +464,10 @@ namespace Peldatia.Game
                     result = true;
                     break;
                 case NoItemEvent nEvent:
-                    result = nEvent.itemType == (eItemTpye)eventsCfg.type;
+                    result = nEvent.itemType == (EnumDefine.ItemType)eventsCfg.type;
                     break;
                 case StaffWarningEvent wEvent:
-                    result = wEvent.staffType == (eStaffType)eventsCfg.type;
+                    result = wEvent.staffType == (eCharacterType)eventsCfg.type;
                     break;
                 case AlarmStartEvent sEvent:
                     if (eventsCfg.alarmType == -1)
@@ -476,7 +476,7 @@ namespace Peldatia.Game
                     }
                     else
                     {
-                        result = sEvent.alarmType == (AlarmType)eventsCfg.alarmType;
+                        result = sEvent.alarmType == (eAlarmType)eventsCfg.alarmType;
                     }
                     break;
                 default:

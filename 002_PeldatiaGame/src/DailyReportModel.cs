@@ -3,7 +3,7 @@ using Peldatia.Game.Tables;
 using ProtoBuf;
 using System;
 using System.Collections.Generic;
-using static EnumDefine;
+using static Peldatia.Game.EnumDefine;
 
 namespace Peldatia.Game
 {

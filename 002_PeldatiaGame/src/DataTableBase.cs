@@ -3,6 +3,7 @@ using ProtoBuf;
 namespace Peldatia.Game
 {
     //保存数据系统
+    [ProtoContract]
     public class DataTableBase
     {
         /// <summary>

@@ -36,7 +36,7 @@ namespace Peldatia.Game
         {
             if (number < 1 || number > 3999)
             {
-                ULogger.Error("number out of range");
+                ULogger.Error(0, "number out of range");
                 return null;
             }
 

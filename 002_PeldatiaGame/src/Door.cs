@@ -121,7 +121,7 @@ namespace Peldatia.Game
             {
                 switch (this.openType)
                 {
-                    case DoorOpenType.TranslateX: //平移开关门
+                    case DoorOpenType.Horizontal: //平移开关门
                         // Sliding leaves move to -1.5 and +1.5 on local x; door2 is optional for
                         // single-leaf doors.
                         door1.localPosition = Vector3.Lerp(door1.localPosition, new Vector3(-1.5f, 0, 0), 10 * Time.deltaTime);
@@ -159,7 +159,7 @@ namespace Peldatia.Game
             {
                 switch (this.openType)
                 {
-                    case DoorOpenType.TranslateX: //平移开关门
+                    case DoorOpenType.Horizontal: //平移开关门
                         door1.localPosition = Vector3.Lerp(door1.localPosition, Vector3.zero, 10 * Time.deltaTime); 
                         if (door2 != null)
                         {

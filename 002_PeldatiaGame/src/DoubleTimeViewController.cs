@@ -50,13 +50,13 @@ namespace Peldatia.Game
         {
             _uiDoubleTimeView.btn_close.onPointerClick += (EventAdaptor eventAdaptor, UnityEngine.EventSystems.PointerEventData data) =>
             {
-                AudioT.PlayGeneralAudio(4, AudioChannel.General, 1);
+                AudioT.PlayGeneralAudio(4, AudioChannel.Ui, 1);
                 ControllerManager.ExitSystem(SystemEntry.DoubleTimeController);
             };
             UIHelper.AddScaleAniAndImageAni2UIEventAdaptor(_uiDoubleTimeView.btn_iconLang);
             _uiDoubleTimeView.btn_iconLang.onPointerClick += (EventAdaptor eventAdaptor, UnityEngine.EventSystems.PointerEventData data) =>
             {
-                AudioT.PlayGeneralAudio(4, AudioChannel.General, 1);
+                AudioT.PlayGeneralAudio(4, AudioChannel.Ui, 1);
                 // Disabled until the ad callback returns, so repeated taps cannot start a second
                 // ad.
                 _uiDoubleTimeView.btn_iconLang.enabled = false;
@@ -71,7 +71,7 @@ namespace Peldatia.Game
             };
             _uiDoubleTimeView.btn_shopAd.onPointerClick += (EventAdaptor eventAdaptor, UnityEngine.EventSystems.PointerEventData data) =>
             {
-                AudioT.PlayGeneralAudio(4, AudioChannel.General, 1);
+                AudioT.PlayGeneralAudio(4, AudioChannel.Ui, 1);
                 // Skipped when the shop is already open, so a second shop is never opened on top
                 // of it.
                 if (!ControllerManager.SystemIsOpened(SystemEntry.ShopController))
@@ -82,7 +82,7 @@ namespace Peldatia.Game
             };
             _uiDoubleTimeView.btn_shop.onPointerClick += (EventAdaptor eventAdaptor, UnityEngine.EventSystems.PointerEventData data) =>
             {
-                AudioT.PlayGeneralAudio(4, AudioChannel.General, 1);
+                AudioT.PlayGeneralAudio(4, AudioChannel.Ui, 1);
                 if (!ControllerManager.SystemIsOpened(SystemEntry.ShopController))
                 {
                     ControllerManager.ExitSystem(SystemEntry.DoubleTimeController);

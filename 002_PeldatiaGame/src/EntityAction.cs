@@ -70,7 +70,7 @@ namespace Peldatia.Game
                 if (_room != null) return _room;
                 // A room_type of zero means the step needs no room, and the result is not cached.
                 if (EventStepConfig.room_type == 0) return null;
-                switch (EventStepConfig.room_takeway)
+                switch ((uint)EventStepConfig.room_takeway)
                 {
                     case (uint) eRoomTakeway.OwnedRegion:
                     {
@@ -182,7 +182,7 @@ namespace Peldatia.Game
                         var findRoomtype = TimeTable.GetBehavior(Actor.TCharacterType.type).roomtype;
                         // Returns null without caching when the behaviour has no room type, so
                         // later reads look it up again.
-                        if (findRoomtype == eRoomType.Null) return null;
+                        if (findRoomtype == eRoomType.None) return null;
                         var rooms = EntityManager.GetEntitysRoomByType(findRoomtype);
                         _room = GetMinStaffRoom(rooms);
                         if (_room != null)
@@ -469,7 +469,7 @@ namespace Peldatia.Game
         public float GetInteractTime(int furIndex = 0)
         {
             float time = 3;
-            switch (EventStepConfig.time_source)
+            switch ((uint)EventStepConfig.time_source)
             {
                 case (uint) eInteractTimeSource.Furniture:
                 {
@@ -545,11 +545,11 @@ namespace Peldatia.Game
             eActType actType = eActType.Normal;
             if (Actor.TCharacterType.type == eCharacterType.Patient)
             {
-                actType = Actor.IsCrazy ? eActType.Agitate : eActType.Normal;
+                actType = Actor.IsCrazy ? eActType.Special : eActType.Normal;
             }
             else
             {
-                actType = tActType == 1 ? eActType.Agitate : eActType.Normal;
+                actType = tActType == 1 ? eActType.Special : eActType.Normal;
             }
             _keyValues["actType"] = (int)actType;
             var actCfg = Table<tFurnitureAnimation>.FinItemsByMatch(_keyValues);

@@ -202,7 +202,7 @@ namespace Peldatia.Game
                 if (EventStepConfig.wait_effect != 0 && _effectWait == null)
                 {
                     _showEffectWait = true;
-                    EffectT.CreateEffect(EventStepConfig.wait_effect, 0, LoaderMgr.Priority.P6, false, false, false, false, delegate(Effect x)
+                    EffectT.CreateEffect(EventStepConfig.wait_effect, 0, LoaderMgr.Priority.EFFECT, false, false, false, false, delegate(Effect x)
                     {
                         if (x)
                         {
@@ -317,7 +317,7 @@ namespace Peldatia.Game
             if (EventStepConfig.effect != 0 && _effectAttack == null)
             {
                 _showEffectAttack = true;
-                EffectT.CreateEffect(EventStepConfig.effect, 0, LoaderMgr.Priority.P6, false, false, false, false, delegate(Effect x)
+                EffectT.CreateEffect(EventStepConfig.effect, 0, LoaderMgr.Priority.EFFECT, false, false, false, false, delegate(Effect x)
                 {
                     if (x)
                     {

@@ -87,7 +87,7 @@ namespace Peldatia.Game
                         // Calming time in seconds is current Press divided by the per-second
                         // recovery; for example Press 30 at speed 10 gives 3 seconds. A zero
                         // recoverSpeed makes this divide by zero and Press never drops.
-                        _treatTime = res.value1 / (float)_recoverSpeed;
+                        _treatTime = res.current / (float)_recoverSpeed;
                         Actor.SetMoveEnable(false);
                         Actor.PlayAniGroup(EventStepConfig.interactMove);
                         EAction = eAction.Interact;
@@ -109,7 +109,7 @@ namespace Peldatia.Game
                         _treatTimer -= 1;
                         _entityPrison.SetProperty(Attributes.Press, -_recoverSpeed);
                         var res = _entityPrison.GetProperty(Attributes.Press);
-                        if (res.value1 <= 0)
+                        if (res.current <= 0)
                         {
                             Actor.ShowBubbleProgress(false);
                             EActionCode = eActionCode.Finish;
@@ -184,8 +184,8 @@ namespace Peldatia.Game
                 {
                     var t1 = _entityPrison.GetProperty(i);
                     // Each recovery attribute is topped up by its missing amount, bringing it to
-                    // max_value. Attributes already at or above max are left alone.
-                    var s = t1.max_value - t1.value1;
+                    // nTotalValue. Attributes already at or above max are left alone.
+                    var s = t1.nTotalValue - t1.current;
                     if (s > 0)
                     {
                         _entityPrison.SetProperty(i, s);

@@ -1,5 +1,6 @@
 using DG.Tweening;
 using Peldatia.FirmWare;
+using Peldatia.Framework.Common;
 using Peldatia.Framework;
 using System;
 using System.Collections.Generic;
@@ -46,7 +47,7 @@ namespace Peldatia.Game
                     }
                     else
                     {
-                        ULogger.Error(Tags.NPC, $"消耗交互不支持的目标类型:{EventStepConfig.target_type},主体应该是房间");
+                        ULogger.Error(ULogModule.None, $"消耗交互不支持的目标类型:{EventStepConfig.target_type},主体应该是房间");
 
                     }
 
@@ -99,11 +100,11 @@ namespace Peldatia.Game
                                     if (Actor.HasProperty(att))
                                     {
                                         var curPress = Actor.GetProperty(att);
-                                        // value1 is the current amount and value the cap; both
+                                        // current is the current amount and nTotalValue the cap; both
                                         // fractions are clamped to 0..1. For example 40/100 rising
                                         // by 30 goes from 0.4 to 0.7.
-                                        var curPress2 = Math.Clamp(curPress.value1 / (float)curPress.value, 0, 1);
-                                        var targetPress = Math.Clamp((curPress.value1 + amount) / curPress.value, 0, 1);
+                                        var curPress2 = Math.Clamp(curPress.current / (float)curPress.nTotalValue, 0, 1);
+                                        var targetPress = Math.Clamp((curPress.current + amount) / curPress.nTotalValue, 0, 1);
                                         // This is the per-tick step of the bar fill. It assumes a
                                         // 0.02 second tick: (0.7 - 0.4) / 3 s * 0.02 = 0.002 per
                                         // tick.
@@ -180,7 +181,7 @@ namespace Peldatia.Game
                                         if (EventStepConfig.effect != 0)
                                         {
                                             var attach = Actor.GameObject.transform;
-                                            EffectT.CreateEffect(EventStepConfig.effect, 0, LoaderMgr.Priority.EntityEffect, true, true, false, true, (Effect x) =>
+                                            EffectT.CreateEffect(EventStepConfig.effect, 0, LoaderMgr.Priority.EFFECT, true, true, false, true, (Effect x) =>
                                             {
                                                 x.transform.Attach(attach);
                                             });
@@ -230,11 +231,11 @@ namespace Peldatia.Game
                                         // The staff's whole carried stack goes into the room, and
                                         // the bag is then emptied.
                                         GamePlayer.GetModel<RoomModel>().ChangeProductNum(Room.ConfigId, staff.ItemIdInBag, false, staff.ItemInBag);
-                                        staff.PullRoomItem();
+                                        staff.PullRoomItem(0, 0, 0);
                                     }
                                     else
                                     {
-                                        ULogger.Error(Tags.NPC, "非员工类型不可以将道具放到房间，检查配表");
+                                        ULogger.Error(ULogModule.None, "非员工类型不可以将道具放到房间，检查配表");
                                     }
 
                                 }
@@ -260,7 +261,7 @@ namespace Peldatia.Game
                                         }
                                     }
                                     Actor.ShowTipsBubble(attadd);
-                                    Actor.PullRoomItem();
+                                    Actor.PullRoomItem(0, 0, 0);
                                 }
                                 break;
                             case eProduct.MoveItemTo: //搬东西
@@ -278,7 +279,7 @@ namespace Peldatia.Game
                                     }
                                     else
                                     {
-                                        ULogger.Error(Tags.NPC, $"不支持的搬家方式{eventStep.room_takeway}");
+                                        ULogger.Error(ULogModule.None, $"不支持的搬家方式{eventStep.room_takeway}");
                                     }
                                     EntityRoom target = null;
                                     if (targetRooms is not null)
@@ -321,7 +322,7 @@ namespace Peldatia.Game
                                 }
                                 break;
                             default:
-                                ULogger.Error(Tags.NPC, $"未实现的交互结果类型 ,步骤id {EventStepConfig.id}");
+                                ULogger.Error(ULogModule.None, $"未实现的交互结果类型 ,步骤id {EventStepConfig.id}");
                                 break;
                         }
                     }

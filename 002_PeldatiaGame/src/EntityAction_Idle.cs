@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 using Peldatia.FirmWare;
+using Peldatia.Framework.Common;
 using Peldatia.Framework;
 using Peldatia.Game.Tables;
 using UnityEngine;
-using UnityEngine.AI;
 
 namespace Peldatia.Game
 {
@@ -74,7 +74,7 @@ namespace Peldatia.Game
                         _endIdleTime = GetRanTime();
                         if (_effectRun != null && EventStepConfig.effectEnd != 0)
                         {
-                            EffectT.CreateEffect(EventStepConfig.effectEnd, 0, LoaderMgr.Priority.EntityEffect, true, true, false, true, (Effect x) =>
+                            EffectT.CreateEffect(EventStepConfig.effectEnd, 0, LoaderMgr.Priority.EFFECT, true, true, false, true, (Effect x) =>
                             {
                                 if (Actor != null && _effectRun != null)
                                 {
@@ -133,7 +133,7 @@ namespace Peldatia.Game
                                 // The idle effect is created at most once. The callback drops the
                                 // effect if the actor has gone, and the Wait branch replaces it
                                 // with effectEnd on departure.
-                                EffectT.CreateEffect(EventStepConfig.effect, 0, LoaderMgr.Priority.EntityEffect, true, loop: false, withoutLayer: false, withoutScaling: false, (Effect x) =>
+                                EffectT.CreateEffect(EventStepConfig.effect, 0, LoaderMgr.Priority.EFFECT, true, false, false, false, (Effect x) =>
                                 {
                                     if (Actor != null)
                                     {
@@ -223,7 +223,7 @@ namespace Peldatia.Game
                 case 3://mapPrisonerLine: 院内跟随
                     if (Room is null)
                     {
-                        ULogger.Error(Tags.Scene, $"查找房间失败tEventStepConfig.room_takeway{EventStepConfig.room_takeway}.room_type{EventStepConfig.room_type}");
+                        ULogger.Error(ULogModule.None, $"查找房间失败tEventStepConfig.room_takeway{EventStepConfig.room_takeway}.room_type{EventStepConfig.room_type}");
                         return;
                     }
                     break;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Peldatia.FirmWare;
 using Peldatia.Framework;
 using Peldatia.Game.Tables;
-using Peldatia.Protocol;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
@@ -200,7 +199,7 @@ namespace Peldatia.Game
 
             // Movement is frozen before the position is set on the furniture.
             Actor.SetMoveEnable(false);
-            if (EventStepConfig.staff != eNeedStaff.None)
+            if (EventStepConfig.staff != eNeedStaff.NotNeed)
             {
                 // The actor is recorded on the point with CallStaff so staff logic can find who is
                 // waiting.
@@ -233,7 +232,7 @@ namespace Peldatia.Game
 
             var location = _furnitureAnimation.location_action;
             var rotation = _furnitureAnimation.rotation_action;
-            Peldatia.Game.Room.SetPersonPosAndRotationInRoom(Actor, _furniture, location, rotation);
+            Room.SetPersonPosAndRotationInRoom(Actor, _furniture, location, rotation);
 
             // wait_act and furType are parallel arrays; the wait animation is chosen by the
             // furniture id's position in furType. If the id is absent, IndexOf returns -1 and the
@@ -326,8 +325,8 @@ namespace Peldatia.Game
                         var ado = Actor.GetProperty(attribute.Key);
                         // Both percentages are clamped to 0..1. Example: current 30, max 100, gain
                         // 50 gives start 0.3, end 0.8.
-                        var startPercent = Math.Clamp( ado.currentValue / (float)ado.maxValue, 0, 1);
-                        var endPercent = Math.Clamp((ado.currentValue + attribute.Value) / (float)ado.maxValue, 0, 1);
+                        var startPercent = Math.Clamp( ado.current / (float)ado.nTotalValue, 0, 1);
+                        var endPercent = Math.Clamp((ado.current + attribute.Value) / (float)ado.nTotalValue, 0, 1);
                         // Share of the bar filled per 0.02 s tick. With the numbers above and 5 s:
                         // (0.8-0.3)/5*0.02 = 0.002.
                         var rate = (endPercent - startPercent) / _interactTime * 0.02f;
@@ -367,8 +366,8 @@ namespace Peldatia.Game
                     if (Actor.HasProperty(attribute.Key))
                     {
                         var ado = Actor.GetProperty(attribute.Key);
-                        var startPercent = Math.Clamp( ado.currentValue / (float)ado.maxValue, 0, 1);
-                        var endPercent = Math.Clamp((ado.currentValue +attribute.Value) / (float)ado.maxValue, 0, 1);
+                        var startPercent = Math.Clamp( ado.current / (float)ado.nTotalValue, 0, 1);
+                        var endPercent = Math.Clamp((ado.current +attribute.Value) / (float)ado.nTotalValue, 0, 1);
                         var rate = (endPercent - startPercent) / _interactTime * 0.02f;
                         tempList.Add((attribute.Key, rate, startPercent, endPercent));
                     }
@@ -426,7 +425,7 @@ namespace Peldatia.Game
 
                         // The callback may run after the actor is gone, so it checks for that and
                         // frees the effect.
-                        EffectT.CreateEffect(8, LayerDefine.Effect, LoaderMgr.Priority.Priority_8, false, true, false, true, effect =>
+                        EffectT.CreateEffect(8, LayerDefine.Effect, LoaderMgr.Priority.EFFECT, false, true, false, true, effect =>
                         {
                             if (Actor == null)
                             {
@@ -448,7 +447,7 @@ namespace Peldatia.Game
                         break;
                     case eProduct.AddRoomItem:
                         uint productId = GamePlayer.GetModel<SceneModel>().GetRoomData(Room.ConfigId).productItemId;
-                        GamePlayer.GetModel<RoomModel>().ChangeProductNum(Room.ConfigId, productId);
+                        GamePlayer.GetModel<RoomModel>().ChangeProductNum(Room.ConfigId, productId, false, 1);
                         //回收交互物，，检查是否加满，是则交互失败，成功则交互成功
                         if (GamePlayer.GetModel<RoomModel>().IsMaxVolumn(Room.ConfigId))
                         {
@@ -471,7 +470,7 @@ namespace Peldatia.Game
                         }
                         else
                         {
-                            Actor.PullRoomItem(Room.ConfigId, pullResult.peopleInRoom, pullResult.pullNum,
+                            Actor.PullRoomItem(Room.ConfigId, pullResult.itemId, pullResult.amount,
                                 EventStepConfig.takeAmount != 0);
                             if (EventStepConfig.consumResult is { Length: >= 2 })
                                 Actor.ShowActionResult(EventStepConfig.consumResult[0]);
@@ -500,7 +499,7 @@ namespace Peldatia.Game
                                         if (entity.WaitingChargeSanity && furnitureGrid.typeId == bedId)
                                         {
                                             entity.SetWaitingChargeSanity(false);
-                                            var max = Actor.GetProperty(attribute.Key).maxValue;
+                                            var max = Actor.GetProperty(attribute.Key).nTotalValue;
                                             Actor.SetProperty(attribute.Key, max);
                                             addProto.TryAdd(attribute.Key, 0);
                                             addProto[attribute.Key] += max;
@@ -602,7 +601,7 @@ namespace Peldatia.Game
             if (EventStepConfig.effect != 0)
             {
                 Transform attach = Actor.GameObject.transform;
-                EffectT.CreateEffect(EventStepConfig.effect, 0, LoaderMgr.Priority.Priority_6, true, true, false, true, effect =>
+                EffectT.CreateEffect(EventStepConfig.effect, 0, LoaderMgr.Priority.EFFECT, true, true, false, true, effect =>
                 {
                     effect.transform.Attach(attach);
                 });
@@ -682,7 +681,7 @@ namespace Peldatia.Game
                     EventStepConfig.interactType);
                 var location = _furnitureAnimation.location_action;
                 var rotation = _furnitureAnimation.rotation_action;
-                Peldatia.Game.Room.SetPersonPosAndRotationInRoom(Actor, _furniture, location, rotation);
+                Room.SetPersonPosAndRotationInRoom(Actor, _furniture, location, rotation);
                 Actor.PlayAniGroup(_furnitureAnimation.actionRole);
 
                 if (!string.IsNullOrEmpty(_furnitureAnimation.actionFur))

@@ -1,5 +1,6 @@
 using Peldatia.FirmWare;
 using Peldatia.Framework;
+using Peldatia.Game.Tables;
 
 namespace Peldatia.Game
 {
@@ -23,7 +24,7 @@ namespace Peldatia.Game
             {
                 // If the actor is gone when the effect loads, the effect is freed; otherwise it is
                 // kept so OnExit can free it.
-                EffectT.CreateEffect(EventStepConfig.effect, 0, LoaderMgr.Priority.Priority_6, true, false, false, false, (e) =>
+                EffectT.CreateEffect(EventStepConfig.effect, 0, LoaderMgr.Priority.EFFECT, true, false, false, false, (e) =>
                 {
                     if (Actor != null)
                     {

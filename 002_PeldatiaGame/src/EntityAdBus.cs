@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using Peldatia.Firmware.Models;
 using Peldatia.FirmWare;
 using Peldatia.Framework;
-using Peldatia.Game.SO;
 using Peldatia.Game.Tables;
 using UnityEngine;
 using SWS;

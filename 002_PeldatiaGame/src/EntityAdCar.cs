@@ -1,9 +1,6 @@
-using Peldatia.Firmware.Models;
 using Peldatia.FirmWare;
 using Peldatia.Framework;
-using Peldatia.Game.SO;
 using Peldatia.Game.Tables;
-using Peldatia.Game.UI;
 using UnityEngine;
 using SWS;
 using PathManager = SWS.PathManager;
@@ -111,7 +108,7 @@ namespace Peldatia.Game
                 if(IsOwnerInCar() == false)
 				{
                     // Hides the bubble first, then walks the driver back to the car.
-                    _owner.MoveTo(GameObject.transform.position);
+                    _owner.MoveTo(GameObject.transform.position, MoveType.Walk);
                 }
             }
             else
@@ -138,7 +135,7 @@ namespace Peldatia.Game
         private bool IsOwnerValid() => _owner != null && _owner.GameObject != null;
         private void OnClickOwner()
         {
-            AudioT.PlayGeneralAudio(4, AudioChannel.UISound);
+            AudioT.PlayGeneralAudio(4, AudioChannel.Ui);
             // Opening the advert view is skipped if it is already open; the analytics event is
             // still sent.
             if (!ControllerManager.SystemIsOpened(SystemEntry.AdViewController))

@@ -137,7 +137,7 @@ namespace Peldatia.Game
         private void CreatFakeNurse()
         {
             // Takes the first nurse row of the staff table; an empty match would throw here.
-            var _tStaff = Table<tStaff>.FinItemsByMatch("type", (long)StaffType.Nurse)[0];
+            var _tStaff = Table<tStaff>.FinItemsByMatch("type", (long)eCharacterType.Nurse)[0];
             // Creation is asynchronous; if the bus has been stopped or freed before the callback,
             // the nurse is released at once instead of being tracked.
             EntityManager.CreatEntity(EntityType.Staff, _tStaff.prefab, _tStaff.id, (code, entity) =>

@@ -1,5 +1,6 @@
 using Peldatia.FirmWare;
 using Peldatia.Framework;
+using Peldatia.Game.Tables;
 using UnityEngine;
 
 namespace Peldatia.Game
@@ -61,7 +62,7 @@ namespace Peldatia.Game
             {
                 // If this is called again before loading finishes, a second load starts, since
                 // _effect is still null.
-                EffectT.CreateEffect(7, LayerDefine.Effect, LoaderMgr.Priority.Last, isdi: false, callBack: (cb) =>
+                EffectT.CreateEffect(7, LayerDefine.Effect, LoaderMgr.Priority.EFFECT, false, false, false, false, (cb) =>
                 {
                     if (cb != null)
                     {

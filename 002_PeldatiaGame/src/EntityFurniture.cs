@@ -260,7 +260,7 @@ namespace Peldatia.Game
             }
             _isLoadEffect = true;
             _playingEffect = true;
-            EffectT.CreateEffect(effectId, LayerDefine.Effect, LoaderMgr.Priority.Last, process: true, free: true, di: true, isdi: true, callBack: (effect) =>
+            EffectT.CreateEffect(effectId, LayerDefine.Effect, LoaderMgr.Priority.EFFECT, true, true, true, true, (effect) =>
             {
                 // A failed load leaves _isLoadEffect set, so later calls are blocked until
                 // StopFurEffect runs on a live effect.

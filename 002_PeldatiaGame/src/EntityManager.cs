@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 using Peldatia.Base;
-using Peldatia.Firmware.Events;
-using Peldatia.Firmware.Models;
 using Peldatia.FirmWare;
 using Peldatia.Framework;
-using Peldatia.Game.SO;
 using Peldatia.Game.Tables;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -36,8 +33,8 @@ namespace Peldatia.Game
 			if (!string.IsNullOrEmpty(resPath))
 			{
 				LoaderMgr.LoadAsync(resPath, LoadingSetting.Instance.GetLoadAppearence,
-					LoaderMgr.Channel.Appearance,
-					LoaderMgr.Priority.Middle, true, (code, o) =>
+					LoaderMgr.Channel.Appearence,
+					LoaderMgr.Priority.ENTITY, true, (code, o) =>
 					{
 						// A zero load code counts as success; any other code is passed through to
 						// the callback as a LocalCode.
@@ -61,7 +58,7 @@ namespace Peldatia.Game
 				// With no resource path there is nothing to load, so the entity is registered and
 				// reported at once.
 				OnCreatEntity(entity);
-				callback(LocalCode.Success, entity);
+				callback(LocalCode.SUCCESS, entity);
 			}
 		}
 

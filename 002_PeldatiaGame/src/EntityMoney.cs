@@ -39,10 +39,10 @@ namespace Peldatia.Game
             // The pickup is hidden before paying out, so it cannot be collected again until
             // ShowEntityMoney runs.
             GameObject.SetActivate(false);
-            AudioT.PlayGeneralAudio(5, AudioChannel.UI, 1);
+            AudioT.PlayGeneralAudio(5, AudioChannel.Ui, 1);
             long lIncome = _incomeModel.GetReceptionInCome();
             _bubbleMsg.ShowMoney(Tables.tAttribute.AttributeValueConverToOperatorString(Attributes.AddCash, lIncome));
-            EffectT.CreateEffect(8, LayerDefine.Effect, LoaderMgr.Priority.Highest, false, true, false, true, delegate (Effect effect)
+            EffectT.CreateEffect(8, LayerDefine.Effect, LoaderMgr.Priority.EFFECT, false, true, false, true, delegate (Effect effect)
             {
                 if (effect != null)
                 {

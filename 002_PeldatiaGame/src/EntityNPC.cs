@@ -2,10 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Peldatia.Base;
-using Peldatia.Commands;
 using Peldatia.FirmWare;
+using Peldatia.Framework.Common;
 using Peldatia.Framework;
-using Peldatia.Gameplay;
 using Peldatia.Game.Tables;
 using Pathfinding;
 using UnityEngine;
@@ -28,7 +27,7 @@ namespace Peldatia.Game
         protected BubbleMsg _bubbleMsg;
 
         //npc身上的属性
-        protected Dictionary<Attributes, (long activeValue, long maxValue, long pictureValue, long changeValue)> _properties = new Dictionary<Attributes, (long activeValue, long maxValue, long pictureValue, long changeValue)>();
+        protected Dictionary<Attributes, (long current, long nTotalValue, long nAdd, long nParam)> _properties = new Dictionary<Attributes, (long current, long nTotalValue, long nAdd, long nParam)>();
 
         private string _propPath = string.Empty;
         
@@ -199,7 +198,7 @@ namespace Peldatia.Game
                 // result will throw.
                 if (_tCharacterType == null)
                 {
-                    ULogger.Error(ULogger.Mask.System, "角色类型由子类重写");
+                    ULogger.Error(ULogModule.None, "角色类型由子类重写");
                     return _tCharacterType;
                 }
                 else return _tCharacterType;
@@ -327,19 +326,19 @@ namespace Peldatia.Game
         /// <summary>
         /// 获取属性
         /// </summary>
-        public (long, long, long, long) GetProperty(Attributes attribute)
+        public (long current, long nTotalValue, long nAdd, long nParam) GetProperty(Attributes attribute)
         {
             // An empty dictionary means the subclass never filled it in InitNPCProperties. The
             // lookup below then logs a second error and returns zeros.
             if (_properties.Count == 0)
             {
-                ULogger.Error(ULogger.Mask.System, "属性值没有初始化，在子类重写InitNPCProperties");
+                ULogger.Error(ULogModule.None, "属性值没有初始化，在子类重写InitNPCProperties");
             }
             if (_properties.TryGetValue(attribute, out var property))
             {
                 return property;
             }
-            ULogger.Error(ULogger.Mask.System, $"对象{TCharacterType.type}没有属性类型{attribute.ToString()}");
+            ULogger.Error(ULogModule.None, $"对象{TCharacterType.type}没有属性类型{attribute.ToString()}");
             // Missing attributes read as all zeros. For Health this makes IsAlive return false.
             return (0, 0, 0, 0);
         }
@@ -385,7 +384,7 @@ namespace Peldatia.Game
             // Only the current value is replaced; max, picture and change values stay as they
             // were. The stored value is clamped to the range 0..maxValue, so with a current value
             // of 80, a max of 100 and a change of +50 it becomes 100.
-            _properties[attribute] = (valueChange, _properties[attribute].maxValue, _properties[attribute].pictureValue, _properties[attribute].changeValue);
+            _properties[attribute] = (valueChange, _properties[attribute].nTotalValue, _properties[attribute].nAdd, _properties[attribute].nParam);
             // OnAddAttribute runs for any positive request, even one that was fully clamped and
             // changed nothing. It receives the new clamped value, not the delta.
             if (value > 0)
@@ -459,7 +458,7 @@ namespace Peldatia.Game
                     // This is the current value as a fraction of max. A value of 30 with a max of
                     // 120 gives 0.25. A max of 0 gives NaN or infinity, and Mathf.Min's handling
                     // then decides whether it wins.
-                    float value = (float)prop.Value.value / (float)prop.Value.max;
+                    float value = (float)prop.Value.current / (float)prop.Value.nTotalValue;
                     lowest = Mathf.Min(lowest, value);
                 }
             }
@@ -570,7 +569,7 @@ namespace Peldatia.Game
             // The flag is cleared before the async load finishes. A restore request that arrives
             // in between will therefore run the restore path.
             _inOriginalMesh = false;
-            LoaderMgr.LoadAsync(modelPath, LoadingSetting.Instance.GetLoadAppearence, LoaderMgr.Channel.Collection | LoaderMgr.Channel.Furniture, LoaderMgr.Priority.ModelAnims, true,
+            LoaderMgr.LoadAsync(modelPath, LoadingSetting.Instance.GetLoadAppearence, LoaderMgr.Channel.Appearence, LoaderMgr.Priority.ENTITY, true,
                 delegate(int code, UnityEngine.Object o)
                 {
                     GameObject newGo  = o as  GameObject;
@@ -581,7 +580,7 @@ namespace Peldatia.Game
 
                         int boneCount = _skinnedMesh.bones.Length;
                         int newBoneCount = newSMR.bones.Length;
-                        ULogger.DbgWithColor(ULogger.Mask.Map, Color.green, "GameObject:{0}  boneCount:{1}   newBoneCount:{2}", GameObject.name, boneCount, newBoneCount);
+                        ULogger.DbgWithColor(ULogModule.None, Color.green, "GameObject:{0}  boneCount:{1}   newBoneCount:{2}", GameObject.name, boneCount, newBoneCount);
 
                         Vector3 posBefor = _skinnedMesh.transform.position;
                         Dictionary<string, Transform> oldMap = new Dictionary<string, Transform>();
@@ -614,13 +613,13 @@ namespace Peldatia.Game
                                     newBoneTransform.localPosition = Vector3.zero;
                                     newBoneTransform.localRotation = Quaternion.identity;
                                     mappedBones.Add(newBoneTransform);
-                                    ULogger.DbgWithColor(ULogger.Mask.Map, Color.green, "映射新骨骼:" + newBone.name);
+                                    ULogger.DbgWithColor(ULogModule.None, Color.green, "映射新骨骼:" + newBone.name);
                                 }
                                 else
                                 {
                                     // An unfound bone is skipped, which makes the mapped array
                                     // shorter than the new renderer's bone list.
-                                    ULogger.DbgWithColor(ULogger.Mask.Map, Color.red, "找不到bone:{0}", newBone.name);
+                                    ULogger.DbgWithColor(ULogModule.None, Color.red, "找不到bone:{0}", newBone.name);
                                 }
                             }
                         }
@@ -730,12 +729,12 @@ namespace Peldatia.Game
         // 状态机Event
         public virtual void OnStateStart(eState eState)
         {
-            ULogger.Log(ULogger.Mask.System, $"{GameObject.name}状态:{eState} 开始");
+            ULogger.Log(ULogModule.None, $"{GameObject.name}状态:{eState} 开始");
         }
         
         public virtual void OnStateFinish(eState eState, eStateCode code)
         {
-            ULogger.Log(ULogger.Mask.System, $"状态:{eState} 完成");
+            ULogger.Log(ULogModule.None, $"状态:{eState} 完成");
         }
 
         public virtual void OnStateExit(eState eState)
@@ -746,7 +745,7 @@ namespace Peldatia.Game
         {
         }
         
-        protected tEvent GetEventByState(eState state)
+        internal tEvent GetEventByState(eState state)
         {
             Dictionary<string, long> matchDict = new Dictionary<string, long>();
             matchDict.Add("eState", (int)state);
@@ -1000,7 +999,7 @@ namespace Peldatia.Game
                     EntityStaff staff = this as EntityStaff;
                     return staff.GetAttachNpcSpeed();
                 default:
-                    ULogger.Error(ULogger.Mask.System, "错误的取值类型");
+                    ULogger.Error(ULogModule.None, "错误的取值类型");
                     // Unknown move types fall back to a fixed speed of 3 after logging.
                     return 3;
             }
@@ -1054,7 +1053,7 @@ namespace Peldatia.Game
                 // UpdateAniGroup may differ.
                 return _playingGroup.GetLength();
             }
-            ULogger.Error(ULogger.Mask.System, $"@策划，动画组标签：{groupId}，表中没有满足的行");
+            ULogger.Error(ULogModule.None, $"@策划，动画组标签：{groupId}，表中没有满足的行");
             return 0;
         }
 
@@ -1199,7 +1198,7 @@ namespace Peldatia.Game
             }
             if (effectID != 0)
             {
-                EffectT.CreateEffect(effectID, 0, LoaderMgr.Priority.VFX, true, false, false, false, (x) =>
+                EffectT.CreateEffect(effectID, 0, LoaderMgr.Priority.EFFECT, true, false, false, false, (x) =>
                 {
                     if (x)
                     {
@@ -1285,7 +1284,7 @@ namespace Peldatia.Game
                 Transform prop = GameObject.transform.Find(_propPath);
                 if (prop == null)
                 {
-                    ULogger.Error(ULogger.Mask.System, "道具路径配置错误" + _propPath);
+                    ULogger.Error(ULogModule.None, "道具路径配置错误" + _propPath);
                     _propPath = string.Empty;
                 }
                 else
@@ -1437,7 +1436,7 @@ namespace Peldatia.Game
             _bubbleMsg.SetRepairFloat(isShow);
         }
         
-        public void ShowPrisonProgress(bool isShow,float showTime,List<(Attributes,float,float,float)> attributes = null)
+        public void ShowPrisonProgress(bool isShow,float showTime = 0,List<(Attributes,float,float,float)> attributes = null)
         {
             _bubbleMsg.ShowPrisonProcess(isShow, showTime,attributes);
         }

@@ -2,12 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using EnumDefine;
+using static Peldatia.Game.EnumDefine;
 using Peldatia.FirmWare;
 using Peldatia.Framework;
 using Peldatia.Game.Tables;
 using Pathfinding;
-using Unity.Collections;
 using UnityEngine;
 using UnityEngine.Serialization;
 using Object = UnityEngine.Object;
@@ -673,15 +672,15 @@ namespace Peldatia.Game
             var riotState = riotTypeChangeEvent.riotState;
             switch (riotState)
             {
-                case RiotState.None:
+                case RiotState.Peace:
                     if (GetCurState() == eState.BlackHouse)
                     {
                         ForceToTimetableState();
                     }
 
                     break;
-                case RiotState.Reveive:
-                case RiotState.Protect:
+                case RiotState.RiotSuccess:
+                case RiotState.RiotFail:
                     if (GetCurState() == eState.Death)
                     {
                         // An inmate that died in the riot gets its health restored to full before
@@ -815,7 +814,7 @@ namespace Peldatia.Game
                     break;
                 case eState.PrisonGraduate:
                     var value = _model.PrisonGraduate(PrisonData);
-                    EffectT.CreateEffect(8, LayerDefine.Effect, LoaderMgr.Priority.POOL_LV3, false, true, false, true,
+                    EffectT.CreateEffect(8, LayerDefine.Effect, LoaderMgr.Priority.EFFECT, false, true, false, true,
                         (effect) =>
                         {
                             if (effect != null)

@@ -83,10 +83,10 @@ namespace Peldatia.Game
             if (regionData != null)
             {
                 BuildStates bs = regionData.state;
-                // Only states strictly between Lock and Idle get a bubble.
-                if (bs > BuildStates.Lock && bs < BuildStates.Idle)
+                // Only states strictly between Lock and Open get a bubble.
+                if (bs > BuildStates.Lock && bs < BuildStates.Open)
                 {
-                    _bubbleMsg = BubbleManager.Alloc(_parent: GameObject.transform);
+                    _bubbleMsg = BubbleManager.Alloc(GameObject.transform);
                 }
             }
         }

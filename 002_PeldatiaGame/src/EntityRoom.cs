@@ -1,7 +1,7 @@
 using DG.Tweening;
 using Peldatia.FirmWare;
+using Peldatia.Framework.Common;
 using Peldatia.Framework;
-using Peldatia.Game.Datas;
 using Peldatia.Game.Tables;
 using System;
 using System.Collections.Generic;
@@ -52,9 +52,9 @@ namespace Peldatia.Game
 		{
 			if (roomData != null)
 			{
-				// Building and cooldown rooms show the bubble on the room itself. Open rooms with
+				// Building and unbuilt rooms show the bubble on the room itself. Open rooms with
 				// consumables show it on a separate consume point entity.
-				if (roomData.state == BuildStates.Building || roomData.state == BuildStates.BuildCD)
+				if (roomData.state == BuildStates.Building || roomData.state == BuildStates.UnBuilt)
 				{
 					_bubbleMsg = BubbleManager.Alloc(GameObject.transform, null);
 				}
@@ -214,7 +214,7 @@ namespace Peldatia.Game
 				GameObject go = transform.gameObject.FindByPath("IdlePoints");
 				if (go == null)
 				{
-					ULogger.Error(LogModule_Enum.LogModule_PointManager, $"房间{ConfigId}找不到闲逛点位");
+					ULogger.Error(ULogModule.None, $"房间{ConfigId}找不到闲逛点位");
 				}
 				RoomIdlePoints = EntityManager.CreatQueueWithoutLoad(go, EntityType.PointsQueue) as EntityPointsQueue;
 				RoomIdlePoints.EntityRoom = this;
@@ -755,7 +755,7 @@ namespace Peldatia.Game
             {
 				// The effect loads asynchronously. If every request was released before it
 				// arrived, the count is back to 0 and the new effect is freed straight away.
-				EffectT.CreateEffect(19, 0, Priority.High, true, false, false, false, x => {
+				EffectT.CreateEffect(19, 0, Priority.EFFECT, true, false, false, false, x => {
 					if (_redLightState == 0)
                     {
 						x.Free();

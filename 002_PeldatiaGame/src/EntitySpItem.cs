@@ -1,7 +1,6 @@
 using DG.Tweening;
 using Peldatia.FirmWare;
 using Peldatia.Framework;
-using Peldatia.Game.Datas;
 using Peldatia.Game.Tables;
 using UnityEngine;
 

@@ -1,4 +1,5 @@
 using Peldatia.FirmWare;
+using Peldatia.Framework.Common;
 using UnityEngine;
 using Peldatia.Framework;
 
@@ -8,8 +9,8 @@ namespace Peldatia.Game
     {
         public static void Start()
         {
-            ULogger.Dbg($"Game--->Android--->Release");
-            ULogger.Dbg("Game启动时间:{0}", TimerMgr.RealtimeSinceStartup);
+            ULogger.Dbg(ULogModule.None, $"Game--->Android--->Release");
+            ULogger.Dbg(ULogModule.None, "Game启动时间:{0}", TimerMgr.RealtimeSinceStartup);
             
             // 游戏永不黑屏
             Screen.sleepTimeout = SleepTimeout.NeverSleep;

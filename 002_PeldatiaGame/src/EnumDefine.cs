@@ -66,5 +66,57 @@ namespace Peldatia.Game
             GameProp = 2,//gameProp
             Ad = 3,//Ad
         }
+
+        /// <summary>
+        /// How the offline view was asked for. The first three are the open types carried by
+        /// OpenOfflineSystemEvent (0 at login, 1 on return to the foreground, -1 none); the last
+        /// two are the startup params of OfflineViewController (0, the default, opens sign-in).
+        /// </summary>
+        public enum OfflineSystemOpenType
+        {
+            Invalid = -1,
+            登录时打开离线系统 = 0,
+            切出切入时打开离线系统 = 1,
+            签到系统 = 0,
+            离线系统 = 1,
+        }
+
+        /// <summary>
+        /// Offline reward taken; the value is the multiple of the offline income paid out.
+        /// </summary>
+        public enum EOfflineReward
+        {
+            清除负债 = 0,
+            普通领取 = 1,
+            广告双倍 = 2,
+            钻石三倍 = 3,
+        }
+
+        /// <summary>
+        /// tGlobal ids of the offline system settings.
+        /// </summary>
+        public enum GlobalKey
+        {
+            离线系统离线时间需求 = 20405,
+            离线签到离线需要时间1 = 20406,
+            离线签到离线需要时间2 = 20407,
+            离线系统钻石三倍需求钻石数 = 20408,
+        }
+
+        /// <summary>
+        /// Language ids of tips.
+        /// </summary>
+        public enum ETipsID
+        {
+            钻石不足 = 41507,
+        }
+
+        /// <summary>
+        /// tGlobal ids of shop settings.
+        /// </summary>
+        public enum ShopGlobalId
+        {
+            PatientsNumParam = 40501,
+        }
     }
 }

@@ -1,4 +1,5 @@
 using Peldatia.FirmWare;
+using Peldatia.Framework.Common;
 using System;
 using System.Collections.Generic;
 
@@ -39,7 +40,7 @@ namespace Peldatia.Game
                 // Registration still succeeds past the limit; it only logs an error.
                 if (emitter.Count > DebugSetting.Instance.ReactorPerEvent)
                 {
-                    ULogger.Error("Event[{0}] reactor[{1}] to much", t.FullName, emitter.Count);
+                    ULogger.Error(ULogModule.None, "Event[{0}] reactor[{1}] to much", t.FullName, emitter.Count);
                 }
             }
             else

@@ -161,7 +161,7 @@ namespace Peldatia.Game
 
         private void LoadEffect(Vector3 pos)
         {
-            EffectManager.CreateEffect(_effectPath, LayerDefine.UI, LoaderMgr.Priority.Priority_3, true, true, false, true, effect =>
+            EffectManager.CreateEffect(_effectPath, LayerDefine.UI, LoaderMgr.Priority.EFFECT, true, true, false, true, effect =>
             {
                 if (effect != null)
                 {

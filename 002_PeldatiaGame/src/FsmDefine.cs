@@ -3,6 +3,20 @@ using System;
 namespace Peldatia.Game
 {
     /// <summary>
+    /// Base of every fsm whatever its owner type; IFsmManager hands fsms out as this.
+    /// </summary>
+    public abstract class FsmBase
+    {
+    }
+
+    /// <summary>
+    /// A state of an fsm whose owner is T.
+    /// </summary>
+    public abstract class FsmState<T> where T : class
+    {
+    }
+
+    /// <summary>
     /// Fsms are keyed by owner type together with an optional name; the overloads without a name
     /// use the default name.
     /// </summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using FrameWork;
 using Peldatia.FirmWare;
 using Pathfinding;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
 using DG.Tweening;
-using FrameWork;
 using Peldatia.FirmWare;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -226,7 +226,7 @@ namespace Peldatia.Game
             }
         }
 
-        public static Color GetColor(string rgb)
+        public static Color GetColor(this string rgb)
         {
             // On a parse failure the out color is left at its default, clear black.
             ColorUtility.TryParseHtmlString(rgb, out var color);

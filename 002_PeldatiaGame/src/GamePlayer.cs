@@ -151,7 +151,7 @@ namespace Peldatia.Game
             if (GetCommonModel().BaseData.saveDataTimeHand == 0 || DateTimeExtensions.NowSeconds() - GetCommonModel().BaseData.saveDataTimeHand > 360)
             {
                 ForceUploadLocalData((x, y) => {
-                    if (x == LocalCode.Success)
+                    if (x == LocalCode.SUCCESS)
                     {
                         GetCommonModel().BaseData.UploadDataByHand(y);
                         // A manual upload also resets the automatic throttle so both do not follow
@@ -163,7 +163,7 @@ namespace Peldatia.Game
             }
             else
             {
-                cb?.Invoke(LocalCode.RemoteHasSameData);
+                cb?.Invoke(LocalCode.SKIP);
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using Peldatia.FirmWare;
+using Peldatia.Framework.Common;
 using Peldatia.Framework;
 
 namespace Peldatia.Game
@@ -28,21 +29,21 @@ namespace Peldatia.Game
             protected virtual void Enter()
             {
                 EnterTime = DateTimeExtensions.NowSeconds();
-                ULogger.Log("进入状态{0} {1}", state.ToString(), DateTimeExtensions.ToStringAsDateTime(EnterTime));
+                ULogger.Log(ULogModule.None, "进入状态{0} {1}", state.ToString(), DateTimeExtensions.ToStringAsDateTime(EnterTime));
             }
 
             protected virtual void EnterFinish()
             {
                 EventCollection.GameStateChangedFinishEvent.stateCode = state;
                 EventEmitter.Emit(EventCollection.GameStateChangedFinishEvent);
-                ULogger.Dbg("进入状态{0}完成,耗时: {1}", state.ToString(), DateTimeExtensions.NowSeconds() - EnterTime);
+                ULogger.Dbg(ULogModule.None, "进入状态{0}完成,耗时: {1}", state.ToString(), DateTimeExtensions.NowSeconds() - EnterTime);
             }
 
             // 退出状态不需要进入完成消息!
             protected virtual void Exit(State nextState)
             {
                 ExitTime = DateTimeExtensions.NowSeconds();
-                ULogger.Dbg("退出状态 {0} {1},持续时间:{2}", state.ToString(), DateTimeExtensions.ToStringAsDateTime(ExitTime), (ExitTime - EnterTime));
+                ULogger.Dbg(ULogModule.None, "退出状态 {0} {1},持续时间:{2}", state.ToString(), DateTimeExtensions.ToStringAsDateTime(ExitTime), (ExitTime - EnterTime));
                 EventCollection.GameStateChangeStartEvent.oldState = state;
                 EventCollection.GameStateChangeStartEvent.newState = nextState.state;
 
@@ -72,7 +73,7 @@ namespace Peldatia.Game
             // Asking for the current state does nothing and reports success.
             if (CurState != null && CurState.state == state)
             {
-                return LocalCode.Success;
+                return LocalCode.SUCCESS;
             }
             State next = null;
             switch (state)
@@ -90,14 +91,14 @@ namespace Peldatia.Game
                     next = new GameWorldState();
                     break;
                 default:
-                    ULogger.Dbg("进入错误的状态！！！！");
+                    ULogger.Dbg(ULogModule.None, "进入错误的状态！！！！");
                     break;
             }
             
             // Throws if no transition was set for this target, and the return value is always
             // Success.
             CurState.toNext[(int)state].Invoke(next);
-            return LocalCode.Success;
+            return LocalCode.SUCCESS;
         }
     }
 }

@@ -174,14 +174,14 @@ namespace Peldatia.Game
             if (tItem.itemType == EnumDefine.ItemType.Currency)
             {
                 {
-                    ItemChangeWay changeType = ItemChangeWay.AD;
+                    ItemChangeWay changeType = ItemChangeWay.Ad;
                     uint getId = itemId;
                     // The count goes through uint first, so a negative num wraps to a large value,
                     // e.g. -1 becomes 4294967295.
                     ulong getNum = (uint)num;
                     Vector2 startPos = Vector2.zero;
                     Vector2 endPos = Vector2.zero;
-                    var type = EShowType.Show;
+                    var type = EShowType.Popup;
 
                     BagController.AddItem(changeType, getId, (long)getNum, type, startPos, endPos);
                     AddReward(itemId, num, icon);

@@ -124,7 +124,7 @@ namespace Peldatia.Game
                     if (id != 0)
                     {
                         string path = Table<tAudioRes>.FindItemByID(id).path;
-                        _audioId = AudioManager.PlaySound(path, AudioChannel.Dialogue, 1);
+                        _audioId = AudioManager.PlaySound(path, AudioChannel.Guide, 1);
                     }
                 }
             }
@@ -139,8 +139,8 @@ namespace Peldatia.Game
             {
                 RoleIcon.enabled = false;
             }
-            LoaderMgr.LoadAsync(IconPath, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.DynamicUpdateRes,
-                LoaderMgr.Priority.Normal, true,
+            LoaderMgr.LoadAsync(IconPath, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.UI,
+                LoaderMgr.Priority.UI, true,
                 (x, o) =>
                 {
                     RoleIcon.texture = o as Texture2D;

@@ -36,7 +36,7 @@ namespace Peldatia.Game
                 GuideLogicFactory.GetGuidePrefabPath(typeof(GuideLogic_Follow)),
                 GuideLogicFactory.GetGuidePrefabPath(typeof(GuideLogic_SceneCg)),
                 GuideLogicFactory.GetGuidePrefabPath(typeof(GuideLogic_UITalk)),
-            },1,LoadingSetting.Instance.GetLoadUi, LoaderMgr.Priority.MEDIUM, LoaderMgr.Channel.LOADINGUI, GameObjectPoolInflationType.DOUBLE, Startup);
+            },1,LoadingSetting.Instance.GetLoadUi, LoaderMgr.Priority.UI, LoaderMgr.Channel.UI, GameObjectPoolInflationType.Double, Startup);
             // Startup is also passed to the pool as its completion callback, so it can run a
             // second time; after the first pass the running set holds only replacement ids.
             Startup(0);
@@ -121,7 +121,7 @@ namespace Peldatia.Game
                 StartRunGuide(ev);
                 yield break;
             }
-            while (UIManager.UILayerRoot[eUILayerType.FullScreen].childCount > 0 || _prisonModel.GerRiotState() != PrisonModel.RiotState.None)
+            while (UIManager.UILayerRoot[eUILayerType.FullScreen].childCount > 0 || _prisonModel.GerRiotState() != RiotState.Peace)
             {
                 yield return new WaitForEndOfFrame();
             }

@@ -103,7 +103,7 @@ namespace Peldatia.Game
 						onPoolReady(0);
 						return;
 					}
-					GameObjectPool.InitPool(prefabPath, 2, LoadingSetting.Instance.GetLoadUi, callback: onPoolReady);
+					GameObjectPool.InitPool(prefabPath, 2, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Priority.UI, LoaderMgr.Channel.UI, callback: onPoolReady);
 				});
 			}			
 

@@ -144,7 +144,7 @@ namespace Peldatia.Game
                     Masker.gameObject.SetActive(true);
                     //遮罩贴图加载
                     LoaderMgr.LoadAsync(CurLogicData.maskImg, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.UI,
-                        LoaderMgr.Priority.Default, true,
+                        LoaderMgr.Priority.UI, true,
                         (code, asset) =>
                         {
                             // Any non-zero code means the texture did not load; the mask then

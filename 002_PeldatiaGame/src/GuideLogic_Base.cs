@@ -105,7 +105,7 @@ namespace Peldatia.Game
             if (CurLogicData.bubbleType != 0)
             {
                 OnBubbleAnimation = true;
-                LoaderMgr.LoadAsync( $"UI/Unit/Guide/BubbleTextBg{(int)CurLogicData.bubbleType}.prefab", LoadingSetting.Instance.GetLoadUi,LoaderMgr.Channel.UI,LoaderMgr.Priority.Normal,false, (x,y) =>
+                LoaderMgr.LoadAsync( $"UI/Unit/Guide/BubbleTextBg{(int)CurLogicData.bubbleType}.prefab", LoadingSetting.Instance.GetLoadUi,LoaderMgr.Channel.UI,LoaderMgr.Priority.UI,false, (x,y) =>
                 {
                     // On a load result other than 0 no bubble is made and OnBubbleAnimation stays
                     // true.

@@ -4,6 +4,7 @@ using DG.Tweening;
 using Peldatia.Base;
 using Peldatia.Framework;
 using Peldatia.FirmWare;
+using Peldatia.Framework.Common;
 using Peldatia.Game.Tables;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -95,12 +96,12 @@ namespace Peldatia.Game
 			if (VisualMask.enabled)
 			{
 				Masker.gameObject.SetActive(true);
-				LoaderMgr.LoadAsync(CurLogicData.maskImg, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.Res4Async,
-					LoaderMgr.Priority.High, true, (code, asset) =>
+				LoaderMgr.LoadAsync(CurLogicData.maskImg, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.UI,
+					LoaderMgr.Priority.HIGHT_PRIORITY, true, (code, asset) =>
 					{
 						if (code != 0)
 						{
-							ULogger.Error(LogType.Temp, "{0} Texture {1} loadFaild", "MaskerImg", CurLogicData.maskImg);
+							ULogger.Error(ULogModule.None, "{0} Texture {1} loadFaild", "MaskerImg", CurLogicData.maskImg);
 							return;
 						}
 						MaskerImg.texture = asset as Texture2D;
@@ -118,7 +119,7 @@ namespace Peldatia.Game
 					ret.Add((cb) =>
 					{
 						var table = Table<tEffectRes>.FindItemByID(CurLogicData.effectIdArray[effectIndex]);
-						EffectManager.CreateEffect(table.path, LayerDefine.UI, LoaderMgr.Priority.High, false, false, false,
+						EffectManager.CreateEffect(table.path, LayerDefine.UI, LoaderMgr.Priority.HIGHT_PRIORITY, false, false, false,
 							false, (effect) =>
 							{
 								// By the time the load returns, the step may have been freed or
@@ -262,7 +263,7 @@ namespace Peldatia.Game
 
 		private void DoGuideMaskAnim()
 		{
-			ULogger.Log(LogType.Temp, "对焦方式未补充");
+			ULogger.Log(ULogModule.None, "对焦方式未补充");
 			var entity = EntityManager.GetEntityByConfigId(CurLogicData.roomAregionId);
 			EventCollection.CameraZoomTargetEvent.targetPos = entity.GameObject.transform.position;
 			EventCollection.CameraZoomTargetEvent.zoomType =
@@ -312,7 +313,7 @@ namespace Peldatia.Game
 			{
 				return;
 			}
-			ULogger.Log(LogType.Temp, "点击事件未补充");
+			ULogger.Log(ULogModule.None, "点击事件未补充");
 			var e = EntityManager.GetEntityByConfigId(CurLogicData.roomAregionId);
 			e.OnClick();
 			_clickTimes++;

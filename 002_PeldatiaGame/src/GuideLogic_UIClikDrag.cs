@@ -3,6 +3,7 @@ using DG.Tweening;
 using Peldatia;
 using Peldatia.Base;
 using Peldatia.FirmWare;
+using Peldatia.Framework.Common;
 using Peldatia.Framework;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -63,7 +64,7 @@ namespace Peldatia.Game
             // An incomplete group event makes the step invalid, and it is freed at once.
             if (GuideGroupEventData.EventIsComplete() == false)
             {
-                RetCode = ErrorCode.E_STEP_INVALID;
+                RetCode = (int)eGuideRetCode.ConditionNotMeet;
                 Free();
                 return;
             }
@@ -129,7 +130,7 @@ namespace Peldatia.Game
 
             if (!TargetUICom)
             {
-                ULogger.Error(LogModule.CClient,
+                ULogger.Error(ULogModule.None,
                     "@策划 GuideGroup:{0}.{1} UICom Notfound. viewRoot:{2},findNode: {3} ,uiComPath: {4} ",
                     GuideGroupEventData.TableData.id, CurLogicData.id, AssginView.ViewRoot.transform.GetTransformPath(),
                     changedUINode.transform.GetTransformPath(AssginView.ViewRoot.transform), CurLogicData.uiComPath);
@@ -142,12 +143,12 @@ namespace Peldatia.Game
             if (VisualMask.enabled && CurLogicData.uiClikCondition == 0)
             {
                 Masker.gameObject.SetActive(true);
-                LoaderMgr.LoadAsync(CurLogicData.maskImg, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.Default,
-                    LoaderMgr.Priority.High, true, (int code, Object asset) =>
+                LoaderMgr.LoadAsync(CurLogicData.maskImg, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.UI,
+                    LoaderMgr.Priority.HIGHT_PRIORITY, true, (int code, Object asset) =>
                     {
-                        if (code != ErrorCode.S_OK)
+                        if (code != (int)eGuideRetCode.Success)
                         {
-                            ULogger.Error(LogModule.CClient, "{0} Texture {1} loadFaild", "MaskerImg", CurLogicData.maskImg);
+                            ULogger.Error(ULogModule.None, "{0} Texture {1} loadFaild", "MaskerImg", CurLogicData.maskImg);
                             return;
                         }
 
@@ -169,13 +170,13 @@ namespace Peldatia.Game
                     {
                         EffectManager.CreateEffect(
                             Table<Tables.tEffectRes>.FindItemByID(CurLogicData.effectIdArray[effectIndex]).path,
-                            LayerDefine.UI, LoaderMgr.Priority.High, false, false, false, false, (effect) =>
+                            LayerDefine.UI, LoaderMgr.Priority.HIGHT_PRIORITY, false, false, false, false, (effect) =>
                             {
                                 // The effect loads asynchronously, so the index is checked again
                                 // against the current array before it is used.
                                 if (effectIndex >= CurLogicData.effectIdArray.Length)
                                 {
-                                    cb(ErrorCode.E_STEP_INVALID);
+                                    cb((int)eGuideRetCode.ConditionNotMeet);
                                     return;
                                 }
 
@@ -194,7 +195,7 @@ namespace Peldatia.Game
                                     CurLogicData.effectPosType[effectIndex]);
                                 }
                                 Effectes.Add(effect);
-                                cb(ErrorCode.S_OK);
+                                cb((int)eGuideRetCode.Success);
                             });
                     });
                 }
@@ -325,7 +326,7 @@ namespace Peldatia.Game
         {
             if (CanNotTouch)
                 return;
-            if (CurLogicData.funcType != GuideFunc.UIComponentClick)
+            if (CurLogicData.funcType != GuideFunc.UIComponentClik)
             {
                 return;
             }
@@ -341,7 +342,7 @@ namespace Peldatia.Game
             // the third forwarded click ends it.
             if (_clickTimes >= CurLogicData.clickTimes || CurLogicData.clickTimes == 0)
             {
-                RetCode = ErrorCode.S_OK;
+                RetCode = (int)eGuideRetCode.Success;
                 Free();
             }
         }
@@ -407,7 +408,7 @@ namespace Peldatia.Game
                 if (MathExtensions.PointInCircle(UINode.UiRoot.InverseTransformPoint(dragWordPos),
                         CurLogicData.uiDragTargetPoint.AdjustScreenPos(), CurLogicData.uiDragTargetRect))
                 {
-                    RetCode = ErrorCode.S_OK;
+                    RetCode = (int)eGuideRetCode.Success;
                     Free();
                     yield break;
                 }
@@ -431,7 +432,7 @@ namespace Peldatia.Game
                 // falls through to replay the hint.
                 if (_conditionResult?.condition ?? false)
                 {
-                    RetCode = ErrorCode.S_OK;
+                    RetCode = (int)eGuideRetCode.Success;
                     Free();
                     yield break;
                 }
@@ -447,7 +448,7 @@ namespace Peldatia.Game
         {
             // The handler is removed before Free, so a second tap cannot free the step twice.
             SkipButton.onPointerClick -= OnSkip;
-            RetCode = ErrorCode.S_OK;
+            RetCode = (int)eGuideRetCode.Success;
             Free();
         }
 

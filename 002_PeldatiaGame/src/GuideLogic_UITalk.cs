@@ -143,7 +143,7 @@ namespace Peldatia.Game
         private void OnConditionEventBack(Event @event)
         {
             GuideLogicConditionEvent e = @event as GuideLogicConditionEvent;
-            if (e != null && e.type == (uint)CurLogicData.uiDragCondition)
+            if (e != null && (int)e.type == CurLogicData.uiDragCondition)
             {
                 _conditionResult = e;
             }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Peldatia.Framework;
+using Peldatia.Framework.Common;
 using Peldatia.FirmWare;
 using Peldatia.Game.Tables;
 using UnityEngine;
@@ -143,7 +144,7 @@ namespace Peldatia.Game
             // acceptance.
             ResetGroupEvents(gid);
             
-            ULogger.Dbg(ModuleType.Guide,"add guideGroup {0}",gid);
+            ULogger.Dbg(ULogModule.None,"add guideGroup {0}",gid);
             // If the group's view is already showing, its Showed event has been missed; a
             // synthetic event is queued and replayed below so the group can still start.
             var list = CapacitiblePool<CapList<SomeViewStatusChange>>.Alloc(2);
@@ -167,7 +168,7 @@ namespace Peldatia.Game
                     RegisteredEvents.Add(eventType,1);
                     EventEmitter.Register(eventType,OnGuideEventTrigger);
                 }
-                ULogger.Dbg(ModuleType.Guide,"guideGroup: {0} KeepEvent {1} {2} +1,Count :{3}",gid,tgg.keepEvent,eventType.Name,RegisteredEvents[eventType]);
+                ULogger.Dbg(ULogModule.None,"guideGroup: {0} KeepEvent {1} {2} +1,Count :{3}",gid,tgg.keepEvent,eventType.Name,RegisteredEvents[eventType]);
 
                 // This check is inside the event-type loop, so a group with two keep events may
                 // queue the same Showed event twice.
@@ -204,7 +205,7 @@ namespace Peldatia.Game
             if (!SystemSetting.Instance.UseGuide) return;
             if (!EventWithGuideGroupIds.TryGetValue(@event.GetType(),out var runGuideIds))
             {
-                ULogger.Error(ModuleType.Guide,"OnGuideEventTrigger {0} is Notfound In {1}",@event.GetType(),nameof(EventWithGuideGroupIds));
+                ULogger.Error(ULogModule.None,"OnGuideEventTrigger {0} is Notfound In {1}",@event.GetType(),nameof(EventWithGuideGroupIds));
                 return;
             }
 
@@ -224,7 +225,7 @@ namespace Peldatia.Game
                         GuideData.RemoveAcceptGuideGroup(gid);
                         GuideData.AddRuningGuideGroup(gid);
                         CheckPlayerItemNum(tgg.itemLimit);
-                        ULogger.Dbg(ModuleType.Guide,"guide run :{0}",gid);
+                        ULogger.Dbg(ULogModule.None,"guide run :{0}",gid);
                         
                         EventEmitter.Emit(new StartNewGuideGroupEvent()
                         {
@@ -350,7 +351,7 @@ namespace Peldatia.Game
             GuideData.RemoveRuningGuideGroup(gid, true);
         }
         /// <summary>
-        /// Success or forced finish moves the group to finished, queues nextId and releases its
+        /// Success or an already finished group moves the group to finished, queues nextId and releases its
         /// event listeners. Any other code leaves the group in the running set.
         /// </summary>
         void OnGuideGroupFinish(uint gid,int code)
@@ -360,11 +361,11 @@ namespace Peldatia.Game
                 DBLiteMgr.SetDontSave(false);
                 DisAbleSceneClick = false;
             }
-            ULogger.Dbg(ModuleType.Guide,"GuideGroup {0} Finish Code :{1}",gid,(LocalCode)code);
+            ULogger.Dbg(ULogModule.None,"GuideGroup {0} Finish Code :{1}",gid,(LocalCode)code);
             switch (code)
             {
-                case (int)LocalCode.Success:
-                case (int)LocalCode.GuideForceFinish:
+                case (int)eGuideRetCode.Success:
+                case (int)eGuideRetCode.AlreadyDone:
                 {
                     var tgg = Table<tGuideGroup>.FindItemByID(gid);
                     if (tgg.nextId> 0)
@@ -384,7 +385,7 @@ namespace Peldatia.Game
                         // Balances the increments made in AddGuideGroup for the same keep-event
                         // list.
                         RegisteredEvents[eventType]--;
-                        ULogger.Dbg(ModuleType.Guide,"guideGroup: {0} KeepEvent {1} {2} -1,Count :{3}",gid,tgg.keepEvent,eventType.Name,RegisteredEvents[eventType]);
+                        ULogger.Dbg(ULogModule.None,"guideGroup: {0} KeepEvent {1} {2} -1,Count :{3}",gid,tgg.keepEvent,eventType.Name,RegisteredEvents[eventType]);
                         if (RegisteredEvents[eventType] <= 0)
                         {
                             RegisteredEvents.Remove(eventType);
@@ -564,7 +565,7 @@ namespace Peldatia.Game
 
         public void SetEvent(Event @event)
         {
-            ULogger.Dbg(ModuleType.Guide,"guideGroup :{0} setEvent :{1}",TableData.id,@event);
+            ULogger.Dbg(ULogModule.None,"guideGroup :{0} setEvent :{1}",TableData.id,@event);
             switch (@event)
             {
                 case SomeViewStatusChange viewStatus:
@@ -602,7 +603,7 @@ namespace Peldatia.Game
         {
             Event = null;
             ViewStatus = null;
-            ULogger.Dbg(ModuleType.Guide,"guideGroup :{0} Reset EventRecord",TableData.id);
+            ULogger.Dbg(ULogModule.None,"guideGroup :{0} Reset EventRecord",TableData.id);
         }
 
         public GuideGroupEventRecord(tGuideGroup t,IReadOnlyList<Type> eventTypes)

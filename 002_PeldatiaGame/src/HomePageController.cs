@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using cfg;
 using DG.Tweening;
 using Peldatia.FirmWare;
 using Peldatia.Framework;
 using Peldatia.Game.Tables;
-using Peldatia.Net;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
@@ -378,7 +376,7 @@ namespace Peldatia.Game
             _uiHomePageView.btn_power.onPointerClick += (_, _) =>
             {
                 AudioT.PlayGeneralAudio(4U);
-                SystemJump.JumpByFuncName("Jump2RoomByType", 12);
+                SystemJump.JumpByFuncName("Jump2RoomByType", new object[] { 12 });
             };
             
             //跳转到水源机制
@@ -386,7 +384,7 @@ namespace Peldatia.Game
             _uiHomePageView.btn_water.onPointerClick += (_, _) =>
             {
                 AudioT.PlayGeneralAudio(4U);
-                SystemJump.JumpByFuncName("Jump2RoomByType", 11);
+                SystemJump.JumpByFuncName("Jump2RoomByType", new object[] { 11 });
             };
             
             UIHelper.AddScaleAniAndImageAni2UIEventAdaptor(_uiHomePageView.btn_money);
@@ -731,7 +729,7 @@ namespace Peldatia.Game
         {
             var staircase = _prisonModel.GetTotalPrisonCount();        
             _uiHomePageView.tx_patient.text = string.Format("{0}/{1}", staircase, _sceneModel.GetBedCount());
-            _uiHomePageView.tx_graduation.text = _sceneModel.GetScenePatientRecordForMat(_sceneModel.CurSceneCfg.id).graduate.ToString();
+            _uiHomePageView.tx_graduation.text = _sceneModel.GetScenePatientRecordForMat(_sceneModel.CurSceneCfg.id).Item4.ToString();
         }
 
         /// <summary>
@@ -744,7 +742,7 @@ namespace Peldatia.Game
             if (_uiHomePageView.go_riotTimeTipBg.activeSelf)
             {
                 _riotTime--;
-                _uiHomePageView.tx_riotTime.text = (Mathf.FloorToInt(_riotTime)).FormatNumM();
+                _uiHomePageView.tx_riotTime.text = ((long)Mathf.FloorToInt(_riotTime)).FormatNumM();
             }
         }
         
@@ -899,7 +897,7 @@ namespace Peldatia.Game
             var canvasGroup = parent.GetComponent<CanvasGroup>();
             if (canvasGroup == null)
             {
-                ULogger.Error($"Canvas group not found for parent {parent.name}");
+                ULogger.Error(0, $"Canvas group not found for parent {parent.name}");
             }
             _canvasGroups.Add(parent,canvasGroup);
             return canvasGroup;

@@ -1,4 +1,5 @@
 using Peldatia.FirmWare;
+using Peldatia.Framework.Common;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -150,7 +151,7 @@ namespace Peldatia.Game
         {
             if (_items.Count == 0)
             {
-                ULogger.DbgWithColor(ULogger.LogType.Log, Color.red, "Cannot dequeue from an empty queue.");
+                ULogger.DbgWithColor(ULogModule.None, Color.red, "Cannot dequeue from an empty queue.");
             }
             T item = _items[0];
             _items.RemoveAt(0);
@@ -162,7 +163,7 @@ namespace Peldatia.Game
         {
             if (_items.Count == 0)
             {
-                ULogger.DbgWithColor(ULogger.LogType.Log, Color.red, "Cannot peek an empty queue.");
+                ULogger.DbgWithColor(ULogModule.None, Color.red, "Cannot peek an empty queue.");
             }
             return _items[0];
         }

@@ -1,14 +1,12 @@
 using DG.Tweening;
 using Peldatia.FirmWare;
 using Peldatia.Framework;
-using Peldatia.Game.Event;
 using Peldatia.Game.Tables;
 using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Rendering.Universal;
 using UnityEngine.UI;
-using static Constants;
 using Image = UnityEngine.UI.Image;
 
 namespace Peldatia.Game

@@ -5,6 +5,7 @@ using System.Linq;
 using DG.Tweening;
 using Peldatia.Base;
 using Peldatia.FirmWare;
+using Peldatia.Framework.Common;
 using Peldatia.Framework;
 using Peldatia.Game;
 using ParticleSystem = UnityEngine.ParticleSystem;
@@ -165,7 +166,7 @@ namespace Peldatia.Game
         protected override void Enter()
         {
             base.Enter();
-            ULogger.Dbg("启动时间，初始化状态开始 {0}", TimerMgr.RealtimeSinceStartup);
+            ULogger.Dbg(ULogModule.None, "启动时间，初始化状态开始 {0}", TimerMgr.RealtimeSinceStartup);
             // Cleared again here so that a second Enter cannot reuse a finished flag from an
             // earlier run.
             _enterTaskExecuteFinish = false;
@@ -192,7 +193,7 @@ namespace Peldatia.Game
                 LanguageData.Init,
                 (cb)=>
                 {
-                    ULogger.Dbg("启动时间，表开始加载 {0}", TimerMgr.RealtimeSinceStartup);
+                    ULogger.Dbg(ULogModule.None, "启动时间，表开始加载 {0}", TimerMgr.RealtimeSinceStartup);
                     UIPatcherView.InitialProgressBar = 10;
                     TableMgr.LoadScTable(() =>
                     {
@@ -200,7 +201,7 @@ namespace Peldatia.Game
                         // still be loading, which is why OnUpdate also checks the table flags.
                         cb(0);
                         UIPatcherView.InitialProgressBar = 20;
-                        ULogger.Dbg("启动时间，表加载完成 {0}", TimerMgr.RealtimeSinceStartup);
+                        ULogger.Dbg(ULogModule.None, "启动时间，表加载完成 {0}", TimerMgr.RealtimeSinceStartup);
                     });
                 },
                 (cb) =>
@@ -211,7 +212,7 @@ namespace Peldatia.Game
                     RegisterController();
                     RedPointGameService.Init();
                     
-                    ULogger.Dbg("启动时间，红点初始化完成 {0}", TimerMgr.RealtimeSinceStartup);
+                    ULogger.Dbg(ULogModule.None, "启动时间，红点初始化完成 {0}", TimerMgr.RealtimeSinceStartup);
                     UIPatcherView.InitialProgressBar = 25;
                     cb(0);
                 },
@@ -227,7 +228,7 @@ namespace Peldatia.Game
                     UIManager.InitLayerParent();
                     UIPatcherView.InitialProgressBar = 30;
                     
-                    ULogger.Dbg("启动时间，管理类初始化完成 {0}", TimerMgr.RealtimeSinceStartup);
+                    ULogger.Dbg(ULogModule.None, "启动时间，管理类初始化完成 {0}", TimerMgr.RealtimeSinceStartup);
                     cb(0);
                 },
             };
@@ -236,10 +237,10 @@ namespace Peldatia.Game
                 // A non-zero code is logged and nothing more. Startup still continues to Login.
                 if (code != 0)
                 {
-                    ULogger.Error("Enter initial state not complete all tasks ,return code : {0}", (LocalCode)code);
+                    ULogger.Error(ULogModule.None, "Enter initial state not complete all tasks ,return code : {0}", (LocalCode)code);
                 }
 
-                ULogger.Dbg("初始化状态结束 {0}", TimerMgr.RealtimeSinceStartup);
+                ULogger.Dbg(ULogModule.None, "初始化状态结束 {0}", TimerMgr.RealtimeSinceStartup);
                 _enterTaskExecuteFinish = true;
                 UIPatcherView.InitialProgressBar = 35;
             }, true);
@@ -264,11 +265,11 @@ namespace Peldatia.Game
             // JIT prewarm runs only when HybridCLR is not in use.
             if (!PackageSetting.Instance.RunWithHybridCLR)
             {
-                Entry.JitPrewarm();
+                Peldatia.Framework.Entry.JitPrewarm();
             }
 
             UIPatcherView.InitialProgressBar = 40;
-            ULogger.Dbg("启动时间，开始打开基础系统 {0}", TimerMgr.RealtimeSinceStartup);
+            ULogger.Dbg(ULogModule.None, "启动时间，开始打开基础系统 {0}", TimerMgr.RealtimeSinceStartup);
             
             // Unsubscribe before changing state so that this handler cannot run again and fire a
             // second Next.
@@ -326,7 +327,7 @@ namespace Peldatia.Game
             int preCount = _jitPrewarmTypes.Count;
             for (int i = 0; i < preCount; i++)
             {
-                Entry.JitPrewarm(_jitPrewarmTypes[i]);
+                Peldatia.Framework.Entry.JitPrewarm(_jitPrewarmTypes[i]);
                 if (i % 2 == 0) yield return 1; 
             }
         }

@@ -49,7 +49,7 @@ namespace  Peldatia.Game
                 return builder.ToString();
             }
         }
-        public static T ToObject<T>(string json)
+        public static T ToObject<T>(this string json)
         {
 
             using (StringReader sr = new StringReader(json))
@@ -111,7 +111,7 @@ namespace  Peldatia.Game
 
             }
         }
-        public static T ToObjectProtoBuf<T>(string protobuf)
+        public static T ToObjectProtoBuf<T>(this string protobuf)
         {
             byte[] buff = Convert.FromBase64String(protobuf);
             T model;
@@ -127,7 +127,7 @@ namespace  Peldatia.Game
         /// <param name="protobuf"></param>
         /// <returns></returns>
 
-        public static T ToObjectProtoBuf<T>(byte[] protobuf)
+        public static T ToObjectProtoBuf<T>(this byte[] protobuf)
         {
             T model;
             using (var stream = new MemoryStream(protobuf))
@@ -141,22 +141,23 @@ namespace  Peldatia.Game
         /// </summary>
         /// <param name="obj"></param>
         /// <returns></returns>
-        public static string ToProtobufString<T>(T obj)
+        public static string ToProtobufString<T>(this T obj)
         {
             byte[] binary;
             using (MemoryStream stream = new MemoryStream())
             {
-                ProtoBuf.Meta.RuntimeTypeModel.Default.Serialize(stream, obj);
+                // The object overload serializes the runtime type (a DataTableBase subclass), not T.
+                ProtoBuf.Meta.RuntimeTypeModel.Default.Serialize(stream, (object)obj);
                 binary = stream.ToArray();
             }
             return Convert.ToBase64String(binary);
         }
-        public static byte[] ToProtobuf<T>(T obj)
+        public static byte[] ToProtobuf<T>(this T obj)
         {
             byte[] binary;
             using (MemoryStream stream = new MemoryStream())
             {
-                ProtoBuf.Meta.RuntimeTypeModel.Default.Serialize(stream, obj);
+                ProtoBuf.Meta.RuntimeTypeModel.Default.Serialize(stream, (object)obj);
                 binary = stream.ToArray();
             }
             return binary;
@@ -186,7 +187,7 @@ namespace  Peldatia.Game
             byte[] binary;
             using (MemoryStream stream = new MemoryStream())
             {
-                ProtoBuf.Meta.RuntimeTypeModel.Default.Serialize(stream, obj);
+                ProtoBuf.Meta.RuntimeTypeModel.Default.Serialize(stream, (object)obj);
                 binary = stream.ToArray();
             }
             if (_version == 1)

@@ -24,7 +24,7 @@ namespace Peldatia.Game
                 return;
             }
 
-            LoaderMgr.LoadAsync("UI/Font/font_number.asset", LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.CommonUI, LoaderMgr.Priority.One, true, (code, asset) =>
+            LoaderMgr.LoadAsync("UI/Font/font_number.asset", LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.UI, LoaderMgr.Priority.UI, true, (code, asset) =>
             {
               if (asset != null)  
               {
@@ -53,7 +53,7 @@ namespace Peldatia.Game
                 return t.words;
             }
 
-            ULogger.Error("tLanguage item id = {0} not found.", id);
+            ULogger.Error(0, "tLanguage item id = {0} not found.", id);
             return string.Empty;
         }
 

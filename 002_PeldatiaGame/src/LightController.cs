@@ -56,8 +56,8 @@ namespace Peldatia.Game
             // Phase start in seconds since midnight, from the config's [hour, minute] start pair,
             // e.g. 18:30 gives 66600.
             var timeStart = config.Time[0][0] * 3600 + config.Time[0][1] * 60;
-            var currentTime = GameTimerManager.Instance.GetGameTime().h * 3600 +
-                              GameTimerManager.Instance.GetGameTime().m * 60;
+            var currentTime = GameTimerManager.Instance.GetGameTime().hour * 3600 +
+                              GameTimerManager.Instance.GetGameTime().minute * 60;
             // Wraps past midnight so a phase starting at 22:00 is still 2 h in at 00:00.
             if (currentTime < timeStart)
             {
@@ -175,8 +175,8 @@ namespace Peldatia.Game
         {
             var config = Table<tSenceDayNight>.FinItemsByMatch("type", (int)_curSceneLightType)[0];
             var timeStart = config.Time[0][0] * 3600 + config.Time[0][1] * 60;
-            var currentTime = GameTimerManager.Instance.GetGameTime().h * 3600 +
-                              GameTimerManager.Instance.GetGameTime().m * 60;
+            var currentTime = GameTimerManager.Instance.GetGameTime().hour * 3600 +
+                              GameTimerManager.Instance.GetGameTime().minute * 60;
             if (currentTime < timeStart)
             {
                 currentTime += 24*3600;

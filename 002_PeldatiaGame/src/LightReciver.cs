@@ -4,7 +4,7 @@ using UnityEngine.Tilemaps;
 namespace Peldatia.Game
 {
     /// <summary>
-    /// Tints child sprites with the global light colour. Only the Normal type ignores IsLock.
+    /// Tints child sprites with the global light colour. Only the Static type ignores IsLock.
     /// </summary>
     public class LightReciver : MonoBehaviour,ILightChange
     {
@@ -18,7 +18,7 @@ namespace Peldatia.Game
 
         public void NotifyColorChange(Color color)
         {
-            if (reciverType == LightReciverType.Normal)
+            if (reciverType == LightReciverType.Static)
             {
                 SetColor(color);
             }

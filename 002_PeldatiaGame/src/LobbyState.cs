@@ -1,5 +1,6 @@
 using System;
 using Peldatia.FirmWare;
+using Peldatia.Framework.Common;
 using Peldatia.Framework;
 
 namespace Peldatia.Game
@@ -20,13 +21,13 @@ namespace Peldatia.Game
         {
             base.Enter();
 
-            // Walks every AudioChannel by its name and stops every channel except Rank.
+            // Walks every AudioChannel by its name and stops every channel except Background.
             string[] names = Enum.GetNames(typeof(AudioChannel));
             for (int i = 0, length = names.Length; i < length; i++)
             {
                 string item = names[i];
                 AudioChannel audioChannel = (AudioChannel)Enum.Parse(typeof(AudioChannel), item);
-                if (audioChannel != AudioChannel.Rank)
+                if (audioChannel != AudioChannel.Background)
                 {
                     AudioManager.StopChannel(audioChannel);
                 }
@@ -56,7 +57,7 @@ namespace Peldatia.Game
             }
             catch (Exception e)
             {
-                ULogger.Error(e);
+                ULogger.Error(ULogModule.None, e);
             }
         }
 

@@ -6,7 +6,7 @@ using ProtoBuf;
 
 namespace Peldatia.Game
 {
-    public class LocalDataExtension
+    public static class LocalDataExtension
     {
 
         private static bool _firstTime = false;
@@ -15,11 +15,11 @@ namespace Peldatia.Game
         /// Treats a null result (a decryption failure) as an account error. The prompt is shown
         /// only once per run, and its action changes after the retry counter passes 2.
         /// </summary>
-        public static T GetData<T>(uint playerID, int dataId = 0) where T : DataTableBase, new()
+        public static T GetData<T>(this uint playerID, int dataId = 0) where T : DataTableBase, new()
         {
             var data = DBLiteMgr.GetData<T>(playerID, dataId);
 
-            ULogger.Log(string.Format("sdk：data is {0}",data == null));
+            ULogger.Log(0, string.Format("sdk：data is {0}",data == null));
 
             if (data == null && !_firstTime)
             {

@@ -562,7 +562,7 @@ namespace Peldatia.Game
                 _mapName = string.Empty;
             }
 
-            LoaderMgr.LoadAsync(imgName, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.UI, LoaderMgr.Priority.Mid,
+            LoaderMgr.LoadAsync(imgName, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.UI, LoaderMgr.Priority.UI,
                 false, (_, obj) =>
                 {
                     // The name is stored only when the load succeeds, so a failed load leaves

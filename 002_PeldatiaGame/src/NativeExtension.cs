@@ -12,7 +12,7 @@ namespace Peldatia.Game
         private static bool _rewarded = false;
 
         /// <summary>
-        /// The callback gets true only after a rewarded Success followed by Complete, or at once
+        /// The callback gets true only after a rewarded Finished followed by Close, or at once
         /// when ads are bypassed. A load failure gives false, and quitting early never calls it.
         /// </summary>
         public static void PlayRewardAd(string businessId, string businessName, Action<bool> callback)
@@ -21,21 +21,21 @@ namespace Peldatia.Game
             GameAnalytics.NewBusinessEvent("click_button", "{\"view_reason\":\"" + businessName + "\"}");
             if(GMController.IsGmAdOff || HasFreeAd())
             {
-                NativeMgr.Current.defaultResult.adResult = ADResult.Success;
+                NativeMgr.Current.defaultResult.adResult = ADResult.AD_Reward_Finished;
                 GamePlayer.MainPlayer.AddAdTimes();
                 callback?.Invoke(true);
-                ULogger.Log("免除广告，跳过广告");
+                ULogger.Log(0, "免除广告，跳过广告");
                 return;
             }
 
-            // Success only sets the flag; the reward is granted when Complete arrives.
-            NativeMgr.PlayAD(ADType.Reward, businessId, businessName,0, result => {
+            // Finished only sets the flag; the reward is granted when Close arrives.
+            NativeMgr.PlayAD(ADType.RewardAD, businessId, businessName,0, result => {
                    
-                if (result.adResult == ADResult.Success)
+                if (result.adResult == ADResult.AD_Reward_Finished)
                 {
                     _rewarded = true;
                 }
-                else if (result.adResult == ADResult.Complete)
+                else if (result.adResult == ADResult.AD_Reward_Close)
                 {
                     if (_rewarded)
                     {
@@ -44,14 +44,14 @@ namespace Peldatia.Game
                         callback?.Invoke(_rewarded);
                         // Cleared so that a repeated result event cannot fire the callback twice.
                         callback = null;
-                        ULogger.Log("播放广告结果:{0}", result.adResult);
+                        ULogger.Log(0, "播放广告结果:{0}", result.adResult);
                     }
                     else
                     {
                         GameAnalytics.NewBusinessEvent("advertisement", "{\"adv_watch\":\"" + businessName + "\",\"adv_on\":\"中途退出\"}");
                     }
                 }
-                else if (result.adResult == ADResult.Load)
+                else if (result.adResult == ADResult.AD_Reward_Failed)
                 {
                     Tips.ShowTips((50).ToWords());
                     callback?.Invoke(false);

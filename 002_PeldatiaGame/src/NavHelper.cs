@@ -1,5 +1,6 @@
 using Peldatia.Base;
 using Peldatia.FirmWare;
+using Peldatia.Framework.Common;
 using Pathfinding;
 using System.Collections.Generic;
 using UnityEngine;
@@ -35,16 +36,16 @@ namespace Peldatia.Game
 
             }else
             {
-                ULogger.Error(LogModule.NavGrid, "清除寻路网格出错！区域id：{0}", regionId);
+                ULogger.Error(ULogModule.None, "清除寻路网格出错！区域id：{0}", regionId);
             }
         }
 
         public static void LoadRegionNavigation(uint regionId, System.Action callback = null)
         {
-            LoaderMgr.LoadAsync<TextAsset>(string.Format("Other/NavGraph/graph_{0}.bytes", regionId), LoadingSetting.Instance.GetLoadDatas, LoaderMgr.Channel.Local, LoaderMgr.Priority.High, false, (int code, Object assetsObject)=> {
+            LoaderMgr.LoadAsync(string.Format("Other/NavGraph/graph_{0}.bytes", regionId), LoadingSetting.Instance.GetLoadDatas, LoaderMgr.Channel.Data, LoaderMgr.Priority.HIGHT_PRIORITY, false, (int code, Object assetsObject)=> {
                 if (code != 0)
                 {
-                    ULogger.Error(LogModule.NavGrid, "Load Nav data failure!");
+                    ULogger.Error(ULogModule.None, "Load Nav data failure!");
                     return;
                 }
 
@@ -54,7 +55,7 @@ namespace Peldatia.Game
                 // region's; loading one region twice throws on Add.
                 _regionGraphMap.Add(regionId, AstarPath.active.data.graphs[AstarPath.active.data.graphs.Length - 1]);
                 callback?.Invoke();
-            }, null);
+            }, typeof(TextAsset));
         }
 
         public static Vector3 FindNearestNavPos(Vector3 realPos)

@@ -6,7 +6,7 @@ using Peldatia.Framework;
 using Peldatia.Game.Tables;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using OnEvent = Peldatia.FirmWare.Event.OnEvent;
+using OnEvent = Peldatia.Game.OnEvent;
 using TimerMgr = Peldatia.FirmWare.TimerMgr;
 
 namespace Peldatia.Game
@@ -43,7 +43,7 @@ namespace Peldatia.Game
                 (OnEvent)NotifyDoOpenOfflineView);
         }
 
-        void NotifyOpenOfflineView(Event.Event @event)
+        void NotifyOpenOfflineView(Event @event)
         {
             OpenOfflineSystemEvent evt = @event as OpenOfflineSystemEvent;
             if (evt == null)
@@ -127,7 +127,7 @@ namespace Peldatia.Game
         }
         
         // 离线界面打开完成通知
-        void NotifyOpenOfflineViewDone(Event.Event @event)
+        void NotifyOpenOfflineViewDone(Event @event)
         {
             SomeViewStatusChange evt = @event as SomeViewStatusChange;
             if (evt == null)
@@ -179,7 +179,7 @@ namespace Peldatia.Game
         }
 
         // 同层级界面弹出/关闭都会发送此事件
-        void NotifyDoOpenOfflineView(Event.Event @event)
+        void NotifyDoOpenOfflineView(Event @event)
         {
             SomeViewStatusChange evt = @event as SomeViewStatusChange;
             if (evt == null)
@@ -320,7 +320,7 @@ namespace Peldatia.Game
                     var income = _offlineModel.GetOfflineIncome(_offlineTime, _inCome);
                     if (income > 0)
                     {
-                        AudioT.PlayGeneralAudio(5, AudioChannel.Channel_Sound, 1);
+                        AudioT.PlayGeneralAudio(5, AudioChannel.Ui, 1);
                         BagController.AddItem(ItemChangeWay.Offline, 
                             BagController.GetCashSourceId(), income, EShowType.FlyIcon);
                     }
@@ -359,7 +359,7 @@ namespace Peldatia.Game
                 {
                     if (callBack)
                     {
-                        AudioT.PlayGeneralAudio(5, AudioChannel.Channel_Sound, 1);
+                        AudioT.PlayGeneralAudio(5, AudioChannel.Ui, 1);
                         BagController.AddItem(ItemChangeWay.Offline, 
                             BagController.GetCashSourceId(), offlineInCome, EShowType.FlyIcon);
                         // 离线时间处理
@@ -382,7 +382,7 @@ namespace Peldatia.Game
                 var offlineInCome = _offlineModel.GetOfflineIncome(_offlineTime, _inCome) * 3;
                 if (BagController.TryPurchase(ItemChangeWay.Offline, BagController.GetDiamondSourceId(), diamondCount))
                 {
-                    AudioT.PlayGeneralAudio(5, AudioChannel.Channel_Sound, 1);
+                    AudioT.PlayGeneralAudio(5, AudioChannel.Ui, 1);
                     BagController.AddItem(ItemChangeWay.Offline, 
                         BagController.GetCashSourceId(), offlineInCome, EShowType.FlyIcon); 
                     // 离线时间处理
@@ -409,7 +409,7 @@ namespace Peldatia.Game
                 {
                     if (callBack)
                     {
-                        AudioT.PlayGeneralAudio(5, AudioChannel.Channel_Sound, 1);
+                        AudioT.PlayGeneralAudio(5, AudioChannel.Ui, 1);
                         GetOfflinePatients();
                         SetOfflineTime();
                         GameAnalytics.NewBusinessEvent("offline_get" 
@@ -441,7 +441,7 @@ namespace Peldatia.Game
             // The ??= keeps a single ticker, because RefreshOfflineView runs on every reopen.
             // Without it, each reopen would start another ticker that scrolls the background
             // faster and advances _stateTime twice as quickly.
-            _bgTick ??= TimerMgr.StartTimeTick(tickCb: _ =>
+            _bgTick ??= TimerMgr.StartTimeTick(0, null, _ =>
             {
                 _uiOfflineView.raw_bg.BgRawImageUpdate(0.002f);
                 // Adds a fixed 0.02 per tick instead of real elapsed time, so the 5-second
@@ -453,7 +453,7 @@ namespace Peldatia.Game
                 {
                     DoOpenOfflineViewTween();
                 }
-            });
+            }, null, int.MaxValue);
         }
 
         void StopRollingBg()
@@ -467,10 +467,10 @@ namespace Peldatia.Game
         
         void StartSignRolling()
         {
-            _signBgTick ??= TimerMgr.StartTimeTick(tickCb: _ =>
+            _signBgTick ??= TimerMgr.StartTimeTick(0, null, _ =>
             {
                 _uiSignView.raw_bg.BgRawImageUpdate(0.002f);
-            });
+            }, null, int.MaxValue);
         }
         
         void StopSignRolling()
@@ -584,7 +584,7 @@ namespace Peldatia.Game
             _uiOfflineView.tx_income.text = tAttribute.AttributeValueToOperatorColorString(Attributes.AddCash, _inCome);
         }
 
-        void NotifyRefreshCurrency(Event.Event @event)
+        void NotifyRefreshCurrency(Event @event)
         {
             BagItemUpdateEvent evt = @event as BagItemUpdateEvent;
             if (evt!=null)

@@ -77,7 +77,7 @@ namespace Peldatia.Game
 		{
 			_uiPatientDetailView.btn_close.onPointerClick += (a, b) =>
 			{
-				AudioT.PlayGeneralAudio(4, AudioChannel.UiAudio1);
+				AudioT.PlayGeneralAudio(4, AudioChannel.Ui);
 				ControllerManager.ExitSystem(SystemEntry.PatientDetailController);
 
             };
@@ -86,10 +86,10 @@ namespace Peldatia.Game
 
 			_uiPatientDetailView.btn_up.onPointerClick += (a, b) =>
 			{
-				AudioT.PlayGeneralAudio(4, AudioChannel.UiAudio1);
+				AudioT.PlayGeneralAudio(4, AudioChannel.Ui);
 				// Toggles between the two zoom levels; FollowPatient re-emits the follow event so
 				// the camera applies the new zoom at once.
-				_cameraZoomType = _cameraZoomType == CameraZoomType.MaxZoom? CameraZoomType.MinZoom : CameraZoomType.MaxZoom;
+				_cameraZoomType = _cameraZoomType == CameraZoomType.NormalZoom? CameraZoomType.MinZoom : CameraZoomType.NormalZoom;
 				this.FollowPatient();
 			};
 
@@ -97,7 +97,7 @@ namespace Peldatia.Game
 
 			_uiPatientDetailView.btn_left.onPointerClick += (a, b) =>
 			{
-				AudioT.PlayGeneralAudio(4, AudioChannel.UiAudio1);
+				AudioT.PlayGeneralAudio(4, AudioChannel.Ui);
 				// PreviousPatient may exit the system when no residents remain, yet
 				// RefreshUIPatientDetailView still runs and reads _patient.
 				this.PreviousPatient();
@@ -106,7 +106,7 @@ namespace Peldatia.Game
             UIHelper.AddScaleAniAndImageAni2UIEventAdaptor(_uiPatientDetailView.btn_right);
             _uiPatientDetailView.btn_right.onPointerClick += (a, b) =>
             {
-				AudioT.PlayGeneralAudio(4, AudioChannel.UiAudio1);
+				AudioT.PlayGeneralAudio(4, AudioChannel.Ui);
 				this.NextPatient();
                 this.RefreshUIPatientDetailView();
             };
@@ -116,14 +116,14 @@ namespace Peldatia.Game
 			PatientDtTab tabInfo = new(_uiPatientDetailView.btn_info.gameObject);
 			tabInfo.btn.onPointerClick += (a, b) =>
 			{
-				AudioT.PlayGeneralAudio(4, AudioChannel.UiAudio1);
+				AudioT.PlayGeneralAudio(4, AudioChannel.Ui);
 				ChangePage(0);
 			};
 
 			PatientDtTab tabState = new(_uiPatientDetailView.btn_state.gameObject);
 			tabState.btn.onPointerClick += (a, b) =>
 			{
-				AudioT.PlayGeneralAudio(4, AudioChannel.UiAudio1);
+				AudioT.PlayGeneralAudio(4, AudioChannel.Ui);
 				ChangePage(1);
 			};
 
@@ -155,7 +155,7 @@ namespace Peldatia.Game
 		{
 			tPatient tPatient = Table<Tables.tPatient>.FindItemByID(prisonData.tPatientId);
 
-            LoaderMgr.LoadAsync(tPatient.statusImage, LoadingSetting.Instance.GetLoadUi, (LoaderMgr.Channel)(int)UILoadChannel.ui_general, (LoaderMgr.Priority)(int)UILoadPriority.Max, false, (code, obj) =>
+            LoaderMgr.LoadAsync(tPatient.statusImage, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.UI, LoaderMgr.Priority.HIGHT_PRIORITY, false, (code, obj) =>
 			{
 				if (obj != null)
 				{
@@ -342,7 +342,7 @@ namespace Peldatia.Game
 		{
 			// Sorting by current over maximum puts the lowest attributes first, so the rows show
 			// the resident's weakest status attributes.
-			var sortedPairs = _patient.GetAllProperty().OrderBy(kvp => (float)kvp.Value.currentValue / kvp.Value.maxValue); 
+			var sortedPairs = _patient.GetAllProperty().OrderBy(kvp => (float)kvp.Value.value / kvp.Value.max); 
 			int index = 0;
             foreach (var keyVP in sortedPairs)
 			{
@@ -354,7 +354,7 @@ namespace Peldatia.Game
 					{
 						patientLowItem.icon.sprite = AtlasMgr.GetSprite(_uiPatientDetailView.ViewName, data.iconAct);
                         // A maximum of zero shows 0% rather than dividing by zero.
-                        float currentValue = keyVP.Value.maxValue > 0 ? (float)keyVP.Value.currentValue / keyVP.Value.maxValue * 100 : 0;
+                        float currentValue = keyVP.Value.max > 0 ? (float)keyVP.Value.value / keyVP.Value.max * 100 : 0;
                         // 50% and above is shown in green, lower values in orange.
                         string result = currentValue >= 50 ? $"<color=#89f442>{currentValue:F0}%</color>" : $"<color=#f87514>{currentValue:F0}%</color>";
 						patientLowItem.text.text = string.Format(LanguageUtility.ToWords(data.attribute), result);
@@ -533,7 +533,7 @@ namespace Peldatia.Game
 					return;
                 // The marker is created asynchronously once and later moved between residents; it
                 // is attached to whoever is _patient when loading ends.
-                EffectManager.CreateEffect("Effect/Prefabs/eff_role007_arrow02.prefab", LayerDefine.Effect, LoaderMgr.Priority.Max, false, false, false, false, (effectObj => 
+                EffectManager.CreateEffect("Effect/Prefabs/eff_role007_arrow02.prefab", LayerDefine.Effect, LoaderMgr.Priority.HIGHT_PRIORITY, false, false, false, false, (effectObj => 
 				{
 					if (effectObj != null)
 					{

@@ -84,20 +84,20 @@ namespace Peldatia.Game
             //返回按钮
             _uiPatientsView.btn_close.onPointerClick += (_, _) =>
             {
-                AudioT.PlayGeneralAudio(4, AudioChannel.Effect);
+                AudioT.PlayGeneralAudio(4, AudioChannel.Ui);
                 ControllerManager.ExitSystem(SystemEntry.PatientViewController);
             };
             //病患名册按钮
             UIHelper.AddScaleAniAndImageAni2UIEventAdaptor(_uiPatientsView.btn_special, true);
             _uiPatientsView.btn_special.onPointerClick += (_, _) =>
             {
-                AudioT.PlayGeneralAudio(4, AudioChannel.Effect);
+                AudioT.PlayGeneralAudio(4, AudioChannel.Ui);
                 OpenSpecialPatientsView();
             };
             //返回
             _uiPatientsView.btn_return.onPointerClick += (_, _) =>
             {
-                AudioT.PlayGeneralAudio(4, AudioChannel.Effect);
+                AudioT.PlayGeneralAudio(4, AudioChannel.Ui);
                 // Leaving the roster releases every cached portrait, and reopening it loads them
                 // again through PreLoadTexture.
                 ClearSpPic();
@@ -123,13 +123,13 @@ namespace Peldatia.Game
             UIHelper.AddScaleAniAndImageAni2UIEventAdaptor(_uiPatientsView.btn_tips, true);
             _uiPatientsView.btn_tips.onPointerClick += (_, _) =>
             {
-                AudioT.PlayGeneralAudio(4, AudioChannel.Effect);
+                AudioT.PlayGeneralAudio(4, AudioChannel.Ui);
                 OpenStatisticsTipsView();
             };
             //关闭统计说明界面
             _uiPatientsView.btn_closeTips.onPointerClick += (_, _) =>
             {
-                AudioT.PlayGeneralAudio(4, AudioChannel.Effect);
+                AudioT.PlayGeneralAudio(4, AudioChannel.Ui);
                 CloseStatisticsTipsView();
             };
 
@@ -378,7 +378,7 @@ namespace Peldatia.Game
 
             btnDetails.onPointerClick += (_, _) =>
             {                
-                AudioT.PlayGeneralAudio(4, AudioChannel.Effect);
+                AudioT.PlayGeneralAudio(4, AudioChannel.Ui);
                 ControllerManager.ExitSystem(SystemEntry.PatientViewController);
                 // The jump targets page 1 and staff 0, and passes this row's scroll index (rank -
                 // 1) as the patient index.
@@ -456,7 +456,7 @@ namespace Peldatia.Game
                 var patientCfg = tPatient.FindItemByID(item);
                 // Index counts completed loads, not the roster position. The nth load to finish
                 // refreshes scroll item n, whichever patient it belonged to.
-                LoaderMgr.LoadAsync(patientCfg.icon, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.UI, LoaderMgr.Priority.VERY_HIGH, callback: (code, obj) =>
+                LoaderMgr.LoadAsync(patientCfg.icon, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.UI, LoaderMgr.Priority.HIGHT_PRIORITY, false, (code, obj) =>
                 {
                     if (null != obj)
                     {
@@ -526,7 +526,7 @@ namespace Peldatia.Game
             {
                 long patientCount = _prisonModel.CheckInPatientCount() + _prisonModel.CheckInSPPatientCount();
                 _uiPatientsView.tx_patientsCount.text = $"{patientCount}/{_sceneModel.GetBedCount()}";
-                _uiPatientsView.tx_graduationCount.text = _sceneModel.GetAllPatientGraduateForMat().gradtCount.ToString();
+                _uiPatientsView.tx_graduationCount.text = _sceneModel.GetAllPatientGraduateForMat().Item4.ToString();
             }
         }
 

@@ -1,4 +1,5 @@
 using Peldatia.Framework;
+using Peldatia.Framework.Common;
 using Peldatia.FirmWare;
 using Peldatia.Game.Tables;
 using System;
@@ -794,7 +795,7 @@ namespace Peldatia.Game
                 result?.SetLowPatient(true);
                 _nextLowPatientsAmount--;
                 SetNewLowIndex();
-                ULogger.DbgWithColor(LogMoudle.Patient,Color.yellow,$"还有{_nextLowPatientsAmount}个低属性病人");
+                ULogger.DbgWithColor(ULogModule.None,Color.yellow,$"还有{_nextLowPatientsAmount}个低属性病人");
             }
 
             CurPrisonsData.createdPrisonCount++;
@@ -1205,7 +1206,7 @@ namespace Peldatia.Game
             // Room id 0 means no free bed was found in any room.
             if (roomId == 0)
             {
-                ULogger.Error(LogMoudle.Patient, "入院失败，没有找到空病房");
+                ULogger.Error(ULogModule.None, "入院失败，没有找到空病房");
                 return;
             }
 
@@ -1651,7 +1652,7 @@ namespace Peldatia.Game
 
                 if (regionNum == 0)
                 {
-                    ULogger.Warn(LogMoudle.Patient,"没有区域的平均属性数据可供计算场景平均属性。");
+                    ULogger.Warn(ULogModule.None,"没有区域的平均属性数据可供计算场景平均属性。");
                     return rtn;
                 }
                 foreach (var pair in attNum)
@@ -1661,7 +1662,7 @@ namespace Peldatia.Game
             }
             catch (Exception e)
             {
-                ULogger.Error(LogMoudle.Patient,"计算场景平均属性时发生错误: " + e.Message);
+                ULogger.Error(ULogModule.None,"计算场景平均属性时发生错误: " + e.Message);
             }
 
             return rtn;
@@ -1965,7 +1966,7 @@ namespace Peldatia.Game
         public RiotState RiotFinished(float value)
         {
             // A result of 0.7 or more counts as a won riot.
-            var state = value >= 0.7f ? RiotState.RiotSuccess : RiotState.RiotFailer;
+            var state = value >= 0.7f ? RiotState.RiotSuccess : RiotState.RiotFail;
             SetRiotType(state);
             return state;
         }

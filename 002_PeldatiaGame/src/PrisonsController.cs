@@ -515,7 +515,7 @@ namespace Peldatia.Game
             // Riot guide is skipped when guides are off or its group is done; otherwise the guide
             // riot config and start time are cached for CheckByNewHand.
             if (!SystemSetting.Instance.UseGuide || 
-                _guideModel.GuideData.finishedGuideGroupIds.Exists(x => x == Table<tGlobal>.FindItemByID(40009).intValue))
+                _guideModel.GuideData.finishedGuideGroupIds.Any(x => x == Table<tGlobal>.FindItemByID(40009).intValue))
             {
                 _riotGuideFinish = true;
             }
@@ -1063,7 +1063,7 @@ namespace Peldatia.Game
 
             foreach (Entity nurse in prisons)
             {
-                ((EntityNPC)nurse).Pause(isPause);
+                ((EntityNPC)nurse).Pause(isPause, false);
             }
         }
 
@@ -1182,7 +1182,7 @@ namespace Peldatia.Game
                     EntityStaff staff = (EntityStaff)entity;
                     staff.GameObject.transform.position = _fightPoliceCar[regionId].Item1.GameObject.transform.position;
                     staff.PoliceRegionId = regionId;
-                    staff.Start();
+                    staff.Start(0);
                     
                     _polices.Add(staff);
 
@@ -2019,7 +2019,7 @@ namespace Peldatia.Game
                                 Effect effect = null;
                                 if (skillCfg.effect != 0)
                                 {
-                                    EffectT.CreateEffect(skillCfg.effect, LayerDefine.UI, LoaderMgr.Priority.Hig_3, false, false, false, false, x =>
+                                    EffectT.CreateEffect(skillCfg.effect, LayerDefine.UI, LoaderMgr.Priority.HIGHT_PRIORITY, false, false, false, false, x =>
                                     {
                                         effect = x;
                                         x.transform.Attach(_uiRiotView.ViewRoot.transform);
@@ -2094,7 +2094,7 @@ namespace Peldatia.Game
                             GameAnalytics.NewBusinessEvent("skill_dabaoluan", $"{{\"types\":{skillCfg.id},\"scene_id\":{_sceneModel.CurSceneCfg.id}}}");
                             if (skillCfg.effect != 0)
                             {
-                                EffectT.CreateEffect(skillCfg.effect, LayerDefine.UI, LoaderMgr.Priority.Hig_3, false, false, false, false, x =>
+                                EffectT.CreateEffect(skillCfg.effect, LayerDefine.UI, LoaderMgr.Priority.HIGHT_PRIORITY, false, false, false, false, x =>
                                 {
                                     _skill4Effect = x;
                                     x.transform.Attach(_uiRiotView.ViewRoot.transform);
@@ -2104,7 +2104,7 @@ namespace Peldatia.Game
                             
                             if (skillCfg.sound != 0)
                             {
-                                _skill4Audio = AudioT.PlayGeneralAudio(skillCfg.sound, times: int.MaxValue);
+                                _skill4Audio = AudioT.PlayGeneralAudio(skillCfg.sound, loop: int.MaxValue);
                             }
                             // The AoE does parameter[1] damage every second for parameter[0]
                             // seconds.

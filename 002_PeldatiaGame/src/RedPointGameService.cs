@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Peldatia.Framework;
 using Peldatia.FirmWare;
 
@@ -71,7 +72,11 @@ namespace Peldatia.Game
                 // empty updates.
                 if(redPointEvent.CurrentMatcherPairs?.Count > 0)
                 {
-                    RedPointMgr.AddRedpointEventData(new Tuple<string, List<Tuple<List<Tuple<string, int, int>>, long>>>(redPointEvent.GetType().Name, redPointEvent.CurrentMatcherPairs));
+                    // The manager takes each point as a path of ids; an event names one point, so
+                    // its path holds just that id.
+                    var pairs = redPointEvent.CurrentMatcherPairs.Select(pair => new Tuple<List<Tuple<List<string>, int, int>>, long>(
+                        pair.Item1.Select(m => new Tuple<List<string>, int, int>(new List<string> { m.Item1 }, m.Item2, m.Item3)).ToList(), pair.Item2)).ToList();
+                    RedPointMgr.AddRedpointEventData(new Tuple<string, List<Tuple<List<Tuple<List<string>, int, int>>, long>>>(redPointEvent.GetType().Name, pairs));
                 }
             }
         }

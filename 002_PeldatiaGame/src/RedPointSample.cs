@@ -32,7 +32,7 @@ namespace Peldatia.Game
             RedPointMgr.SetMatchers(RedPointID.RedPointSampleSpecialPoint0,
                 new List<Matcher>
                 {
-                    new Matcher((uint)RedPointItemType.Tutorial, OpType.EQ),
+                    new Matcher((uint)RedPointItemType.Tutorial, OpType.Equal),
                 });
         }
 

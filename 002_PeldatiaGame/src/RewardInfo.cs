@@ -34,7 +34,7 @@ namespace Peldatia.Game
         /// </summary>
         private static List<DropGroupInfo> GetRewardInfoByIdInternal(uint id, bool isSubDrop = false)
         {
-            var drop = Peldatia.Game.Tables.Table<Game.Tables.tDropGroup>.FindItemByID(id);
+            var drop = Table<Game.Tables.tDropGroup>.FindItemByID(id);
             if (drop == null)
             {
                 ULogger.Error(2, "DropGroupHelper: 空掉落组: " + id);

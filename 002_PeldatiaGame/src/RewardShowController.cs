@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using static EnumDefine;
+using static Peldatia.Game.EnumDefine;
 namespace Peldatia.Game
 {
     /// <summary>
@@ -121,7 +121,7 @@ namespace Peldatia.Game
                 {
                     _templateImages.Add(itemConfig.big_icon, null);
                     var curCount = textureCount;
-                    LoaderMgr.LoadAsync(itemConfig.big_icon, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.Async, LoaderMgr.Priority.VeryHigh, false, (code, tex) =>
+                    LoaderMgr.LoadAsync(itemConfig.big_icon, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.UI, LoaderMgr.Priority.HIGHT_PRIORITY, false, (code, tex) =>
                     {
                         // Callbacks may arrive in any order; each one sets the counter from its
                         // own captured position rather than incrementing it.
@@ -252,7 +252,7 @@ namespace Peldatia.Game
                         case ItemType.TimeMachine:
                             SetTimeMachineInfo(itemConfig);
                             ShowTimeMachinePanel();
-                            AudioT.PlayGeneralAudio(eGeneral_ID.CLICKSFX);
+                            AudioT.PlayGeneralAudio(AudioIdConst.BtnClick);
                             break;
                         default:
                             ClearView();
@@ -266,7 +266,7 @@ namespace Peldatia.Game
                         default:
                             SetCommonInfo(itemConfig);
                             ShowCommonPanel();
-                            AudioT.PlayGeneralAudio(eGeneral_ID.CLICKSFX);
+                            AudioT.PlayGeneralAudio(AudioIdConst.BtnClick);
                             break;
                     }
                 }
@@ -463,7 +463,7 @@ namespace Peldatia.Game
         #region btn callback
         void OnClickClose(EventAdaptor e, UnityEngine.EventSystems.PointerEventData p)
         {
-            AudioT.PlayGeneralAudio(eGeneral_ID.UIcloseSFX);
+            AudioT.PlayGeneralAudio(AudioIdConst.BtnClick);
             // Taps that arrive after the queue is emptied do nothing beyond the sound.
             if (_valuesToShow.Count <= 0)
                 return;

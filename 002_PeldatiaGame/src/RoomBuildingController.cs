@@ -89,7 +89,7 @@ namespace Peldatia.Game
             // 关闭
             _uiRoomBuildingView.btn_close.onPointerClick += (_, _) =>
             {
-                AudioT.PlayGeneralAudio(4, AudioChannel.Sound, 1);
+                AudioT.PlayGeneralAudio(4, AudioChannel.Ui, 1);
                 ControllerManager.ExitSystem(SystemEntry.RoomBuilding);
             };
             UIHelper.AddScaleAniAndImageAni2UIEventAdaptor(_uiRoomBuildingView.btn_build);
@@ -111,7 +111,7 @@ namespace Peldatia.Game
                 // an ad for money is offered instead.
                 if (BagController.TryPurchase(ItemChangeWay.ShopPay, BagController.GetCashSourceId(), _money))
                 {
-                    AudioT.PlayGeneralAudio(3, AudioChannel.Sound, 1);
+                    AudioT.PlayGeneralAudio(3, AudioChannel.Ui, 1);
                     switch (_openWay)
                     {
                         case BuildViewOpenWay.Region:
@@ -129,7 +129,7 @@ namespace Peldatia.Game
                 }
                 else
                 {
-                    AudioT.PlayGeneralAudio(4, AudioChannel.Sound, 1);
+                    AudioT.PlayGeneralAudio(4, AudioChannel.Ui, 1);
                     GamePlayer.GetModel<AdModel>().GetPermanentMoneyAd();
                 }
             };
@@ -148,11 +148,11 @@ namespace Peldatia.Game
             switch (openWay)
             {
                 case BuildViewOpenWay.Region:
-                    SystemJump.JumpByFuncName("Jump2RegionById", id);
+                    SystemJump.JumpByFuncName("Jump2RegionById", new object[] { id });
                     break;
 
                 case BuildViewOpenWay.Room:
-                    SystemJump.JumpByFuncName("Jump2RoomById", id);
+                    SystemJump.JumpByFuncName("Jump2RoomById", new object[] { id });
                     break;
             }
         }
@@ -266,8 +266,8 @@ namespace Peldatia.Game
             // holds a single loaded asset.
             ReleaseRawIcon();
             _iconPath = iconName;
-            LoaderMgr.LoadAsync(_iconPath, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.SetIcon,
-                LoaderMgr.Priority.High, false, (code, obj) =>
+            LoaderMgr.LoadAsync(_iconPath, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.UI,
+                LoaderMgr.Priority.HIGHT_PRIORITY, false, (code, obj) =>
                 {
                     // Only a zero code counts as success; on failure the old texture stays on
                     // raw_icon.
@@ -351,7 +351,7 @@ namespace Peldatia.Game
                 UIHelper.AddScaleAniAndImageAni2UIEventAdaptor(_uiRoomBuildingView.btn_link);
                 _uiRoomBuildingView.btn_link.onPointerClick += (_, _) =>
                 {
-                    AudioT.PlayGeneralAudio(4, AudioChannel.Sound, 1);
+                    AudioT.PlayGeneralAudio(4, AudioChannel.Ui, 1);
                     // Both ids are stored, 0 for the one not in use, so the power room screen can
                     // come back to this building.
                     _roomModel.lastRoomId = (uint)(_roomData?.roomId ?? 0);
@@ -379,7 +379,7 @@ namespace Peldatia.Game
                 UIHelper.AddScaleAniAndImageAni2UIEventAdaptor(_uiRoomBuildingView.btn_link);
                 _uiRoomBuildingView.btn_link.onPointerClick += (_, _) =>
                 {
-                    AudioT.PlayGeneralAudio(4, AudioChannel.Sound, 1);
+                    AudioT.PlayGeneralAudio(4, AudioChannel.Ui, 1);
                     _roomModel.lastRoomId = (uint)(_roomData?.roomId ?? 0);
                     _roomModel.lastRegionId = (uint)(_regionData?.regionId ?? 0);
                     var name = _openWay == BuildViewOpenWay.Room

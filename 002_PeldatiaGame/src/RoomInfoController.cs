@@ -5,7 +5,6 @@ using DG.Tweening;
 using Peldatia.Framework;
 using Peldatia.FirmWare;
 using Peldatia.Game.Tables;
-using Protocol;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -1515,7 +1514,7 @@ namespace Peldatia.Game
             // The effect is loaded once, on demand, and kept under tran_effect. Later upgrades
             // replay the same instance. A click before loading finishes can start a second load.
             if (_furLvUpEffect==null)
-                EffectT.CreateEffect(FurLevelUpEffectId, LayerDefine.UI, on_load: (effect =>
+                EffectT.CreateEffect(FurLevelUpEffectId, LayerDefine.UI, LoaderMgr.Priority.EFFECT, false, false, false, false, (effect =>
                 {
                     if (effect == null) return;
                     _furLvUpEffect = effect;

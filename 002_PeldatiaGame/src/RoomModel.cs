@@ -224,7 +224,7 @@ namespace Peldatia.Game
         
 
 
-        public (uint, int) PullRoomItem(uint roomId, bool isPatientGet, int max)
+        public (uint itemId, int amount) PullRoomItem(uint roomId, bool isPatientGet, int max)
         {
             uint itemId = GetRoomItemId(roomId);
             if (itemId == 0)

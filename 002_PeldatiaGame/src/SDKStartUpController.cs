@@ -295,7 +295,7 @@ namespace Peldatia.Game
             {
                 ULogger.Log(ULoggerLv.Level1, "sdk：将存档保存到本地");
                 long rotateK = -11; 
-                Dictionary<string, string> data=RemoteDataMgr.TryReadRemoteData(remoteMsg.data, out rotateK); 
+                Dictionary<string, string> data=RemoteDataMgr.TryReadRemoteData(remoteMsg.data, ref rotateK); 
                 GamePlayer.rotateK = rotateK;
                 // When the remote data cannot be read, the local DB and the stored
                 // version/priority are left unchanged.

@@ -1,4 +1,3 @@
-using Table = Peldatia.Game.Tables;
 
 namespace Peldatia.Game{
     using System;
@@ -43,7 +42,7 @@ namespace Peldatia.Game{
             _capsuleTrans = SceneMgr.CurSceneRoot.transform.Find("CameraInfo/Capsule");
             _camera2DFollow = _mainCamera.transform.parent.GetComponent<Camera2DFollow>();
             _camera2DMove = _mainCamera.transform.parent.GetComponent<Camera2DMove>();
-            var viewRect = Table.tScene.FindItemByID(_sceneModel.CurSceneData.sceneId).view;
+            var viewRect = Tables.tScene.FindItemByID(_sceneModel.CurSceneData.sceneId).view;
             if (viewRect != null && viewRect.Length >= 4)
             {
                 _camera2DFollow.SetCameraSize(viewRect[0], viewRect[1], viewRect[2], viewRect[3]);
@@ -278,7 +277,7 @@ namespace Peldatia.Game{
             }
 
             Transform trans = GetFurnitureTransform(evt.regionId, evt.roomId, evt.furIndex);
-            var roomCfg = Table.tRoom.FindItemByID(evt.roomId);
+            var roomCfg = Tables.tRoom.FindItemByID(evt.roomId);
             EventCollection.CameraZoomTargetEvent.targetPos = trans.position;
             EventCollection.CameraZoomTargetEvent.zoomType = CameraZoomType.NormalZoom;
             EventCollection.CameraZoomTargetEvent.keepOffset = true;
@@ -294,7 +293,7 @@ namespace Peldatia.Game{
             }
 
             Entity entity = EntityManager.GetEntityByConfigId(evt.roomId);
-            var roomCfg = Table.tRoom.FindItemByID(evt.roomId);
+            var roomCfg = Tables.tRoom.FindItemByID(evt.roomId);
             EventCollection.CameraZoomTargetEvent.targetPos = entity.GameObject.transform.position;
             EventCollection.CameraZoomTargetEvent.zoomType = CameraZoomType.NormalZoom;
             EventCollection.CameraZoomTargetEvent.keepOffset = false;
@@ -345,10 +344,10 @@ namespace Peldatia.Game{
             _inComeModel = GamePlayer.GetModel<InComeModel>();
             _offlineModel = GamePlayer.GetModel<OfflineModel>();
             _reputationModel = GamePlayer.GetModel<ReputationModel>();
-            _backendTime = Table.tGlobal.FindItemByID(30005).intValue;
-            var sceneName = Table.tScene.FindItemByID(_sceneModel.CurSceneData.sceneId).scene_name;
+            _backendTime = Tables.tGlobal.FindItemByID(30005).intValue;
+            var sceneName = Tables.tScene.FindItemByID(_sceneModel.CurSceneData.sceneId).scene_name;
             // The returned handle is kept so OnExited can stop this BGM.
-            _bgm = AudioManager.PlaySound(Table.tAudioRes.FindItemByID(1).path,AudioChannel.BGM,-1, null);
+            _bgm = AudioManager.PlaySound(Tables.tAudioRes.FindItemByID(1).path,AudioChannel.Background,-1, null);
             LoadScene(sceneName);
 
             base.OnStartup(startupParam);
@@ -627,7 +626,7 @@ namespace Peldatia.Game{
         private void LoadTerrain(string sceneName, Action<int> callback)
         {
             // The scene name is recorded only after a successful load.
-            SceneMgr.LoadScene(sceneName, null, MatQuality.High, LoaderMgr.ClearFlag.Default, (callBack) => {
+            SceneMgr.LoadScene(sceneName, null, MatQuality.HI, LoaderMgr.ClearFlag.All, (callBack) => {
                 if (callBack == EnumErrCodeExt.Success)
                 {
                     _loadedSceneAssetsName.Add(sceneName);
@@ -655,7 +654,7 @@ namespace Peldatia.Game{
             // The navigation graph is read from a cached bytes file into the A* component under
             // Map/A*. The asset name is recorded before loading so ClearScene releases it either
             // way.
-            LoaderMgr.LoadAsync(graphName, LoadingSetting.Instance.GetLoadDatas, LoaderMgr.Channel.ch_app, LoaderMgr.Priority.pr_high, false, (code, obj) => {
+            LoaderMgr.LoadAsync(graphName, LoadingSetting.Instance.GetLoadDatas, LoaderMgr.Channel.Data, LoaderMgr.Priority.HIGHT_PRIORITY, false, (code, obj) => {
                 if (code == EnumErrCodeExt.Success)
                 {
                     TextAsset graphCache = obj as TextAsset;
@@ -677,7 +676,7 @@ namespace Peldatia.Game{
 
             foreach (string prefab in _sceneModel.CurSceneCfg.staticBuilding)
             {
-                LoaderMgr.LoadAsync(prefab, LoadingSetting.Instance.GetLoadScene, LoaderMgr.Channel.ch_scene, LoaderMgr.Priority.pr_high_2nd, false, (code, obj) => {
+                LoaderMgr.LoadAsync(prefab, LoadingSetting.Instance.GetLoadScene, LoaderMgr.Channel.Scene, LoaderMgr.Priority.SCENE_DATA, false, (code, obj) => {
                     if (obj != null)
                     {
                         GameObject loadedPrefab = LoaderMgr.InstanceSync(obj) as GameObject;
@@ -711,7 +710,7 @@ namespace Peldatia.Game{
                 var regionData = region.Value;
                 if (regionData.state != BuildStates.Lock)
                 {
-                    Table.tRegion regionCfg = Table.tRegion.FindItemByID(regionData.regionId);
+                    Tables.tRegion regionCfg = Tables.tRegion.FindItemByID(regionData.regionId);
                     // object_name is a format string filled with the numeric build state, so each
                     // state has its own prefab.
                     string prefabName = string.Format(regionCfg.object_name, (int)regionData.state);
@@ -786,7 +785,7 @@ namespace Peldatia.Game{
                     {
                         var roomData = room.Value;
 
-                        Table.tRoom roomCfg = roomData.RoomConfig();
+                        Tables.tRoom roomCfg = roomData.RoomConfig();
                         string prefabName = string.Format(roomCfg.object_name, (int)roomData.state);
                         uint roomId = roomData.roomId;
                         EntityManager.CreatEntity(Entity.EntityType.Room, prefabName, roomId, (code, entity) => {
@@ -856,7 +855,7 @@ namespace Peldatia.Game{
                                 var furData = room.Value.listFurData[i];
                                 // This counting condition must match the loading loop below.
                                 // Otherwise count never reaches maxCount.
-                                if (furData.level != 0 || Table.tFurnitureType.FindItemByID(furData.typeId).ifExistLv0 != 0)
+                                if (furData.level != 0 || Tables.tFurnitureType.FindItemByID(furData.typeId).ifExistLv0 != 0)
                                 {
                                     maxCount++;
                                 }
@@ -905,10 +904,10 @@ namespace Peldatia.Game{
                                 int index = i;
                                 if (furData.level == 0)
                                 {
-                                    Table.tFurnitureType furnitureType = Table.tFurnitureType.FindItemByID(furData.typeId);
+                                    Tables.tFurnitureType furnitureType = Tables.tFurnitureType.FindItemByID(furData.typeId);
                                     if (furnitureType.ifExistLv0 != 0)
                                     {
-                                        string path = Table.tFurniturePrefab.FindItemByID(furnitureType.ifExistLv0).prefab;
+                                        string path = Tables.tFurniturePrefab.FindItemByID(furnitureType.ifExistLv0).prefab;
                                         EntityManager.CreatEntity(Entity.EntityType.Base, path, 0, (code, entity) =>
                                         {
                                             Transform parent = SceneMgr.CurSceneRoot.gameObject.FindByType<Transform>(
@@ -1025,7 +1024,7 @@ namespace Peldatia.Game{
             _sceneGraphName.Clear();
 
             // Loader caches are cleared after all instances and assets have been released.
-            LoaderMgr.ClearCache(LoaderMgr.ClearFlag.Default);
+            LoaderMgr.ClearCache(LoaderMgr.ClearFlag.All);
         }
         #endregion
 
@@ -1093,7 +1092,7 @@ namespace Peldatia.Game{
                 // for the prefab that matches the new state.
                 region.PreChangeGameObject();
 
-                LoaderMgr.LoadAsync(path, LoadingSetting.Instance.GetLoadAppearence, LoaderMgr.Channel.ch_pmod, LoaderMgr.Priority.pr_high, false, (code, obj) => {
+                LoaderMgr.LoadAsync(path, LoadingSetting.Instance.GetLoadAppearence, LoaderMgr.Channel.Appearence, LoaderMgr.Priority.HIGHT_PRIORITY, false, (code, obj) => {
                     if (code == EnumErrCodeExt.Success)
                     {
                         GameObject loadedPrefab = LoaderMgr.InstanceSync(obj) as GameObject;
@@ -1180,7 +1179,7 @@ namespace Peldatia.Game{
 
                 room.PreChangeGameObject();
 
-                LoaderMgr.LoadAsync(path, LoadingSetting.Instance.GetLoadAppearence, LoaderMgr.Channel.ch_pmod, LoaderMgr.Priority.pr_high, false, (code, obj) => {
+                LoaderMgr.LoadAsync(path, LoadingSetting.Instance.GetLoadAppearence, LoaderMgr.Channel.Appearence, LoaderMgr.Priority.HIGHT_PRIORITY, false, (code, obj) => {
                     if (code == EnumErrCodeExt.Success)
                     {
                         GameObject loadedPrefab = LoaderMgr.InstanceSync(obj) as GameObject;
@@ -1273,7 +1272,7 @@ namespace Peldatia.Game{
             // build views. It does nothing while the configured guide group is unfinished.
             if (roomData != null && roomData.RoomConfig().roomtype == eRoomType.BlackHouse && (EntityManager.GetEntityByConfigId(roomData.roomId) as EntityRoom).BlackHouseCount > 0)
             {
-                if (SystemSetting.Instance.UseGuide && !GamePlayer.GetModel<Peldatia.Game.GuideModel>().GuideData.finishedGuideGroupIds.Contains(Table.tGlobal.FindItemByID(40009).intValue))
+                if (SystemSetting.Instance.UseGuide && !GamePlayer.GetModel<Peldatia.Game.GuideModel>().GuideData.finishedGuideGroupIds.Contains(Tables.tGlobal.FindItemByID(40009).intValue))
                 {
                     return;
                 }
@@ -1357,7 +1356,7 @@ namespace Peldatia.Game{
             {
                 _upgradeSeq.Complete();
             }
-            Table.tFurnitureType tFurnitureType = Table.tFurnitureType.FindItemByID(furData.typeId);
+            Tables.tFurnitureType tFurnitureType = Tables.tFurnitureType.FindItemByID(furData.typeId);
             // Going to level 1 replaces the level-0 placeholder model, so the placeholder is freed
             // first.
             if (furData.level == 1 && tFurnitureType.ifExistLv0 != 0)
@@ -1372,7 +1371,7 @@ namespace Peldatia.Game{
                 entityNpc?.UnAttachFur(true);
             }
 
-            Table.tFurniture furCfg = Table.tFurniture.GetConfig((int)furData.typeId, (int)furData.level, _sceneModel.CurSceneData.sceneId);
+            Tables.tFurniture furCfg = Tables.tFurniture.GetConfig((int)furData.typeId, (int)furData.level, _sceneModel.CurSceneData.sceneId);
             Peldatia.Game.Tables.tFurniturePrefab prefabCfg = Peldatia.Game.Tables.tFurniturePrefab.FindItemByID(furCfg.prefab);
             string path = prefabCfg.prefab;
             int index = furIndex;
@@ -1424,7 +1423,7 @@ namespace Peldatia.Game{
             }
             else
             {
-                LoaderMgr.LoadAsync(path, LoadingSetting.Instance.GetLoadAppearence, LoaderMgr.Channel.ch_pmod, LoaderMgr.Priority.pr_high, false, (code, obj) => {
+                LoaderMgr.LoadAsync(path, LoadingSetting.Instance.GetLoadAppearence, LoaderMgr.Channel.Appearence, LoaderMgr.Priority.HIGHT_PRIORITY, false, (code, obj) => {
                     if (code == EnumErrCodeExt.Success)
                     {
                         GameObject loadedPrefab = LoaderMgr.InstanceSync(obj) as GameObject;
@@ -1479,8 +1478,8 @@ namespace Peldatia.Game{
             Dictionary<string, long> conditions = new Dictionary<string, long>();
             conditions.Add("furniture_id", furData.typeId);
             conditions.Add("level", furData.level);
-            Table.tFurniture furCfg = Table.tFurniture.FinItemsByMatch(conditions)[0];
-            string path = Table.tFurniturePrefab.FindItemByID(furCfg.prefab).prefab;
+            Tables.tFurniture furCfg = Tables.tFurniture.FinItemsByMatch(conditions)[0];
+            string path = Tables.tFurniturePrefab.FindItemByID(furCfg.prefab).prefab;
             int index = furIndex;
             if (entityF == null)
             {
@@ -1513,7 +1512,7 @@ namespace Peldatia.Game{
             }
             else
             {
-                LoaderMgr.LoadAsync(path, LoadingSetting.Instance.GetLoadAppearence, LoaderMgr.Channel.ch_pmod, LoaderMgr.Priority.pr_high, false, (code, obj) => {
+                LoaderMgr.LoadAsync(path, LoadingSetting.Instance.GetLoadAppearence, LoaderMgr.Channel.Appearence, LoaderMgr.Priority.HIGHT_PRIORITY, false, (code, obj) => {
                     if (code == EnumErrCodeExt.Success)
                     {
                         GameObject loadedPrefab = LoaderMgr.InstanceSync(obj) as GameObject;
@@ -1571,7 +1570,7 @@ namespace Peldatia.Game{
                 return;
             }
 
-            EffectManager.CreateEffect(_upgradeEffect, LayerDefine.Effect, Peldatia.FirmWare.LoaderMgr.Priority.pr_low, false, false, true, true, (effect) => {
+            EffectManager.CreateEffect(_upgradeEffect, LayerDefine.Effect, Peldatia.FirmWare.LoaderMgr.Priority.LOW_PRIORITY, false, false, true, true, (effect) => {
                 if (effect != null)
                 {
                     _upgradeEffectObj = effect;
@@ -1587,7 +1586,7 @@ namespace Peldatia.Game{
         private Sequence _upgradeSeq;
         private void ShowFurJumping(EntityFurniture entityFurniture)
         {
-            var ftFf = Table.tFurnitureType.FindItemByID(Table.tFurniture.FindItemByID(entityFurniture.ConfigId).furniture_id);
+            var ftFf = Tables.tFurnitureType.FindItemByID(Tables.tFurniture.FindItemByID(entityFurniture.ConfigId).furniture_id);
             // objectAction picks the squash-and-stretch scale. Larger furniture gets a stronger
             // squash, for example 0.7 x 1.4 x 0.7 for Large.
             Vector3 originScale = ftFf.objectAction switch
@@ -1711,7 +1710,7 @@ namespace Peldatia.Game{
 
                 var roomData = _sceneModel.GetRoomData(roomId);
 
-                Peldatia.Game.Tables.tFurniture furCfg = Table.tFurniture.GetConfig(_sceneModel.GetFurniture(roomId, index).typeId, 1, _sceneModel.CurSceneData.sceneId);
+                Peldatia.Game.Tables.tFurniture furCfg = Tables.tFurniture.GetConfig(_sceneModel.GetFurniture(roomId, index).typeId, 1, _sceneModel.CurSceneData.sceneId);
                 var prefabCfg = Peldatia.Game.Tables.tFurniturePrefab.FindItemByID(furCfg.prefab);
 
                 EntityManager.CreatEntity(Entity.EntityType.Base, prefabCfg.prefab, furCfg.id, (code, entity) =>
@@ -1997,7 +1996,7 @@ namespace Peldatia.Game{
             }
             _sceneModel.CheckRegionOpen(regionData);
             //事件关联的建筑模型更新
-            var regionUnlocks = Table.tRegion.FinItemsByMatch("unlock_condition", regionData.regionId);
+            var regionUnlocks = Tables.tRegion.FinItemsByMatch("unlock_condition", regionData.regionId);
             if (regionUnlocks == null)
             {
                 return;
@@ -2041,7 +2040,7 @@ namespace Peldatia.Game{
                 return;
             }
             //事件关联的建筑模型更新
-            var roomUnlocks = Table.tRoom.FinItemsByMatch("unlock", roomData.roomId);
+            var roomUnlocks = Tables.tRoom.FinItemsByMatch("unlock", roomData.roomId);
             if (roomUnlocks == null)
             {
                 return;
@@ -2083,7 +2082,7 @@ namespace Peldatia.Game{
                 }
                 else
                 {
-                    Table.tFurnitureType tFurnitureType = Table.tFurnitureType.FindItemByID(item.Value.typeId);
+                    Tables.tFurnitureType tFurnitureType = Tables.tFurnitureType.FindItemByID(item.Value.typeId);
                     if (tFurnitureType.ifExistLv0 != 0)
                     {
                         var roomId = roomData.roomId;
@@ -2091,7 +2090,7 @@ namespace Peldatia.Game{
                         // Any existing level-0 placeholder is freed before a new one is created,
                         // so the dictionary Add does not meet a duplicate index.
                         FreeLv0Furniture(roomId, index);
-                        string path = Table.tFurniturePrefab.FindItemByID(tFurnitureType.ifExistLv0).prefab;
+                        string path = Tables.tFurniturePrefab.FindItemByID(tFurnitureType.ifExistLv0).prefab;
                         EntityManager.CreatEntity(Entity.EntityType.Base, path, 0, (code, entity) =>
                         {
                             Transform parent = SceneMgr.CurSceneRoot.gameObject.FindByType<Transform>(
@@ -2135,7 +2134,7 @@ namespace Peldatia.Game{
             EntityFurniture entityF;
             if (TryGetFurnitureEntity(evt.roomId, evt.furIndex, out entityF))
             {
-                var furTable = Table.tFurnitureType.FindItemByID(Table.tFurniture.FindItemByID(entityF.ConfigId).furniture_id);
+                var furTable = Tables.tFurnitureType.FindItemByID(Tables.tFurniture.FindItemByID(entityF.ConfigId).furniture_id);
                 // The single shared effect is rescaled and moved to each upgraded piece. Stop
                 // comes before Play so the effect restarts from the beginning.
                 evt.effect.transform.localScale = Vector3.one * furTable.GetSize();
@@ -2171,7 +2170,7 @@ namespace Peldatia.Game{
                         {
                             continue;
                         }
-                        var furtable = Table.tFurnitureType.FindItemByID(Table.tFurniture.FindItemByID(entityF.ConfigId).furniture_id);
+                        var furtable = Tables.tFurnitureType.FindItemByID(Tables.tFurniture.FindItemByID(entityF.ConfigId).furniture_id);
                         if (furtable.emotion == null || furtable.emotion.Length == 0)
                         {
                             continue;
@@ -2203,7 +2202,7 @@ namespace Peldatia.Game{
                         {
                             continue;
                         }
-                        var furtable = Table.tFurnitureType.FindItemByID(Table.tFurniture.FindItemByID(entityF.ConfigId).furniture_id);
+                        var furtable = Tables.tFurnitureType.FindItemByID(Tables.tFurniture.FindItemByID(entityF.ConfigId).furniture_id);
                         if (furtable.emotion == null || furtable.emotion.Length < 2)
                         {
                             continue;
@@ -2309,7 +2308,7 @@ namespace Peldatia.Game{
             foreach (var item in _roomDict)
             {
                 EntityRoom entityRoom = item.Value;
-                Table.tRoom roomData = Table.tRoom.FindItemByID(entityRoom.ConfigId);
+                Tables.tRoom roomData = Tables.tRoom.FindItemByID(entityRoom.ConfigId);
                 if (roomData.roomtype == type)
                 {
                     roomId = entityRoom.ConfigId;
@@ -2331,7 +2330,7 @@ namespace Peldatia.Game{
         {
             Dictionary<string, long> conditions = new Dictionary<string, long>();
             conditions.Add("scene", _sceneModel.CurSceneData.sceneId);
-            var allSpItems = Table.tSpItem.FinItemsByMatch(conditions);
+            var allSpItems = Tables.tSpItem.FinItemsByMatch(conditions);
             if (allSpItems != null)
             {
                 foreach (var item in allSpItems)
@@ -2397,7 +2396,7 @@ namespace Peldatia.Game{
 
         private void CreateSpItems(uint spItemId)
         {
-            Peldatia.Game.Tables.tSpItem spItemCfg = Table.tSpItem.FindItemByID(spItemId);
+            Peldatia.Game.Tables.tSpItem spItemCfg = Tables.tSpItem.FindItemByID(spItemId);
             string path = spItemCfg.prefab;
             // A null placeholder is added before the async load so the next tick does not start a
             // second load for the same item. If the load fails, the null stays, so the item is
@@ -2417,7 +2416,7 @@ namespace Peldatia.Game{
 
         private bool SpItemInTime(uint id, long time)
         {
-            Peldatia.Game.Tables.tSpItem spItemCfg = Table.tSpItem.FindItemByID(id);
+            Peldatia.Game.Tables.tSpItem spItemCfg = Tables.tSpItem.FindItemByID(id);
             long _startTime = spItemCfg.appearTime[0];
             long _endTime = spItemCfg.appearTime[1];
 

@@ -121,9 +121,9 @@ namespace Peldatia.Game
             AudioT.SetEffectChannelState(sound == 1);
             UIManager.UnlockInput();
 
-            // On the instant-game platform the music and sound rows are hidden, but the channels
+            // On the overseas instant-game platform the music and sound rows are hidden, but the channels
             // above are still set from saved data.
-            if (NativeMgr.Current.GetNativeTag() == Peldatia.FirmWare.NativeTag.FACEBOOK_INSTANT)
+            if (NativeMgr.Current.GetNativeTag() == Peldatia.FirmWare.NativeTag.Haiwai)
             {
                 _settingView.go_music.SetActivate(false);
                 _settingView.go_sound.SetActivate(false);

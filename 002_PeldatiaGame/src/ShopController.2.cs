@@ -56,7 +56,7 @@ namespace Peldatia.Game
         {
             CurrentMatcherPairs = new List<Tuple<List<Tuple<string, int, int>>, long>>();
 
-            for (var i = 0; i < Peldatia.Game.Tables.Table<Peldatia.Game.Tables.tShopTag>.Count; i++)
+            for (var i = 0; i < Table<Peldatia.Game.Tables.tShopTag>.Count; i++)
             {
                 var matcherPair = new List<Tuple<string, int, int>>();
                 matcherPair.Add(new Tuple<string, int, int>(RedPointID.ShopTabRedPoint(index), 0, 0));

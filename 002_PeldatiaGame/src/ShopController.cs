@@ -204,12 +204,12 @@ namespace Peldatia.Game {
             UIHelper.AddScaleAniAndImageAni2UIEventAdaptor(_uiShopView.btn_close);
             _uiShopView.btn_close.onPointerClick += (x, y) =>
             {
-                AudioT.PlayGeneralAudio((uint)EnumDefine.AudioGeneralType.BtnClick);
+                AudioT.PlayGeneralAudio(AudioIdConst.BtnClick);
                 ControllerManager.ExitSystem(SystemEntry.ShopController);
             };
             _uiShopView.btn_closeTips.onPointerClick += (x, y) =>
             {
-                AudioT.PlayGeneralAudio((uint)EnumDefine.AudioGeneralType.BtnClick);
+                AudioT.PlayGeneralAudio(AudioIdConst.BtnClick);
                 _uiShopView.go_timeMachineTips.SetActivate(false);
             };
             InitIndexButtons();
@@ -298,7 +298,7 @@ namespace Peldatia.Game {
                 UIHelper.AddScaleAniAndImageAni2UIEventAdaptor(btn);
                 btn.onPointerClick += (x, y) =>
                 {
-                    AudioT.PlayGeneralAudio((uint)EnumDefine.AudioGeneralType.BtnClick);
+                    AudioT.PlayGeneralAudio(AudioIdConst.BtnClick);
                     DoJumpToTab(group, 3.0f);
                 };
                 
@@ -784,7 +784,7 @@ namespace Peldatia.Game {
                     UIHelper.AddScaleAniAndImageAni2UIEventAdaptor(btn);
                     btn.onPointerClick += (x, y) =>
                     {
-                        AudioT.PlayGeneralAudio((uint)EnumDefine.AudioGeneralType.BtnClick);
+                        AudioT.PlayGeneralAudio(AudioIdConst.BtnClick);
                         // The money button is disabled on tap so repeated taps do not start more
                         // purchases. This handler never enables it again.
                         btn.enabled = false;
@@ -802,7 +802,7 @@ namespace Peldatia.Game {
                     UIHelper.AddScaleAniAndImageAni2UIEventAdaptor(btn);
                     btn.onPointerClick += (x, y) =>
                     {
-                        AudioT.PlayGeneralAudio((uint)EnumDefine.AudioGeneralType.BtnClick);
+                        AudioT.PlayGeneralAudio(AudioIdConst.BtnClick);
                         _shopModel.BuyShopItem(tShopItem.id, payInfo);
                     };
                     btnLight.SetActivate(true);
@@ -826,7 +826,7 @@ namespace Peldatia.Game {
                     UIHelper.AddScaleAniAndImageAni2UIEventAdaptor(btn);
                     btn.onPointerClick += (x, y) =>
                     {
-                        AudioT.PlayGeneralAudio((uint)EnumDefine.AudioGeneralType.BtnClick);
+                        AudioT.PlayGeneralAudio(AudioIdConst.BtnClick);
                         // In the list, a diamond tap on a Prop goes to OpenPropInfo, and a
                         // TimeMachine opens the detail popup. Inside the popup (isSubWnd) the tap
                         // buys directly, then hides the popup's parent.
@@ -895,7 +895,7 @@ namespace Peldatia.Game {
                     // through then depends on EventAdaptor.
                     btn.onPointerClick += (x, y) =>
                     {
-                        AudioT.PlayGeneralAudio((uint)EnumDefine.AudioGeneralType.BtnClick);
+                        AudioT.PlayGeneralAudio(AudioIdConst.BtnClick);
                         ULogger.Log(1, "调起购买");
                         _shopModel.BuyShopItem(tShopItem.id, payInfo);
                     };
@@ -920,7 +920,7 @@ namespace Peldatia.Game {
                 // the same banner then skips loading and just assigns null until the load
                 // finishes.
                 _packageTexture2Ds.Add(tShopItem.inBanner, null);
-                LoaderMgr.LoadAsync(tShopItem.inBanner, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.ASSETBUNDLE, LoaderMgr.Priority.MEDIUM,false,
+                LoaderMgr.LoadAsync(tShopItem.inBanner, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.UI, LoaderMgr.Priority.UI,false,
                     (code, obj) => {
                         if (obj != null) {
                             // A banner that arrives after the shop closed is released at once and
@@ -1002,7 +1002,7 @@ namespace Peldatia.Game {
             // matching tShopEmployee keep their icon but leave name and description as they were.
             DropGroupInfo rewardInfo = DropGroupHelper.GetRewardInfoById(tShopItem.dropId[0])[0];
             uint uiItemId = rewardInfo.itemId;
-            int uiItemCount = rewardInfo.itemCount;
+            long uiItemCount = rewardInfo.itemCount;
             item.FindByType<Image>("icon").sprite = AtlasMgr.GetSprite(_uiShopView.ViewName,tShopItem.icon);
             tShopEmployee tShopEmployee =  tShopEmployee.GetShopEmployeeByItemId(uiItemId);
             if (tShopEmployee == null) {
@@ -1019,7 +1019,7 @@ namespace Peldatia.Game {
         #endregion
 
         private void OpenPropInfo(tShopItem tShopItem, PayInfo payInfo) {
-            AudioT.PlayGeneralAudio((uint)EnumDefine.AudioGeneralType.BtnClick);
+            AudioT.PlayGeneralAudio(AudioIdConst.BtnClick);
             ULogger.Log(1, "调起购买");
             _shopModel.BuyShopItem(tShopItem.id, payInfo);
         }

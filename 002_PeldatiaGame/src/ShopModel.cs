@@ -6,6 +6,7 @@ using ProtoBuf;
 using System.Collections.Generic;
 using System.Linq;
 using Peldatia.Framework;
+using Peldatia.Framework.Common;
 using UnityEngine.EventSystems;
 using Newtonsoft.Json;
 
@@ -130,7 +131,7 @@ namespace Peldatia.Game
                 uint resourceID = (uint)(i + 1);
                 displayResource.Add(resourceID);
             }
-            ULogger.Log(ULogLevel.LOG_LEVEL_TEMP, "商店初始化完成");
+            ULogger.Log(ULogModule.None, "商店初始化完成");
         }
 
         private void InitPay()
@@ -173,8 +174,8 @@ namespace Peldatia.Game
                 foreach (var order in orders)
                 {
                     //进入支付成功逻辑，商品为对应商品
-                    PayResult(LocalCode.Success, PayIdToShopItemId[order.iapid], !_startUpCheck, false);
-                    Peldatia.Game.Tables.tShopPrice tShopPrice = Peldatia.Game.Tables.Table<Peldatia.Game.Tables.tShopPrice>.FindItemByID((uint)Peldatia.Game.Tables.Table<Peldatia.Game.Tables.tShopItem>.FindItemByID(PayIdToShopItemId[order.iapid]).payOneNum[0]);
+                    PayResult(LocalCode.SUCCESS, PayIdToShopItemId[order.iapid], !_startUpCheck, false);
+                    Peldatia.Game.Tables.tShopPrice tShopPrice = Table<Peldatia.Game.Tables.tShopPrice>.FindItemByID((uint)Table<Peldatia.Game.Tables.tShopItem>.FindItemByID(PayIdToShopItemId[order.iapid]).payOneNum[0]);
                     int price = tShopPrice.GetPricePay();
                     GameAnalytics.NewBusinessEvent("order_finish", $"{{\"order_id\":\"{order.orderId}\",\"pay_amount\":{price},\"pay_reason\":\"{order.iapid}\",\"is_first_pay\":{_shopData.firstBuy.ToString().ToLower()},\"is_back_pay\":true}}");
                     //传回SDK订单完成信息
@@ -196,7 +197,7 @@ namespace Peldatia.Game
                     {
                         if (_shopData.needQueryOrder && _shopData.payItemId != 0)
                         {
-                            PayResult(LocalCode.Fail, _shopData.payItemId, false, false);
+                            PayResult(LocalCode.FAILED, _shopData.payItemId, false, false);
                             Tips.ShowTips(1646);
                         }
                     }
@@ -268,7 +269,7 @@ namespace Peldatia.Game
             bool firstBuy = _shopData.firstBuy;
             // 发通知
             EventCollection.ShopPurchaseResultEvent.itemId = shopItemId;
-            if (result == LocalCode.Success)
+            if (result == LocalCode.SUCCESS)
             {
                 GetReward(shopItemId, showRewardWindow, byUseItem);
                 //商城购买成功上传
@@ -280,7 +281,7 @@ namespace Peldatia.Game
             if (itemData.payOne == EnumDefine.PayType.Money)
             {
                 tShopPrice tShopPrice = Table<tShopPrice>.FindItemByID((uint)itemData.payOneNum[0]);
-                bool apSuccess = result == LocalCode.Success;
+                bool apSuccess = result == LocalCode.SUCCESS;
                 int price = tShopPrice.GetPricePay() / 100;
                 GameAnalytics.NewBusinessEvent("purchase", $"{{\"price\":{price},\"product_id\":\"{tShopPrice.GetIapId()}\",\"ap_success\":{apSuccess.ToString().ToLower()},\"ap_first\":{firstBuy.ToString().ToLower()}}}");
             }
@@ -289,7 +290,7 @@ namespace Peldatia.Game
             EventEmitter.Emit(EventCollection.ShopPurchaseResultEvent);
 
             //商店购买点击GA上报
-            int shopResult = result == LocalCode.Success ? 1 : 2;
+            int shopResult = result == LocalCode.SUCCESS ? 1 : 2;
             GameAnalytics.NewBusinessEvent("shop", $"{{\"shop_item\":{shopItemId},\"shop_result\":{shopResult}}}");
         }
 
@@ -356,7 +357,7 @@ namespace Peldatia.Game
                     can = true;
                     break;
                 case EnumDefine.PayType.GameProp:
-                    can = GameModelExtensionMethods.GetModel<BagModel>(GamePlayer.MainPlayer).GetItemCount((uint)payNum[0]) >= payNum[1];
+                    can = GamePlayer.GetModel<BagModel>().GetItemCount((uint)payNum[0]) >= payNum[1];
                     break;
                 case EnumDefine.PayType.Ad:
                     can = CanPayByAd(tShopItem.id);
@@ -446,22 +447,22 @@ namespace Peldatia.Game
                     {
                         if (shopItemConfig.ottoUse == 1 && itemConfig.belong == 1)
                         {
-                            PayResult(LocalCode.Success, shopItemId, false, true);
+                            PayResult(LocalCode.SUCCESS, shopItemId, false, true);
                         }
                         else
                         {
-                            PayResult(LocalCode.Success, shopItemId);
+                            PayResult(LocalCode.SUCCESS, shopItemId);
                         }
                     }
                     else
                     {
-                        PayResult(LocalCode.Fail, shopItemId);
+                        PayResult(LocalCode.FAILED, shopItemId);
                         Tips.ShowBtnTips(41502.ToWords(), string.Format(41505.ToWords(), itemConfig.name.ToWords()), itemConfig.icon, DoShopJumpToDiamond, true, 41506.ToWords());
                     }
                     break;
                 // 现金
                 case EnumDefine.PayType.Money:
-                    UIManager.LockInput(silent: true);
+                    UIManager.LockInput(isShowLoading: false);
                     _shopData.SetQueryOrder(true, shopItemId);
                     tShopPrice price = Table<tShopPrice>.FindItemByID((uint)payInfo.payNum[0]);
                     NativeMgr.Pay(price.GetIapId(), price.GetPricePay(), (cb) =>
@@ -471,14 +472,14 @@ namespace Peldatia.Game
                         {
                             case IapResult.Success:
                                 {
-                                    PayResult(LocalCode.Success, shopItemId, showRewardWindow);
+                                    PayResult(LocalCode.SUCCESS, shopItemId, showRewardWindow);
                                     GameAnalytics.NewBusinessEvent("order_finish", $"{{\"order_id\":\"{cb.businessId}\",\"pay_amount\":{price.GetPricePay()},\"pay_reason\":\"{price.GetIapId()}\",\"is_first_pay\":{_shopData.firstBuy.ToString().ToLower()},\"is_back_pay\":false}}");
                                     NativeMgr.Current.EndOrder(cb.businessId, price.GetIapId(), price.GetPricePay());                                    
                                     break;
                                 }
                             default:
                                 {
-                                    PayResult(LocalCode.Fail, shopItemId, showRewardWindow, false);
+                                    PayResult(LocalCode.FAILED, shopItemId, showRewardWindow, false);
                                     GameAnalytics.NewBusinessEvent("order_failure", $"{{\"order_id\":\"{cb.businessId}\",\"pay_amount\":{price.GetPricePay()},\"pay_reason\":\"{price.GetIapId()}\",\"fail_reason\":\"{cb.msg}\"}}");
                                     Tips.ShowTips(1646);
                                     break; 
@@ -492,11 +493,11 @@ namespace Peldatia.Game
                         if (code)
                         {
                             SetShopItemAdTime(shopItemId);
-                            PayResult(LocalCode.Success, shopItemId, showRewardWindow);
+                            PayResult(LocalCode.SUCCESS, shopItemId, showRewardWindow);
                         }
                         else
                         {
-                            PayResult(LocalCode.Fail, shopItemId);
+                            PayResult(LocalCode.FAILED, shopItemId);
                             Tips.ShowTips(1646);
                         }
 
@@ -534,7 +535,7 @@ namespace Peldatia.Game
                     BagController.TryPurchase(ItemChangeWay.UseItem, idList[0], numList[0]);
                 }
                 else
-                    BagController.AddGroupItem(itemChangeWay == ItemChangeWay.None ? ItemChangeWay.ShopPay : itemChangeWay, idList.ToArray(), numList.ToArray(), showRewardWindow ? EShowType.WindowOnly : EShowType.None);
+                    BagController.AddGroupItem(itemChangeWay == ItemChangeWay.None ? ItemChangeWay.ShopPay : itemChangeWay, idList.ToArray(), numList.ToArray(), showRewardWindow ? EShowType.Popup : EShowType.None);
 
 
 
@@ -592,14 +593,14 @@ namespace Peldatia.Game
                     break;
                 // 切换至了相应环境
                 case EnumDefine.ShopCondition.Scene:
-                    can = GameModelExtensionMethods.GetModel<Peldatia.Game.SceneModel>(GamePlayer.MainPlayer).CurSceneCfg.id == shopFrame.unlock[1];
+                    can = GamePlayer.GetModel<Peldatia.Game.SceneModel>().CurSceneCfg.id == shopFrame.unlock[1];
                     break;
                 // 任务完成
                 case EnumDefine.ShopCondition.Task:
-                    can = GameModelExtensionMethods.GetModel<Peldatia.Game.TaskModel>(GamePlayer.MainPlayer).IsFinishTask((uint)shopFrame.unlock[1]);
+                    can = GamePlayer.GetModel<Peldatia.Game.TaskModel>().IsFinishTask((uint)shopFrame.unlock[1]);
                     break;
                 case EnumDefine.ShopCondition.Guide:
-                    can = GameModelExtensionMethods.GetModel<GuideModel>(GamePlayer.MainPlayer).GuideData.finishedGuideGroupIds.Contains((uint)shopFrame.unlock[1]);
+                    can = GamePlayer.GetModel<GuideModel>().GuideData.finishedGuideGroupIds.Contains((uint)shopFrame.unlock[1]);
                     break;
             }
 
@@ -646,9 +647,9 @@ namespace Peldatia.Game
             _shopItemValueCollect.ClearValue();
             if (dropIds.Length == 0)
             {
-                ULogger.Error(ULogLevel.LOG_LEVEL_TEMP, "！！！！！！！！！！！！！！\n策划：当前购买商品掉落不可配置为空！！！！！！！！！！");
+                ULogger.Error(ULogModule.None, "！！！！！！！！！！！！！！\n策划：当前购买商品掉落不可配置为空！！！！！！！！！！");
             }
-            SceneModel sceneModel = GamePlayer.MainPlayer.GetModel<SceneModel>();
+            SceneModel sceneModel = GamePlayer.GetModel<SceneModel>();
             for (int i = 0, length = dropIds.Length; i < length; i++)
             {
                 List<DropGroupInfo> groupInfoList = DropGroupHelper.GetRewardInfoById(dropIds[i]);
@@ -668,7 +669,7 @@ namespace Peldatia.Game
                         if (itemId == BagController.GetCashSourceId() && dropData.countType == eDropCountType.Time)
                         {
                             count = itemCount * GameTimerManager.Instance.CurrentTimeStep() *
-                                    GamePlayer.MainPlayer.GetModel<InComeModel>().TotalInCome;
+                                    GamePlayer.GetModel<InComeModel>().TotalInCome;
                             long minCashIncome = sceneModel.CurSceneCfg.bonus;
                             if (count <= minCashIncome)
                             {

@@ -399,12 +399,12 @@ namespace Peldatia.Game
             {
                 HealStaff(nurse, healingMsg.healingPercent);
                 if (healingMsg.effectId != 0)
-                    EffectT.CreateEffect(healingMsg.effectId, priority: LoaderMgr.Priority.Core, onLoadOver: x =>
+                    EffectT.CreateEffect(healingMsg.effectId, LayerDefine.Effect, LoaderMgr.Priority.HIGHT_PRIORITY, false, false, false, false, x =>
                     {
                         x.transform.Attach(nurse.GameObject.transform);
                     });
                 if (healingMsg.soundId != 0)
-                    AudioT.PlayGeneralAudio(healingMsg.soundId, AudioChannel.NpcAudio);
+                    AudioT.PlayGeneralAudio(healingMsg.soundId, AudioChannel.Npc);
             }
         }
 
@@ -412,7 +412,7 @@ namespace Peldatia.Game
         {
             // The value passed is a share of max health. For example, a max of 200 with a percent
             // of 0.3 passes 60.
-            var addHp = (long) (staff.GetProperty(Attributes.Health).max * percent);
+            var addHp = (long) (staff.GetProperty(Attributes.Health).Item2 * percent);
             staff.SetProperty(Attributes.Health, addHp);
         }
 
@@ -435,9 +435,9 @@ namespace Peldatia.Game
                 var prop = staff.GetProperty(Attributes.Health);
                 // Staff at zero health are skipped, so only living staff can be picked. The result
                 // is null when none qualify.
-                if (prop.value < minHealth && prop.value > 0)
+                if (prop.Item1 < minHealth && prop.Item1 > 0)
                 {
-                    minHealth = prop.value;
+                    minHealth = prop.Item1;
                     targetStaff = staff;
                 }
             }
@@ -991,8 +991,8 @@ namespace Peldatia.Game
                         if (managerConf.effect != 0)
                         {
                             _managerEffects.Add(entity.ConfigId, null);
-                            EffectT.CreateEffect(managerConf.effect, LayerDefine.Effect, LoaderMgr.Priority.Background,
-                                onLoadOver: effect =>
+                            EffectT.CreateEffect(managerConf.effect, LayerDefine.Effect, LoaderMgr.Priority.LOW_PRIORITY, false, false, false, false,
+                                effect =>
                                 {
                                     if (effect != null)
                                     {
@@ -1023,7 +1023,7 @@ namespace Peldatia.Game
             // 重要
             foreach (var entity in list)
             {
-                (entity as EntityNPC).Pause(isPause);
+                (entity as EntityNPC).Pause(isPause, false);
             }
         }
 

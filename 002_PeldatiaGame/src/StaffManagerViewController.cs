@@ -6,7 +6,6 @@ using Peldatia.FirmWare;
 using Peldatia.Framework;
 using Peldatia.Game.Tables;
 using TMPro;
-using UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -87,7 +86,7 @@ namespace Peldatia.Game
                 var index = i;
                 _pageTabs[index].EventAdaptor.onPointerClick += (_, _) =>
                 {
-                    AudioT.PlayGeneralAudio(4u, AudioChannel.UI);
+                    AudioT.PlayGeneralAudio(4u, AudioChannel.Ui);
                     ClickTab(index);
                 };
             }
@@ -242,7 +241,7 @@ namespace Peldatia.Game
         void InitStaffManagerView()
         {
             _uiStaffManagerView.btn_close.onPointerClick += (_, _) => { 
-                AudioT.PlayGeneralAudio(4u, AudioChannel.UI);
+                AudioT.PlayGeneralAudio(4u, AudioChannel.Ui);
                 ControllerManager.ExitSystem(SystemEntry.StaffViewController);
             };
         }
@@ -357,7 +356,7 @@ namespace Peldatia.Game
             removeEvent.ClearEvent();
             addEvent.onPointerClick += (_, _) =>
             {
-                AudioT.PlayGeneralAudio(4u, AudioChannel.UI);
+                AudioT.PlayGeneralAudio(4u, AudioChannel.Ui);
                 // A zero item id or a zero amount is treated as free hiring, which skips the
                 // purchase call entirely. The limit is checked against currentCount as captured
                 // when the row was drawn; the hire event then triggers a redraw, which refreshes
@@ -385,7 +384,7 @@ namespace Peldatia.Game
             addEvent.GetComponent<Image>().ToGrey(addEvent.enabled);
             removeEvent.onPointerClick += (_, _) =>
             {
-                AudioT.PlayGeneralAudio(4u, AudioChannel.UI);
+                AudioT.PlayGeneralAudio(4u, AudioChannel.Ui);
                 _staffModel.FireStaff(npcCfg.id);
                 DoItemScale(rect.gameObject.FindByType<RectTransform>("Tween"));
             };
@@ -422,8 +421,8 @@ namespace Peldatia.Game
             // captured at request time, which by then may already be reused for another row.
             _staffPicPath.TryAdd(path, null);
             var picPath = path;
-            LoaderMgr.LoadAsync(picPath, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.Ui,
-                LoaderMgr.Priority.Ignore, false, (_, obj) =>
+            LoaderMgr.LoadAsync(picPath, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.UI,
+                LoaderMgr.Priority.LOW_PRIORITY, false, (_, obj) =>
                 {
                     if (!obj) return;
                     _staffPicPath[picPath] = obj as Texture2D;
@@ -514,7 +513,7 @@ namespace Peldatia.Game
                 var index = i;
                 tab.EventAdaptor.onPointerClick += (_, _) =>
                 {
-                    AudioT.PlayGeneralAudio(4u, AudioChannel.UI);
+                    AudioT.PlayGeneralAudio(4u, AudioChannel.Ui);
                     ClickPatientTypeTab(index);
                 };
             }
@@ -590,11 +589,11 @@ namespace Peldatia.Game
                 foreach (var otherState in otherStateList)
                 {
                     var otherStateValue = entityPrison.GetProperty(otherState.type);
-                    var max = otherStateValue.max;
+                    var max = otherStateValue.Item2;
                     // An attribute counts as low when value divided by max falls below the model's
                     // lowAttrTips threshold. Each low attribute gets one icon and lights the red
                     // point.
-                    if (otherStateValue.value / max < _prisonModel.lowAttrTips)
+                    if (otherStateValue.Item1 / max < _prisonModel.lowAttrTips)
                     {
                         lowStateList.Add(otherState.type);
                     }
@@ -654,7 +653,7 @@ namespace Peldatia.Game
             addEvent.ClearEvent();
             addEvent.onPointerClick += (_, _) =>
             {
-                AudioT.PlayGeneralAudio(4u, AudioChannel.UI);
+                AudioT.PlayGeneralAudio(4u, AudioChannel.Ui);
                 // The screen exits before the follow event is emitted, so the camera moves with
                 // the view already closed. The entity and index are captured when the row is
                 // drawn.

@@ -66,7 +66,7 @@ namespace Peldatia.Game
                 return;
             }
 
-            UIManager.CreateView<UIStatisticsView>(eVIEW_ID.STATISTIC_VIEW, view =>
+            UIManager.CreateView(eVIEW_ID.STATISTIC_VIEW, view =>
             {
                 _uiStatisticsView = view as UIStatisticsView;
                 InitStatisticsView();
@@ -80,13 +80,13 @@ namespace Peldatia.Game
         {
             _uiStatisticsView.btn_close.onPointerClick += (_, _) =>
             {
-                AudioT.PlayGeneralAudio((int)AudioEventList.BaseUIClick, AudioChannel.UI);
+                AudioT.PlayGeneralAudio(AudioIdConst.BtnClick, AudioChannel.Ui);
                 
                 ControllerManager.ExitSystem(SystemEntry.StatisticController);
             };
             _uiStatisticsView.btn_region.onPointerClick += (_, _) =>
             {
-                AudioT.PlayGeneralAudio((int)AudioEventList.BaseUIClick, AudioChannel.UI);
+                AudioT.PlayGeneralAudio(AudioIdConst.BtnClick, AudioChannel.Ui);
                 
                 UIManager.HideView(_uiStatisticsView.Uuid, null, false);
                 var (regionLang, sprite) = GetSubData(_uiStatisticsView.btn_region.gameObject);
@@ -94,7 +94,7 @@ namespace Peldatia.Game
             };
             _uiStatisticsView.btn_serve.onPointerClick += (_, _) =>
             {
-                AudioT.PlayGeneralAudio((int)AudioEventList.BaseUIClick, AudioChannel.UI);
+                AudioT.PlayGeneralAudio(AudioIdConst.BtnClick, AudioChannel.Ui);
                 
                 UIManager.HideView(_uiStatisticsView.Uuid, null, false);
                 var (serveLang, sprite) = GetSubData(_uiStatisticsView.btn_serve.gameObject);
@@ -102,7 +102,7 @@ namespace Peldatia.Game
             };
             _uiStatisticsView.btn_staff.onPointerClick += (_, _) =>
             {
-                AudioT.PlayGeneralAudio((int)AudioEventList.BaseUIClick, AudioChannel.UI);
+                AudioT.PlayGeneralAudio(AudioIdConst.BtnClick, AudioChannel.Ui);
                 
                 UIManager.HideView(_uiStatisticsView.Uuid, null, false);
                 var (staffLang, sprite) = GetSubData(_uiStatisticsView.btn_staff.gameObject);
@@ -110,7 +110,7 @@ namespace Peldatia.Game
             };
             _uiStatisticsView.btn_patient.onPointerClick += (_, _) =>
             {
-                AudioT.PlayGeneralAudio((int)AudioEventList.BaseUIClick, AudioChannel.UI);
+                AudioT.PlayGeneralAudio(AudioIdConst.BtnClick, AudioChannel.Ui);
                 
                 UIManager.HideView(_uiStatisticsView.Uuid, null, false);
                 var (patientLang, sprite) = GetSubData(_uiStatisticsView.btn_patient.gameObject);
@@ -120,11 +120,13 @@ namespace Peldatia.Game
             UIHelper.AddScaleAniAndImageAni2UIEventAdaptor(_uiStatisticsView.btn_news, true);
             _uiStatisticsView.btn_news.onPointerClick += (_, _) =>
             {
-                AudioT.PlayGeneralAudio((int)AudioEventList.BaseUIClick, AudioChannel.UI);
+                AudioT.PlayGeneralAudio(AudioIdConst.BtnClick, AudioChannel.Ui);
                 
                 if (!ControllerManager.SystemIsOpened(SystemEntry.DailyReportController))
                 {
-                    ControllerManager.OpenSystem(SystemEntry.DailyReportController, (int)ControllerLayer.UI);
+                    // The parameter is the report's click_entry: 1 here, beside 0 (home page), 2 (bubble)
+                    // and 7 (newspaper).
+                    ControllerManager.OpenSystem(SystemEntry.DailyReportController, 1);
                 }
             };
 
@@ -297,7 +299,7 @@ namespace Peldatia.Game
                 UIManager.ShowView(_uiStatsSecondaryView.Uuid, null, false);
                 return;
             }
-            UIManager.CreateView<UIStatsSecondaryView>(eVIEW_ID.STATISTIC_SUB_VIEW, view =>
+            UIManager.CreateView(eVIEW_ID.STATISTIC_SUB_VIEW, view =>
             {
                 _uiStatsSecondaryView = view as UIStatsSecondaryView;
                 InitUIStatsSecondaryView();
@@ -309,13 +311,13 @@ namespace Peldatia.Game
         {
             _uiStatsSecondaryView.btn_close.onPointerClick += (_, _) =>
             {
-                AudioT.PlayGeneralAudio((int)AudioEventList.BaseUIClick, AudioChannel.UI);
+                AudioT.PlayGeneralAudio(AudioIdConst.BtnClick, AudioChannel.Ui);
                 
                 ControllerManager.ExitSystem(SystemEntry.StatisticController);
             };
             _uiStatsSecondaryView.btn_return.onPointerClick += (_, _) =>
             {
-                AudioT.PlayGeneralAudio((int)AudioEventList.BaseUIClick, AudioChannel.UI);
+                AudioT.PlayGeneralAudio(AudioIdConst.BtnClick, AudioChannel.Ui);
                 
                 UIManager.HideView(_uiStatsSecondaryView.Uuid, null, false);
                 OpenStatisticsView();
@@ -441,7 +443,7 @@ namespace Peldatia.Game
             btn.ClearEvent();
             btn.onPointerClick += (_, _) =>
             {
-                AudioT.PlayGeneralAudio((int)AudioEventList.BaseUIClick, AudioChannel.UI);
+                AudioT.PlayGeneralAudio(AudioIdConst.BtnClick, AudioChannel.Ui);
                 
                 UIManager.HideView(_uiStatsSecondaryView.Uuid, null, false);
                 OpenStatsThirdlyView(regionId);
@@ -484,12 +486,12 @@ namespace Peldatia.Game
             btn.ClearEvent();
             btn.onPointerClick += (_, _) =>
             {
-                AudioT.PlayGeneralAudio((int)AudioEventList.BaseUIClick, AudioChannel.UI);
+                AudioT.PlayGeneralAudio(AudioIdConst.BtnClick, AudioChannel.Ui);
                 
                 // The statistics system is exited before the jump, so its views are hidden before
                 // the furniture target opens.
                 ControllerManager.ExitSystem(SystemEntry.StatisticController);
-                SystemJump.JumpByFuncName("Jump2UnMaxFurByRoomId", roomId);
+                SystemJump.JumpByFuncName("Jump2UnMaxFurByRoomId", new object[] { roomId });
             };
             //时间
             var dataList = new Dictionary<string, long>(2);
@@ -552,7 +554,7 @@ namespace Peldatia.Game
             btn.ClearEvent();
             btn.onPointerClick += (_, _) =>
             {
-                AudioT.PlayGeneralAudio((int)AudioEventList.BaseUIClick, AudioChannel.UI);
+                AudioT.PlayGeneralAudio(AudioIdConst.BtnClick, AudioChannel.Ui);
                 
                 // The jump event is a shared instance. Every field is set before Emit, so no
                 // values are left over from an earlier jump.
@@ -583,7 +585,7 @@ namespace Peldatia.Game
                 btn.ClearEvent();
                 btn.onPointerClick += (_, _) =>
                 {
-                    AudioT.PlayGeneralAudio((int)AudioEventList.BaseUIClick, AudioChannel.UI);
+                    AudioT.PlayGeneralAudio(AudioIdConst.BtnClick, AudioChannel.Ui);
                     
                     UIManager.HideView(_uiStatsSecondaryView.Uuid, null, false);
                     OpenStatsThirdlyView(0);
@@ -632,7 +634,7 @@ namespace Peldatia.Game
                 btn.ClearEvent();
                 btn.onPointerClick += (_, _) =>
                 {
-                    AudioT.PlayGeneralAudio((int)AudioEventList.BaseUIClick, AudioChannel.UI);
+                    AudioT.PlayGeneralAudio(AudioIdConst.BtnClick, AudioChannel.Ui);
                     
                     UIManager.HideView(_uiStatsSecondaryView.Uuid, null, false);
                     OpenStatsThirdlyView((uint)rankLevel);
@@ -707,7 +709,7 @@ namespace Peldatia.Game
                 EventEmitter.Register(typeof(PrisonGraduateEvent), NotifyPatientsChange);
                 return;
             }
-            UIManager.CreateView<UIStatsThirdlyView>(eVIEW_ID.STATISTIC_THIRD_VIEW, view =>
+            UIManager.CreateView(eVIEW_ID.STATISTIC_THIRD_VIEW, view =>
             {
                 _uiStatsThirdlyView = view as UIStatsThirdlyView;
                 InitStatsThirdlyView();
@@ -722,7 +724,7 @@ namespace Peldatia.Game
         {
             _uiStatsThirdlyView.btn_close.onPointerClick += (_, _) =>
             {
-                AudioT.PlayGeneralAudio((int)AudioEventList.BaseUIClick, AudioChannel.UI);
+                AudioT.PlayGeneralAudio(AudioIdConst.BtnClick, AudioChannel.Ui);
                 
                 // The listeners are removed before exit, so patient events no longer touch a
                 // hidden list.
@@ -732,7 +734,7 @@ namespace Peldatia.Game
             };
             _uiStatsThirdlyView.btn_return.onPointerClick += (_, _) =>
             {
-                AudioT.PlayGeneralAudio((int)AudioEventList.BaseUIClick, AudioChannel.UI);
+                AudioT.PlayGeneralAudio(AudioIdConst.BtnClick, AudioChannel.Ui);
                 
                 // The listeners are removed before going back, because opening this view again
                 // registers them again.
@@ -867,10 +869,10 @@ namespace Peldatia.Game
             btn.ClearEvent();
             btn.onPointerClick += (_, _) =>
             {
-                AudioT.PlayGeneralAudio((int)AudioEventList.BaseUIClick, AudioChannel.UI);
+                AudioT.PlayGeneralAudio(AudioIdConst.BtnClick, AudioChannel.Ui);
                 
                 ControllerManager.ExitSystem(SystemEntry.StatisticController);
-                SystemJump.JumpByFuncName("Jump2UnMaxFurByRoomId", roomId);
+                SystemJump.JumpByFuncName("Jump2UnMaxFurByRoomId", new object[] { roomId });
             };
         }
         private void UpdatePatientsItem(int index, RectTransform rect)
@@ -948,7 +950,7 @@ namespace Peldatia.Game
             btn.ClearEvent();
             btn.onPointerClick += (_, _) =>
             {
-                AudioT.PlayGeneralAudio((int)AudioEventList.BaseUIClick, AudioChannel.UI);
+                AudioT.PlayGeneralAudio(AudioIdConst.BtnClick, AudioChannel.Ui);
                 
                 ControllerManager.ExitSystem(SystemEntry.StatisticController);
                 // FollowPatientEvent is a shared instance. Its patient, index and zoom are all set

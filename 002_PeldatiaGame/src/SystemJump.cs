@@ -59,7 +59,7 @@ namespace Peldatia.Game
             {SJumpTypeRoomContainerByUpgradeValue, JumpTypeRoomContainerByUpgradeValue  }
         };
         
-        public static void JumpByLinkId(uint jumpId, Object[] param)
+        public static void JumpByLinkId(uint jumpId, params Object[] param)
         {
             // The jump row decides whether this opens a UI system or runs one of the entity
             // functions named in the table.
@@ -483,9 +483,9 @@ namespace Peldatia.Game
                         // RoomContainer regions list rooms directly in room_list.
                         if (region.RegionConfig().level == RegionType.RoomContainer)
                         {
-                            foreach (var roomId in region.RegionConfig().room_list)
+                            foreach (var listRoomId in region.RegionConfig().room_list)
                             {
-                                var room = Table<tRoom>.FindItemByID(roomId);
+                                var room = Table<tRoom>.FindItemByID(listRoomId);
                                 var furList = room.GetFurList;
                                 if(furList is not {Length: >0}) continue;
                                 foreach (var fur in furList)
@@ -520,9 +520,9 @@ namespace Peldatia.Game
                             foreach (var roomContainerId in region.RegionConfig().room_list)
                             {
                                 var tRegion = Table<tRegion>.FindItemByID(roomContainerId);
-                                foreach (var roomId in tRegion.room_list)
+                                foreach (var listRoomId in tRegion.room_list)
                                 {
-                                    var room = Table<tRoom>.FindItemByID(roomId);
+                                    var room = Table<tRoom>.FindItemByID(listRoomId);
                                     var furList = room.GetFurList;
                                     if(furList is not {Length: >0}) continue;
                                     foreach (var fur in furList)

@@ -43,7 +43,7 @@ namespace Peldatia.Game
                 types[i] = group.GetTableList()[i].TableDataType;
             }
 
-            LoaderMgr.LoadAsync(loadPath, LoadingSetting.Instance.GetLoadTable, LoaderMgr.Channel.Table, LoaderMgr.Priority.Normal, false, (code, tDatas) =>
+            LoaderMgr.LoadAsync(loadPath, LoadingSetting.Instance.GetLoadTable, LoaderMgr.Channel.Data, LoaderMgr.Priority.TABLE, false, (code, tDatas) =>
             {
                 // On a nonzero load code nothing is parsed and the callback never fires.
                 if (code == 0)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Peldatia.Game
 {   
@@ -9,5 +10,21 @@ namespace Peldatia.Game
     public abstract class TableItem
     {
         public uint id;
+    }
+
+    /// <summary>
+    /// Base of a row type that is looked up by its own name (tGlobal.FindItemByID(...)); the
+    /// lookups read the loaded Table&lt;T&gt; of that row type.
+    /// </summary>
+    [Serializable]
+    public abstract class TableItem<T> : TableItem where T : TableItem<T>
+    {
+        public static IEnumerable<T> TableValues => Table<T>.TableValues;
+
+        public static T FindItemByID(uint itemId) => Table<T>.FindItemByID(itemId);
+
+        public static T[] FinItemsByMatch(Dictionary<string, long> matchs) => Table<T>.FinItemsByMatch(matchs);
+
+        public static T[] FinItemsByMatch(string keyName, long value) => Table<T>.FinItemsByMatch(keyName, value);
     }
 }

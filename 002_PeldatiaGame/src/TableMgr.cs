@@ -21,7 +21,7 @@ namespace Peldatia.Game
             ULogger.Dbg(0, $"开始加载表{TimerMgr.RealtimeSinceStartup}");
             // The last argument passes float.MaxValue as the final parameter of LoadAsync, so the
             // table load is not cut short by a finite value there.
-            LoaderMgr.LoadAsync("Table/tTableRoot.asset", Peldatia.Base.LoadingSetting.Instance.GetLoadTable, LoaderMgr.Channel.Table, LoaderMgr.Priority.High, false, (code, tDatas) =>
+            LoaderMgr.LoadAsync("Table/tTableRoot.asset", Peldatia.Base.LoadingSetting.Instance.GetLoadTable, LoaderMgr.Channel.Data, LoaderMgr.Priority.HIGHT_PRIORITY, false, (code, tDatas) =>
             {
                 if (code == 0)
                 {

@@ -124,10 +124,10 @@ namespace Peldatia.Game
                     break;
                 case TaskType.TotalPatientCheckIn:
                 case TaskType.PatientCheckIn:
-                    // taskRequire[1] is read as an ERankLevel. NULL uses localized word 8 as a
+                    // taskRequire[1] is read as an ERankLevel. None uses localized word 8 as a
                     // generic label instead of a rank-specific one.
                     var level = (ERankLevel)(int)task.Config.taskRequire[1];
-                    var type1 = level == ERankLevel.NULL ? LanguageUtility.ToWords(8) : LanguageUtility.ToWords(tStatistics.GetItemByRegionRank(level).message);
+                    var type1 = level == ERankLevel.None ? LanguageUtility.ToWords(8) : LanguageUtility.ToWords(tStatistics.GetItemByRegionRank(level).message);
                     updateTaskCopy = string.Format(LanguageUtility.ToWords(task.Config.taskCopy), task.GetProcess(),type1);
                     break;
                 // The second argument is the raw required value from config, not live progress.
@@ -247,7 +247,7 @@ namespace Peldatia.Game
         {
             if (task.Config.ifIndex == 1)
             {
-                AudioT.PlayGeneralAudio(4u, AudioChannel.General, 1);
+                AudioT.PlayGeneralAudio(4u, AudioChannel.SceneEffect, 1);
                 switch (task.Config.taskType)
                 {
                     case TaskType.UpgradeFur:

@@ -1,9 +1,9 @@
 using DG.Tweening;
+using Peldatia.Framework;
 using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using static Constants;
 
 namespace Peldatia.Game
 {

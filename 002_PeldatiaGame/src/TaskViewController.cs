@@ -113,7 +113,7 @@ namespace Peldatia.Game
         private void InitTaskView()
         {
             _uiTaskView.btn_close.onPointerClick += (_, _) => {
-                AudioT.PlayGeneralAudio(4U, AudioChannel.SE);
+                AudioT.PlayGeneralAudio(4U, AudioChannel.SceneEffect);
                 ControllerManager.ExitSystem(SystemEntry.TaskViewController);
             };
             InitMainTaskView();
@@ -340,7 +340,7 @@ namespace Peldatia.Game
       
             if (task.IsFinish())
             {
-                AudioT.PlayGeneralAudio(5U, AudioChannel.SE);
+                AudioT.PlayGeneralAudio(5U, AudioChannel.SceneEffect);
                 // The task is finished before the reward is added, so the events this raises
                 // refresh the panel before the reward flies out.
                 _taskModel.FinishTask(tasks, taskId);
@@ -349,7 +349,7 @@ namespace Peldatia.Game
                 GameAnalytics.NewBusinessEvent("task_reward",$"{{\"ID\":{task.Config.id},\"money\":{BagController.GetCashNum()},\"onlineTimes\":{GamePlayer.GetModel<CommonModel>().BaseData.onlineTime}}}");
                 return;
             }
-            AudioT.PlayGeneralAudio(4U, AudioChannel.SE);
+            AudioT.PlayGeneralAudio(4U, AudioChannel.SceneEffect);
             TaskInfo.DoJump(task);
             ControllerManager.ExitSystem(SystemEntry.TaskViewController);
         }

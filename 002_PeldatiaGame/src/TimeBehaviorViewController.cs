@@ -83,13 +83,13 @@ namespace Peldatia.Game
         {
             _uiTimeBehaviorView.btn_bg.onPointerClick += (_, _) =>
             {
-                AudioT.PlayGeneralAudio(4, AudioChannel.UI);
+                AudioT.PlayGeneralAudio(4, AudioChannel.Ui);
                 ControllerManager.ExitSystem(SystemEntry.TimeBehavior); 
             };
 
             _uiTimeBehaviorView.btn_close.onPointerClick += (_, _) =>
             {
-                AudioT.PlayGeneralAudio(4, AudioChannel.UI);
+                AudioT.PlayGeneralAudio(4, AudioChannel.Ui);
                 ControllerManager.ExitSystem(SystemEntry.TimeBehavior);
             };
         }
@@ -138,8 +138,8 @@ namespace Peldatia.Game
             // current at a clock of 600.
             var isInTime = start <= _gameTime && _gameTime < end;
 
-            rect.gameObject.FindByType<TextMeshProUGUI>("starTime").text = start.FormatNumHM();
-            rect.gameObject.FindByType<TextMeshProUGUI>("endTime").text = end.FormatNumHM();
+            rect.gameObject.FindByType<TextMeshProUGUI>("starTime").text = ((long)start).FormatNumHM();
+            rect.gameObject.FindByType<TextMeshProUGUI>("endTime").text = ((long)end).FormatNumHM();
             rect.GetComponent<Image>().color = isInTime ? "#4A6194".GetColor() : "#29354A".GetColor();
             rect.gameObject.FindByType<Image>("tag").color = isInTime ? "#d28d01".GetColor() : "#2A93D6".GetColor();
             rect.gameObject.FindByType<Image>("nameBg").color = isInTime ? "#d26801".GetColor() : "#096199".GetColor();

@@ -101,7 +101,7 @@ namespace Peldatia.Game
         {
             // Casts to int and then widens to long to match the table's long match values.
             _matchDic["npc"] = (int) npc;
-            List<tTimeBehavior> behaviors = Table<tTimeBehavior>.FinItemsByMatch(_matchDic);
+            tTimeBehavior[] behaviors = Table<tTimeBehavior>.FinItemsByMatch(_matchDic);
             foreach (var behavior in behaviors)
             {
                 // Both ends of the range are inclusive. Overlapping rows resolve to the first one

@@ -123,14 +123,14 @@ namespace Peldatia.Game
         /// </summary>
         private void InitView()
         {
-            GameObjectPool.InitPool(View.ItemPath, 4, LoadingSetting.Instance.GetLoadUi,
-                cb: (cb) =>
+            GameObjectPool.InitPool(View.ItemPath, 4, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Priority.UI, LoaderMgr.Channel.UI,
+                callback: (cb) =>
                 {
                     isInitItem = true;
                 });
 
-             GameObjectPool.InitPool(View.ItemEarnPath, 4, LoadingSetting.Instance.GetLoadUi,
-                cb: (cb) =>
+             GameObjectPool.InitPool(View.ItemEarnPath, 4, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Priority.UI, LoaderMgr.Channel.UI,
+                callback: (cb) =>
                 {
                     isInitEarnItem = true;
                 });

@@ -16,7 +16,7 @@ namespace Peldatia.Game
         /// FOREVER caching keeps the panel alive after closing, so OnInited runs once and the
         /// lookups below are not repeated on every open.
         /// </summary>
-        public override Framework.eCachePriority CachePriority => Framework.eCachePriority.FOREVER;
+        public override eCachePriority CachePriority => eCachePriority.FOREVER;
         public override eVIEW_ID ViewId => eVIEW_ID.GM;
         public override eUILayerType LayerType => eUILayerType.GM;
 

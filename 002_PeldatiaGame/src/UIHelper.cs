@@ -72,7 +72,7 @@ namespace Peldatia.Game
         /// captured once here; Images added later are not tinted and recolouring an Image afterward
         /// is undone on release.
         /// </summary>
-        public static void AddScaleAniAndImageAni2UIEventAdaptor(EventAdaptor eventAdaptor, bool doScale = true)
+        public static void AddScaleAniAndImageAni2UIEventAdaptor(this EventAdaptor eventAdaptor, bool doScale = true)
         {
             bool isDown = false;
             Vector3 startScale = eventAdaptor.transform.localScale;

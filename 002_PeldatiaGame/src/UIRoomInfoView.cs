@@ -1,4 +1,3 @@
-using Game;
 using Peldatia.Framework;
 using Peldatia.FirmWare;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using Peldatia.FirmWare;
 using Peldatia.Framework;
-using ReluProtocol;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -74,7 +74,7 @@ namespace Peldatia.Game
             // the first load is still pending starts another load.
             if (IsInit)
                 return;
-            LoaderMgr.LoadAsync(PrefabResPath, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.UI, LoaderMgr.Priority.High, false, (code, obj) =>
+            LoaderMgr.LoadAsync(PrefabResPath, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.UI, LoaderMgr.Priority.UI, false, (code, obj) =>
             {
                 ViewRoot = LoaderMgr.InstanceSync(obj, UINode.PoolRoot) as GameObject;
                 ViewRoot.name = ViewName;

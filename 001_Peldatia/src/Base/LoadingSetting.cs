@@ -8,7 +8,7 @@ namespace Peldatia.Base
     public class LoadingSetting : ScriptableObject
     {
         /// <summary>
-        /// Never assigned in this class, so Instance stays null unless something else sets it.
+        /// Loaded from the shipped asset on the first read of Instance.
         /// </summary>
         static LoadingSetting _instance;
 
@@ -110,7 +110,7 @@ namespace Peldatia.Base
             _loadSetting = AssetFrom.Bundle;
         }
 
-        public static LoadingSetting Instance { get { return _instance;  } }
+        public static LoadingSetting Instance { get { return _instance ? _instance : _instance = Resources.Load<LoadingSetting>(nameof(LoadingSetting)); } }
 
         public AssetFrom GetLoadTable {  get { return _loadTable; }      }
         public AssetFrom GetLoadUi {  get { return _loadUi; } }

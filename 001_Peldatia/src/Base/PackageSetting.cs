@@ -8,7 +8,7 @@ namespace Peldatia.Base
     public class PackageSetting : ScriptableObject
     {
         /// <summary>
-        /// Never assigned in this class, so Instance returns null unless something else sets it.
+        /// Loaded from the shipped asset on the first read of Instance.
         /// </summary>
         static PackageSetting _instance;
 
@@ -56,7 +56,7 @@ namespace Peldatia.Base
           
         public static PackageSetting Instance
         {
-            get { return _instance; }
+            get { return _instance ? _instance : _instance = Resources.Load<PackageSetting>(nameof(PackageSetting)); }
         }
     }
 }

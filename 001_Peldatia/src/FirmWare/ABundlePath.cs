@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.Networking;
 using System.Collections;
 using System.Collections.Generic;
-using Peldatia.Asynchrnous;
 using UnityEngine.Events;
 using Peldatia.AssetsManager;
 
@@ -57,7 +56,7 @@ namespace Peldatia.FirmWare
             "AssetsPackage/ABs")
 #else 
 
-        PlatformHelper.IsAndroidPlatform() ? Application.streamingAssetsPath
+        CommonUtility.IsAndroid ? Application.streamingAssetsPath
         : Application.streamingAssetsPath
 
 #endif
@@ -253,7 +252,7 @@ namespace Peldatia.FirmWare
 
         public static void ClearPathcerCache()
         {
-            PatcherAgent.DeleteDirectory(PatcherCacheFolder_Field);
+            IO.DeleteFolder(PatcherCacheFolder_Field, null);
             Directory.CreateDirectory(PatcherCacheFolder_Field);
         }
 

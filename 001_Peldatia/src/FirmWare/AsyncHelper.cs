@@ -157,7 +157,7 @@ namespace Peldatia.FirmWare
                     returnCode = code;
                 finalExe = taskIndex >= tasks.Count;
                 if (forceAsync)
-                    EventMgr.Instance.Push(timeCall, null, null, 0.1f);
+                    TimerMgr.StartTimeTick(0.1f, timeCall);
                 else
                     TimeCall(null);
             }
@@ -263,7 +263,7 @@ namespace Peldatia.FirmWare
                 {
                     finalExe = true;
                     if (forceAsync)
-                        EventMgr.Instance.Push(timeCall, null, null, 0.02f);
+                        TimerMgr.StartTimeTick(0.02f, timeCall);
                     else
                         TimeCall(null);
                 }

@@ -89,8 +89,8 @@ namespace Peldatia.FirmWare
             if (onLongPressClick != null)
             {
                 LongPressTicker =
-                    TickManager.AddTick(0f, LongPressTime,
-                        (_, __) =>
+                    TimerMgr.StartTimeTick(LongPressTime,
+                        _ =>
                         {
                             if (onLongPressClick != null)
                             {
@@ -98,7 +98,7 @@ namespace Peldatia.FirmWare
                             }
 
                             ResetLongPressClick();
-                        });
+                        }).TickId;
             }
         }
 
@@ -120,7 +120,7 @@ namespace Peldatia.FirmWare
             _longPressStartTime = 0;
             if (LongPressTicker > 0)
             {
-                TickManager.CancelTick(LongPressTicker);
+                TimerMgr.CancelTicker(LongPressTicker);
             }
         }
 
@@ -218,7 +218,7 @@ namespace Peldatia.FirmWare
                 ResetDoubleClick();
                 // Clears the first tap after ClickInterval, so a later release counts as a new
                 // first tap.
-                DoubleClikTicker = TickManager.AddTick(0f, ClickInterval, (int ob, float time) => { ResetDoubleClick(); });
+                DoubleClikTicker = TimerMgr.StartTimeTick(ClickInterval, t => { ResetDoubleClick(); }).TickId;
                 this.LastPointerUpTime = Time.time;
                 this.PointX = evt.position.x;
                 this.PointY = evt.position.y;
@@ -232,7 +232,7 @@ namespace Peldatia.FirmWare
             this.PointY = 0f;
             if (this.DoubleClikTicker > 0)
             {
-                TickManager.CancelTick(this.DoubleClikTicker);
+                TimerMgr.CancelTicker(this.DoubleClikTicker);
             }
         }
 

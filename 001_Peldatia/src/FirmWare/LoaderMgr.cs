@@ -18,7 +18,7 @@ using Debug = Peldatia.Core.Apis.JReplacementDebugLogHelper.JReplacementDebugLog
 
 namespace Peldatia.FirmWare
 {
-    public static class LoaderMgr
+    public static partial class LoaderMgr
     {
         /// <summary>
         /// 所有等待队列
@@ -445,7 +445,7 @@ namespace Peldatia.FirmWare
                 });
         }
 
-        private static class ABundleLoader
+        internal static class ABundleLoader
         {
             /// <summary>
             /// 查找bundle包 缓存 key - 资源名 value - ab包名
@@ -748,7 +748,7 @@ namespace Peldatia.FirmWare
             {
                 string shaderbundlePath;
                 LocalCode code = GlobalConfig.instance.TryPathToGlobalPath(FileConst.eAccessType.e_readonly, FileConst.u3d_type_follow_folder + FileConst.shader_ab_name, out shaderbundlePath);
-                if (code != LocalCode.Success)
+                if (code != LocalCode.SUCCESS)
                 {
                     finish?.Invoke((int)code);
                     yield break;
@@ -805,7 +805,7 @@ namespace Peldatia.FirmWare
                     MinigameOnlineAssetMgr.MonoBehaviourInstance.StartCoroutine(LoadAssetData(delegate (LocalCode localCode)
                     {
                         ABundleLoader.AsyncAssetFromBundle = false;
-                        if (localCode != LocalCode.Success)
+                        if (localCode != LocalCode.SUCCESS)
                         {
                             ABundleLoader._retryTimes++;
                             Debug.LogError("Get manifest from online failed");
@@ -845,15 +845,15 @@ namespace Peldatia.FirmWare
                 yield return req;
                 yield return new WaitForEndOfFrame();
 
-                if (req.code != LocalCode.Success)
+                if ((LocalCode)req.code != LocalCode.SUCCESS)
                 {
-                    cb?.Invoke(req.code);
+                    cb?.Invoke((LocalCode)req.code);
                     yield break;
                 }
 
                 if (req.abundle == null || req.abundle.Bundle == null)
                 {
-                    cb?.Invoke(LocalCode.Failed);
+                    cb?.Invoke(LocalCode.FAILED);
                     yield break;
                 }
                 {
@@ -878,7 +878,7 @@ namespace Peldatia.FirmWare
                     }
                 }
 
-                cb?.Invoke(LocalCode.Success);
+                cb?.Invoke(LocalCode.SUCCESS);
             }
 
             /// <summary>
@@ -1253,7 +1253,7 @@ namespace Peldatia.FirmWare
                     {
                         if (string.IsNullOrEmpty(this.BundlePath))
                         {
-                            this.Code = LocalCode.Failed;
+                            this.Code = LocalCode.FAILED;
                             this.Failed = true;
                             Debug.LogError("[LoaderMgr] bundle path is empty");
                             yield break;
@@ -1262,13 +1262,13 @@ namespace Peldatia.FirmWare
                         if (!_aBName2HashName.ContainsKey(this.BundlePath))
                         {
                             this.Code = MinigameOnlineAssetMgr.LocalFileFullPath(BundlePath, out string fullPath);
-                            if (this.Code != LocalCode.Success || File.Exists(fullPath) == false)
+                            if (this.Code != LocalCode.SUCCESS || File.Exists(fullPath) == false)
                             {
                                 this.Code = MinigameOnlineAssetMgr.PersistentDataFileFullPath(FileConst.eAccessType.e_readonly, BundlePath, out fullPath);
-                                if (this.Code != LocalCode.Success || File.Exists(fullPath) == false)
+                                if (this.Code != LocalCode.SUCCESS || File.Exists(fullPath) == false)
                                 {
-                                    if (this.Code == LocalCode.Success)
-                                        this.Code = LocalCode.NotExist;
+                                    if (this.Code == LocalCode.SUCCESS)
+                                        this.Code = LocalCode.PATH_NOT_FOUND;
                                     this.Failed = true;
                                     Debug.LogWarning($"[LoaderMgr.bundle] cant not find abundle at local \r\n path:{this.BundlePath}");
                                     yield break;
@@ -1305,17 +1305,17 @@ namespace Peldatia.FirmWare
                         else
                         {
                             this.Failed = false;
-                            if (req.code == LocalCode.Success)
+                            if ((LocalCode)req.code == LocalCode.SUCCESS)
                             {
                                 this.Loaded = true;
                                 this.Failed = false;
                                 this.Bundle = bundle;
-                                this.Code = LocalCode.Success;
+                                this.Code = LocalCode.SUCCESS;
                             }
                             else
                             {
                                 Debug.LogError($"load bundle  error :{req.code} {req.url}");
-                                this.Code = req.code;
+                                this.Code = (LocalCode)req.code;
                                 this.Failed = true;
                             }
                         }
@@ -1369,7 +1369,7 @@ namespace Peldatia.FirmWare
                         this.Bundle = null;
                         this.Loaded = false;
                         this.Failed = false;
-                        this.Code = LocalCode.Success;
+                        this.Code = LocalCode.SUCCESS;
                         this.DontCache = false;
                         this.RefCount = 0U;
                         if (this.Deps != null)
@@ -1405,7 +1405,7 @@ namespace Peldatia.FirmWare
                         {
                             result.Bundle = bundle;
                             result.Loaded = true;
-                            result.Code = LocalCode.Success;
+                            result.Code = LocalCode.SUCCESS;
                         }
                         else
                         {
@@ -1476,7 +1476,7 @@ namespace Peldatia.FirmWare
             public override void Cancel()
             {
                 base.Cancel();
-                this.OnFinish((int)LocalCode.Cancel, null);
+                this.OnFinish((int)LocalCode.CANCELED, null);
             }
 
             private void OnFinish(int code, UnityEngine.Object asset)
@@ -1580,7 +1580,7 @@ namespace Peldatia.FirmWare
             {
                 // 调用请求类型的cancel方法
                 base.Cancel();
-                this.OnFinish((int)LocalCode.Cancel, null);
+                this.OnFinish((int)LocalCode.CANCELED, null);
             }
 
             private void OnFinish(int code, UnityEngine.Object[] assets)
@@ -2202,7 +2202,7 @@ namespace Peldatia.FirmWare
                     if (assets[i] == null)
                     {
                         hasMissAsset = true;
-                        MinigameOnlineAssetMgr.LogErrorWithWarnType(string.Format("ResourcesLoader.LoadAsync cant not load all asset {0}.", string.Join(";", assetPaths)), LocalCode.Failed, ReportInstance.ReportErrorConfigEmptyResource, ReportInstance.ReportCategoryAssets);
+                        MinigameOnlineAssetMgr.LogErrorWithWarnType(string.Format("ResourcesLoader.LoadAsync cant not load all asset {0}.", string.Join(";", assetPaths)), LocalCode.FAILED, ReportInstance.ReportErrorConfigEmptyResource, ReportInstance.ReportCategoryAssets);
                     }
                 }
                 onLoadFinishCallBack?.Invoke(hasMissAsset ? -1 : 0, assets);
@@ -2370,7 +2370,7 @@ namespace Peldatia.FirmWare
                             if (code != 0)
                                 Debug.LogWarningFormat("异步加载({0})资源失败{1} IdRegisterFrom:{2} to{3} Type:{4}",
                                     SceneName, code, AssetFrom, Peldatia.Base.AssetFrom.Resource, "SceneLoading");
-                            this.onLoadFinishCallback?.Invoke(code == 0 ? 0 : (int)LocalCode.Failed);
+                            this.onLoadFinishCallback?.Invoke(code == 0 ? 0 : (int)LocalCode.FAILED);
                             this.Free();
                         });
                         break;
@@ -2380,14 +2380,14 @@ namespace Peldatia.FirmWare
                             if (code != 0)
                                 Debug.LogWarningFormat("异步加载({0})资源失败{1} IdRegisterFrom:{2} to{3} Type:{4}",
                                     SceneName, code, AssetFrom, Peldatia.Base.AssetFrom.Resource, "SceneLoading");
-                            this.onLoadFinishCallback?.Invoke(code == 0 ? 0 : (int)LocalCode.Failed);
+                            this.onLoadFinishCallback?.Invoke(code == 0 ? 0 : (int)LocalCode.FAILED);
                             this.Free();
                         });
                         break;
                     default:
                         Debug.LogErrorFormat("SceneLoadRequest.Load error undefine type:{0}  sceneName:{1}", this.AssetFrom, this.SceneName);
                         // 该场景资源没有找到
-                        this.onLoadFinishCallback?.Invoke((int)LocalCode.NotExist);
+                        this.onLoadFinishCallback?.Invoke((int)LocalCode.PATH_NOT_FOUND);
                         // 释放请求
                         this.Free();
                         break;

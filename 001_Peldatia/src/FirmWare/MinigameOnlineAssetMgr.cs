@@ -4,6 +4,7 @@ using System.IO;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
+using Peldatia.Framework;
 namespace Peldatia.FirmWare
 {
 	public static partial class MinigameOnlineAssetMgr
@@ -87,7 +88,7 @@ namespace Peldatia.FirmWare
 			ForestallQueue.Enqueue(minigameForestallReq);
 			// Hooks FixedUpdate onto the shared adaptor's update event on every call, so each
 			// request adds another listener.
-			RuntimeThreadStartHelper.GetThreadAdp(-1).update.AddListeners(FixedUpdate);
+			RuntimeThreadStartHelper.GetThreadAdp(-1).update += FixedUpdate;
 			return minigameForestallReq;
 		}
 
@@ -223,7 +224,7 @@ namespace Peldatia.FirmWare
 				}
 				// Writes the error to the on-screen debug text when that object exists under the
 				// singleton root.
-				Text text = SingletonRoot.Root.transform.Search("LYDebugGui").GetComponent<Text>();
+				Text text = SingletonRoot.Root.FindByName("LYDebugGui").GetComponent<Text>();
 				if (text)
 				{
 					StringBuilder sBuilder = SBuilder;

@@ -18,6 +18,21 @@ namespace Peldatia.FirmWare
 
 			private bool _errorHandle;
 
+			/// <summary>
+			/// Full path or URL the request reads from.
+			/// </summary>
+			public string url;
+
+			/// <summary>
+			/// The file's text, for text requests.
+			/// </summary>
+			public TextAsset text;
+
+			/// <summary>
+			/// The loaded bundle, held as a loader bundle cache.
+			/// </summary>
+			internal LoaderMgr.ABundleLoader.ABundleHolder.ABundleCache abundle;
+
 			public string relPath
 			{
 				get

@@ -28,4 +28,12 @@ namespace Peldatia.FirmWare
 		Cn,
 		Overseas
 	}
+	/// <summary>
+	/// Result of a purchase as the billing SDK reports it.
+	/// </summary>
+	public enum IapResult
+	{
+		Failed,
+		Success
+	}
 }

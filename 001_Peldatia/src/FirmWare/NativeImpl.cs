@@ -248,12 +248,12 @@ namespace Peldatia.FirmWare
 
 		public virtual string GetBrand()
 		{
-			return Device.model;
+			return SystemInfo.deviceModel;
 		}
 
 		public virtual string GetDeviceName()
 		{
-			return Device.model;
+			return SystemInfo.deviceModel;
 		}
 
 		public virtual string GetIsp()
@@ -415,7 +415,7 @@ namespace Peldatia.FirmWare
 			int patchFrom = 0;
 			try
 			{
-				VersionBrief currentVersionBrief = PatchProcess.buildInVersionBrief;
+				VersionBrief currentVersionBrief = VersionHelper.Brief;
 				if (currentVersionBrief != null)
 				{
 					patchFrom = currentVersionBrief.patchFrom;

@@ -31,7 +31,12 @@ namespace Peldatia.FirmWare
 			None,
 			CheckUpdate,
 			UpdateSource,
-			UpdateCompleted
+			UpdateCompleted,
+			GetServerInfo,
+			DownloadAppConfig,
+			DownloadAb1,
+			LoadAb1,
+			DisPatch
 		}
 
 		private static Action<string[]> PatchFinishCallback
@@ -62,7 +67,7 @@ namespace Peldatia.FirmWare
 					VerBrief = new VersionBrief
 					{
 						latest = (int)AssetLoadCtrlLib.OverrideVersionValue(repo).buildIn,
-						version = (int)AssetLoadCtrlLib.OverrideVersionValue(repo).curVersion,
+						version = (int)AssetLoadCtrlLib.OverrideVersionValue(repo).CurVersion,
 						forceUpdate = repo.force
 					};
 					// The current version already equals the latest, so no patch work is done.
@@ -188,9 +193,9 @@ namespace Peldatia.FirmWare
 								{
 									string extension = "";
 									PatchVersionData versionData = PatchHelper.ReadVersionData(OnlineAssetMgr.Forestall("patching_" + version.version + "/version.data"));
-									if (versionData != null && !string.IsNullOrEmpty(versionData.Extension(PlatformParams.GetPatherName())))
+									if (versionData != null && !string.IsNullOrEmpty(versionData.Extension(ABundlePath.PlatformString)))
 									{
-										extension = versionData.Extension(PlatformParams.GetPatherName());
+										extension = versionData.Extension(ABundlePath.PlatformString);
 									}
 									else
 									{
@@ -334,9 +339,9 @@ namespace Peldatia.FirmWare
 								{
 									string extension = "";
 									PatchVersionData versionData = PatchHelper.ReadVersionData(OnlineAssetMgr.Forestall("patching_" + version.version + "/version.data"));
-									if (versionData != null && !string.IsNullOrEmpty(versionData.Extension(PlatformParams.GetPatherName())))
+									if (versionData != null && !string.IsNullOrEmpty(versionData.Extension(ABundlePath.PlatformString)))
 									{
-										extension = versionData.Extension(PlatformParams.GetPatherName());
+										extension = versionData.Extension(ABundlePath.PlatformString);
 									}
 									else
 									{

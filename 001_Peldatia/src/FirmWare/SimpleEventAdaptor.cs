@@ -98,13 +98,13 @@ namespace Peldatia.FirmWare
             // Cancels any poll left from an earlier press so only one long-press timer runs at a
             // time.
             ResetLongPressClick();
-            LongPressTicker = EventMgr.GetInstance().Push(
+            LongPressTicker = TimerMgr.StartTimeTick(0, null,
             (x) =>
             {
                 // Pointer already released: stop polling without raising the long press.
                 if (_lastPointerDownTime <= 0)
                 {
-                    EventMgr.GetInstance().Cancel(LongPressTicker);
+                    TimerMgr.CancelTicker(LongPressTicker);
                     return;
                 }
                 // Keeps polling until the hold passes LongPressTime, 0.8 seconds by default,
@@ -114,7 +114,7 @@ namespace Peldatia.FirmWare
 
                 // Cancelled before the handler runs so the long press fires at most once per
                 // press.
-                EventMgr.GetInstance().Cancel(LongPressTicker);
+                TimerMgr.CancelTicker(LongPressTicker);
                 if (this.onLongPressClick != null)
                 {
                     // Recorded so that the release right after a long press is not also reported
@@ -122,7 +122,7 @@ namespace Peldatia.FirmWare
                     this.LongPressStartTime = Time.realtimeSinceStartup;
                     this.onLongPressClick(this, evt);
                 }
-            }, 0, 0, this.MinClickInterval);
+            }, null, 0, this.MinClickInterval, true).TickId;
         }
 
         /// <summary>
@@ -139,7 +139,7 @@ namespace Peldatia.FirmWare
 
         private void ResetLongPressClick()
         {
-            EventMgr.GetInstance().Cancel(LongPressTicker);
+            TimerMgr.CancelTicker(LongPressTicker);
         }
 
         public void OnPointerUp(PointerEventData evt)
@@ -219,18 +219,17 @@ namespace Peldatia.FirmWare
                                 //检查是否连击
                                 this.ResetDoubleClick();
                                 var lastupdata = Time.realtimeSinceStartup;
-                                this.DoubleClikTicker = EventMgr.GetInstance().Push(
+                                this.DoubleClikTicker = TimerMgr.StartTimeTick(1,
                                     x =>
                                     {
 
-                                    }, 1, 0, 1, 0,
+                                    }, null,
                                     (y) =>
                                     {
                                         //连击成功
                                         if (this.onDoubleClick != null)
                                             this.onDoubleClick(this, evt);
-                                    }
-                                    );
+                                    }, 0, 1).TickId;
                             });
 
                         }
@@ -241,7 +240,7 @@ namespace Peldatia.FirmWare
 
         private void ResetDoubleClick()
         {
-            EventMgr.GetInstance().Cancel(DoubleClikTicker);
+            TimerMgr.CancelTicker(DoubleClikTicker);
         }
 
         /// <summary>
@@ -250,8 +249,8 @@ namespace Peldatia.FirmWare
         /// </summary>
         public override void ClearEvent()
         {
-            Peldatia.Events.EventMgr.Instance.Cancel(this.LongPressTicker);
-            Peldatia.Events.EventMgr.Instance.Cancel(this.DoubleClikTicker);
+            TimerMgr.CancelTicker(this.LongPressTicker);
+            TimerMgr.CancelTicker(this.DoubleClikTicker);
             this.LongPressStartTime = 0;
             this.LastPointerUpTime = 0;
             this.ClickMaxOffset = 50f;

@@ -37,18 +37,18 @@ namespace Peldatia.FirmWare
             // follow one another with no delay.
             while (retryCount < DownloadRetryCount)
             {
-                LogUtils.LogInfo($"The download url is {assetUrl}");
+                Debug.Log($"The download url is {assetUrl}");
                 // 使用AssetBundle
                 webRequest = UnityWebRequestAssetBundle.GetAssetBundle(assetUrl);
 
                 yield return webRequest.SendWebRequest();
-                LogUtils.LogInfo($"The responseCode is {webRequest.responseCode}");
+                Debug.Log($"The responseCode is {webRequest.responseCode}");
 
                 bool error = false;
                 // 请求response判断
                 if (webRequest.isNetworkError || webRequest.isHttpError)
                 {
-                    LogUtils.LogW($"Error {webRequest.error} After request {assetUrl} responseCode {webRequest.responseCode}");
+                    Debug.LogWarning($"Error {webRequest.error} After request {assetUrl} responseCode {webRequest.responseCode}");
                     error = true;
                 }
 

@@ -554,7 +554,7 @@ namespace Peldatia.FirmWare
             }
             catch (Exception e)
             {
-                LogUtils.LogE(e.Message + e.StackTrace);
+                Debug.LogError(e.Message + e.StackTrace);
             }
         }
         #endregion

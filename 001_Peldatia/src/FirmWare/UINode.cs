@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using Peldatia.Framework;
 
 namespace Peldatia.FirmWare
 {
@@ -43,7 +44,7 @@ namespace Peldatia.FirmWare
                 // A created UIRoot stretches to the full parent rect, because its anchors run from
                 // 0 to 1 and sizeDelta is zero.
                 var uiGo = new GameObject("UIRoot");
-                uiGo.layer = (int)Layer.UI;
+                uiGo.layer = LayerDefine.UI;
                 UiRoot = uiGo.AddComponent<RectTransform>();
                 UiRoot.SetParent(root.transform);
                 UiRoot.anchorMin = Vector2.zero;

@@ -60,13 +60,13 @@ namespace Peldatia.FirmWare
                     { "加载游戏界面......", "加载游戏界面.........", "加载游戏界面................", "加载游戏界面..........................." },
                 [Patcher.Stage.CheckUpdate] = new[]
                     { "加载游戏界面......", "加载游戏界面.........", "加载游戏界面................", "加载游戏界面..........................." },
-                [Patcher.Stage.DownloadRes] = new[]
+                [Patcher.Stage.UpdateSource] = new[]
                 {
                     "加载游戏界面......", "加载游戏界面.........", "加载游戏界面................", "加载游戏界面...........................",
                     "加载游戏资源......", "加载游戏资源.........", "加载游戏资源................", "加载游戏资源...........................",
 
                 },
-                [Patcher.Stage.FinishUnpack] = new[]
+                [Patcher.Stage.UpdateCompleted] = new[]
                 {
                     "加载游戏界面......", "加载游戏界面.........", "加载游戏界面................", "加载游戏界面...........................",
                     "加载游戏资源......", "加载游戏资源.........", "加载游戏资源................", "加载游戏资源...........................",
@@ -120,13 +120,13 @@ namespace Peldatia.FirmWare
         }
 
         /// <summary>
-        /// During DownloadRes in single-side games, the tips ask for landscape until the device is
+        /// During UpdateSource in single-side games, the tips ask for landscape until the device is
         /// horizontal.
         /// </summary>
         private string[] GetTipsText()
         {
             bool is_single_side = RuntimeState.Instance.Config.GameType == (int) GameType.SingleSide;
-            if (is_single_side && CurStage == Patcher.Stage.DownloadRes)
+            if (is_single_side && CurStage == Patcher.Stage.UpdateSource)
             {
                 bool isHorizontal = BaseUtils.IsHorizontal();
                 _tempContent = new[]
@@ -144,13 +144,13 @@ namespace Peldatia.FirmWare
         }
 
         /// <summary>
-        /// Progress is the stage index over 13. During DownloadRes in single-side games it is
+        /// Progress is the stage index over 13. During UpdateSource in single-side games it is
         /// shifted by 7 stages; for example, index 4 gives 11/13, about 0.85.
         /// </summary>
         private float GetProgressBar()
         {
             bool is_single_side = RuntimeState.Instance.Config.GameType == (int) GameType.SingleSide;
-            if (is_single_side && CurStage == Patcher.Stage.DownloadRes)
+            if (is_single_side && CurStage == Patcher.Stage.UpdateSource)
             {
                 return ((int) CurStage + 7) / 13.0f;
             }
@@ -190,7 +190,7 @@ namespace Peldatia.FirmWare
                 },
                 mTitleTxt = "版本更新",
                 mContentTxt = "",
-                mBtnDesc = Patcher.Data.patchingInfo.button ?? "马上更新",
+                mBtnDesc = Patcher.VerBrief.PatchingInfo.button ?? "马上更新",
                 btnInput = false,
             });
         }
@@ -226,8 +226,8 @@ namespace Peldatia.FirmWare
                     callback(GetBackTitleDialog.hasSelect ? 2 : -1);
                 },
                 mTitleTxt = "版本更新",
-                mContentTxt = Patcher.Data.patchingInfo.description ?? "该版本修复已知Bug，更多功能等着你来体验！",
-                mBtnDesc = Patcher.Data.patchingInfo.button ?? "马上更新",
+                mContentTxt = Patcher.VerBrief.PatchingInfo.description ?? "该版本修复已知Bug，更多功能等着你来体验！",
+                mBtnDesc = Patcher.VerBrief.PatchingInfo.button ?? "马上更新",
             });
         }
 
@@ -237,7 +237,7 @@ namespace Peldatia.FirmWare
             {
                 onClick = () =>
                 {
-                    Application.OpenURL(BaseInfo.PkgOutOfDateFailUrl);
+                    Application.OpenURL(PackageWebConfig.Data.changeBasePacketDumpUrl);
                 },
                 mTitleTxt = "版本太旧啦",
                 mContentTxt = "加载游戏失败，请前往应用商店下载最新版本体验完整功能吧！",

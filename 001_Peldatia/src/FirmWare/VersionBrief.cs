@@ -34,6 +34,25 @@ namespace Peldatia.FirmWare
         /// </summary>
         private readonly List<Func<int>> downloadSizes = new List<Func<int>>(512);
 
+        /// <summary>
+        /// Base package version the patch needs, and the versions the patch run compares: the base
+        /// package's, the installed and the latest on the server.
+        /// </summary>
+        public int patchFrom;
+        public int buildIn;
+        public int version;
+        public int latest;
+        /// <summary>
+        /// Download root of the patch files.
+        /// </summary>
+        public string downRoot;
+        public bool forceUpdate;
+        /// <summary>
+        /// 0 normal; LocalCode.NEED_RESTART (65549) and LocalCode.NO_PATCHER_VALID (65550) end the
+        /// patch run.
+        /// </summary>
+        public int errcode;
+
         /// <summary>  
         /// 热更包体的当前大版本
         /// </summary>

@@ -15,6 +15,11 @@ namespace Peldatia.FirmWare
         /// </summary>
         public Dictionary<string, PatchAssetInfo> assets;//资源信息
         public string[] loadSequence;//加载排序 线性表
+        /// <summary>
+        /// Text of the update dialog: what the patch brings and its button; null for the default.
+        /// </summary>
+        public string description;
+        public string button;
 
     }
 }

@@ -38,7 +38,7 @@ namespace Peldatia.FirmWare
         /// </param>
         /// <param name="capacity">队列的容量</param>
         /// <param name="priority">工作线程的优先级</param>
-        public WorkerThread(int keepFrameCount = 30, int capacity = 8, ThreadPriority priority = ThreadPriority.Lowest)
+        public WorkerThread(int keepFrameCount = 30, int capacity = 8, System.Threading.ThreadPriority priority = System.Threading.ThreadPriority.Lowest)
         {
             Works = new Queue<Action<ThreadOperation>>(capacity);
             ThreadOpers = new Queue<ThreadOperation>(capacity);

@@ -13,7 +13,7 @@ namespace Peldatia.FirmWare
         ///创建实例对象
         /// </summary>
         /// <param name="priority">工作线程的优先级</param>
-        public static IWorkerThread Creat(int keepFrameCount = 30, int capacity = 8, ThreadPriority priority = ThreadPriority.Lowest)
+        public static IWorkerThread Creat(int keepFrameCount = 30, int capacity = 8, System.Threading.ThreadPriority priority = System.Threading.ThreadPriority.Lowest)
         {
 #if UNITY_WEBGL
             return new WorkerThreadCoroutine();

@@ -88,9 +88,55 @@ namespace Peldatia.Framework
 		/// <param name="callback"></param>
         static IEnumerator WaitAtlasLoaded(string name, Action<SpriteAtlas> callback)
 		{
-			AsyncOperationHandle<SpriteAtlas> handle = AssetManager.SingletonInstance.LoadAssetAsync<SpriteAtlas>($"Platform/Atlas/{name}.spriteatlas");
-			yield return new WaitUntil(() => handle.IsDone);
-			callback(handle.Result);
+			bool isDone = false;
+			SpriteAtlas result = null;
+			LoaderMgr.LoadAsync(AtlasPath(name), Peldatia.Base.LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.UI, LoaderMgr.Priority.UI, false, (_, o) =>
+			{
+				result = o as SpriteAtlas;
+				isDone = true;
+			});
+			yield return new WaitUntil(() => isDone);
+			// A newly loaded atlas is recorded with no references, and its sprites are indexed
+			// by name for GetSprite.
+			if (result != null && !AllLoadedAtlases.ContainsKey(name))
+			{
+				AllLoadedAtlases[name] = result;
+				AllLoadedAtlasesReferenceCount[name] = 0;
+				var sprites = new Sprite[result.spriteCount];
+				result.GetSprites(sprites);
+				var spriteInfo = new Dictionary<string, Sprite>();
+				foreach (var sprite in sprites)
+				{
+					string spriteName = sprite.name.Replace("(Clone)", "");
+					spriteInfo[spriteName] = sprite;
+					SpriteInAtlas[spriteName] = name;
+				}
+				AllAtlasSpriteLoaded[name] = spriteInfo;
+			}
+			callback(result);
+		}
+
+		static string AtlasPath(string name) => $"Platform/Atlas/{name}.spriteatlas";
+
+		/// <summary>
+		/// Loads the common atlases one after another and keeps each one referenced for good. The
+		/// callback gets 0 once all are loaded, or -1 at the first that fails.
+		/// </summary>
+		static IEnumerator LoadCommonAtlasWithTask(Action<int> callback, string[] commonAtlasNames)
+		{
+			foreach (var name in commonAtlasNames)
+			{
+				SpriteAtlas atlas = null;
+				yield return WaitAtlasLoaded(name, x => atlas = x);
+				if (atlas == null)
+				{
+					callback(-1);
+					yield break;
+				}
+				AllLoadedAtlasesReferenceCount[name] += 1;
+				CommonAtlasList.Add(name);
+			}
+			callback(0);
 		}
 
 		/// <summary>
@@ -157,7 +203,7 @@ namespace Peldatia.Framework
 						}
 
 						//卸载AssetBundle中保存的缓存信息
-						AssetManager.SingletonInstance.UnLoadAsset(name);
+						LoaderMgr.ReleaseAsset(AtlasPath(name));
 					}
 				}
 			}

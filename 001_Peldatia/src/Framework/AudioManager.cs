@@ -113,7 +113,7 @@ namespace Peldatia.Framework
 
             var soundData = new PlayingSoundData
             {
-                PlayId = ((uint) UnityEngine.Random.Range(0, uint.MaxValue) + (ulong) Timer.Seconds) % ulong.MaxValue
+                PlayId = ((uint) UnityEngine.Random.Range(0, uint.MaxValue) + (ulong) DateTimeExtensions.NowSeconds()) % ulong.MaxValue
             };//生成声音实例之后，很难知道物体是否已经销毁或者被清除 
 
             var source = AudioChannelFreeSource[channel].Count > 0
@@ -128,7 +128,7 @@ namespace Peldatia.Framework
             {
                 void PlayEndCallback()//播放完毕
                 {
-                    Timer.StopTick(soundData.TickerId);
+                    TimerMgr.CancelTicker(soundData.TickerId);
                     if (playEndCallback != null)
                     {
                         ObjManagerBase.InvokeDelayed(Peldatia.Framework.DelayInvokeType.SoundEffect, playEndCallback, true);
@@ -144,12 +144,12 @@ namespace Peldatia.Framework
                 if (loop > 0)
                 {
                     soundData.areadlyPlayCount = 0;
-                    soundData.TickerId = Timer.BindTicker(soundData.AudioSource.clip.length, null, () =>
+                    soundData.TickerId = TimerMgr.StartTimeTick(0f, null, _ =>
                     {
                         soundData.areadlyPlayCount += 1;
                         if (soundData.areadlyPlayCount < loop) return;
                         PlayEndCallback();
-                    }, () => soundData.PlayId);
+                    }, null, 0, soundData.AudioSource.clip.length).TickId;
                 }
 
                 if (channel == AudioChannel.Ui)
@@ -168,6 +168,20 @@ namespace Peldatia.Framework
         }
 
         /// <summary>
+        /// Loads the clip at resPath at once and plays it on the source; false when there is no
+        /// such clip.
+        /// </summary>
+        static bool Play(this AudioSource source, string resPath)
+        {
+            var clip = LoaderMgr.LoadSync(resPath, Peldatia.Base.LoadingSetting.Instance.GetLoadAudio, typeof(AudioClip)) as AudioClip;
+            if (clip == null)
+                return false;
+            source.clip = clip;
+            source.Play();
+            return true;
+        }
+
+        /// <summary>
         /// GameObject.PlaySound接口
         /// </summary>
         /// <param name="self"></param>
@@ -181,7 +195,7 @@ namespace Peldatia.Framework
 
             var soundData = new PlayingSoundData
             {
-                PlayId = ((uint) UnityEngine.Random.Range(0, uint.MaxValue) + (ulong) Timer.Seconds) % ulong.MaxValue
+                PlayId = ((uint) UnityEngine.Random.Range(0, uint.MaxValue) + (ulong) DateTimeExtensions.NowSeconds()) % ulong.MaxValue
             };//生成声音实例之后，很难知道物体是否已经销毁或者被清除 
             var source = AudioChannelFreeSource[channel].Count > 0
                 ? AudioChannelFreeSource[channel].Pop()
@@ -196,7 +210,7 @@ namespace Peldatia.Framework
             {
                 void PlayEndCallback()//播放完毕
                 {
-                    Timer.StopTick(soundData.TickerId);
+                    TimerMgr.CancelTicker(soundData.TickerId);
                     if (playEndCallback != null)
                     {
                         ObjManagerBase.InvokeDelayed(Peldatia.Framework.DelayInvokeType.SoundEffect, playEndCallback, true);
@@ -214,12 +228,12 @@ namespace Peldatia.Framework
                 if (loop > 0)
                 {
                     soundData.areadlyPlayCount = 1;
-                    soundData.TickerId = Timer.BindTicker(soundData.AudioSource.clip.length, null, () =>
+                    soundData.TickerId = TimerMgr.StartTimeTick(0f, null, _ =>
                     {
                         soundData.areadlyPlayCount += 1;
                         if (soundData.areadlyPlayCount < loop) return;
                         PlayEndCallback();
-                    }, () => soundData.PlayId);
+                    }, null, 0, soundData.AudioSource.clip.length).TickId;
                 }
 
                 if (channel == AudioChannel.Ui)

@@ -286,14 +286,14 @@ public class DOTweenSequence : MonoBehaviour
                         // The whole Vector4 is tweened, but it is written as a colour only when
                         // target is a Graphic. Other targets tween with no visible effect.
                         if (target is Graphic graphic)
-                            graphic.color = value.ToColor();
+                            graphic.color = value;
                     }, ToValue, DurationOrSpeed)
                     : DOTween.To(() => ToValue, value =>
                     {
                         // Without UseFromValue, this runs the other way, from ToValue to
                         // FromValue.
                         if (target is Graphic graphic)
-                            graphic.color = value.ToColor();
+                            graphic.color = value;
                     }, FromValue, DurationOrSpeed),
 
                 DOTweenType.DORawImageUVX => UseFromValue

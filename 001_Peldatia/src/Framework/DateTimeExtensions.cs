@@ -35,7 +35,7 @@ public static class DateTimeExtensions
     /// 将时间值转化成格式化的时间格式,TimeFormat.PATTERN = "yyyy-MM-dd HH:mm:ss"
     /// </summary>
     /// <param name="seconds">Seconds.</param>
-    public static string ToStringAsDateTime(this long seconds, string format)
+    public static string ToStringAsDateTime(this long seconds, string format = "yyyy-MM-dd HH:mm:ss")
     {
         // Formatted with the current culture.
         var totalTicks = seconds * TimeSpan.TicksPerSecond;
@@ -286,19 +286,27 @@ public static class DateTimeExtensions
 
     
     public static string Format(
-        long second)
+        this long second)
     {
-        return TimeSpan.FromSeconds(second).Format();
+        return TimeSpan.FromSeconds(second).ToString();
     }
     
     public static string FormatNum(
-        long second)
+        this long second)
     {
         // Each part is two digits, so 90061 gives "01d 01h 01m 01s".
         return TimeSpan.FromSeconds(second).ToString(@"dd\d\ hh\h\ mm\m\ ss\s");
     }
     
-    public static string FormatNumCustom(long second, string dayLang, string hourLang, string minuteLang, string secondLang)
+    /// <summary>
+    /// Splits a duration into whole days and the hour, minute and second parts left over.
+    /// </summary>
+    public static (long d, long h, long m, long s) GetDHMSFormat(this long second)
+    {
+        return (second.TotalDays(), second.Hours(), second.Minutes(), second % 60);
+    }
+
+    public static string FormatNumCustom(this long second, string dayLang, string hourLang, string minuteLang, string secondLang)
     {
         // Parts that are zero are dropped, and 0 seconds gives an empty string.
         var (d, h, m, s) = second.GetDHMSFormat();
@@ -313,7 +321,7 @@ public static class DateTimeExtensions
     /// <summary>
     /// Differs from FormatNumCustom only in the spacing around the day and hour parts.
     /// </summary>
-    public static string FormatNumCustomNullable(long second, string dayLang, string hourLang, string minuteLang, string secondLang)
+    public static string FormatNumCustomNullable(this long second, string dayLang, string hourLang, string minuteLang, string secondLang)
     {
         var (d, h, m, s) = second.GetDHMSFormat();
         var ex1 = d > 0 ? $" {d}{dayLang} " : "";
@@ -325,19 +333,19 @@ public static class DateTimeExtensions
     }
 
     public static string FormatNumM(
-        long second)
+        this long second)
     {
         return TimeSpan.FromSeconds(second).ToString(@"dd\dD\ hh\h\ mm\m\ ss\s");
     }
     
     public static string FormatNumHM(
-        long second)
+        this long second)
     {
         // Days are dropped, so 90000 gives "01h 00m".
         return TimeSpan.FromSeconds(second).ToString(@"hh\h\ mm\m");
     }
     public static string FormatNumMMString(
-        long second)
+        this long second)
     {
         // Hours are dropped, so 3725 gives "02: 05".
         return TimeSpan.FromSeconds(second).ToString(@"mm\:\ ss");

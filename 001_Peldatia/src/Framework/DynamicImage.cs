@@ -36,9 +36,9 @@ public class DynamicImage : Image, IDynamicTextureHolder
         yield return null;
         gameObject.SetActive(true);
 
-        new LoaderMgr()
-            .Load(path, Base.AssetFrom.HOTUPDATE,
-                (o, _) =>
+        LoaderMgr
+            .LoadAsync(path, Base.AssetFrom.Bundle, LoaderMgr.Channel.UI, LoaderMgr.Priority.UI, false,
+                (_, o) =>
                 {
                     // && binds before ||. The loaded asset is unloaded when a sprite is already
                     // set and the path changed, or when not in play mode. Otherwise it is shown

@@ -35,9 +35,9 @@ public class DynamicRawImage : RawImage, IDynamicTextureHolder
         yield return null;
         gameObject.SetActive(true);
 
-        new LoaderMgr()
-            .Load(path, Base.AssetFrom.HOTUPDATE,
-                (o, _) =>
+        LoaderMgr
+            .LoadAsync(path, Base.AssetFrom.Bundle, LoaderMgr.Channel.UI, LoaderMgr.Priority.UI, false,
+                (_, o) =>
                 {
                     // && binds before ||. The loaded Texture2D is unloaded when a texture is
                     // already set and the path changed, or when not in play mode. Otherwise it is

@@ -237,6 +237,16 @@ public class Effect : WorldEventAdaptor
     }
 
     /// <summary>
+    /// Called by EffectManager before a new instance is first shown: gets the Canvas it sorts
+    /// with, which Awake only looks for when filtering.
+    /// </summary>
+    internal void OnStart()
+    {
+        if (_canvas == null)
+            _canvas = gameObject.GetOrAddComponent<Canvas>();
+    }
+
+    /// <summary>
     /// Called by EffectManager after the instance has been created.
     /// </summary>
     internal void Init(bool cache, bool autoFree, bool doFilter, bool autoStop)
@@ -271,22 +281,22 @@ public class Effect : WorldEventAdaptor
         {
             EffectType = eEffectType.Effect_Unknown;
             // Returns before GyroForward and the Canvas are set.
-            Logger.WARNING("Prefab effect file already destroyed:" + transform.name);
+            Debug.LogWarning("Prefab effect file already destroyed:" + transform.name);
             return;
         }
         // GyroForward comes from the first Animator, or from the first ParticleSystem when there
         // is none.
         if (Animators.Count > 0)
-            GyroForward = Animators.Data[0].transform.forward;
+            GyroForward = Animators[0].transform.forward;
         else if (Particles.Count > 0)
-            GyroForward = Particles.Data[0].transform.forward;
+            GyroForward = Particles[0].transform.forward;
 
 
         if (DoFilter)
         {
             _canvas = GetComponent<Canvas>();
             if (_canvas == null)
-                _canvas = gameObject.AddMissingComponent<Canvas>();
+                _canvas = gameObject.GetOrAddComponent<Canvas>();
         }
     }
 
@@ -338,6 +348,14 @@ public class Effect : WorldEventAdaptor
         Cache = false;
 
         base.OnDestroy();
+    }
+
+    /// <summary>
+    /// The particles' life is over once every one of them has stopped playing.
+    /// </summary>
+    bool CheckLifeTime()
+    {
+        return Particles.Count > 0 && Particles.TrueForAll(x => !x.isPlaying);
     }
 
     /// <summary>

@@ -143,7 +143,7 @@ public static class EffectManager
 
             if (alreadyLoad < 0)
             {
-                EffectManager.CreateEffect(Assets.GetAssetPath(Assets.FX_ROOT, "fx_" + item.Key), (int)DrawLayer.eBattle, LoaderMgr.Priority.Important, true, false, false, false, (effect) =>
+                EffectManager.CreateEffect(Assets.GetAssetPath(Assets.FX_ROOT, "fx_" + item.Key), (int)DrawLayer.eBattle, LoaderMgr.Priority.HIGHT_PRIORITY, true, false, false, false, (effect) =>
                 {
                     effect.gameObject.SetActive(false);
                 });
@@ -153,7 +153,7 @@ public static class EffectManager
             {
                 for (int i = 0, m = item.Value - alreadyLoad; i < m; i++)
                 {
-                    EffectManager.CreateEffect(Assets.GetAssetPath(Assets.FX_ROOT, "fx_" + item.Key), (int)DrawLayer.eBattle, LoaderMgr.Priority.Important, true, false, false, false, (effect) =>
+                    EffectManager.CreateEffect(Assets.GetAssetPath(Assets.FX_ROOT, "fx_" + item.Key), (int)DrawLayer.eBattle, LoaderMgr.Priority.HIGHT_PRIORITY, true, false, false, false, (effect) =>
                     {
                         effect.gameObject.SetActive(false);
                     });
@@ -219,7 +219,7 @@ public static class EffectManager
                 // callback is not invoked.
                 if (effect == null || effect.gameObject == null || effect.transform == null)
                 {
-                    Logger.ERROR("bug bug bug! 脏数据错误粒子" + param.assetPath);
+                    Debug.LogError("bug bug bug! 脏数据错误粒子" + param.assetPath);
                     effects.Remove(effect);
                     return;
                 }
@@ -240,7 +240,7 @@ public static class EffectManager
                 // Moves the effect from the free list to the active list.
                 effects.Remove(effect);
 
-                param?.OnFinishCallback?.Invoke(effect);
+                param?.onFinishCallback?.Invoke(effect);
                 return;
             }
         }
@@ -252,13 +252,13 @@ public static class EffectManager
         }
 
         //instantiate effect
-        Singleton<LoaderMgr>.GetInstance().Instantiate(param.assetPath, (go) =>
+        LoaderMgr.LoadAsync(param.assetPath, AssetFrom.Resource, LoaderMgr.Channel.Effect, param.priority, false, (code, prefab) =>
         {
-            GameObject gameObject = go as GameObject;
+            GameObject gameObject = prefab == null ? null : prefab.InstanceSync() as GameObject;
             // When instantiation yields no GameObject, the callback is not invoked.
             if (gameObject == null)
             {
-                Logger.ERROR("you can't catch me no more:" + param.assetPath + " priority: " + param.priority);
+                Debug.LogError("you can't catch me no more:" + param.assetPath + " priority: " + param.priority);
                 return;
             }
             gameObject.layer = param.layer;
@@ -291,10 +291,8 @@ public static class EffectManager
                 effect.gameObject.SetActive(false);//预加载，需要隐藏起来
             }
 
-            param?.OnFinishCallback?.Invoke(effect);
-        },
-        assetFrom: AssetFrom.FIRMWARE,
-        priority: param.priority);
+            param?.onFinishCallback?.Invoke(effect);
+        });
     }
     #endregion
 }

@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using Peldatia.Matrix.Util;
 using UnityEngine;
 
 namespace Peldatia.Framework;
@@ -37,9 +36,9 @@ public struct Fan
         var tAngle = this.Angle;
         var tRadius = this.Radius;
         var tForward = this.Forward;
-        var tBack =  MathUtils.ClockRotate(-tForward, tAngle * 0.5f);
-        var tRight = MathUtils.ClockRotate(tForward, tAngle * 0.5f);
-        var p0 = MathUtils.ClockRotate(tRight, tAngle);
+        var tBack =  (-tForward).RotateVector2(tAngle * 0.5f);
+        var tRight = tForward.RotateVector2(tAngle * 0.5f);
+        var p0 = tRight.RotateVector2(tAngle);
         var p1 = tCenter + tRight * tRadius;
         var p2 = tCenter + p0 * tRadius;
         return new Line[] {

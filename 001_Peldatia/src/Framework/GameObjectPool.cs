@@ -145,17 +145,16 @@ public static class GameObjectPool
 	{
 		// Path2ID is filled only when the load completes, so this check does not cover a load
 		// still in flight.
-		if (Path2ID.ContainsLeft(assetPath) == true)
+		if (Path2ID.ContainsKey(assetPath) == true)
 			return;
 
 		int counter = 0;
-		var monoProxy = Singleton<LoaderMgr>.GetInstance();
-		monoProxy.Instantiate(assetPath, (obj) =>
+		LoaderMgr.LoadAsync(assetPath, assetFrom, channel, priority, false, (code, prefab) =>
 			{
-				GameObject	go = obj as GameObject;
+				GameObject	go = prefab == null ? null : prefab.InstanceSync() as GameObject;
 				if (go == null)
 				{
-					Logger.WARNING($"{assetPath} can't been instantiated");
+					Debug.LogWarning($"{assetPath} can't been instantiated");
 					return;
 				}
 
@@ -172,10 +171,7 @@ public static class GameObjectPool
 				{
 					callback(counter_cpy);
 				}
-			},
-			assetFrom: assetFrom,
-			priority: priority,
-			channel: channel);
+			});
 		++counter;
 	}
 
@@ -184,20 +180,19 @@ public static class GameObjectPool
 	/// </summary>
 	public static void InitPool(string[] assetPaths, int size, AssetFrom assetFrom, LoaderMgr.Priority priority, LoaderMgr.Channel channel, GameObjectPoolInflationType inflationType = GameObjectPoolInflationType.Double, Action<int> callback = null)
 	{
-		var monoProxy = Singleton<LoaderMgr>.GetInstance();
 		for (int i = 0; i < assetPaths.Length; ++i)
 		{
 			string assetPath = assetPaths[i];
-			if (Path2ID.ContainsLeft(assetPath) == true)
+			if (Path2ID.ContainsKey(assetPath) == true)
 				continue;
 
 			int counter_cpy = i;
-			monoProxy.Instantiate(assetPath, (obj) =>
+			LoaderMgr.LoadAsync(assetPath, assetFrom, channel, priority, false, (code, prefab) =>
 				{
-					GameObject go = obj as GameObject;
+					GameObject go = prefab == null ? null : prefab.InstanceSync() as GameObject;
 					if (go == null)
 					{
-						Logger.WARNING($"{assetPath} can't been instantiated");
+						Debug.LogWarning($"{assetPath} can't been instantiated");
 						return;
 					}
 					go.transform.SetParent(PoolRoot.transform, false);
@@ -210,16 +205,13 @@ public static class GameObjectPool
 					{
 						callback(counter_cpy);
 					}
-				},
-				assetFrom: assetFrom,
-				priority: priority,
-				channel: channel);
+				});
 			}
 	}
 
 	public static bool PoolIsInit(string assetPath)
 	{
-		return Path2ID.ContainsLeft(assetPath);
+		return Path2ID.ContainsKey(assetPath);
 	}
 
 	/// <summary>
@@ -229,7 +221,7 @@ public static class GameObjectPool
 	public static GameObject Allocate(string assetPath)
 	{
 		int id;
-		if (Path2ID.TryGetValueByLeft(assetPath, out id) == false)
+		if (Path2ID.TryGetValue(assetPath, out id) == false)
 		{
 			return null;
 		}
@@ -268,21 +260,21 @@ public static class GameObjectPool
 	public static void Free(string assetPath)
 	{
 		int id;
-		if (Path2ID.TryGetValueByLeft(assetPath, out id) == false)
+		if (Path2ID.TryGetValue(assetPath, out id) == false)
 		{
 			return;
 		}
 
 		var pool = ID2Pool[id];
-		ID2Pool.Remove(id);
-		Path2ID.Remove(assetPath);
+		ID2Pool.RemoveByKey(id);
+		Path2ID.RemoveByKey(assetPath);
 		pool.Free();
 	}
 
 	public static void PrintPoolUsageStatistics()
 	{
 		Debug.LogFormat("Pool count:{0}", ID2Pool.Count);
-		foreach (var entry in Path2ID)
+		foreach (KeyValuePair<string, int> entry in Path2ID)
 		{
 			var pool = ID2Pool[entry.Value];
 			Debug.LogFormat("Name:{0}, Active:{1}, Total:{2}", entry.Key, pool.ObjectsInUse, pool.TotalObjects);

@@ -39,7 +39,7 @@ public class LanguageData
             return;
         }
 
-        Singleton<LoaderMgr>.GetInstance().Load(_tLanguagePath, AssetFrom.HOTUPDATE, (o, _) =>
+        LoaderMgr.LoadAsync(_tLanguagePath, AssetFrom.Bundle, LoaderMgr.Channel.Data, LoaderMgr.Priority.TABLE, false, (_, o) =>
         {
             var textAsset = o as TextAsset;
             // A missing asset or a null JSON list leaves an empty table, which still counts as

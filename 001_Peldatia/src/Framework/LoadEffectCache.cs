@@ -17,6 +17,18 @@ namespace Peldatia.Framework
         internal bool doFilter;
         internal Action<Effect> onFinishCallback;
 
+        internal LoadEffectCache(string assetPath, int layer, LoaderMgr.Priority priority, bool cache, bool autoFree, bool doFilter, bool autoStop, Action<Effect> onFinishCallback)
+        {
+            this.assetPath = assetPath;
+            this.layer = layer;
+            this.priority = priority;
+            this.cache = cache;
+            this.autoFree = autoFree;
+            this.doFilter = doFilter;
+            this.autoStop = autoStop;
+            this.onFinishCallback = onFinishCallback;
+        }
+
         /// <summary>
         /// Clears every field, including the callback, so a reused instance keeps no reference to
         /// the previous request.

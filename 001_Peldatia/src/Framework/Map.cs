@@ -13,6 +13,19 @@ namespace Peldatia.Framework
     public class Map<K, V1, V2> : ConcurrentDictionary<K, KeyValuePair<V1, V2>>
     {
         public Map() { }
+
+        /// <summary>
+        /// keyOf tells the key an entry's values belong under, valueOf the value it stands for.
+        /// </summary>
+        public Map(System.Func<KeyValuePair<V1, V2>, K> keyOf, System.Func<KeyValuePair<V1, V2>, V2> valueOf)
+        {
+            KeyOf = keyOf;
+            ValueOf = valueOf;
+        }
+
+        public System.Func<KeyValuePair<V1, V2>, K> KeyOf { get; }
+        public System.Func<KeyValuePair<V1, V2>, V2> ValueOf { get; }
+
         public Map(Map<K, V1, V2> map)
         {
             // The source is enumerated live; a concurrent map's enumerator allows writes during
@@ -52,6 +65,20 @@ namespace Peldatia.Framework
     public class Map<K, V1, V2, V3> : ConcurrentDictionary<K, KeyValuePair<V1, KeyValuePair<V2, V3>>>
     {
         public Map() { }
+
+        /// <summary>
+        /// keyOf tells the key an entry's values belong under (the tuple is key and values),
+        /// valueOf the value it stands for.
+        /// </summary>
+        public Map(System.Func<System.Tuple<K, V1, V2, V3>, K> keyOf, System.Func<System.Tuple<K, V1, V2, V3>, V2> valueOf)
+        {
+            KeyOf = keyOf;
+            ValueOf = valueOf;
+        }
+
+        public System.Func<System.Tuple<K, V1, V2, V3>, K> KeyOf { get; }
+        public System.Func<System.Tuple<K, V1, V2, V3>, V2> ValueOf { get; }
+
         public Map(Map<K, V1, V2, V3> map)
         {
             var enu = map.GetEnumerator();

@@ -20,6 +20,14 @@ namespace Peldatia.Framework
             return (from - to).magnitude;
         }
 
+        /// <summary>
+        /// The vector with its y replaced.
+        /// </summary>
+        public static Vector3 WithY(this Vector3 vector, float y)
+        {
+            return new Vector3(vector.x, y, vector.z);
+        }
+
         public static float Square(float param)
         {
             return param * param;
@@ -142,7 +150,7 @@ namespace Peldatia.Framework
         public static bool OverlapWithLine(Line range, Circle target)
         {
             float distance = (ClosestPoint(range.Start, range.End, target.Center) - target.Center).magnitude;
-            return distance <= target.Raidus;
+            return distance <= target.Radius;
         }
 
         /// <summary>
@@ -158,14 +166,14 @@ namespace Peldatia.Framework
         public static bool OverlapWithCircle(Circle range, Circle target)
         {
             float distance = (range.Center - target.Center).magnitude;
-            return distance <= range.Raidus + target.Raidus;
+            return distance <= range.Radius + target.Radius;
         }
         
         public static bool PointInCircle(Circle range,Vector2 point)
         {
             float distance = (range.Center - point).magnitude;
         
-            return distance <= range.Raidus;
+            return distance <= range.Radius;
         }
 
         /// <summary>
@@ -188,10 +196,10 @@ namespace Peldatia.Framework
             Vector2 closestPoint = Vector3.Project(rangeCenter, range.Forward);
             //判断投影点到原点的距离是否小于扇形半径+圆半径
            
-            if ((closestPoint - rangeCenter).magnitude <= range.Raidus + target.Raidus)
+            if ((closestPoint - rangeCenter).magnitude <= range.Radius + target.Radius)
             {
                 //判断中心点是否在扇形包围区中
-                if (Vector2.Angle(range.Forward, target.Center - range.Center) - target.Raidus <= range.FanAngle / 2)
+                if (Vector2.Angle(range.Forward, target.Center - range.Center) - target.Radius <= range.Angle / 2)
                 {
                     return true;
                 }
@@ -199,15 +207,15 @@ namespace Peldatia.Framework
                 {
                     // Here the angle and magnitude use target.Center as is, not its offset from
                     // range.Center as the earlier branch does.
-                    float number = (Mathf.Sin((Vector2.Angle(range.Forward, target.Center) - target.Raidus - (range.FanAngle / 2)) * Mathf.PI / 180)) * target.Center.magnitude;
-                    if (Mathf.Abs(number) > target.Raidus)
+                    float number = (Mathf.Sin((Vector2.Angle(range.Forward, target.Center) - target.Radius - (range.Angle / 2)) * Mathf.PI / 180)) * target.Center.magnitude;
+                    if (Mathf.Abs(number) > target.Radius)
                     {
                         return false;
                     }
-                    else if (Mathf.Abs(number) <= target.Raidus)
+                    else if (Mathf.Abs(number) <= target.Radius)
                     {
                         float ifoever = target.Center.magnitude * Mathf.Cos(Mathf.Asin(number));
-                        if (Mathf.Abs(target.Center.magnitude - range.Raidus) <= Mathf.Abs(ifoever))
+                        if (Mathf.Abs(target.Center.magnitude - range.Radius) <= Mathf.Abs(ifoever))
                         {
                             return true;
                         }else
@@ -231,10 +239,10 @@ namespace Peldatia.Framework
             //先求此圆原点的在扇形中心线的投影点
             Vector2 closestPoint = Vector3.Project(rangeCenter, range.Forward);
             //判断投影点到原点的距离是否小于扇形半径+圆半径
-            if ((closestPoint - rangeCenter).magnitude <= range.Raidus)
+            if ((closestPoint - rangeCenter).magnitude <= range.Radius)
             {
                 //判断中心点是否在扇形包围区中
-                if (Vector2.Angle(range.Forward, point - range.Center) <= range.FanAngle / 2)
+                if (Vector2.Angle(range.Forward, point - range.Center) <= range.Angle / 2)
                 {
                     return true;
                 }
@@ -247,8 +255,8 @@ namespace Peldatia.Framework
         /// </summary>
         public static bool OverlapWithSquare(Square range, Circle target)
         {
-            float distance = (ClosestPoint(range.Pivot, range.End, target.Center) - target.Center).magnitude;
-            return distance <= target.Raidus;
+            float distance = (ClosestPoint(range.Center, range.End, target.Center) - target.Center).magnitude;
+            return distance <= target.Radius;
         }
 
         /// <summary>
@@ -423,11 +431,11 @@ namespace Peldatia.Framework
             {
                 if (index == 0)
                 {
-                    rst[index] = (int) ProbabilityRandomRumber(Array.ConvertAll(weights, w => (int) w).ToCapList());
+                    rst[index] = (int) ProbabilityRandomRumber(Array.ConvertAll(weights, w => (int) w));
                 }
                 else
                 {
-                    var tempWeights = Array.ConvertAll(weights, w => (int) w).ToCapList();
+                    var tempWeights = Array.ConvertAll(weights, w => (int) w);
                     for (int i = 0; i < index; i++)
                     {
                         tempWeights[rst[i]] = 0;

@@ -14,7 +14,7 @@ namespace Peldatia.Framework
         {
             Texture2D texture = null;
             // 加载贴图
-            LoaderMgr.LoadAssetAsyn(modelTex, LayerDefine.ModelShow, LoaderMgr.Priority.Top, false, ()=>
+            LoaderMgr.LoadAssetAsyn(modelTex, LayerDefine.ModelShow, LoaderMgr.Priority.HIGHT_PRIORITY, false, ()=>
             {
                 texture = LoaderMgr.LoadAssetFromCache<Texture2D>(modelTex);
             }, (obj) =>
@@ -29,7 +29,7 @@ namespace Peldatia.Framework
                 }
             });
             
-            LoaderMgr.LoadAssetAsyn(path, LayerDefine.ModelShow, LoaderMgr.Priority.Top, false, () =>
+            LoaderMgr.LoadAssetAsyn(path, LayerDefine.ModelShow, LoaderMgr.Priority.HIGHT_PRIORITY, false, () =>
             {
                 var name = System.IO.Path.GetFileName(path);
                 // Strips the extension from the file name; a name with no dot makes LastIndexOf

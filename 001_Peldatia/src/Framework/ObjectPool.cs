@@ -121,7 +121,7 @@ namespace Peldatia.Framework
         //-------------------------------------------------------------------
         internal static void PrintPool()
         {
-            ULogger.Log("{0} cache[{1}]", typeof(ObjectPool<T>), freeCache.Count);
+            ULogger.Log(Common.ULogModule.None, "{0} cache[{1}]", typeof(ObjectPool<T>), freeCache.Count);
         }
 
         /// <summary>

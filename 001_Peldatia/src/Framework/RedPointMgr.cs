@@ -42,7 +42,7 @@ namespace Peldatia.Framework
         
         private static readonly List<string> _waitRefreshPoints = new List<string>();
         
-        private static readonly IWorkerThread _workerThread;
+        private static readonly IWorkerThread _workerThread = WorkerThreadWrapper.Creat();
 
         private static readonly Dictionary<string, RedPointBranch> _pointInBranch =
             new Dictionary<string, RedPointBranch>();
@@ -308,7 +308,7 @@ namespace Peldatia.Framework
             bool isCallPerformer = _current2CallPerformers.ContainsKey(performerHash);
             if (isCallPerformer)
             {
-                _current2CallPerformers.RemoveByKey(performerHash);
+                _current2CallPerformers.TryRemove(performerHash, out _);
             }
 
             ObserversHashCodes.Remove(performerHash);

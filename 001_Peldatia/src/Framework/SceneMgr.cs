@@ -14,7 +14,7 @@ namespace Peldatia.Framework
         private static SceneRoot _curSceneRoot;
         private static Action _onSceneChanged;
         private static Map<string, Scene, SceneRoot, LightRenderRoot> _commonScenes;
-        private static readonly IWorkerThread _workThread;
+        private static readonly IWorkerThread _workThread = WorkerThreadWrapper.Creat();
 
         /// <summary>
         /// Common scenes are keyed by the name of the scene's first root object; a scene with no
@@ -113,7 +113,7 @@ namespace Peldatia.Framework
         {
             var assetPath = AssetPathProxy.GetMapPath(sceneName);
 
-            LoaderMgr.LoadAssetAsyn(assetPath, LayerDefine.Scene, LoaderMgr.Priority.NeedSpeedUp, true, CB);
+            LoaderMgr.LoadAssetAsyn(assetPath, LayerDefine.Scene, LoaderMgr.Priority.HIGHT_PRIORITY, true, CB);
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace Peldatia.Framework
             foreach (var commonSceneName in commonSceneNames)
             {
                 string sceneAssetName = AssetPathProxy.GetMapPath(commonSceneName);
-                LoaderMgr.LoadAssetAsyn(sceneAssetName, LayerDefine.Scene, LoaderMgr.Priority.Top, true,_Broadcaster);
+                LoaderMgr.LoadAssetAsyn(sceneAssetName, LayerDefine.Scene, LoaderMgr.Priority.HIGHT_PRIORITY, true,_Broadcaster);
             }
         }
 

@@ -1,3 +1,4 @@
+using Peldatia.FirmWare;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -75,7 +76,7 @@ namespace Peldatia.Framework
             // Only an iPhone whose safe area differs from the full screen counts as strange.
             IsStrangeScreen = ScreenArea != SafeArea && Application.platform == RuntimePlatform.IPhonePlayer;
 
-            var scaler = GameManager.Inst.GetScaler();
+            var scaler = UINode.MainCanvas.GetComponent<CanvasScaler>();
             var res = scaler.referenceResolution;
             var resolitionSliceH = res.x;
             var resolitionSliceV = res.y;

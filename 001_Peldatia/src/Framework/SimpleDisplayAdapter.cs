@@ -13,7 +13,7 @@ namespace Peldatia.Framework
             SpriteAtlasManager.atlasRequested += (path,action) =>
             {
                 Texture2D texture = null;
-                LoaderMgr.LoadAssetAsyn(path, LayerDefine.UI, LoaderMgr.Priority.Top, true, 
+                LoaderMgr.LoadAssetAsyn(path, LayerDefine.UI, LoaderMgr.Priority.HIGHT_PRIORITY, true, 
                     () =>
                 {
                     texture= LoaderMgr.LoadAssetFromCache<Texture2D>(path);

@@ -17,5 +17,12 @@ namespace Peldatia.Framework
             Length = length;
             Width = width;
         }
+
+        /// <summary>
+        /// Corners of the square that starts at Center and runs Length along Forward, Width wide:
+        /// PivotSide is the near corner on Forward's right, End the far corner on its left.
+        /// </summary>
+        public Vector2 PivotSide => Center - new Vector2(-Forward.y, Forward.x) * (Width * 0.5f);
+        public Vector2 End => Center + Forward * Length + new Vector2(-Forward.y, Forward.x) * (Width * 0.5f);
     }
 }

@@ -19,10 +19,10 @@ namespace Peldatia.Framework
             set { this._builder.EnsureCapacity(value); }
         }
 
-        public StringBuilderHolder(int capacity)
+        internal StringBuilderHolder(int capacity)
         {
-            // capacityLevel keeps the requested value, not the rounded-up buffer size.
-            this._capacityLevel = capacity;
+            // capacityLevel is the pool level of the requested size, which Free files it under.
+            this._capacityLevel = CapacitiblePool<StringBuilderHolder>.GetCapacityLevel(capacity);
             this._builder = new StringBuilder(RealCapacity(capacity));
         }
 
@@ -89,7 +89,7 @@ namespace Peldatia.Framework
         /// </summary>
         void IDisposable.Dispose()
         {
-            StringBuilderHolderPool.Instance.Recycle(this);
+            CapacitiblePool<StringBuilderHolder>.Free(this);
         }
     }
 }

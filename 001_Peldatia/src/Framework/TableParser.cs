@@ -53,10 +53,8 @@ namespace Peldatia.Framework
                         _workThread = new List<ThreadAndLoad>(SystemInfo.processorCount - 1);
                         for (int i = 0; i < _workThread.Capacity; i++)
                         {
-                            WorkerThreadPool pool = new WorkerThreadPool();
-                            pool.Init(true, $"TableParser{i}");
                             ThreadAndLoad tal = new ThreadAndLoad();
-                            tal.thread = pool;
+                            tal.thread = WorkerThreadWrapper.Creat();
                             tal.load = 0;
                             _workThread.Add(tal);
                         }
@@ -78,7 +76,7 @@ namespace Peldatia.Framework
                 var d = TableContainerData.CreateTableContainerData(itemType, asset, dataType);
                 int id = d.ContainerID;
                 d.Parse();
-                onFinish?.Invoke(id, d);
+                onFinish?.Invoke(id, d.Data);
             }
             else
             {
@@ -94,10 +92,14 @@ namespace Peldatia.Framework
                 // busy. The completion callback takes it off again.
                 tal.load += d.ParseTickCount;
                 
-                ((IEventWorkThread) tal.thread).AddAction(d.Parse, () =>
+                tal.thread.Work(() =>
+                {
+                    d.Parse();
+                    return 0;
+                }, _ =>
                 {
                     tal.load -= d.ParseTickCount;
-                    onFinish?.Invoke(id, d);
+                    onFinish?.Invoke(id, d.Data);
                 }); 
             }
         }
@@ -115,10 +117,8 @@ namespace Peldatia.Framework
 
             for (int i = 0; i < count; i++)
             {
-                WorkerThreadPool pool = new WorkerThreadPool();
-                pool.Init(true, $"TableParser{cur++ + i}");
                 ThreadAndLoad tal = new ThreadAndLoad();
-                tal.thread = pool;
+                tal.thread = WorkerThreadWrapper.Creat();
                 tal.load = 0;
                 WorkThread.Add(tal);
             }
@@ -174,10 +174,11 @@ namespace Peldatia.Framework
                 tal.thread.SendSingal();
                 while (tal.load > 0)
                 {
-                    ((IEventWorkThread) tal.thread).AddTask(() =>
+                    tal.thread.Work(() =>
                     {
                         TableContainerData.TimeCostTick(0.05f);
-                    });
+                        return 0;
+                    }, null);
                 }
             }
         }

@@ -8,6 +8,13 @@ namespace Peldatia.Framework
     public enum eEffectType
     {
         UI = 0,
-        SCENE = 1
+        SCENE = 1,
+        /// <summary>
+        /// What an Effect holds: particle systems, animators, both, or neither.
+        /// </summary>
+        Effect_Particle = 2,
+        Effect_Dynamic = 3,
+        Effect_Miexed = 4,
+        Effect_Unknown = 5
     }
 }

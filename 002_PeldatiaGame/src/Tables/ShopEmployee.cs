@@ -10,7 +10,7 @@ namespace Peldatia.Game.Tables
 	}
 	
 	[Serializable]
-	public class tShopEmployee : TableItem
+	public class tShopEmployee : TableItem<tShopEmployee>
 	{
 		public eManagerType type; //商品类别
 		public uint itemID; //道具ID

@@ -9,7 +9,7 @@ namespace Peldatia.Game.Tables
 	}
 	
 	[Serializable]
-	public class tShopFrame : TableItem
+	public class tShopFrame : TableItem<tShopFrame>
 	{
 		public string interfaceType; //界面类型
 		public uint name; //页签名字

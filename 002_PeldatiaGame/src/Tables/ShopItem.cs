@@ -9,7 +9,7 @@ namespace Peldatia.Game.Tables
 	}
 	
 	[Serializable]
-	public class tShopItem : TableItem
+	public class tShopItem : TableItem<tShopItem>
 	{
 		/// <summary>
 		/// Goods type; it selects which of the other columns apply.

@@ -40,47 +40,47 @@ namespace Peldatia.Game.Tables
 
         /// <summary>
         /// Picks the display price for the running platform; Google builds use the value sent by
-        /// the server rather than a table column.
+        /// the server rather than a table column. Google builds are Haiwai and Ios, domestic iOS is DomesticIOS.
         /// </summary>
         public string GetPriceShow()
         {
             switch (NativeMgr.Current.GetNativeTag())
             {
-                case NativeTag.WX:
+                case NativeTag.Wechat:
                     return priceShow_wx;
-                case NativeTag.Plat:
+                case NativeTag.Vivo:
                     return priceShow_qudao;
-                case NativeTag.IOS:
+                case NativeTag.DomesticIOS:
                     return priceShow_ios;
-                case NativeTag.GoogleAndroid:
-                case NativeTag.GoogleIos:
+                case NativeTag.Haiwai:
+                case NativeTag.Ios:
                     return priceShow_server;
-                // PC and any unknown tag fall back to the WX columns.
-                case NativeTag.PC:
+                // Inner (editor/PC) and any unknown tag fall back to the WX columns.
+                case NativeTag.Inner:
                 default:
                     return priceShow_wx;
             }
         }
 
         /// <summary>
-        /// Amount actually charged for the current platform; GoogleIos reads the ios_ column and
-        /// GoogleAndroid reads the en column.
+        /// Amount actually charged for the current platform; Ios (overseas) reads the ios_ column and
+        /// Haiwai reads the en column.
         /// </summary>
         public int GetPricePay()
         {
             switch (NativeMgr.Current.GetNativeTag())
             {
-                case NativeTag.WX:
+                case NativeTag.Wechat:
                     return pricePay_wx;
-                case NativeTag.Plat:
+                case NativeTag.Vivo:
                     return pricePay_qudao;
-                case NativeTag.IOS:
+                case NativeTag.DomesticIOS:
                     return pricePay_ios;
-                case NativeTag.GoogleIos:
+                case NativeTag.Ios:
                     return ios_pricePay_en;
-                case NativeTag.GoogleAndroid:
+                case NativeTag.Haiwai:
                     return pricePay_en;
-                case NativeTag.PC:
+                case NativeTag.Inner:
                 default:
                     return pricePay_wx;
             }
@@ -94,17 +94,17 @@ namespace Peldatia.Game.Tables
         {
             switch (NativeMgr.Current.GetNativeTag())
             {
-                case NativeTag.WX:
+                case NativeTag.Wechat:
                     return iapId_wx;
-                case NativeTag.Plat:
+                case NativeTag.Vivo:
                     return iapId_qudao;
-                case NativeTag.IOS:
+                case NativeTag.DomesticIOS:
                     return iapId_ios;
-                case NativeTag.GoogleIos:
+                case NativeTag.Ios:
                     return ios_iapId_en;
-                case NativeTag.GoogleAndroid:
+                case NativeTag.Haiwai:
                     return iapId_en;
-                case NativeTag.PC:
+                case NativeTag.Inner:
                 default:
                     return iapId_wx;
             }
@@ -116,7 +116,7 @@ namespace Peldatia.Game.Tables
         /// </summary>
         public string GetShopName()
         {
-            if (NativeMgr.Current.GetNativeTag() == NativeTag.Plat) //如果是渠道服，则需要本地表数据
+            if (NativeMgr.Current.GetNativeTag() == NativeTag.Vivo) //如果是渠道服，则需要本地表数据
             {
                 return shopName_qudao.ToWords();
             }

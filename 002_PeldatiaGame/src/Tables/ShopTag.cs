@@ -9,7 +9,7 @@ namespace Peldatia.Game.Tables
 	}
 	
 	[Serializable]
-	public class tShopTag : TableItem
+	public class tShopTag : TableItem<tShopTag>
 	{
 		public uint tabName; //页签名
 		public string tabIcon; //页签默认图标

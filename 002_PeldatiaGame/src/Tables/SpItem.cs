@@ -10,7 +10,7 @@ namespace Peldatia.Game.Tables
 	}
 	
 	[Serializable]
-	public class tSpItem : TableItem
+	public class tSpItem : TableItem<tSpItem>
 	{
 		public uint scene; //所属场景
 		public string prefab; //csv_0001

@@ -12,7 +12,7 @@ namespace Peldatia.Game.Tables
 
     [Serializable]
     [Preserve]
-    public class tStaff : TableItem
+    public class tStaff : TableItem<tStaff>
     {
         public uint name; //--
         public eCharacterType type; //--

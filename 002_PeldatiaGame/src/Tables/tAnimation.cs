@@ -1,4 +1,3 @@
-using Peldatia.Game.Settings;
 using System;
 using UnityEngine.Scripting;
 

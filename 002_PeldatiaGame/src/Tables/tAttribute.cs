@@ -24,7 +24,7 @@ namespace Peldatia.Game.Tables
     /// 表12
 	/// </summary>
 	[Serializable]
-	public class tAttribute : TableItem
+	public class tAttribute : TableItem<tAttribute>
 	{
 		/// <summary>
 		/// 属性值

@@ -15,7 +15,7 @@ namespace Peldatia.Game.Tables{
     /// 表10
 	/// </summary>
 	[Serializable]
-	public class tAudioRes : TableItem
+	public class tAudioRes : TableItem<tAudioRes>
 	{
 		/// <summary>
 		/// 资源路径

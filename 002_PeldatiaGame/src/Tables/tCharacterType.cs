@@ -18,7 +18,7 @@ namespace Peldatia.Game.Tables{
     /// 表15
 	/// </summary>
 	[Serializable]
-	public class tCharacterType : TableItem
+	public class tCharacterType : TableItem<tCharacterType>
 	{
 		/// <summary>
 		/// 角色类型

@@ -17,7 +17,7 @@ public class tDropGroupSc:ScTable
 /// 表2
 /// </summary>
 [Serializable]
-public class tDropGroup : TableItem
+public class tDropGroup : TableItem<tDropGroup>
 {
 	/// <summary>
 	/// 道具list，是二元数组的形式，每组数据表示一种可能性。 二维序列化时自动映射，默认为二维.第一个参数为道具IDs，第二个参数为百分比

@@ -15,7 +15,7 @@ namespace Peldatia.Game.Tables{
     /// 表17
 	/// </summary>
 	[Serializable]
-	public class tEnum : TableItem
+	public class tEnum : TableItem<tEnum>
 	{
 		/// <summary>
 		/// 类名

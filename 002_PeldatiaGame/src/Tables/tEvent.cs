@@ -3,7 +3,6 @@ using System;
 using UnityEngine;
 #endif
 using Peldatia.FirmWare;
-using Peldatia.FirmWare.Entity;
 namespace Peldatia.Game.Tables{
 	[Serializable]
 	public class tEventSc:ScTable
@@ -16,7 +15,7 @@ namespace Peldatia.Game.Tables{
     /// 表1
 	/// </summary>
 	[Serializable]
-	public class tEvent : TableItem
+	public class tEvent : TableItem<tEvent>
 	{
 		/// <summary>
 		///  所有小需求的动作： 状态分类

@@ -1,5 +1,4 @@
 using System;
-using Peldatia.Game.Message;
 namespace Peldatia.Game.Tables{
 	/// <summary>
 	/// Wrapper that holds every tEventStep row.

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Peldatia.Game.Message;
 using UnityEngine;
 
 namespace Peldatia.Game.Tables{
@@ -18,7 +17,7 @@ namespace Peldatia.Game.Tables{
 	/// 需求描述表 表3
 	/// </summary>
 	[Serializable]
-	public class tEvents : TableItem
+	public class tEvents : TableItem<tEvents>
 	{
 		/// <summary>
 		/// 进入类型

@@ -1,4 +1,3 @@
-using Peldatia.Game.Settings;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -20,7 +19,7 @@ namespace Peldatia.Game.Tables
     /// 表10
 	/// </summary>
 	[Serializable]
-	public class tFurniture : TableItem
+	public class tFurniture : TableItem<tFurniture>
 	{
 		/// <summary>
 		/// 名字

@@ -1,4 +1,3 @@
-using Peldatia.Game.Settings;
 using UnityEngine;
 
 namespace Peldatia.Game.Tables
@@ -19,7 +18,7 @@ namespace Peldatia.Game.Tables
     /// 表1
 	/// </summary>
 	[Serializable]
-	public class tFurniturePrefab : TableItem
+	public class tFurniturePrefab : TableItem<tFurniturePrefab>
 	{
 		/// <summary>
 		/// 预制体

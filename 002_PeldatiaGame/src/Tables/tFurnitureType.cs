@@ -1,4 +1,3 @@
-using Peldatia.Game.Settings;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -21,7 +20,7 @@ namespace Peldatia.Game.Tables
     /// 表2
 	/// </summary>
 	[Serializable]
-	public class tFurnitureType : TableItem
+	public class tFurnitureType : TableItem<tFurnitureType>
 	{
 		/// <summary>
 		/// 家具名称

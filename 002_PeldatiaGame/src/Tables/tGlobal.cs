@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Peldatia.FirmWare;
-using Peldatia.GameData;
 using UnityEngine;
 
 namespace Peldatia.Game.Tables
@@ -12,7 +11,7 @@ namespace Peldatia.Game.Tables
     /// fields its id needs, and the static helpers below read fixed ids from it.
     /// </summary>
     [System.Serializable]
-    public class tGlobal : TableItem
+    public class tGlobal : TableItem<tGlobal>
     {
         public uint intValue;
         public float floatValue;

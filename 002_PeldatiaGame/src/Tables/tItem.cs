@@ -1,5 +1,4 @@
 using System;
-using Peldatia.GameData;
 using Newtonsoft.Json;
 
 namespace Peldatia.Game.Tables
@@ -25,7 +24,7 @@ namespace Peldatia.Game.Tables
     /// 物品类型
     /// </summary>
     [System.Serializable]
-    public class tItem : TableItem
+    public class tItem : TableItem<tItem>
     {
         public EnumDefine.ItemType itemType;
         public uint diamondValue;

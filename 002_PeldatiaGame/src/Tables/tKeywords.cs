@@ -14,7 +14,7 @@ namespace Peldatia.Game.Tables
     /// 关键字表
     /// </summary>
     [System.Serializable]
-    public class tKeywords : TableItem
+    public class tKeywords : TableItem<tKeywords>
     {
         public uint name; // 关键字
         public int judgment;

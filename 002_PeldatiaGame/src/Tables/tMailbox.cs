@@ -14,7 +14,7 @@ namespace Peldatia.Game.Tables
     /// 邮箱表
     /// </summary>
     [System.Serializable]
-    public class tMailbox : TableItem
+    public class tMailbox : TableItem<tMailbox>
     {
         public int priority;      //冲突优先级
         public int judgmentType;     //是否为好信,分为关键字,事件(专属),9宫格选择,直接寄放

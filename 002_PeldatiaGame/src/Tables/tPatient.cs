@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
-using Peldatia.GameData;
 using UnityEngine;
 
 namespace Peldatia.Game.Tables
@@ -17,7 +16,7 @@ namespace Peldatia.Game.Tables
     /// 病人表
     /// </summary>
     [System.Serializable]
-    public class tPatient : TableItem
+    public class tPatient : TableItem<tPatient>
     {
         public uint name; // 名字
         public uint desc; // 描述

@@ -1,4 +1,3 @@
-using Peldatia.GameData;
 
 namespace Peldatia.Game.Tables
 {
@@ -9,7 +8,7 @@ namespace Peldatia.Game.Tables
     }
     
     [System.Serializable]
-    public class tPatientPrefab : TableItem
+    public class tPatientPrefab : TableItem<tPatientPrefab>
     {
         public EPatientType patient_type;
         public ERankLevel rank;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using Peldatia.GameData;
 using UnityEngine.Serialization;
 
 namespace Peldatia.Game.Tables
@@ -17,7 +16,7 @@ namespace Peldatia.Game.Tables
     /// 区表
     /// </summary>
     [System.Serializable]
-    public class tRegion : TableItem
+    public class tRegion : TableItem<tRegion>
     {
         public uint name;                 // 名字
         public uint desc;                 // 描述

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using Peldatia.FirmWare;
 using Peldatia.Framework;
-using Peldatia.GameData;
 using UnityEngine;
 
 namespace Peldatia.Game.Tables
@@ -18,7 +17,7 @@ namespace Peldatia.Game.Tables
     /// 房间表
     /// </summary>
     [System.Serializable]
-    public class tRoom : TableItem
+    public class tRoom : TableItem<tRoom>
     {
         public string point; // 锚点
         public eRoomType roomtype; // 房间类型

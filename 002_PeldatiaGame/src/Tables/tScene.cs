@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using Peldatia.GameData;
 using UnityEngine;
 
 namespace Peldatia.Game.Tables
@@ -16,7 +15,7 @@ namespace Peldatia.Game.Tables
     /// 园表
     /// </summary>
     [System.Serializable]
-    public class tScene : TableItem
+    public class tScene : TableItem<tScene>
     {
         public uint name; // 园名称
         public uint desc; // 园描述

@@ -16,6 +16,14 @@ namespace UnityEngine.UI
         }
 
 
+        /// <summary>
+        /// Picking a value closes the list, so the arrow turns back to its closed pose.
+        /// </summary>
+        private void OnDropdownValueChanged(int index)
+        {
+            arrow.localRotation = Quaternion.identity;
+        }
+
         private void OnDestroy()
         {
             // Removing the listener stops the dropdown from calling into this destroyed component.

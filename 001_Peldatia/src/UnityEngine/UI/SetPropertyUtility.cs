@@ -8,7 +8,13 @@ namespace UnityEngine.UI
     /// </summary>
     static class SetPropertyUtility
     {
-        public static extern bool SetColor(ref Color currentValue, Color newValue);
+        public static bool SetColor(ref Color currentValue, Color newValue)
+        {
+            if (currentValue.r == newValue.r && currentValue.g == newValue.g && currentValue.b == newValue.b && currentValue.a == newValue.a)
+                return false;
+            currentValue = newValue;
+            return true;
+        }
         /// <summary>
         /// Returns false and leaves the field untouched when the values are equal under the default
         /// comparer, so callers can skip dirty marking.

@@ -1,3 +1,4 @@
+using Peldatia.Framework;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -30,7 +31,7 @@ namespace UnityEngine.UI
             base.OnEnable();
             // 启用时刷新文本（如果启用了本地化）
             if (isLocalizationEnabled && !string.IsNullOrEmpty(textID))
-                this.text = LocalizationMgr.GetText(textID);
+                this.text = LanguageData.ToLanguageName(textID);
         }
         
         protected override void OnDisable()
@@ -53,7 +54,7 @@ namespace UnityEngine.UI
                 return;
                 
             // 获取本地化后的文本
-            var local = LocalizationMgr.GetText(textID);
+            var local = LanguageData.ToLanguageName(textID);
             // 更新组件显示的文本
             this.text = local;
         }

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using Peldatia.Affair;
 using Peldatia.Base;
 using Peldatia.FirmWare;
 using Peldatia.Game;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using static Peldatia.Framework.TransformHelper;
 
 namespace Peldatia.Framework
 {
@@ -35,9 +33,9 @@ namespace Peldatia.Framework
                 GameObjectPool.InitPool(_bubblePath,
                     8,
                     LoadingSetting.Instance.GetLoadEffect,
-                    LoaderMgr.Priority.PARALLEL,
+                    LoaderMgr.Priority.UI,
                     LoaderMgr.Channel.UI,
-                    GameObjectPoolInflationType.INCREMENT,
+                    GameObjectPoolInflationType.Increment,
                     OnLoadFinish);
             }
             else

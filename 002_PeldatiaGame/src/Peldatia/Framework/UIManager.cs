@@ -4,7 +4,6 @@ using System.Linq;
 using DG.Tweening;
 using Peldatia.Base;
 using Peldatia.FirmWare;
-using Peldatia.Framework.Tween;
 using Peldatia.Game;
 using UnityEngine;
 using UnityEngine.Rendering;
@@ -118,7 +117,7 @@ namespace Peldatia.Framework
 
             LoaderMgr.LoadAsync("UI/View/UISystemLoadingView.prefab", LoadingSetting.Instance.GetLoadUi,
                 LoaderMgr.Channel.UI,
-                LoaderMgr.Priority.IMMEDIATELY, false, (x, o) =>
+                LoaderMgr.Priority.CODE, false, (x, o) =>
                 {
                     if (x == LocalCode.OK)
                     {

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Peldatia.FirmWare
+{
+    public static class CommonUtility
+    {
+        public static bool IsAndroid => Application.platform == RuntimePlatform.Android;
+
+        public static bool IsIOS => Application.platform == RuntimePlatform.IPhonePlayer;
+    }
+}

@@ -1,0 +1,63 @@
+using System;
+using System.Security.Cryptography;
+using System.Text;
+using Peldatia.FirmWare.AF;
+using UnityEngine;
+
+namespace Peldatia.FirmWare
+{
+    /// <summary>
+    /// Native layer on Android. No phone SDK runs here, so it answers as a plain stand-in: a visitor
+    /// login as an adult, every ad played to its end, every purchase unpaid.
+    /// </summary>
+    internal class DefaultNativeImpl : NativeImpl
+    {
+        private const string OpenIdKey = "NATIVE_OPEN_ID";
+
+        public DefaultNativeImpl()
+        {
+            LoginPlatorm = new[] { LoginPlatform.Visitor };
+            serviceStatus = true;
+        }
+
+        /// <summary>
+        /// The visitor id is made once and kept in PlayerPrefs; the save key is derived from it.
+        /// The "1" message is what the game reads as a finished login.
+        /// </summary>
+        public override void Login(LoginPlatform platform, Action<LoginPlatform, bool, string> result)
+        {
+            string openId = PlayerPrefs.GetString(OpenIdKey, "");
+            if (string.IsNullOrEmpty(openId))
+            {
+                openId = Guid.NewGuid().ToString("N");
+                PlayerPrefs.SetString(OpenIdKey, openId);
+            }
+            _openId = openId;
+            using (SHA256 sha = SHA256.Create())
+            {
+                cloubParams = new CloubParams
+                {
+                    dataKey = Convert.ToHexString(sha.ComputeHash(Encoding.UTF8.GetBytes(openId))).Substring(0, 32)
+                };
+            }
+            result(platform, true, "1");
+        }
+
+        public override void PlayAdvertising(int adType, string adCfg, string callbackObjectName, string bussinessId)
+        {
+            adCallback?.Invoke(new NativeCallbackObject { adResult = ADResult.AD_Reward_Finished, businessId = bussinessId });
+            adCallback?.Invoke(new NativeCallbackObject { adResult = ADResult.AD_Reward_Close, businessId = bussinessId });
+        }
+
+        public override void Pay(string iapId, int money, Action<NativeCallbackObject> result, string productName = "")
+        {
+            result(new NativeCallbackObject
+            {
+                errorCode = (int)LocalCode.CANCELED,
+                msg = "unpaid",
+                businessId = iapId,
+                iapResult = IapResult.Failed
+            });
+        }
+    }
+}

@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Peldatia.FirmWare;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace Peldatia.Host
+{
+    /// <summary>
+    /// Plays Unity's part: creates the EntryPoint object, runs frames at a fixed step and reads one
+    /// command a line (frames N, click PATH, type PATH TEXT, show [PATH], tree [PATH], quit).
+    /// </summary>
+    public static class Program
+    {
+        static bool _booted;
+
+        public static int Main(string[] args)
+        {
+            Boot();
+            int at = Array.IndexOf(args, "--frames");
+            if (at >= 0)
+            {
+                Console.Write(Execute("frames " + args[at + 1]));
+                return 0;
+            }
+            string line;
+            while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
+                Console.Write(Execute(line));
+            return 0;
+        }
+
+        /// <summary>Registers the shipped assets and creates the first object, once a process.</summary>
+        public static void Boot()
+        {
+            if (_booted) return;
+            _booted = true;
+            AssetRoots.Add(Path.Combine(AppContext.BaseDirectory, "Assets"));
+            AssetRoots.Add(AppContext.BaseDirectory);
+            new GameObject(nameof(EntryPoint)).AddComponent<EntryPoint>();
+        }
+
+        /// <summary>Runs one command and returns what it prints.</summary>
+        public static string Execute(string line)
+        {
+            var parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0) return "";
+            var arg = parts.Length > 1 ? parts[1] : null;
+            var output = new StringBuilder();
+            switch (parts[0])
+            {
+                case "frames":
+                    EngineLoop.RunFrames(int.Parse(arg));
+                    break;
+                case "click":
+                case "type":
+                    var target = Find(arg);
+                    if (target == null) output.AppendLine("no active object at " + arg);
+                    else if (parts[0] == "click") HostInput.Click(target);
+                    else HostInput.Type(target, parts.Length > 2 ? parts[2] : "");
+                    EngineLoop.RunFrame();
+                    break;
+                case "show":
+                    foreach (var root in Roots(arg))
+                        foreach (var (path, text) in HostInput.Texts(root))
+                            output.AppendLine(path + ": " + text);
+                    break;
+                case "tree":
+                    foreach (var root in Roots(arg)) Tree(root.transform, Path(root.transform), output);
+                    break;
+                default:
+                    output.AppendLine("unknown command " + parts[0]);
+                    break;
+            }
+            return output.ToString();
+        }
+
+        static IEnumerable<GameObject> Roots(string path)
+        {
+            if (path == null) return EngineLoop.SceneRoots().Where(g => g.activeInHierarchy);
+            var found = Find(path);
+            return found == null ? Enumerable.Empty<GameObject>() : new[] { found };
+        }
+
+        /// <summary>The active object whose hierarchy path ends with the given path.</summary>
+        static GameObject Find(string path)
+        {
+            return EngineLoop.SceneRoots().Where(g => g.activeInHierarchy)
+                .SelectMany(g => g.GetComponentsInChildren<Transform>())
+                .Select(t => t.gameObject)
+                .FirstOrDefault(g => ("/" + Path(g.transform)).EndsWith("/" + path.Trim('/')));
+        }
+
+        static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+
+        static void Tree(Transform t, string path, StringBuilder output)
+        {
+            output.AppendLine(path);
+            foreach (Transform child in t)
+                if (child.gameObject.activeSelf) Tree(child, path + "/" + child.name, output);
+        }
+    }
+}

@@ -1,0 +1,37 @@
+// Stands in for Unity's UI core components in UnityEngine: Canvas, CanvasGroup, CanvasRenderer, RenderMode
+// (state holders; CanvasGroup's alpha/interactable/blocksRaycasts are read by the UI stand-in).
+using System;
+
+namespace UnityEngine
+{
+    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    [Flags] public enum AdditionalCanvasShaderChannels { None = 0, TexCoord1 = 1, TexCoord2 = 2, TexCoord3 = 4, Normal = 8, Tangent = 16 }
+
+    public sealed class Canvas : Behaviour
+    {
+        public Camera worldCamera { get; set; }
+        public bool overrideSorting { get; set; }
+        public int sortingOrder { get; set; }
+        public string sortingLayerName { get; set; } = "Default";
+        public AdditionalCanvasShaderChannels additionalShaderChannels { get; set; }
+        public Rect pixelRect => new Rect(0, 0, Screen.width, Screen.height);
+    }
+
+    public sealed class CanvasGroup : Behaviour
+    {
+        public float alpha { get; set; } = 1f;
+        public bool interactable { get; set; } = true;
+        public bool blocksRaycasts { get; set; } = true;
+        public bool ignoreParentGroups { get; set; }
+    }
+
+    public sealed class CanvasRenderer : Component
+    {
+        Color m_Color = Color.white;
+        float m_Alpha = 1f;
+        public void SetColor(Color c) { m_Color = c; }
+        public Color GetColor() => m_Color;
+        public void SetAlpha(float a) { m_Alpha = a; }
+        public void Clear() { }
+    }
+}

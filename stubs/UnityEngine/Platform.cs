@@ -1,0 +1,200 @@
+// Stands in for UnityEngine.Input (+Touch, KeyCode), PlayerPrefs (kept in a JSON file under
+// Application.persistentDataPath), SystemInfo, LayerMask, RectTransformUtility and the Android bridge
+// (AndroidJavaClass/AndroidJavaObject: a plain stand-in with no Java side; calls log and answer default).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchType { Direct, Indirect, Stylus }
+    public struct Touch
+    {
+        public Vector2 position { get; set; }
+        public Vector2 deltaPosition { get; set; }
+        public float deltaTime { get; set; }
+        public TouchPhase phase { get; set; }
+        public TouchType type { get; set; }
+        public float pressure { get; set; }
+    }
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow, F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+        RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt, Mouse0 = 323, Mouse1, Mouse2,
+    }
+
+    /// <summary>Input: no device here. The state is what the host set (SetMouse / SetKey); edges (Down/Up) hold for
+    /// the frame after the change.</summary>
+    public static class Input
+    {
+        static Vector3 s_Mouse;
+        static readonly bool[] s_Buttons = new bool[3];
+        static readonly long[] s_ButtonFrame = new long[3];
+        static readonly Dictionary<KeyCode, (bool down, long frame)> s_Keys = new Dictionary<KeyCode, (bool, long)>();
+
+        /// <summary>Stand-in: the host moves the pointer and presses/releases mouse button 0.</summary>
+        public static void SetMouse(Vector3 position, bool pressed)
+        {
+            s_Mouse = position;
+            if (s_Buttons[0] != pressed) { s_Buttons[0] = pressed; s_ButtonFrame[0] = EngineLoop.FrameCount + 1; }
+        }
+        /// <summary>Stand-in: the host presses/releases a key.</summary>
+        public static void SetKey(KeyCode key, bool down) => s_Keys[key] = (down, EngineLoop.FrameCount + 1);
+
+        public static Vector3 mousePosition => s_Mouse;
+        public static int touchCount => 0;
+        public static Touch[] touches => new Touch[0];
+        public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
+        public static bool GetMouseButton(int button) => button >= 0 && button < 3 && s_Buttons[button];
+        public static bool GetMouseButtonDown(int button) => button >= 0 && button < 3 && s_Buttons[button] && s_ButtonFrame[button] == EngineLoop.FrameCount;
+        public static bool GetMouseButtonUp(int button) => button >= 0 && button < 3 && !s_Buttons[button] && s_ButtonFrame[button] == EngineLoop.FrameCount;
+        public static bool anyKey => s_Buttons.Any(b => b) || s_Keys.Values.Any(k => k.down);
+        public static bool anyKeyDown => GetMouseButtonDown(0) || s_Keys.Values.Any(k => k.down && k.frame == EngineLoop.FrameCount);
+    }
+
+    /// <summary>PlayerPrefs kept in Application.persistentDataPath/PlayerPrefs.json, written on every change.</summary>
+    public static class PlayerPrefs
+    {
+        static Dictionary<string, object> s_Data;
+        static readonly object s_Lock = new object();
+        static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
+        static Dictionary<string, object> Data
+        {
+            get
+            {
+                if (s_Data != null) return s_Data;
+                s_Data = new Dictionary<string, object>();
+                try
+                {
+                    if (File.Exists(FilePath))
+                    {
+                        var j = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(FilePath));
+                        foreach (var p in j.Properties())
+                        {
+                            var v = p.Value;
+                            s_Data[p.Name] = v.Type == Newtonsoft.Json.Linq.JTokenType.Integer ? (object)v.ToObject<int>()
+                                : v.Type == Newtonsoft.Json.Linq.JTokenType.Float ? (object)v.ToObject<float>() : v.ToObject<string>();
+                        }
+                    }
+                }
+                catch (Exception e) { Debug.LogWarning("PlayerPrefs: unreadable file " + FilePath + ": " + e.Message); }
+                return s_Data;
+            }
+        }
+        /// <summary>Stand-in: forget the cached values (after the host changes persistentDataPath).</summary>
+        public static void Reload() { lock (s_Lock) s_Data = null; }
+        static void Set(string key, object v) { lock (s_Lock) { Data[key] = v; Write(); } }
+        static void Write()
+        {
+            var j = new Newtonsoft.Json.Linq.JObject();
+            foreach (var kv in Data) j[kv.Key] = Newtonsoft.Json.Linq.JToken.FromObject(kv.Value);
+            File.WriteAllText(FilePath, j.ToString());
+        }
+        public static void SetInt(string key, int value) => Set(key, value);
+        public static void SetFloat(string key, float value) => Set(key, value);
+        public static void SetString(string key, string value) => Set(key, value ?? "");
+        public static int GetInt(string key) => GetInt(key, 0);
+        public static int GetInt(string key, int defaultValue) { lock (s_Lock) return Data.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
+        public static float GetFloat(string key) => GetFloat(key, 0f);
+        public static float GetFloat(string key, float defaultValue) { lock (s_Lock) return Data.TryGetValue(key, out var v) && v is float f ? f : defaultValue; }
+        public static string GetString(string key) => GetString(key, "");
+        public static string GetString(string key, string defaultValue) { lock (s_Lock) return Data.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
+        public static bool HasKey(string key) { lock (s_Lock) return Data.ContainsKey(key); }
+        public static void DeleteKey(string key) { lock (s_Lock) { if (Data.Remove(key)) Write(); } }
+        public static void DeleteAll() { lock (s_Lock) { Data.Clear(); Write(); } }
+        public static void Save() { lock (s_Lock) Write(); }
+    }
+
+    public static class SystemInfo
+    {
+        public static int processorCount => Environment.ProcessorCount;
+        public static string processorType => System.Runtime.InteropServices.RuntimeInformation.ProcessArchitecture.ToString();
+        public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));
+        public static string operatingSystem => System.Runtime.InteropServices.RuntimeInformation.OSDescription;
+    }
+
+    /// <summary>Layers: the built-in names, and each other name asked for gets the next free layer (8..31),
+    /// as if the project's layer list named it.</summary>
+    [Serializable]
+    public struct LayerMask
+    {
+        int m_Mask;
+        static readonly string[] s_Names = new string[32];
+        static LayerMask() { s_Names[0] = "Default"; s_Names[1] = "TransparentFX"; s_Names[2] = "Ignore Raycast"; s_Names[4] = "Water"; s_Names[5] = "UI"; }
+        public int value { get => m_Mask; set => m_Mask = value; }
+        public static implicit operator int(LayerMask mask) => mask.m_Mask;
+        public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
+        public static int NameToLayer(string layerName)
+        {
+            if (string.IsNullOrEmpty(layerName)) return -1;
+            lock (s_Names)
+            {
+                int i = Array.IndexOf(s_Names, layerName);
+                if (i >= 0) return i;
+                for (i = 8; i < 32; i++) if (s_Names[i] == null) { s_Names[i] = layerName; return i; }
+                return -1;
+            }
+        }
+        public static int GetMask(params string[] layerNames)
+        {
+            int m = 0; foreach (var n in layerNames) { var l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m;
+        }
+    }
+
+    /// <summary>Screen/rect conversions: with no camera, screen pixels are world units (an overlay canvas).</summary>
+    public static class RectTransformUtility
+    {
+        static bool ScreenToPlane(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 world)
+        {
+            if (cam == null) { world = new Vector3(screenPoint.x, screenPoint.y, rect.position.z); return true; }
+            var ray = cam.ScreenPointToRay(screenPoint);
+            var n = rect.rotation * Vector3.back; var d = Vector3.Dot(ray.direction, n);
+            if (Math.Abs(d) < 1e-6f) { world = Vector3.zero; return false; }
+            var t = Vector3.Dot(rect.position - ray.origin, n) / d;
+            world = ray.GetPoint(t); return true;
+        }
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            if (ScreenToPlane(rect, screenPoint, cam, out var w)) { localPoint = rect.InverseTransformPoint(w); return true; }
+            localPoint = Vector2.zero; return false;
+        }
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => RectangleContainsScreenPoint(rect, screenPoint, null);
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
+            => ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var lp) && rect.rect.Contains(lp);
+        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) => cam == null ? new Vector2(worldPoint.x, worldPoint.y) : (Vector2)cam.WorldToScreenPoint(worldPoint);
+        public static Bounds CalculateRelativeRectTransformBounds(Transform root, Transform child)
+        {
+            var rt = child as RectTransform; if (rt == null) return new Bounds();
+            var c = new Vector3[4]; rt.GetWorldCorners(c);
+            var b = new Bounds(root.InverseTransformPoint(c[0]), Vector3.zero);
+            for (int i = 1; i < 4; i++) b.Encapsulate(root.InverseTransformPoint(c[i]));
+            return b;
+        }
+        public static Bounds CalculateRelativeRectTransformBounds(Transform trans) => CalculateRelativeRectTransformBounds(trans, trans);
+    }
+
+    /// <summary>Android bridge stand-in: there is no Java side here; calls are logged and answer the default.</summary>
+    public class AndroidJavaObject : IDisposable
+    {
+        public string ClassName { get; }
+        public AndroidJavaObject(string className, params object[] args) { ClassName = className; }
+        public void Call(string methodName, params object[] args) => Debug.Log("[Android stand-in] " + ClassName + "." + methodName);
+        public T Call<T>(string methodName, params object[] args) { Call(methodName, args); return default; }
+        public void CallStatic(string methodName, params object[] args) => Debug.Log("[Android stand-in] " + ClassName + "." + methodName);
+        public T CallStatic<T>(string methodName, params object[] args) { CallStatic(methodName, args); return default; }
+        public T Get<T>(string fieldName) => default;
+        public void Set<T>(string fieldName, T val) { }
+        public T GetStatic<T>(string fieldName) => default;
+        public void SetStatic<T>(string fieldName, T val) { }
+        public void Dispose() { }
+    }
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className) { }
+    }
+}

@@ -1,0 +1,389 @@
+// Stands in for Unity's rendering types (Camera, ...): plain holders that keep their values and draw nothing.
+// Camera's point conversions do the maths of an orthographic/perspective camera over Screen's size.
+using System;
+
+namespace UnityEngine
+{
+    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+
+    public sealed class Camera : Behaviour
+    {
+        public static Camera main
+        {
+            get
+            {
+                foreach (var o in EngineLoop.FindObjects(typeof(Camera), false)) if (((Camera)o).gameObject.CompareTag("MainCamera")) return (Camera)o;
+                return null;
+            }
+        }
+        public static Camera current => main;
+        public bool orthographic { get; set; }
+        public float orthographicSize { get; set; } = 5f;
+        public float fieldOfView { get; set; } = 60f;
+        public float nearClipPlane { get; set; } = 0.3f;
+        public float farClipPlane { get; set; } = 1000f;
+        public float depth { get; set; }
+        public int cullingMask { get; set; } = -1;
+        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
+        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
+        public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
+        public RenderTexture targetTexture { get; set; }
+        public int pixelWidth => (int)(Screen.width * rect.width);
+        public int pixelHeight => (int)(Screen.height * rect.height);
+        public Rect pixelRect { get => new Rect(rect.x * Screen.width, rect.y * Screen.height, pixelWidth, pixelHeight); set { } }
+        public float aspect { get => pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight; set { } }
+
+        public Matrix4x4 worldToCameraMatrix
+        {
+            get { var m = Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse; var f = Matrix4x4.identity; f.m22 = -1; return f * m; }
+        }
+        public Matrix4x4 projectionMatrix
+        {
+            get
+            {
+                if (orthographic) { var h = orthographicSize; var w = h * aspect; return Matrix4x4.Ortho(-w, w, -h, h, nearClipPlane, farClipPlane); }
+                return Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane);
+            }
+            set { }
+        }
+        public Vector3 WorldToViewportPoint(Vector3 p)
+        {
+            var v = worldToCameraMatrix.MultiplyPoint3x4(p);
+            var c = projectionMatrix * new Vector4(v.x, v.y, v.z, 1);
+            var w = c.w == 0 ? 1 : c.w;
+            return new Vector3(c.x / w * 0.5f + 0.5f, c.y / w * 0.5f + 0.5f, -v.z);
+        }
+        public Vector3 ViewportToWorldPoint(Vector3 p)
+        {
+            var inv = (projectionMatrix * worldToCameraMatrix).inverse;
+            float x = p.x * 2 - 1, y = p.y * 2 - 1;
+            var near = inv.MultiplyPoint(new Vector3(x, y, -1)); var far = inv.MultiplyPoint(new Vector3(x, y, 1));
+            var dir = far - near; var fwd = transform.forward; var den = Vector3.Dot(dir, fwd);
+            if (Math.Abs(den) < 1e-8f) return near;
+            var t = (p.z - Vector3.Dot(near - transform.position, fwd)) / den;
+            return near + dir * t;
+        }
+        public Vector3 WorldToScreenPoint(Vector3 p) { var v = WorldToViewportPoint(p); return new Vector3(v.x * pixelWidth + pixelRect.x, v.y * pixelHeight + pixelRect.y, v.z); }
+        public Vector3 ScreenToWorldPoint(Vector3 p) => ViewportToWorldPoint(ScreenToViewportPoint(p));
+        public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3((p.x - pixelRect.x) / Math.Max(1, pixelWidth), (p.y - pixelRect.y) / Math.Max(1, pixelHeight), p.z);
+        public Ray ScreenPointToRay(Vector3 p)
+        {
+            var a = ScreenToWorldPoint(new Vector3(p.x, p.y, nearClipPlane)); var b = ScreenToWorldPoint(new Vector3(p.x, p.y, farClipPlane));
+            return new Ray(a, b - a);
+        }
+        public void Render() { }
+    }
+
+    public struct Ray
+    {
+        Vector3 m_Origin, m_Direction;
+        public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
+        public Vector3 origin { get => m_Origin; set => m_Origin = value; }
+        public Vector3 direction { get => m_Direction; set => m_Direction = value.normalized; }
+        public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
+    }
+
+    public class Texture : Object
+    {
+        public virtual int width { get; set; } = 2;
+        public virtual int height { get; set; } = 2;
+        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+        public int anisoLevel { get; set; }
+    }
+    public enum FilterMode { Point, Bilinear, Trilinear }
+
+    public class RenderTexture : Texture
+    {
+        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
+        public int depth { get; set; }
+        public static RenderTexture active { get; set; }
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0) => new RenderTexture(width, height, depthBuffer);
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) => new RenderTexture(width, height, depthBuffer);
+        public static void ReleaseTemporary(RenderTexture temp) { }
+        public bool Create() => true;
+        public void Release() { }
+    }
+}
+
+namespace UnityEngine
+{
+    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, DXT1 = 10, DXT5 = 12, RGBA4444 = 13, BGRA32 = 14, RHalf = 15, RGHalf = 16, RGBAHalf = 17, RFloat = 18, RGFloat = 19, RGBAFloat = 20, ETC_RGB4 = 34, ASTC_4x4 = 48, ASTC_6x6 = 50, ETC2_RGBA8 = 47 }
+    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7, ARGBFloat = 11, R8 = 16 }
+
+    /// <summary>A texture holder: size, format and pixels kept, nothing drawn.</summary>
+    public class Texture2D : Texture
+    {
+        Color32[] m_Pixels;
+        public TextureFormat format { get; private set; }
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) { this.width = width; this.height = height; format = textureFormat; m_Pixels = new Color32[Math.Max(0, width * height)]; }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear) : this(width, height, textureFormat, mipChain) { }
+        Color32[] Pixels => m_Pixels.Length == width * height ? m_Pixels : (m_Pixels = new Color32[width * height]);
+        public void Apply() { }
+        public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
+        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true) { }
+        public bool LoadImage(byte[] data) => LoadImage(data, false);
+        public bool LoadImage(byte[] data, bool markNonReadable)
+        {
+            // PNG: width/height from the IHDR chunk; the pixels are not decoded (nothing is drawn)
+            if (data != null && data.Length > 24 && data[0] == 0x89 && data[1] == 0x50)
+            {
+                width = data[16] << 24 | data[17] << 16 | data[18] << 8 | data[19];
+                height = data[20] << 24 | data[21] << 16 | data[22] << 8 | data[23];
+                m_Pixels = new Color32[width * height];
+                return true;
+            }
+            return data != null && data.Length > 0;
+        }
+    }
+
+    public enum SpriteMeshType { FullRect, Tight }
+    /// <summary>A sprite holder: its name, texture, rect, pivot and border.</summary>
+    public sealed class Sprite : Object
+    {
+        internal Sprite() { }
+        internal Sprite(string name) { m_Name = name ?? ""; }
+        /// <summary>Stand-in: a blank sprite with its name (and a blank texture).</summary>
+        internal static Sprite Blank(string name) => new Sprite(name) { texture = new Texture2D(2, 2) { m_Name = name ?? "" } };
+        public Texture2D texture { get; internal set; }
+        public Rect rect { get; internal set; } = new Rect(0, 0, 100, 100);
+        public Vector2 pivot { get; internal set; } = new Vector2(50, 50);
+        public Vector4 border { get; internal set; }
+        public float pixelsPerUnit { get; internal set; } = 100f;
+        public bool packed => false;
+        public Bounds bounds => new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0));
+        public Vector2[] uv => new[] { new Vector2(0, 1), new Vector2(1, 1), new Vector2(1, 0), new Vector2(0, 0) };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude = 0, SpriteMeshType meshType = SpriteMeshType.Tight, Vector4 border = default)
+            => new Sprite(texture != null ? texture.name : "") { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, border = border };
+    }
+
+    /// <summary>A shader holder with the global shader values kept.</summary>
+    public sealed class Shader : Object
+    {
+        static readonly System.Collections.Generic.Dictionary<string, int> s_Ids = new System.Collections.Generic.Dictionary<string, int>();
+        internal static readonly System.Collections.Generic.Dictionary<int, object> s_Globals = new System.Collections.Generic.Dictionary<int, object>();
+        internal Shader(string name) { m_Name = name ?? ""; }
+        public static Shader Find(string name) => new Shader(name);
+        public static int PropertyToID(string name) { lock (s_Ids) { if (!s_Ids.TryGetValue(name, out var id)) s_Ids[name] = id = s_Ids.Count + 1; return id; } }
+        public static void SetGlobalFloat(string name, float value) => s_Globals[PropertyToID(name)] = value;
+        public static void SetGlobalFloat(int id, float value) => s_Globals[id] = value;
+        public static void SetGlobalVector(string name, Vector4 value) => s_Globals[PropertyToID(name)] = value;
+        public static void SetGlobalVector(int id, Vector4 value) => s_Globals[id] = value;
+        public static void SetGlobalColor(string name, Color value) => s_Globals[PropertyToID(name)] = value;
+        public static void SetGlobalColor(int id, Color value) => s_Globals[id] = value;
+        public static void EnableKeyword(string keyword) { }
+        public static void DisableKeyword(string keyword) { }
+        public int renderQueue => 2000;
+    }
+
+    /// <summary>Property values set on a material or a block (kept, not drawn).</summary>
+    public class PropertyStore
+    {
+        internal readonly System.Collections.Generic.Dictionary<int, object> m_Values = new System.Collections.Generic.Dictionary<int, object>();
+        internal T Get<T>(int id, T def) => m_Values.TryGetValue(id, out var v) && v is T t ? t : def;
+    }
+
+    public class Material : Object
+    {
+        readonly PropertyStore m_Store = new PropertyStore();
+        readonly System.Collections.Generic.HashSet<string> m_Keywords = new System.Collections.Generic.HashSet<string>();
+        public Material(Shader shader) { this.shader = shader; m_Name = shader != null ? shader.name : ""; }
+        public Material(Material source) { shader = source?.shader; m_Name = source?.name ?? ""; if (source != null) { foreach (var kv in source.m_Store.m_Values) m_Store.m_Values[kv.Key] = kv.Value; renderQueue = source.renderQueue; } }
+        public Shader shader { get; set; }
+        public int renderQueue { get; set; } = 2000;
+        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
+        public void EnableKeyword(string k) => m_Keywords.Add(k);
+        public void DisableKeyword(string k) => m_Keywords.Remove(k);
+        public bool HasProperty(string name) => true;
+        public bool HasProperty(int id) => true;
+        public void SetFloat(string name, float v) => m_Store.m_Values[Shader.PropertyToID(name)] = v;
+        public void SetFloat(int id, float v) => m_Store.m_Values[id] = v;
+        public float GetFloat(string name) => m_Store.Get(Shader.PropertyToID(name), 0f);
+        public float GetFloat(int id) => m_Store.Get(id, 0f);
+        public void SetInt(string name, int v) => SetFloat(name, v);
+        public void SetInt(int id, int v) => SetFloat(id, v);
+        public int GetInt(string name) => (int)GetFloat(name);
+        public int GetInt(int id) => (int)GetFloat(id);
+        public void SetColor(string name, Color v) => m_Store.m_Values[Shader.PropertyToID(name)] = v;
+        public void SetColor(int id, Color v) => m_Store.m_Values[id] = v;
+        public Color GetColor(string name) => m_Store.Get(Shader.PropertyToID(name), Color.white);
+        public Color GetColor(int id) => m_Store.Get(id, Color.white);
+        public void SetVector(string name, Vector4 v) => m_Store.m_Values[Shader.PropertyToID(name)] = v;
+        public void SetVector(int id, Vector4 v) => m_Store.m_Values[id] = v;
+        public void SetTexture(string name, Texture v) => m_Store.m_Values[Shader.PropertyToID(name)] = v;
+        public void SetTexture(int id, Texture v) => m_Store.m_Values[id] = v;
+        public Texture GetTexture(string name) => m_Store.Get<Texture>(Shader.PropertyToID(name), null);
+        public Texture GetTexture(int id) => m_Store.Get<Texture>(id, null);
+        public void CopyPropertiesFromMaterial(Material m) { if (m != null) foreach (var kv in m.m_Store.m_Values) m_Store.m_Values[kv.Key] = kv.Value; }
+    }
+
+    public sealed class MaterialPropertyBlock
+    {
+        readonly PropertyStore m_Store = new PropertyStore();
+        public bool isEmpty => m_Store.m_Values.Count == 0;
+        public void Clear() => m_Store.m_Values.Clear();
+        public void SetFloat(string name, float v) => m_Store.m_Values[Shader.PropertyToID(name)] = v;
+        public void SetFloat(int id, float v) => m_Store.m_Values[id] = v;
+        public float GetFloat(int id) => m_Store.Get(id, 0f);
+        public float GetFloat(string name) => m_Store.Get(Shader.PropertyToID(name), 0f);
+        public void SetInt(int id, int v) => SetFloat(id, v);
+        public void SetColor(string name, Color v) => m_Store.m_Values[Shader.PropertyToID(name)] = v;
+        public void SetColor(int id, Color v) => m_Store.m_Values[id] = v;
+        public Color GetColor(int id) => m_Store.Get(id, Color.white);
+        public void SetVector(string name, Vector4 v) => m_Store.m_Values[Shader.PropertyToID(name)] = v;
+        public void SetVector(int id, Vector4 v) => m_Store.m_Values[id] = v;
+        public void SetTexture(string name, Texture v) => m_Store.m_Values[Shader.PropertyToID(name)] = v;
+        public void SetTexture(int id, Texture v) => m_Store.m_Values[id] = v;
+    }
+
+    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+
+    /// <summary>A renderer holder: materials, visibility, sorting and property blocks are kept.</summary>
+    public class Renderer : Component
+    {
+        Material[] m_Materials = new Material[0];
+        MaterialPropertyBlock m_Block;
+        public bool enabled { get; set; } = true;
+        public bool isVisible => enabled && gameObject.activeInHierarchy;
+        public Material material
+        {
+            get { if (m_Materials.Length == 0 || m_Materials[0] == null) m_Materials = new[] { new Material((Shader)null) { name = name } }; return m_Materials[0]; }
+            set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; }
+        }
+        public Material sharedMaterial { get => m_Materials.Length > 0 ? m_Materials[0] : null; set => material = value; }
+        public Material[] materials { get => (Material[])m_Materials.Clone(); set => m_Materials = value ?? new Material[0]; }
+        public Material[] sharedMaterials { get => (Material[])m_Materials.Clone(); set => m_Materials = value ?? new Material[0]; }
+        public int sortingOrder { get; set; }
+        public string sortingLayerName { get; set; } = "Default";
+        public ShadowCastingMode shadowCastingMode { get; set; }
+        public Bounds bounds => new Bounds(transform.position, Vector3.zero);
+        public void SetPropertyBlock(MaterialPropertyBlock block) { m_Block = block; }
+        public void SetPropertyBlock(MaterialPropertyBlock block, int materialIndex) { m_Block = block; }
+    }
+    public class MeshRenderer : Renderer { public Mesh additionalVertexStreams { get; set; } }
+    public class SkinnedMeshRenderer : Renderer
+    {
+        public Mesh sharedMesh { get; set; }
+        public Transform[] bones { get; set; } = new Transform[0];
+        public Transform rootBone { get; set; }
+    }
+    public sealed class SpriteRenderer : Renderer
+    {
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+        public Vector2 size { get; set; } = Vector2.one;
+    }
+    public sealed class TrailRenderer : Renderer
+    {
+        public float time { get; set; } = 5f;
+        public bool emitting { get; set; } = true;
+        public void Clear() { }
+    }
+    public sealed class LineRenderer : Renderer
+    {
+        Vector3[] m_Positions = new Vector3[0];
+        public Vector3 GetPosition(int i) => m_Positions[i];
+    }
+
+    public struct BoneWeight
+    {
+        public float weight0, weight1, weight2, weight3;
+        public int boneIndex0, boneIndex1, boneIndex2, boneIndex3;
+    }
+
+    /// <summary>A mesh holder: vertex data is kept, nothing drawn.</summary>
+    public sealed class Mesh : Object
+    {
+        public Mesh() { }
+        public Vector3[] vertices { get; set; } = new Vector3[0];
+        public Vector2[] uv { get; set; } = new Vector2[0];
+        public Color[] colors { get; set; } = new Color[0];
+        public int[] triangles { get; set; } = new int[0];
+        public Bounds bounds { get; set; }
+        public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; colors = new Color[0]; }
+        public void RecalculateBounds()
+        {
+            if (vertices.Length == 0) { bounds = new Bounds(); return; }
+            var b = new Bounds(vertices[0], Vector3.zero); foreach (var v in vertices) b.Encapsulate(v); bounds = b;
+        }
+    }
+    public sealed class MeshFilter : Component
+    {
+        public Mesh mesh { get; set; }
+        public Mesh sharedMesh { get => mesh; set => mesh = value; }
+    }
+
+    public enum LightType { Spot, Directional, Point, Area }
+    public sealed class Light : Behaviour
+    {
+        public LightType type { get; set; } = LightType.Point;
+        public Color color { get; set; } = Color.white;
+        public float intensity { get; set; } = 1f;
+        public float range { get; set; } = 10f;
+        public float shadowStrength { get; set; } = 1f;
+        public int cullingMask { get; set; } = -1;
+    }
+
+    public enum GradientMode { Blend, Fixed }
+    [Serializable] public struct GradientColorKey { public Color color; public float time; public GradientColorKey(Color col, float time) { color = col; this.time = time; } }
+    [Serializable] public struct GradientAlphaKey { public float alpha, time; public GradientAlphaKey(float alpha, float time) { this.alpha = alpha; this.time = time; } }
+    /// <summary>Gradient with real evaluation over its colour and alpha keys.</summary>
+    [Serializable]
+    public class Gradient
+    {
+        public GradientColorKey[] colorKeys { get; set; } = { new GradientColorKey(Color.white, 0), new GradientColorKey(Color.white, 1) };
+        public GradientAlphaKey[] alphaKeys { get; set; } = { new GradientAlphaKey(1, 0), new GradientAlphaKey(1, 1) };
+        public GradientMode mode { get; set; }
+        public Color Evaluate(float t)
+        {
+            Color c = EvalC(t); c.a = EvalA(t); return c;
+        }
+        Color EvalC(float t)
+        {
+            var k = colorKeys; if (k == null || k.Length == 0) return Color.white;
+            if (t <= k[0].time) return k[0].color;
+            for (int i = 0; i < k.Length - 1; i++)
+                if (t <= k[i + 1].time) return mode == GradientMode.Fixed ? k[i + 1].color : Color.Lerp(k[i].color, k[i + 1].color, Mathf.InverseLerp(k[i].time, k[i + 1].time, t));
+            return k[k.Length - 1].color;
+        }
+        float EvalA(float t)
+        {
+            var k = alphaKeys; if (k == null || k.Length == 0) return 1f;
+            if (t <= k[0].time) return k[0].alpha;
+            for (int i = 0; i < k.Length - 1; i++)
+                if (t <= k[i + 1].time) return mode == GradientMode.Fixed ? k[i + 1].alpha : Mathf.Lerp(k[i].alpha, k[i + 1].alpha, Mathf.InverseLerp(k[i].time, k[i + 1].time, t));
+            return k[k.Length - 1].alpha;
+        }
+    }
+
+    /// <summary>UI vertex (UnityEngine namespace).</summary>
+    [Serializable]
+    public struct UIVertex
+    {
+        public Vector3 position, normal;
+        public Color32 color;
+        public Vector4 uv0, uv1, uv2, uv3;
+    }
+
+    public struct BoundingSphere
+    {
+        public Vector3 position; public float radius;
+        public BoundingSphere(Vector3 pos, float rad) { position = pos; radius = rad; }
+    }
+    public struct CullingGroupEvent
+    {
+        public int index { get; internal set; }
+        public bool isVisible { get; internal set; }
+        public bool wasVisible { get; internal set; }
+        public bool hasBecomeVisible => isVisible && !wasVisible;
+    }
+    /// <summary>Culling group holder: every sphere counts as visible; no state changes are reported.</summary>
+    public class CullingGroup : IDisposable
+    {
+        public bool enabled { get; set; } = true;
+        public bool IsVisible(int index) => true;
+        public void Dispose() { }
+    }
+}
