@@ -38,7 +38,9 @@ namespace Peldatia.Host
             if (_booted) return;
             _booted = true;
             AssetRoots.Add(Path.Combine(AppContext.BaseDirectory, "Assets"));
-            AssetRoots.Add(AppContext.BaseDirectory);
+            // The game runs as its Android build, with every log printed.
+            Application.platform = RuntimePlatform.Android;
+            ULogger.LogLv = ULogger.LogLevel.DEBUG;
             new GameObject(nameof(EntryPoint)).AddComponent<EntryPoint>();
         }
 

@@ -1726,7 +1726,7 @@ namespace Peldatia.Game
                 // applied in the callback, and is lost if creation fails.
                 EntityManager.CreatEntity(Entity.EntityType.Director, "Model/Character/Prefabs/role_director001_skin001.prefab",0, (code, e) =>
                 {
-                    if (code == LocalCode.Succeed)
+                    if (code == LocalCode.SUCCESS)
                     {
                         _director = e as EntityDirector;
                         _director.AttachTo(SceneMgr.CurSceneRoot.gameObject.FindByType<Transform>("Point/Director"));
@@ -1905,7 +1905,7 @@ namespace Peldatia.Game
             {
                 EntityManager.CreatEntity(Entity.EntityType.Money, "Model/Prop/Prefabs/InCome.prefab", 0, (code, e) =>
                 {
-                    if (code == LocalCode.Succeed)
+                    if (code == LocalCode.SUCCESS)
                     {
                         _entityMoney = e as EntityMoney;
                         _entityMoney.AttachTo(SceneMgr.CurSceneRoot.gameObject.FindByType<Transform>("Point/Money"));
@@ -1925,7 +1925,7 @@ namespace Peldatia.Game
             {
                 EntityManager.CreatEntity(Entity.EntityType.Money, "Model/Prop/Prefabs/InCome.prefab", 0, (code, e) =>
                 {
-                    if (code == LocalCode.Succeed)
+                    if (code == LocalCode.SUCCESS)
                     {
                         _entityMoney = e as EntityMoney;
                         _entityMoney.AttachTo(SceneMgr.CurSceneRoot.gameObject.FindByType<Transform>("Point/Money"));

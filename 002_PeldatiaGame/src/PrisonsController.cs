@@ -4,6 +4,7 @@ using System.Linq;
 using DG.Tweening;
 using Peldatia.FirmWare;
 using Peldatia.Framework;
+using Peldatia.Framework.Common;
 using Peldatia.Game.Tables;
 using UnityEngine;
 
@@ -93,7 +94,7 @@ namespace Peldatia.Game
                 AlarmTrigger trigger = _triggers[i];
                 if (trigger.Hit(nowInSecond))
                 {
-                    ULogger.Log(LogGroup.LeyoyanA, $"警报命中 {trigger.config.warnningType} {trigger.config.id}");
+                    ULogger.Log(ULogModule.None, $"警报命中 {trigger.config.warnningType} {trigger.config.id}");
                     if (CheckSubCondition(trigger.config))
                     {
                         var alarmEvent = PickAlarmPatients(trigger.config);
@@ -166,7 +167,7 @@ namespace Peldatia.Game
             SendAlarmUIUpdateEvent();
             alarmEvent.Start();
             GameAnalytics.NewBusinessEvent("trigger_alarm", $"{{\"alarm_type\":\"{alarmEvent.alarm.id}\"}}");
-            ULogger.Log(LogGroup.LeyoyanA, $"警报事件开始 {alarmEvent.alarm.warnningType} 选中病人数：{alarmEvent.entities.Count}");
+            ULogger.Log(ULogModule.None, $"警报事件开始 {alarmEvent.alarm.warnningType} 选中病人数：{alarmEvent.entities.Count}");
             EventCollection.AlarmStartEvent.alarmType = alarmEvent.alarm.warnningType;
             EventEmitter.Emit(EventCollection.AlarmStartEvent);
             // The stored time is game time in seconds, the same clock used by trigger Hit.
@@ -326,7 +327,7 @@ namespace Peldatia.Game
                         // Unknown condition types reject the prison, so a config error never
                         // selects anyone.
                         default:
-                            ULogger.Error(LogGroup.LeyoyanA, $"还不支持的查找条件类型 tSelectCondition {condition.selectType}");
+                            ULogger.Error(ULogModule.None, $"还不支持的查找条件类型 tSelectCondition {condition.selectType}");
                             checkPrison = null;
                             break;
                     }
@@ -407,7 +408,7 @@ namespace Peldatia.Game
                         }
                         return false;
                     default:
-                        ULogger.Error(LogGroup.LeyoyanA, $"还不支持的条件类型 {type[0]}");
+                        ULogger.Error(ULogModule.None, $"还不支持的条件类型 {type[0]}");
                         break;
                 }
             }
@@ -446,7 +447,7 @@ namespace Peldatia.Game
             AlarmPrisonEndEvent target = @event as AlarmPrisonEndEvent;
             if (_alarmEvents.TryGetValue(target.indexId, out var alarm) && alarm.PrisonFinish(target.entity))
             {
-                ULogger.Log(LogGroup.LeyoyanA, $"警报事件结束 {alarm.alarm.warnningType}");
+                ULogger.Log(ULogModule.None, $"警报事件结束 {alarm.alarm.warnningType}");
                 _prisonModel.AddAlarmTimes(alarm.alarm.warnningType);
                 alarm.Clear();
                 _alarmEvents.Remove(target.indexId);

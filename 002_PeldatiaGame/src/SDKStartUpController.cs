@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Peldatia.FirmWare;
 using Peldatia.Framework;
+using Peldatia.Framework.Common;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -44,7 +45,7 @@ namespace Peldatia.Game
         /// </summary>
         private void OnAcceptPrivacy()
         {
-            ULogger.Log(ULoggerLv.Level1, "sdk：初始化");
+            ULogger.Log(ULogModule.None, "sdk：初始化");
             
             //初始化SDK
             NativeMgr.Current.Init(()=> { EngineExtensions.SetPauseGame(true); },
@@ -72,7 +73,7 @@ namespace Peldatia.Game
         private void RealNameFinish()
         {
             GameAnalytics.NewBusinessEvent("log_on", "{\"result\":\"1\"}");
-            ULogger.Log(ULoggerLv.Level1, "sdk：实名认证完成");
+            ULogger.Log(ULogModule.None, "sdk：实名认证完成");
             if (_isShowAccetPrivacy)
             {
                 GameAnalytics.NewBusinessEvent("log_on","{\"result\":\"0\"}");
@@ -89,7 +90,7 @@ namespace Peldatia.Game
         /// </summary>
         private void CheckLogin()
         {
-            ULogger.Log(ULoggerLv.Level1, "sdk：开始检查登陆");
+            ULogger.Log(ULogModule.None, "sdk：开始检查登陆");
             _isNewInstall = false;
             if (_sdkmodel.SDKStartUpData.loginPlaform == 0)
             {
@@ -117,7 +118,7 @@ namespace Peldatia.Game
 
             if (isShowView)
             {
-                ULogger.Log(ULoggerLv.Level1, "sdk：选择登陆方式");
+                ULogger.Log(ULogModule.None, "sdk：选择登陆方式");
                 ShowSelectLoginView(() =>
                 {
                     UIPatcherView.ShowProgressBar = false;
@@ -171,13 +172,13 @@ namespace Peldatia.Game
         
         private void DoLogin(LoginPlatform loginPlatform, bool isAuto = true)
         {
-            ULogger.Log(ULoggerLv.Level1, $"sdk：调用登陆{loginPlatform}");
+            ULogger.Log(ULogModule.None, $"sdk：调用登陆{loginPlatform}");
             GameAnalytics.NewBusinessEvent("doLogin");
             _loginPlatform = loginPlatform;
             // archive_type is 0 for automatic logins and 1 for logins chosen by hand.
             NativeMgr.Current.Login(loginPlatform, (platform,suc, msg) =>
             {
-                ULogger.Log(ULoggerLv.Level1, $"sdk：登陆结果 {suc} {msg}");
+                ULogger.Log(ULogModule.None, $"sdk：登陆结果 {suc} {msg}");
 
                 var archiveType =  isAuto ? 0 : 1;
                 
@@ -209,7 +210,7 @@ namespace Peldatia.Game
 
                         // 载入配置文件
                         GameSettingMain.Instance.LoadRuntimeConfig("");
-                        ULogger.Log(ULoggerLv.Level1, $"sdk：初始化data {NativeMgr.Current._openId}");
+                        ULogger.Log(ULogModule.None, $"sdk：初始化data {NativeMgr.Current._openId}");
                         // Save encryption is initialised with the cloud data key and the openId.
                         // This must happen before the save is read or the player is created.
                         DataEncryExtension.Init(NativeMgr.Current.cloubParams.dataKey, NativeMgr.Current._openId);
@@ -237,7 +238,7 @@ namespace Peldatia.Game
         /// </summary>
         private void CheckServiceStatus()
         {
-            ULogger.Log(ULoggerLv.Level1, $"sdk：服务器状态 {NativeMgr.Current.serviceStatus}");
+            ULogger.Log(ULogModule.None, $"sdk：服务器状态 {NativeMgr.Current.serviceStatus}");
             if (!NativeMgr.Current.serviceStatus)
             {
                 SystemTips.ShowTips(LanguageUtility.ToWords(4046),NativeMgr.Current.information,LanguageUtility.ToWords(19),
@@ -251,12 +252,12 @@ namespace Peldatia.Game
        
         private void ReadRemoteData()
         {
-            ULogger.Log(ULoggerLv.Level1, "sdk：读取存档");
+            ULogger.Log(ULogModule.None, "sdk：读取存档");
             GameAnalytics.NewBusinessEvent("getRemoteData");
             NativeMgr.Current.GetRemoteData((code, remoteMsg) =>
             {
-                ULogger.Log(ULoggerLv.Level1, $"sdk：读取存档结果 {code} {remoteMsg.ver}");
-                if (code == LocalCode.True)
+                ULogger.Log(ULogModule.None, $"sdk：读取存档结果 {code} {remoteMsg.ver}");
+                if (code == LocalCode.SUCCESS)
                 {
                     // An empty remote save marks a new user, and the local data is uploaded after
                     // the player is created.
@@ -293,7 +294,7 @@ namespace Peldatia.Game
             _sdkmodel.ReadRemoteData(remoteMsg.ver, remoteMsg.time, false);   
             if (_sdkmodel.RemoteDataPriority > _sdkmodel.SDKStartUpData.dataPriority||(_sdkmodel.RemoteDataPriority == _sdkmodel.SDKStartUpData.dataPriority && _sdkmodel.RemoteGameVersion > _sdkmodel.SDKStartUpData.gameVersion))
             {
-                ULogger.Log(ULoggerLv.Level1, "sdk：将存档保存到本地");
+                ULogger.Log(ULogModule.None, "sdk：将存档保存到本地");
                 long rotateK = -11; 
                 Dictionary<string, string> data=RemoteDataMgr.TryReadRemoteData(remoteMsg.data, ref rotateK); 
                 GamePlayer.rotateK = rotateK;
@@ -303,7 +304,7 @@ namespace Peldatia.Game
                 {
                     return;
                 }
-                ULogger.Log(ULoggerLv.Level1, "sdk：将存档保存到本地成功");
+                ULogger.Log(ULogModule.None, "sdk：将存档保存到本地成功");
                 DBLiteMgr.SaveAllData(data);
                 // The remote version and priority are stored locally only after the data has been
                 // saved.
@@ -317,7 +318,7 @@ namespace Peldatia.Game
             // in automatically.
             _sdkmodel.SetLoginPlatform((int)_loginPlatform);
              var success = GamePlayer.CreatMainPlayer(_sdkmodel);
-             ULogger.Log(ULoggerLv.Level1, $"sdk：创建玩家 {success}");
+             ULogger.Log(ULogModule.None, $"sdk：创建玩家 {success}");
              if (success)
              {
                  // The upload is forced for a new cloud user. It is also forced when an existing

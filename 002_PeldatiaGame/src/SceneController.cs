@@ -6,6 +6,7 @@ namespace Peldatia.Game{
     using UnityEngine.SceneManagement;
     using UnityEngine.Rendering.Universal;
     using Peldatia.Framework;
+    using Peldatia.Framework.Common;
     using Peldatia.Base;
     using System.Linq;
     using FirmWare;
@@ -499,9 +500,9 @@ namespace Peldatia.Game{
             {
                 LoadTerrain(sceneName, (result) =>
                 {
-                    if (result == EnumErrCodeExt.ErrCommon)
+                    if (result == (int)LocalCode.FAILED)
                     {
-                        ULogger.Error(LogTag.common, $"加载场景{sceneName}地形失败");
+                        ULogger.Error(ULogModule.None, $"加载场景{sceneName}地形失败");
                     }
 
                     cb(result);
@@ -512,9 +513,9 @@ namespace Peldatia.Game{
             {
                 SceneSetting(sceneName, (result) =>
                 {
-                    if (result == EnumErrCodeExt.ErrCommon)
+                    if (result == (int)LocalCode.FAILED)
                     {
-                        ULogger.Error(LogTag.common, $"加载场景{sceneName}设置失败");
+                        ULogger.Error(ULogModule.None, $"加载场景{sceneName}设置失败");
                     }
 
                     cb(result);
@@ -525,9 +526,9 @@ namespace Peldatia.Game{
             {
                 LoadPathFinding(sceneName, (result) =>
                 {
-                    if (result == EnumErrCodeExt.ErrCommon)
+                    if (result == (int)LocalCode.FAILED)
                     {
-                        ULogger.Error(LogTag.common, $"加载场景{sceneName}寻路失败");
+                        ULogger.Error(ULogModule.None, $"加载场景{sceneName}寻路失败");
                     }
 
                     cb(result);
@@ -538,9 +539,9 @@ namespace Peldatia.Game{
             {
                 LoadStaticBuildings(sceneName, (result) =>
                 {
-                    if (result == EnumErrCodeExt.ErrCommon)
+                    if (result == (int)LocalCode.FAILED)
                     {
-                        ULogger.Error(LogTag.common, $"加载场景{sceneName}静态建筑失败");
+                        ULogger.Error(ULogModule.None, $"加载场景{sceneName}静态建筑失败");
                     }
 
                     cb(result);
@@ -551,9 +552,9 @@ namespace Peldatia.Game{
             {
                 LoadRegion(sceneName, (result) =>
                 {
-                    if (result == EnumErrCodeExt.ErrCommon)
+                    if (result == (int)LocalCode.FAILED)
                     {
-                        ULogger.Error(LogTag.common, $"加载场景{sceneName}区域失败");
+                        ULogger.Error(ULogModule.None, $"加载场景{sceneName}区域失败");
                     }
 
                     cb(result);
@@ -568,9 +569,9 @@ namespace Peldatia.Game{
                 TimeTable.Init(_sceneModel.CurSceneCfg.id);
                 LoadRoom(sceneName, (result) =>
                 {
-                    if (result == EnumErrCodeExt.ErrCommon)
+                    if (result == (int)LocalCode.FAILED)
                     {
-                        ULogger.Error(LogTag.common, $"加载场景{sceneName}房间失败");
+                        ULogger.Error(ULogModule.None, $"加载场景{sceneName}房间失败");
                     }
 
                     cb(result);
@@ -581,9 +582,9 @@ namespace Peldatia.Game{
             {
                 LoadFurniture(sceneName, (result) =>
                 {
-                    if (result == EnumErrCodeExt.ErrCommon)
+                    if (result == (int)LocalCode.FAILED)
                     {
-                        ULogger.Error(LogTag.common, $"加载场景{sceneName}家具失败");
+                        ULogger.Error(ULogModule.None, $"加载场景{sceneName}家具失败");
                     }
 
                     cb(result);
@@ -594,9 +595,9 @@ namespace Peldatia.Game{
             {
                 LanguageUtility.LoadFontNumber(sceneName, (result) =>
                 {
-                    if (result == EnumErrCodeExt.ErrCommon)
+                    if (result == (int)LocalCode.FAILED)
                     {
-                        ULogger.Error(LogTag.common, $"加载场景{sceneName}数字字体失败");
+                        ULogger.Error(ULogModule.None, $"加载场景{sceneName}数字字体失败");
                     }
 
                     cb(result);
@@ -605,14 +606,14 @@ namespace Peldatia.Game{
 
             loadStepAlloc.Add((cb) =>
             {
-                cb(EnumErrCodeExt.Success);
+                cb((int)LocalCode.SUCCESS);
             });
 
             // Systems, events, trash timers and room attributes are set up only when every step
             // reports success.
             AsyncHelper.Waterfall(loadStepAlloc, (code) =>
             {
-                if (code == EnumErrCodeExt.Success)
+                if (code == (int)LocalCode.SUCCESS)
                 {
                     OpenMainSystem();
                     RegisterSceneEvent();
@@ -627,10 +628,10 @@ namespace Peldatia.Game{
         {
             // The scene name is recorded only after a successful load.
             SceneMgr.LoadScene(sceneName, null, MatQuality.HI, LoaderMgr.ClearFlag.All, (callBack) => {
-                if (callBack == EnumErrCodeExt.Success)
+                if (callBack == (int)LocalCode.SUCCESS)
                 {
                     _loadedSceneAssetsName.Add(sceneName);
-                    callback(EnumErrCodeExt.Success);
+                    callback((int)LocalCode.SUCCESS);
                 }
             });
         }
@@ -643,7 +644,7 @@ namespace Peldatia.Game{
             
             UINode.UiCamera.SetCameraRenderType(CameraRenderType.Overlay);
             SceneMgr.CurSceneRoot.GetComponentInChildren<Camera>().AddCameraToCameraStack(UINode.UiCamera, -1);
-            callback(EnumErrCodeExt.Success);
+            callback((int)LocalCode.SUCCESS);
         }
 
         private void LoadPathFinding(string sceneName, Action<int> callback)
@@ -655,7 +656,7 @@ namespace Peldatia.Game{
             // Map/A*. The asset name is recorded before loading so ClearScene releases it either
             // way.
             LoaderMgr.LoadAsync(graphName, LoadingSetting.Instance.GetLoadDatas, LoaderMgr.Channel.Data, LoaderMgr.Priority.HIGHT_PRIORITY, false, (code, obj) => {
-                if (code == EnumErrCodeExt.Success)
+                if (code == (int)LocalCode.SUCCESS)
                 {
                     TextAsset graphCache = obj as TextAsset;
                     var astarPath = SceneMgr.CurSceneRoot.transform.Find("Map/A*").GetComponent<AstarPath>();
@@ -670,7 +671,7 @@ namespace Peldatia.Game{
         {
             if (_sceneModel.CurSceneCfg.staticBuilding == null)
             {
-                callback.Invoke(EnumErrCodeExt.Success);
+                callback.Invoke((int)LocalCode.SUCCESS);
                 return;
             }
 
@@ -688,7 +689,7 @@ namespace Peldatia.Game{
                     }
                 }, null, float.MaxValue);
             }
-            callback.Invoke(EnumErrCodeExt.Success);
+            callback.Invoke((int)LocalCode.SUCCESS);
         }
 
         private void LoadRegion(string sceneName, Action<int> callback)
@@ -716,9 +717,9 @@ namespace Peldatia.Game{
                     string prefabName = string.Format(regionCfg.object_name, (int)regionData.state);
 
                     EntityManager.CreatEntity(Entity.EntityType.Region, prefabName, regionCfg.id, (code, entity) => {
-                        if (code != EnumErrCodeExt.Success)
+                        if (code != (int)LocalCode.SUCCESS)
                         {
-                            ULogger.DbgWithColor(LogTag.common, Color.red, string.Format("加载区域实体{0}失败", regionCfg.id));
+                            ULogger.DbgWithColor(ULogModule.None, Color.red, string.Format("加载区域实体{0}失败", regionCfg.id));
                             return;
                         }
 
@@ -753,7 +754,7 @@ namespace Peldatia.Game{
                             {
                                 if (loadDone == null)
                                 {
-                                    loadDone = () => callback(EnumErrCodeExt.Success);
+                                    loadDone = () => callback((int)LocalCode.SUCCESS);
                                 }
                                 loadDone();
                             }
@@ -789,9 +790,9 @@ namespace Peldatia.Game{
                         string prefabName = string.Format(roomCfg.object_name, (int)roomData.state);
                         uint roomId = roomData.roomId;
                         EntityManager.CreatEntity(Entity.EntityType.Room, prefabName, roomId, (code, entity) => {
-                            if (code != EnumErrCodeExt.Success)
+                            if (code != (int)LocalCode.SUCCESS)
                             {
-                                ULogger.DbgWithColor(LogTag.common, Color.red, string.Format("加载房间{0}失败", roomId));
+                                ULogger.DbgWithColor(ULogModule.None, Color.red, string.Format("加载房间{0}失败", roomId));
                                 return;
                             }
 
@@ -827,7 +828,7 @@ namespace Peldatia.Game{
                             {
                                 if (loadDone == null)
                                 {
-                                    loadDone = () => callback(EnumErrCodeExt.Success);
+                                    loadDone = () => callback((int)LocalCode.SUCCESS);
                                 }
                                 loadDone();
                             }
@@ -872,7 +873,7 @@ namespace Peldatia.Game{
                 count++;
                 if (count == maxCount && callback != null)
                 {
-                    callback.Invoke(EnumErrCodeExt.Success);
+                    callback.Invoke((int)LocalCode.SUCCESS);
                 }
             };
             foreach (var region in _sceneModel.CurSceneData.regions)
@@ -895,7 +896,7 @@ namespace Peldatia.Game{
                                 }
                                 else
                                 {
-                                    ULogger.DbgWithColor(LogTag.common, Color.red, string.Format("Furniture Index:{0} in room {1} not found", i, roomData.roomId));
+                                    ULogger.DbgWithColor(ULogModule.None, Color.red, string.Format("Furniture Index:{0} in room {1} not found", i, roomData.roomId));
                                     continue;
                                 }
                                 uint roomId = roomData.roomId;
@@ -935,9 +936,9 @@ namespace Peldatia.Game{
                                     string path = prefabCfg.prefab;
                                     EntityManager.CreatEntity(Entity.EntityType.Furniture, path, furCfg.id, (code, entity) =>
                                     {
-                                        if (code != EnumErrCodeExt.Success)
+                                        if (code != (int)LocalCode.SUCCESS)
                                         {
-                                            ULogger.DbgWithColor(LogTag.common, Color.red, string.Format("加载家具{0}失败", furCfg.id));
+                                            ULogger.DbgWithColor(ULogModule.None, Color.red, string.Format("加载家具{0}失败", furCfg.id));
                                             return;
                                         }
 
@@ -1093,7 +1094,7 @@ namespace Peldatia.Game{
                 region.PreChangeGameObject();
 
                 LoaderMgr.LoadAsync(path, LoadingSetting.Instance.GetLoadAppearence, LoaderMgr.Channel.Appearence, LoaderMgr.Priority.HIGHT_PRIORITY, false, (code, obj) => {
-                    if (code == EnumErrCodeExt.Success)
+                    if (code == (int)LocalCode.SUCCESS)
                     {
                         GameObject loadedPrefab = LoaderMgr.InstanceSync(obj) as GameObject;
                         Transform parent = SceneMgr.CurSceneRoot.gameObject.FindByType<Transform>("Point_root/" + regionData.RegionConfig().point);
@@ -1180,7 +1181,7 @@ namespace Peldatia.Game{
                 room.PreChangeGameObject();
 
                 LoaderMgr.LoadAsync(path, LoadingSetting.Instance.GetLoadAppearence, LoaderMgr.Channel.Appearence, LoaderMgr.Priority.HIGHT_PRIORITY, false, (code, obj) => {
-                    if (code == EnumErrCodeExt.Success)
+                    if (code == (int)LocalCode.SUCCESS)
                     {
                         GameObject loadedPrefab = LoaderMgr.InstanceSync(obj) as GameObject;
                         room.BindObject(loadedPrefab);
@@ -1381,9 +1382,9 @@ namespace Peldatia.Game{
             {
                 EntityManager.CreatEntity(Entity.EntityType.Furniture, path, furCfg.id, (code, entity) =>
                 {
-                    if (code != EnumErrCodeExt.Success)
+                    if (code != (int)LocalCode.SUCCESS)
                     {
-                        ULogger.DbgWithColor(LogTag.common, Color.red, string.Format("加载家具{0}失败", furCfg.id));
+                        ULogger.DbgWithColor(ULogModule.None, Color.red, string.Format("加载家具{0}失败", furCfg.id));
                         return;
                     }
 
@@ -1424,7 +1425,7 @@ namespace Peldatia.Game{
             else
             {
                 LoaderMgr.LoadAsync(path, LoadingSetting.Instance.GetLoadAppearence, LoaderMgr.Channel.Appearence, LoaderMgr.Priority.HIGHT_PRIORITY, false, (code, obj) => {
-                    if (code == EnumErrCodeExt.Success)
+                    if (code == (int)LocalCode.SUCCESS)
                     {
                         GameObject loadedPrefab = LoaderMgr.InstanceSync(obj) as GameObject;
                         Transform parent = SceneMgr.CurSceneRoot.gameObject.FindByType<Transform>("Point_root/" + roomData.RoomConfig().point + "/" + roomData.RoomConfig().tFurPoint[index]);
@@ -1485,9 +1486,9 @@ namespace Peldatia.Game{
             {
                 EntityManager.CreatEntity(Entity.EntityType.Furniture, path, furCfg.id, (code, entity) =>
                 {
-                    if (code != EnumErrCodeExt.Success)
+                    if (code != (int)LocalCode.SUCCESS)
                     {
-                        ULogger.DbgWithColor(LogTag.common, Color.red, string.Format("加载家具{0}失败", furCfg.id));
+                        ULogger.DbgWithColor(ULogModule.None, Color.red, string.Format("加载家具{0}失败", furCfg.id));
                         return;
                     }
 
@@ -1513,7 +1514,7 @@ namespace Peldatia.Game{
             else
             {
                 LoaderMgr.LoadAsync(path, LoadingSetting.Instance.GetLoadAppearence, LoaderMgr.Channel.Appearence, LoaderMgr.Priority.HIGHT_PRIORITY, false, (code, obj) => {
-                    if (code == EnumErrCodeExt.Success)
+                    if (code == (int)LocalCode.SUCCESS)
                     {
                         GameObject loadedPrefab = LoaderMgr.InstanceSync(obj) as GameObject;
                         Transform parent = SceneMgr.CurSceneRoot.gameObject.FindByType<Transform>("Point_root/" + roomData.RoomConfig().point + "/" + roomData.RoomConfig().tFurPoint[index]);
@@ -1718,7 +1719,7 @@ namespace Peldatia.Game{
                     // The processing flag is cleared even when the preview load fails, so a later
                     // flash can try again.
                     _furnitureProcessing[key] = false;
-                    if (code == EnumErrCodeExt.Success)
+                    if (code == (int)LocalCode.SUCCESS)
                     {
                         _furniturePreview = entity;
 
@@ -2404,7 +2405,7 @@ namespace Peldatia.Game{
             spItems.TryAdd(spItemId, null);
             EntityManager.CreatEntity(Entity.EntityType.SpItem, path, spItemId, (code, entity) =>
             {
-                if(code == EnumErrCodeExt.Success)
+                if(code == (int)LocalCode.SUCCESS)
                 {
                     EntitySpItem entitySpItem = entity as EntitySpItem;
                     entitySpItem.SetData(spItemCfg.appear, spItemCfg.appearTime[0], spItemCfg.appearTime[1]);
@@ -2472,7 +2473,7 @@ namespace Peldatia.Game{
             string path = Peldatia.Game.Tables.tGlobal.GetRandomTrashPath();
             EntityManager.CreatEntity(Entity.EntityType.Trash, path, 0, (code, entity) =>
             {
-                if(code == EnumErrCodeExt.Success)
+                if(code == (int)LocalCode.SUCCESS)
                 {
                     trashContainer.AddTrash(entity);
                 }
@@ -2500,7 +2501,7 @@ namespace Peldatia.Game{
                 {
                     // A missing IdlePoints node is logged, and the region still registers its
                     // rooms' points.
-                    ULogger.Error(LogTag.common, "Can't find IdlePoints in region:" + regionData.Key.ToString());
+                    ULogger.Error(ULogModule.None, "Can't find IdlePoints in region:" + regionData.Key.ToString());
                 }
                 else
                 {

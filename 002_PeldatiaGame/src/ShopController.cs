@@ -5,6 +5,7 @@ using System.Reflection;
 using DG.Tweening;
 using Peldatia.Base;
 using Peldatia.Framework;
+using Peldatia.Framework.Common;
 using Peldatia.FirmWare;
 using Peldatia.Game.Tables;
 using TMPro;
@@ -451,7 +452,7 @@ namespace Peldatia.Game {
                     tShopFrame tShopFrame = Table<tShopFrame>.FindItemByID(_shopModel.displayShopFrame[index]);
                     GameObject template = _uiShopView.scrollex_shop.GetItemTemplate(tShopFrame.interfaceType);
                     if (template == null) {
-                        ULogger.Error((int)LogCategory.UI,$"货架模板{tShopFrame.interfaceType}不存在");
+                        ULogger.Error(ULogModule.None,$"货架模板{tShopFrame.interfaceType}不存在");
                         return Vector2.zero;
                     }
 
@@ -488,7 +489,7 @@ namespace Peldatia.Game {
                 // This is reached when the template is missing, or when an index is requested out
                 // of order. Zero size keeps the scroll view running.
                 if (index >= _frameItemSize.Count) {
-                    ULogger.Error((int)LogCategory.UI,$"货架尺寸缓存{index}越界");
+                    ULogger.Error(ULogModule.None,$"货架尺寸缓存{index}越界");
                     return Vector2.zero;
                 }
                 return _frameItemSize[index];
@@ -539,12 +540,12 @@ namespace Peldatia.Game {
                 }
                 catch (TargetInvocationException ex) {
                     Exception exception = ex.InnerException;
-                    ULogger.Error((int)LogCategory.UI,"调用方法" + tShopFrame.interfaceType + "时发生异常: " + exception.Message);
-                    ULogger.Error((int)LogCategory.UI, $"Method: {action}, Index: {index}, tShopFrame: {tShopFrame}, rect: {rect}");
+                    ULogger.Error(ULogModule.None,"调用方法" + tShopFrame.interfaceType + "时发生异常: " + exception.Message);
+                    ULogger.Error(ULogModule.None, $"Method: {action}, Index: {index}, tShopFrame: {tShopFrame}, rect: {rect}");
                 }
             }
             else {
-                ULogger.Error((int)LogCategory.UI,"对应的刷新方法" + tShopFrame.interfaceType + "不存在");
+                ULogger.Error(ULogModule.None,"对应的刷新方法" + tShopFrame.interfaceType + "不存在");
             }
         }
         #region 货架1
@@ -1157,7 +1158,7 @@ namespace Peldatia.Game {
             if (_timerUpdate) {
                 foreach (var updateTimerInFarmes in _updateTimerInFrameIndex) {
                     _uiShopView.scrollex_shop.UpdateItem(updateTimerInFarmes.Value);
-                    ULogger.DbgWithColor((int)LogCategory.UI, Color.green, $"FrameID{updateTimerInFarmes.Key} 倒计时更新");
+                    ULogger.DbgWithColor(ULogModule.None, Color.green, $"FrameID{updateTimerInFarmes.Key} 倒计时更新");
                 }
             }
             // After a cooldown ends, the shelf list and tabs are rebuilt because the offer set or

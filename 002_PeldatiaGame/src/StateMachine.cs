@@ -95,7 +95,8 @@ namespace Peldatia.Game
         }
 
         /// <summary>
-        /// Leaves the current state as a change would, when the NPC is freed.
+        /// Ends the current state quietly when the NPC is freed: its step is let go, but the NPC,
+        /// which is going away, hears nothing.
         /// </summary>
         public void Destroy()
         {
@@ -103,11 +104,9 @@ namespace Peldatia.Game
             {
                 return;
             }
-            if (!_finished)
-            {
-                _owner.OnStateKill(CurrentState.CurState);
-            }
-            ExitCurrent();
+            CurrentState.OnExit(_owner);
+            CurrentState.Free();
+            CurrentState = null;
         }
 
         private void ExitCurrent()

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using DG.Tweening;
 using Peldatia.FirmWare;
 using Peldatia.Framework;
+using Peldatia.Framework.Common;
 using Peldatia.Game.Tables;
 using TMPro;
 using UnityEngine;
@@ -433,7 +434,7 @@ namespace Peldatia.Game
                     level.color = GameKits.GetColor("#e52f2f");
                     break;
                 default:
-                    ULogger.Error((int)ULogType.GAME, "Invalid rank level");
+                    ULogger.Error(ULogModule.None, "Invalid rank level");
                     break;
             }
             var btn = rect.gameObject.FindByType<EventAdaptor>("Btn");
@@ -626,7 +627,7 @@ namespace Peldatia.Game
                         level.color = GameKits.GetColor("#f83737");
                         break;
                     default:
-                        ULogger.Error((int)ULogType.GAME, "Invalid rank level");
+                        ULogger.Error(ULogModule.None, "Invalid rank level");
                         break;
                 }
 

@@ -25,13 +25,4 @@ namespace UnityEngine
         public bool ignoreParentGroups { get; set; }
     }
 
-    public sealed class CanvasRenderer : Component
-    {
-        Color m_Color = Color.white;
-        float m_Alpha = 1f;
-        public void SetColor(Color c) { m_Color = c; }
-        public Color GetColor() => m_Color;
-        public void SetAlpha(float a) { m_Alpha = a; }
-        public void Clear() { }
-    }
 }

@@ -18,7 +18,6 @@ namespace UnityEngine
         public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.lossyScale));
     }
     public class SphereCollider : Collider { public Vector3 center { get; set; } public float radius { get; set; } = 0.5f; }
-    public class CapsuleCollider : Collider { public Vector3 center { get; set; } public float radius { get; set; } = 0.5f; public float height { get; set; } = 2f; }
     public class MeshCollider : Collider { public Mesh sharedMesh { get; set; } public bool convex { get; set; } }
 
     public class Collider2D : Behaviour
@@ -31,7 +30,6 @@ namespace UnityEngine
         public Vector2 size { get; set; } = Vector2.one;
         public override Bounds bounds { get { var s = transform.lossyScale; return new Bounds(transform.TransformPoint(offset), new Vector3(size.x * s.x, size.y * s.y, 0)); } }
     }
-    public class CircleCollider2D : Collider2D { public float radius { get; set; } = 0.5f; }
     public class PolygonCollider2D : Collider2D { public Vector2[] points { get; set; } = new Vector2[0]; }
 
     public class Rigidbody : Component
@@ -50,12 +48,6 @@ namespace UnityEngine
     public class Collision
     {
         public Collider collider { get; internal set; }
-        public GameObject gameObject => collider?.gameObject;
-        public Transform transform => collider?.transform;
-    }
-    public class Collision2D
-    {
-        public Collider2D collider { get; internal set; }
         public GameObject gameObject => collider?.gameObject;
         public Transform transform => collider?.transform;
     }

@@ -167,15 +167,6 @@ namespace UnityEngine
         public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
             => ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var lp) && rect.rect.Contains(lp);
         public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) => cam == null ? new Vector2(worldPoint.x, worldPoint.y) : (Vector2)cam.WorldToScreenPoint(worldPoint);
-        public static Bounds CalculateRelativeRectTransformBounds(Transform root, Transform child)
-        {
-            var rt = child as RectTransform; if (rt == null) return new Bounds();
-            var c = new Vector3[4]; rt.GetWorldCorners(c);
-            var b = new Bounds(root.InverseTransformPoint(c[0]), Vector3.zero);
-            for (int i = 1; i < 4; i++) b.Encapsulate(root.InverseTransformPoint(c[i]));
-            return b;
-        }
-        public static Bounds CalculateRelativeRectTransformBounds(Transform trans) => CalculateRelativeRectTransformBounds(trans, trans);
     }
 
     /// <summary>Android bridge stand-in: there is no Java side here; calls are logged and answer the default.</summary>

@@ -367,11 +367,6 @@ namespace UnityEngine
         public Vector4 uv0, uv1, uv2, uv3;
     }
 
-    public struct BoundingSphere
-    {
-        public Vector3 position; public float radius;
-        public BoundingSphere(Vector3 pos, float rad) { position = pos; radius = rad; }
-    }
     public struct CullingGroupEvent
     {
         public int index { get; internal set; }

@@ -8,7 +8,7 @@ namespace Peldatia.FirmWare
 
     /// <summary>
     /// Callback-based task chains. Each task gets a callback to call with a code, and final gets
-    /// the first code, or 1 if none was reported.
+    /// 0 (LocalCode.SUCCESS) when every task reported 0, else the first other code.
     /// </summary>
     public static class AsyncHelper
     {
@@ -120,12 +120,11 @@ namespace Peldatia.FirmWare
                 this.final = final;
                 this.forceAsync = forceAsync;
                 taskIndex = 0;
-                returnCode = -1;
+                returnCode = 0;
 
 
-                // Starts the chain as if a task had completed with code 1. Since returnCode is -1,
-                // 1 is recorded as the first code.
-                OneTaskCallBack(1);
+                // Starts the chain as if a task had completed with success.
+                OneTaskCallBack(0);
             }
 
 
@@ -136,7 +135,7 @@ namespace Peldatia.FirmWare
                     // State is copied before Free because the pooled object may be reused inside
                     // final.
                     Action<int> finalc = final;
-                    int returnc = returnCode == -1 ? 1 : returnCode;
+                    int returnc = returnCode;
                     Free();
                     // finalExe is set only when the callback came after the last task, so final
                     // runs once.
@@ -152,8 +151,8 @@ namespace Peldatia.FirmWare
 
             void OneTaskCallBack(int code)
             {
-                // Only the first code is kept, and that is always the start code 1.
-                if (returnCode == -1)
+                // Only the first failure code is kept; later tasks still run.
+                if (returnCode == 0)
                     returnCode = code;
                 finalExe = taskIndex >= tasks.Count;
                 if (forceAsync)
@@ -219,7 +218,7 @@ namespace Peldatia.FirmWare
                 this.final = final;
                 this.forceAsync = forceAsync;
                 taskIndex = 0;
-                returnCode = -1;
+                returnCode = 0;
                 isCompletedTasks = 0;
                 finalExe = false;
 
@@ -239,7 +238,7 @@ namespace Peldatia.FirmWare
                 if (finalExe) //join
                 {
                     Action<int> finalc = final;
-                    int returnc = returnCode == -1 ? 1 : returnCode;
+                    int returnc = returnCode;
                     Free();
                     if (finalc != null)
                         finalc(returnc);
@@ -253,8 +252,8 @@ namespace Peldatia.FirmWare
 
             void OneCallBack(int code)
             {
-                // Only an error code of -1 is recorded; any other code leaves final receiving 1.
-                if (code == -1)
+                // The first failure code is kept; if every task gives 0, final receives 0.
+                if (returnCode == 0)
                     returnCode = code;
                 // A task that calls back twice counts twice, so completion is counted by calls,
                 // not by distinct tasks.

@@ -25,7 +25,7 @@ namespace Peldatia.FirmWare
 
         void Start()
         {
-            ULogger.Info("FirmWare start: {0}", PackageSetting.Instance.CurrentVersionName);
+            Debug.Log("FirmWare start " + PackageSetting.Instance.CurrentVersionName);
             if (PackageSetting.Instance.DoSplash)
             {
                 SplashManager.LoadSplash(SplashManager.StartGameStartSplash);
@@ -48,7 +48,7 @@ namespace Peldatia.FirmWare
             Assembly game = null;
             foreach (var path in Resources.Load<HybridCLRSetting>(nameof(HybridCLRSetting)).hotfixDllPath)
             {
-                ULogger.Info("Loading hotfix assembly {0}", path);
+                Debug.Log("Loading hotfix assembly " + path);
                 game = HybridCLR.LoadAssembly(Path.GetFileNameWithoutExtension(path), Resources.Load<TextAsset>(path).bytes, null);
             }
             HybridCLR.InvokeMethod(game, "Peldatia.Game.Entry", "Start");

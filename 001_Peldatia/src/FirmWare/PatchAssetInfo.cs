@@ -7,6 +7,11 @@ namespace Peldatia.FirmWare
 		public uint size;
 
 		/// <summary>
+		/// Name of the file the asset is stored under on the patch server.
+		/// </summary>
+		public string hash;
+
+		/// <summary>
 		/// Copy constructor; other must not be null.
 		/// </summary>
 		public PatchAssetInfo(PatchAssetInfo other)

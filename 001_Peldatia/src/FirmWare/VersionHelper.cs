@@ -29,10 +29,14 @@ namespace Peldatia.FirmWare
         public static string CurVersionName { get; private set; }//当前游戏名称
         internal static uint PkgVersionCode = 0;//包内版本
         internal static string DownRoot { get; private set; }//老更新根目录
-        internal static string PkgVersionName => Brief.version;//包内更新名称
+        internal static string PkgVersionName => Brief.version.ToString();//包内更新名称
         internal static VersionBrief Brief { get; private set; } = null;//应用信息
         static string EntryUrl { get; set; }
         static StringBuilder SBuilder { get; } = new StringBuilder();
+        static string fullToken;//整包下载标识
+        static uint fullSize;//需下载的总大小
+        static float fullProgress;//下载进度
+        static int downIndx;//已处理的文件数
 
         internal static void Initial()
         {
@@ -68,7 +72,7 @@ namespace Peldatia.FirmWare
                     else
                     {
                         Debug.LogError($"当前包内资源库不匹配:{"分包"}构建模式");
-                        serverInfo.ForEach(ai => Debug.LogError($"{ai.Value.asset.name}"));
+                        foreach (var ai in serverInfo) Debug.LogError($"{ai.Key}");
                         return null;
                     }
                 }
@@ -77,7 +81,7 @@ namespace Peldatia.FirmWare
                     if (serverInfo.TryGetValue(PatchConfig.DEFAULT_MODE, out var pai) && pai != null)
                     {
                         Debug.LogError($"当前包内资源库不匹配:{"单一"}构建模式");
-                        serverInfo.ForEach(ai => Debug.LogError($"{ai.Value.asset.name}"));
+                        foreach (var ai in serverInfo) Debug.LogError($"{ai.Key}");
                         return null;
                     }
                     else
@@ -198,7 +202,7 @@ namespace Peldatia.FirmWare
 
             if (Directory.Exists(patchCache))
             {
-                EditorAssetLoader.DeleteDirectory(patchCache);
+                IO.DeleteFolder(patchCache, null);
             }
 
             if (Directory.Exists(patchingVersionDir))
@@ -391,6 +395,13 @@ namespace Peldatia.FirmWare
         #endregion
 
         #region Help
+        private static Dictionary<string, PatchAssetInfo> GetDifferenceInStage(Dictionary<string, PatchAssetInfo> from, Dictionary<string, PatchAssetInfo> to, string[] stage)
+        {
+            var result = new Dictionary<string, PatchAssetInfo>();
+            GetDifferenceInStage(from, to, stage, result);
+            return result;
+        }
+
         private static void GetDifferenceInStage(Dictionary<string, PatchAssetInfo> from, Dictionary<string, PatchAssetInfo> to, string[] stage, Dictionary<string, PatchAssetInfo> result)
         {
             for (int i = 0; i < stage.Length; ++i)

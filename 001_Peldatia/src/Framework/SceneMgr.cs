@@ -152,9 +152,11 @@ namespace Peldatia.Framework
         /// </summary>
         private static IEnumerator _InitSceneImpl(MatQuality quality, Action<int> onInitScene)
         {
-            var assets = LoaderMgr.GetAssetByLayer(LayerDefine.Scene);
+            var assets = LoaderMgr.GetAssetByLayer(LayerDefine.Scene).Values.ToArray();
          
-            WorkThread.AddTask(assets.Values.ToArray());
+            // The worker's task holds the assets until it comes back to the main thread, so they
+            // stay loaded meanwhile.
+            WorkThread.Work(() => assets.Length, _ => GC.KeepAlive(assets));
             yield return null;
             CheckRecycleBin();
 

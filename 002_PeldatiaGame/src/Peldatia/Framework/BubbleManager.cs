@@ -40,7 +40,7 @@ namespace Peldatia.Framework
             }
             else
             {
-                callBack.Invoke(LocalCode.OK);
+                callBack.Invoke((int)LocalCode.SUCCESS);
             }
 
             //跑到这个方法的回调时，初始化状态为 初始化
@@ -58,7 +58,7 @@ namespace Peldatia.Framework
                     SingletonBehaviour<GlobalAdaptor>.Instance.monoAdaptor.update += OnBubbleUpdate;
                     SingletonBehaviour<GlobalAdaptor>.Instance.monoAdaptor.lateUpdate += OnBubbleLateUpdate;
 
-                    callBack.Invoke(LocalCode.OK);
+                    callBack.Invoke((int)LocalCode.SUCCESS);
                 });
             }
             

@@ -119,7 +119,7 @@ namespace Peldatia.Framework
                 LoaderMgr.Channel.UI,
                 LoaderMgr.Priority.CODE, false, (x, o) =>
                 {
-                    if (x == LocalCode.OK)
+                    if (x == (int)LocalCode.SUCCESS)
                     {
                         _systemLoading = LoaderMgr.InstanceSync(o, UINode.UiRoot) as GameObject;
                         _loadingTemplate = _systemLoading.FindByPath("Content");
@@ -223,7 +223,7 @@ namespace Peldatia.Framework
 
             void OnInit(int code)
             {
-                if (code != LocalCode.OK)
+                if (code != (int)LocalCode.SUCCESS)
                 {
                     ULogger.Error(0, "View {0} Create Faild, {1}", id, (LocalCode)code);
                 }
@@ -242,7 +242,7 @@ namespace Peldatia.Framework
             if (!view.IsInit)
                 view.Init(OnInit);
             else
-                OnInit(LocalCode.OK);
+                OnInit((int)LocalCode.SUCCESS);
         }
 
         public static void ShowView(ulong viewUuid, Action<int> callback = null, bool recordViewList = false)
@@ -252,14 +252,14 @@ namespace Peldatia.Framework
                 ULogger.Error(0,
                     "Try ShowView for uuid: {0}  " +
                     "but is not instance,please check init this view", (eVIEW_ID)viewUuid);
-                callback?.Invoke(LocalCode.FAIL);
+                callback?.Invoke((int)LocalCode.FAILED);
                 return;
             }
 
             if (view.IsShowed)
             {
                 ULogger.Error(0, "View: {0} is already showed", view.ViewId);
-                callback?.Invoke(LocalCode.FAIL);
+                callback?.Invoke((int)LocalCode.FAILED);
                 return;
             }
 
@@ -270,7 +270,7 @@ namespace Peldatia.Framework
                 if (recordViewList)
                     _openList.Add(viewUuid);
 
-                callback?.Invoke(LocalCode.OK);
+                callback?.Invoke((int)LocalCode.SUCCESS);
             });
         }
 
@@ -292,23 +292,23 @@ namespace Peldatia.Framework
                 {
                     ULogger.Error(0, "Try HideView for uuid: {0} but " +
                                      "is not instance,please check init this view", viewUuid);
-                    cb(LocalCode.FAIL);
+                    cb((int)LocalCode.FAILED);
                     return;
                 }
 
                 if (!view.IsShowed)
                 {
                     ULogger.Error(0, "View: {0} is already hided", view.ViewId);
-                    cb(LocalCode.FAIL);
+                    cb((int)LocalCode.FAILED);
                     return;
                 }
 
-                cb(LocalCode.OK);
+                cb((int)LocalCode.SUCCESS);
             });
             waterfall.Add((cb) => { view.OnHide(cb); });
             AsyncHelper.Waterfall(waterfall, code =>
             {
-                if (code == LocalCode.OK)
+                if (code == (int)LocalCode.SUCCESS)
                 {
                     if (_openList.Contains(view.Uuid))
                         _openList.Remove(view.Uuid);

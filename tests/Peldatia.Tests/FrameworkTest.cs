@@ -1,0 +1,68 @@
+using System.Collections;
+using System.Reflection;
+using DG.Tweening;
+using Peldatia.FirmWare;
+using Peldatia.Framework;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace Peldatia.Tests
+{
+    /// <summary>The framework's own behaviours on the engine stand-in's frame loop.</summary>
+    public class FrameworkTest
+    {
+        [Fact]
+        public void MonoAdaptorRunsUpdateAndCoroutines()
+        {
+            var adaptor = new GameObject("adaptor").AddComponent<MonoAdaptor>();
+            int updates = 0, steps = 0;
+            adaptor.update += _ => updates++;
+            adaptor.StartCoroutine(Count());
+            IEnumerator Count()
+            {
+                steps++;
+                yield return new WaitForSeconds(0.1f);
+                steps++;
+            }
+            EngineLoop.RunFrames(5);
+            Assert.Equal(5, updates);
+            Assert.Equal(2, steps);
+            Object.Destroy(adaptor.gameObject);
+        }
+
+        [Fact]
+        public void EventAdaptorHearsATouch()
+        {
+            var adaptor = new GameObject("button").AddComponent<EventAdaptor>();
+            int clicks = 0;
+            adaptor.onPointerClick += (_, _) => clicks++;
+            HostInput.Click(adaptor.gameObject);
+            Assert.Equal(1, clicks);
+            Object.Destroy(adaptor.gameObject);
+        }
+
+        [Fact]
+        public void DOTweenSequenceMovesOverFramesAndCompletes()
+        {
+            var go = new GameObject("sequence");
+            go.SetActive(false);
+            var sequence = go.AddComponent<DOTweenSequence>();
+            typeof(DOTweenSequence).GetField("m_Sequence", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(sequence, new[]
+            {
+                new DOTweenSequence.SequenceAnimation { AnimationType = DOTweenSequence.DOTweenType.DOLocalMoveX, Target = go.transform, ToValue = new Vector4(10, 0, 0, 0), DurationOrSpeed = 0.5f, Ease = Ease.Linear },
+            });
+            go.SetActive(true);
+            bool completed = false;
+            sequence.AddOnComplete(() => completed = true);
+            sequence.Play();
+            EngineLoop.RunFrames(6);
+            Assert.InRange(go.transform.localPosition.x, 1f, 9f);
+            Assert.False(completed);
+            EngineLoop.RunFrames(15);
+            Assert.Equal(10f, go.transform.localPosition.x, 3);
+            Assert.True(completed);
+            Object.Destroy(go);
+        }
+    }
+}
