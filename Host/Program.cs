@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text;
 using Peldatia.FirmWare;
@@ -32,16 +31,19 @@ namespace Peldatia.Host
             return 0;
         }
 
-        /// <summary>Registers the shipped assets and creates the first object, once a process.</summary>
+        /// <summary>Registers the shipped assets and creates the boot scene's root, once a process.</summary>
         public static void Boot()
         {
             if (_booted) return;
             _booted = true;
-            AssetRoots.Add(Path.Combine(AppContext.BaseDirectory, "Assets"));
+            AssetRoots.Add(System.IO.Path.Combine(AppContext.BaseDirectory, "Assets"));
             // The game runs as its Android build, with every log printed.
             Application.platform = RuntimePlatform.Android;
             ULogger.LogLv = ULogger.LogLevel.DEBUG;
-            new GameObject(nameof(EntryPoint)).AddComponent<EntryPoint>();
+            // The boot scene's root: the UI canvas, and the entry point on it.
+            var root = new GameObject("Root");
+            root.AddComponent<Canvas>();
+            root.AddComponent<EntryPoint>();
         }
 
         /// <summary>Runs one command and returns what it prints.</summary>
@@ -81,7 +83,7 @@ namespace Peldatia.Host
 
         static IEnumerable<GameObject> Roots(string path)
         {
-            if (path == null) return EngineLoop.SceneRoots().Where(g => g.activeInHierarchy);
+            if (path == null) return EngineLoop.GetRootObjects().Where(g => g.activeInHierarchy);
             var found = Find(path);
             return found == null ? Enumerable.Empty<GameObject>() : new[] { found };
         }
@@ -89,7 +91,7 @@ namespace Peldatia.Host
         /// <summary>The active object whose hierarchy path ends with the given path.</summary>
         static GameObject Find(string path)
         {
-            return EngineLoop.SceneRoots().Where(g => g.activeInHierarchy)
+            return EngineLoop.GetRootObjects().Where(g => g.activeInHierarchy)
                 .SelectMany(g => g.GetComponentsInChildren<Transform>())
                 .Select(t => t.gameObject)
                 .FirstOrDefault(g => ("/" + Path(g.transform)).EndsWith("/" + path.Trim('/')));

@@ -3,7 +3,7 @@ using ProtoBuf;
 namespace Peldatia.Game
 {
     //保存数据系统
-    [ProtoContract]
+    [ProtoContract(IgnoreUnknownSubTypes = true)]
     public class DataTableBase
     {
         /// <summary>

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using TMPro;
 using Peldatia.FirmWare;
 using Peldatia.Framework;
-using UnityEngine.Serialization;
 
 
 namespace Peldatia.Game

@@ -1,7 +1,6 @@
 using Peldatia.Framework;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 using Peldatia.FirmWare;
 namespace Peldatia.Game

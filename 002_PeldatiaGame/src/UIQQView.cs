@@ -2,7 +2,6 @@ using Peldatia.Framework;
 using Peldatia.FirmWare;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 
 namespace Peldatia.Game

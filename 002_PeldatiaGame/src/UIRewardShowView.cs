@@ -3,7 +3,6 @@ using System;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Serialization;
 using Peldatia.FirmWare;
 namespace Peldatia.Game
 {

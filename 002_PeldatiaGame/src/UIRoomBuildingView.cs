@@ -1,6 +1,5 @@
 using Peldatia.Framework;
 using DG.Tweening;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 using UnityEngine;
 using TMPro;

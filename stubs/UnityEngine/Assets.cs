@@ -202,7 +202,7 @@ namespace UnityEngine
                 var list = new List<MemberInfo>();
                 for (var x = t; x != null && x != typeof(object) && x != typeof(Object) && x != typeof(ScriptableObject) && x != typeof(MonoBehaviour) && x != typeof(Behaviour) && x != typeof(Component); x = x.BaseType)
                     foreach (var f in x.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if ((f.Attributes & FieldAttributes.NotSerialized) == 0 && (f.IsPublic || f.IsDefined(typeof(SerializeField), false) || f.IsDefined(typeof(SerializeReference), false)) && !typeof(Delegate).IsAssignableFrom(f.FieldType))
+                        if ((f.Attributes & FieldAttributes.NotSerialized) == 0 && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !typeof(Delegate).IsAssignableFrom(f.FieldType))
                             list.Add(f);
                 return list;
             }
@@ -266,15 +266,12 @@ namespace UnityEngine
             json.Remove("$type"); json.Remove("m_Script");
             using (var r = json.CreateReader()) s_Serializer.Populate(r, target);
         }
-        internal static string ToJson(object o, bool pretty) => JsonConvert.SerializeObject(o, pretty ? Formatting.Indented : Formatting.None, Settings);
         internal static object FromJson(string json, Type t) => JsonConvert.DeserializeObject(json, t, Settings);
     }
 
     /// <summary>Unity's JsonUtility (Unity's field rules, by the stand-in's JSON reader).</summary>
     public static class JsonUtility
     {
-        public static string ToJson(object obj) => ToJson(obj, false);
-        public static string ToJson(object obj, bool prettyPrint) => obj == null ? "" : UnityJson.ToJson(obj, prettyPrint);
         public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
         public static object FromJson(string json, Type type)
         {
@@ -282,11 +279,6 @@ namespace UnityEngine
             if (typeof(ScriptableObject).IsAssignableFrom(type) || typeof(MonoBehaviour).IsAssignableFrom(type))
                 throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
             return UnityJson.FromJson(json, type);
-        }
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (string.IsNullOrEmpty(json) || objectToOverwrite == null) return;
-            UnityJson.Populate(JObject.Parse(json), objectToOverwrite);
         }
     }
 
@@ -301,41 +293,25 @@ namespace UnityEngine
         public static Object Load(string path) => Load(path, typeof(Object));
         public static Object Load(string path, Type systemTypeInstance) => AssetStore.Load(path, systemTypeInstance);
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-        public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
-        public static ResourceRequest LoadAsync(string path, Type type) { var r = new ResourceRequest { m_Asset = Load(path, type) }; r.FinishNextFrame(); return r; }
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
         public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
         public static Object[] LoadAll(string path, Type systemTypeInstance)
             => AssetRoots.Under(path).Where(f => AssetStore.ExtensionFits(f, systemTypeInstance)).Select(f => AssetStore.Load(f, systemTypeInstance)).Where(o => o != null).ToArray();
         public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).OfType<T>().ToArray();
-        public static T GetBuiltinResource<T>(string path) where T : Object => (T)AssetStore.Blank(path, typeof(T));
         public static void UnloadAsset(Object assetToUnload) { }
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.FinishNextFrame(); return op; }
-        public static Object[] FindObjectsOfTypeAll(Type type) => EngineLoop.FindObjects(type, true).ToArray();
-        public static T[] FindObjectsOfTypeAll<T>() where T : Object => FindObjectsOfTypeAll(typeof(T)).OfType<T>().ToArray();
     }
 
-    public class AssetBundleRequest : ResourceRequest
-    {
-        internal Object[] m_All = new Object[0];
-    }
-    public class AssetBundleCreateRequest : AsyncOperation
-    {
-        internal AssetBundle m_Bundle;
-        public AssetBundle assetBundle => m_Bundle;
-    }
+    public class AssetBundleRequest : ResourceRequest { }
+    public class AssetBundleCreateRequest : AsyncOperation { }
 
     public struct Hash128 : IEquatable<Hash128>
     {
         ulong m_A, m_B;
-        public static Hash128 Parse(string s) { var h = new Hash128(); if (s != null && s.Length >= 16) { ulong.TryParse(s.Substring(0, 16), System.Globalization.NumberStyles.HexNumber, null, out h.m_A); if (s.Length >= 32) ulong.TryParse(s.Substring(16, 16), System.Globalization.NumberStyles.HexNumber, null, out h.m_B); } return h; }
         public static Hash128 Compute(string data) { var b = System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes(data ?? "")); return new Hash128 { m_A = BitConverter.ToUInt64(b, 0), m_B = BitConverter.ToUInt64(b, 8) }; }
         public override string ToString() => m_A.ToString("x16") + m_B.ToString("x16");
         public bool Equals(Hash128 o) => m_A == o.m_A && m_B == o.m_B;
         public override bool Equals(object o) => o is Hash128 h && Equals(h);
         public override int GetHashCode() => m_A.GetHashCode() ^ m_B.GetHashCode();
-        public static bool operator ==(Hash128 a, Hash128 b) => a.Equals(b);
-        public static bool operator !=(Hash128 a, Hash128 b) => !a.Equals(b);
     }
 
     /// <summary>Manifest holder: no bundle lists dependencies here.</summary>
@@ -364,14 +340,8 @@ namespace UnityEngine
             }
         }
         public static AssetBundle LoadFromFile(string path) => Open(path);
-        public static AssetBundle LoadFromFile(string path, uint crc) => Open(path);
-        public static AssetBundle LoadFromFile(string path, uint crc, ulong offset) => Open(path);
-        public static AssetBundleCreateRequest LoadFromFileAsync(string path) { var r = new AssetBundleCreateRequest { m_Bundle = Open(path) }; r.FinishNextFrame(); return r; }
-        public static AssetBundleCreateRequest LoadFromFileAsync(string path, uint crc) => LoadFromFileAsync(path);
-        public static AssetBundleCreateRequest LoadFromFileAsync(string path, uint crc, ulong offset) => LoadFromFileAsync(path);
+        public static AssetBundleCreateRequest LoadFromFileAsync(string path) { Open(path); var r = new AssetBundleCreateRequest(); r.FinishNextFrame(); return r; }
         public static AssetBundle LoadFromMemory(byte[] binary) => Open("memory:" + (binary?.Length ?? 0) + ":" + Guid.NewGuid());
-        public static AssetBundle LoadFromMemory(byte[] binary, uint crc) => LoadFromMemory(binary);
-        public static AssetBundle LoadFromStream(Stream stream) => LoadFromMemory(null);
 
         public bool Contains(string name) => true;
         public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
@@ -381,19 +351,10 @@ namespace UnityEngine
         public AssetBundleRequest LoadAssetAsync(string name, Type type)
         {
             var a = LoadAsset(name, type);
-            var r = new AssetBundleRequest { m_Asset = a, m_All = a == null ? new Object[0] : new[] { a } };
+            var r = new AssetBundleRequest { m_Asset = a };
             r.FinishNextFrame(); return r;
         }
-        public AssetBundleRequest LoadAssetAsync<T>(string name) => LoadAssetAsync(name, typeof(T));
-        public Object[] LoadAssetWithSubAssets(string name) => LoadAssetWithSubAssets(name, typeof(Object));
-        public Object[] LoadAssetWithSubAssets(string name, Type type) { var a = LoadAsset(name, type); return a == null ? new Object[0] : new[] { a }; }
-        public T[] LoadAssetWithSubAssets<T>(string name) where T : Object => LoadAssetWithSubAssets(name, typeof(T)).OfType<T>().ToArray();
         public Object[] LoadAllAssets() => new Object[0];
-        public Object[] LoadAllAssets(Type type) => new Object[0];
-        public T[] LoadAllAssets<T>() where T : Object => new T[0];
-        public AssetBundleRequest LoadAllAssetsAsync() { var r = new AssetBundleRequest(); r.FinishNextFrame(); return r; }
-        public AssetBundleRequest LoadAllAssetsAsync(Type type) => LoadAllAssetsAsync();
-        public AssetBundleRequest LoadAllAssetsAsync<T>() => LoadAllAssetsAsync();
         public string[] GetAllAssetNames() => new string[0];
         public void Unload(bool unloadAllLoadedObjects) { lock (s_Loaded) s_Loaded.Remove(m_Path ?? ""); m_Destroyed = true; }
     }

@@ -1,5 +1,5 @@
-// Stands in for Unity's audio types (AudioSource, AudioClip, AudioListener, AudioType): plain holders that
-// keep their settings and play nothing (isPlaying stays false).
+// Stands in for Unity's audio types (AudioSource, AudioClip, AudioListener, AudioType, AudioRolloffMode):
+// plain holders that keep their settings and play nothing.
 using System;
 
 namespace UnityEngine
@@ -16,8 +16,6 @@ namespace UnityEngine
         public int frequency { get; internal set; } = 44100;
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
             => new AudioClip { m_Name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = frequency > 0 ? (float)lengthSamples / frequency : 0 };
-        public bool SetData(float[] data, int offsetSamples) => true;
-        public bool GetData(float[] data, int offsetSamples) => true;
     }
 
     public sealed class AudioSource : Behaviour
@@ -26,22 +24,15 @@ namespace UnityEngine
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float spatialBlend { get; set; }
+        public bool ignoreListenerVolume { get; set; }
         public float dopplerLevel { get; set; } = 1f;
-        public int priority { get; set; } = 128;
-        public float time { get; set; }
         public float minDistance { get; set; } = 1f;
         public float maxDistance { get; set; } = 500f;
         public AudioRolloffMode rolloffMode { get; set; }
         public bool ignoreListenerPause { get; set; }
-        public bool isPlaying => false;
         public void Play() { }
-        public void Play(ulong delay) { }
         public void Stop() { }
-        public void Pause() { }
     }
 
-    public sealed class AudioListener : Behaviour
-    {
-        public static bool pause { get; set; }
-    }
+    public sealed class AudioListener : Behaviour { }
 }

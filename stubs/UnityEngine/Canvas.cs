@@ -1,10 +1,9 @@
-// Stands in for Unity's UI core components in UnityEngine: Canvas, CanvasGroup, CanvasRenderer, RenderMode
-// (state holders; CanvasGroup's alpha/interactable/blocksRaycasts are read by the UI stand-in).
+// Stands in for Unity's UI core components in UnityEngine: Canvas and CanvasGroup (state holders; CanvasGroup's
+// alpha/interactable/blocksRaycasts are kept for the UI stand-in).
 using System;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
     [Flags] public enum AdditionalCanvasShaderChannels { None = 0, TexCoord1 = 1, TexCoord2 = 2, TexCoord3 = 4, Normal = 8, Tangent = 16 }
 
     public sealed class Canvas : Behaviour
@@ -14,7 +13,6 @@ namespace UnityEngine
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
         public AdditionalCanvasShaderChannels additionalShaderChannels { get; set; }
-        public Rect pixelRect => new Rect(0, 0, Screen.width, Screen.height);
     }
 
     public sealed class CanvasGroup : Behaviour
@@ -24,5 +22,4 @@ namespace UnityEngine
         public bool blocksRaycasts { get; set; } = true;
         public bool ignoreParentGroups { get; set; }
     }
-
 }

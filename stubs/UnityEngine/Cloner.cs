@@ -110,7 +110,7 @@ namespace UnityEngine
         static bool Serialized(FieldInfo f)
         {
             if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly) return false;
-            if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false) && !f.IsDefined(typeof(SerializeReference), false)) return false;
+            if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) return false;
             return SerializableType(f.FieldType);
         }
 

@@ -1,5 +1,5 @@
 // Stand-in infrastructure (not a Unity name): the player loop that Unity runs and the host drives.
-// One frame: Time, Start, FixedUpdate, BeforeUpdate, Update, Invoke timers, coroutines, AfterUpdate,
+// One frame: Time, Start, FixedUpdate, BeforeUpdate, Update, coroutines, AfterUpdate,
 // LateUpdate, end-of-frame coroutines, destruction of the objects Destroy queued.
 using System;
 using System.Collections.Generic;
@@ -17,7 +17,7 @@ namespace UnityEngine
         public static long FrameCount { get; private set; }
         /// <summary>Raised each frame after Start and FixedUpdate, before the behaviours' Update.</summary>
         public static event Action BeforeUpdate;
-        /// <summary>Raised each frame after Update, Invoke timers and coroutines, before LateUpdate.</summary>
+        /// <summary>Raised each frame after Update and the coroutines, before LateUpdate.</summary>
         public static event Action AfterUpdate;
 
         internal static readonly List<GameObject> s_GameObjects = new List<GameObject>();
@@ -25,8 +25,6 @@ namespace UnityEngine
         internal static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
         internal static readonly List<(AsyncOperation op, long frame)> s_PendingOps = new List<(AsyncOperation, long)>();
         static readonly List<(Object obj, float at)> s_DestroyQueue = new List<(Object, float)>();
-        sealed class InvokeEntry { public MonoBehaviour mb; public string name; public float at; public float repeat; }
-        static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
         internal static bool s_InFixedUpdate;
 
         public static void RunFrames(int n) { for (int i = 0; i < n; i++) RunFrame(); }
@@ -56,7 +54,6 @@ namespace UnityEngine
 
             Raise(BeforeUpdate);
             CallAll("Update");
-            RunInvokes();
             RunCoroutines(false);
             Raise(AfterUpdate);
             CallAll("LateUpdate");
@@ -98,13 +95,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Sends a message (e.g. OnApplicationQuit, OnApplicationPause(bool)) to every live behaviour.</summary>
-        internal static void Broadcast(string message, object arg)
-        {
-            foreach (var mb in s_Behaviours.ToArray())
-                if (!mb.m_Destroyed && mb.m_GameObject.IsLive && Messages.Find(mb.GetType(), message, arg == null ? 0 : 1) != null) Messages.Send(mb, message, arg);
-        }
-
         static void RunCoroutines(bool endOfFrame)
         {
             foreach (var c in s_Coroutines.ToArray())
@@ -112,28 +102,10 @@ namespace UnityEngine
             s_Coroutines.RemoveAll(c => c.Done);
         }
 
-        // Invoke / InvokeRepeating
-        internal static void AddInvoke(MonoBehaviour mb, string name, float time, float repeat)
-            => s_Invokes.Add(new InvokeEntry { mb = mb, name = name, at = Time.time + time, repeat = repeat });
-        internal static void CancelInvoke(MonoBehaviour mb, string name) => s_Invokes.RemoveAll(e => e.mb == (object)mb && (name == null || e.name == name));
-        internal static bool IsInvoking(MonoBehaviour mb, string name) => s_Invokes.Any(e => e.mb == (object)mb && (name == null || e.name == name));
-        static void RunInvokes()
-        {
-            foreach (var e in s_Invokes.ToArray())
-            {
-                if (!s_Invokes.Contains(e)) continue;
-                if (!e.mb) { s_Invokes.Remove(e); continue; }
-                if (Time.time < e.at) continue;
-                if (e.repeat > 0) e.at += e.repeat; else s_Invokes.Remove(e);
-                if (e.mb.isActiveAndEnabled || e.repeat <= 0) Messages.Send(e.mb, e.name, null);
-            }
-        }
-
         // Registry
         internal static void RegisterGameObject(GameObject go) => s_GameObjects.Add(go);
         internal static IEnumerable<GameObject> SceneGameObjects() => s_GameObjects.ToArray().Where(g => !g.m_Destroyed && g.InScene);
         internal static IEnumerable<GameObject> SceneRoots() => SceneGameObjects().Where(g => g.m_Transform.m_Parent == null);
-        internal static int RootIndex(Transform t) => SceneRoots().Select(g => g.m_Transform).ToList().IndexOf(t);
         internal static IEnumerable<Object> FindObjects(Type type, bool includeInactive)
         {
             var gos = SceneGameObjects().Where(g => includeInactive || g.activeInHierarchy);
@@ -156,10 +128,8 @@ namespace UnityEngine
                 Debug.LogError("AddComponent: '" + type + "' is not a component type");
                 return null;
             }
-            if (type.IsDefined(typeof(DisallowMultipleComponent), true) && go.FindComponent(type) != null) return null;
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (t != null && go.FindComponent(t) == null) AddComponent(go, t);
+                if (rc.m_Type0 != null && go.FindComponent(rc.m_Type0) == null) AddComponent(go, rc.m_Type0);
 
             var c = (Component)RuntimeHelpers.GetUninitializedObject(type);
             c.m_GameObject = go;
@@ -171,12 +141,24 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
             c.m_GameObject = go;
+            SerializedDefaults(c);
             if (c is MonoBehaviour mb)
             {
                 s_Behaviours.Add(mb);
                 if (go.IsLive) Activate(mb);
             }
             return c;
+        }
+
+        /// <summary>As Unity's serializer does, a serialized field of a [Serializable] class (a UnityEvent, say) is never null.</summary>
+        static void SerializedDefaults(Component c)
+        {
+            for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && f.GetValue(c) == null && f.FieldType.IsClass
+                        && f.FieldType.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(f.FieldType)
+                        && f.FieldType.GetConstructor(Type.EmptyTypes) != null)
+                        f.SetValue(c, Activator.CreateInstance(f.FieldType));
         }
 
         static void ReplaceTransform(GameObject go)
@@ -266,7 +248,7 @@ namespace UnityEngine
                 case GameObject go: DestroyGameObject(go); break;
                 case Transform t: Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead."); break;
                 case Component c:
-                    if (c is MonoBehaviour mb) { Deactivate(mb); if (mb.m_Awoken) Messages.Send(mb, "OnDestroy", null); Finish(mb); }
+                    if (c is MonoBehaviour mb) { Deactivate(mb); if (mb.m_Awoken) Messages.Send(mb, "OnDestroy", null); mb.StopAllCoroutines(); }
                     c.m_GameObject?.m_Components.Remove(c);
                     c.m_Destroyed = true;
                     break;
@@ -276,18 +258,13 @@ namespace UnityEngine
             }
         }
 
-        static void Finish(MonoBehaviour mb)
-        {
-            mb.StopAllCoroutines();
-            CancelInvoke(mb, null);
-        }
 
         static void DestroyGameObject(GameObject go)
         {
             var all = go.SelfAndDescendants(true).ToList();
             var mbs = all.SelectMany(g => g.m_Components.OfType<MonoBehaviour>()).Where(m => !m.m_Destroyed).ToList();
             foreach (var mb in mbs) Deactivate(mb);
-            foreach (var mb in mbs) { if (mb.m_Awoken && !mb.m_Destroyed) Messages.Send(mb, "OnDestroy", null); Finish(mb); }
+            foreach (var mb in mbs) { if (mb.m_Awoken && !mb.m_Destroyed) Messages.Send(mb, "OnDestroy", null); mb.StopAllCoroutines(); }
             var p = go.m_Transform.m_Parent;
             if (p != null) { p.m_Children.Remove(go.m_Transform); go.m_Transform.m_Parent = null; }
             foreach (var g in all)

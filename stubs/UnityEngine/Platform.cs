@@ -1,6 +1,6 @@
-// Stands in for UnityEngine.Input (+Touch, KeyCode), PlayerPrefs (kept in a JSON file under
-// Application.persistentDataPath), SystemInfo, LayerMask, RectTransformUtility and the Android bridge
-// (AndroidJavaClass/AndroidJavaObject: a plain stand-in with no Java side; calls log and answer default).
+// Stands in for UnityEngine.Input (+Touch), PlayerPrefs (kept in a JSON file under Application.persistentDataPath),
+// SystemInfo, LayerMask, RectTransformUtility and the Android bridge (AndroidJavaClass: a plain stand-in with no
+// Java side; calls are logged).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -8,34 +8,18 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public enum TouchType { Direct, Indirect, Stylus }
     public struct Touch
     {
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public TouchPhase phase { get; set; }
-        public TouchType type { get; set; }
-        public float pressure { get; set; }
     }
-    public enum KeyCode
-    {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow, F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt, Mouse0 = 323, Mouse1, Mouse2,
-    }
-
-    /// <summary>Input: no device here. The state is what the host set (SetMouse / SetKey); edges (Down/Up) hold for
-    /// the frame after the change.</summary>
+    /// <summary>Input: no device here. The state is what the host set with SetMouse; a press/release edge
+    /// (Down/Up) holds for the frame after the change.</summary>
     public static class Input
     {
         static Vector3 s_Mouse;
         static readonly bool[] s_Buttons = new bool[3];
         static readonly long[] s_ButtonFrame = new long[3];
-        static readonly Dictionary<KeyCode, (bool down, long frame)> s_Keys = new Dictionary<KeyCode, (bool, long)>();
 
         /// <summary>Stand-in: the host moves the pointer and presses/releases mouse button 0.</summary>
         public static void SetMouse(Vector3 position, bool pressed)
@@ -43,18 +27,15 @@ namespace UnityEngine
             s_Mouse = position;
             if (s_Buttons[0] != pressed) { s_Buttons[0] = pressed; s_ButtonFrame[0] = EngineLoop.FrameCount + 1; }
         }
-        /// <summary>Stand-in: the host presses/releases a key.</summary>
-        public static void SetKey(KeyCode key, bool down) => s_Keys[key] = (down, EngineLoop.FrameCount + 1);
 
         public static Vector3 mousePosition => s_Mouse;
         public static int touchCount => 0;
-        public static Touch[] touches => new Touch[0];
         public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
         public static bool GetMouseButton(int button) => button >= 0 && button < 3 && s_Buttons[button];
         public static bool GetMouseButtonDown(int button) => button >= 0 && button < 3 && s_Buttons[button] && s_ButtonFrame[button] == EngineLoop.FrameCount;
         public static bool GetMouseButtonUp(int button) => button >= 0 && button < 3 && !s_Buttons[button] && s_ButtonFrame[button] == EngineLoop.FrameCount;
-        public static bool anyKey => s_Buttons.Any(b => b) || s_Keys.Values.Any(k => k.down);
-        public static bool anyKeyDown => GetMouseButtonDown(0) || s_Keys.Values.Any(k => k.down && k.frame == EngineLoop.FrameCount);
+        public static bool anyKey => s_Buttons.Any(b => b);
+        public static bool anyKeyDown => GetMouseButtonDown(0);
     }
 
     /// <summary>PlayerPrefs kept in Application.persistentDataPath/PlayerPrefs.json, written on every change.</summary>
@@ -98,9 +79,7 @@ namespace UnityEngine
         public static void SetInt(string key, int value) => Set(key, value);
         public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value ?? "");
-        public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) { lock (s_Lock) return Data.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
-        public static float GetFloat(string key) => GetFloat(key, 0f);
         public static float GetFloat(string key, float defaultValue) { lock (s_Lock) return Data.TryGetValue(key, out var v) && v is float f ? f : defaultValue; }
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) { lock (s_Lock) return Data.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
@@ -113,6 +92,7 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static int processorCount => Environment.ProcessorCount;
+        public static string deviceModel => "Stand-in Device";
         public static string processorType => System.Runtime.InteropServices.RuntimeInformation.ProcessArchitecture.ToString();
         public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));
         public static string operatingSystem => System.Runtime.InteropServices.RuntimeInformation.OSDescription;
@@ -123,12 +103,8 @@ namespace UnityEngine
     [Serializable]
     public struct LayerMask
     {
-        int m_Mask;
         static readonly string[] s_Names = new string[32];
         static LayerMask() { s_Names[0] = "Default"; s_Names[1] = "TransparentFX"; s_Names[2] = "Ignore Raycast"; s_Names[4] = "Water"; s_Names[5] = "UI"; }
-        public int value { get => m_Mask; set => m_Mask = value; }
-        public static implicit operator int(LayerMask mask) => mask.m_Mask;
-        public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
         public static int NameToLayer(string layerName)
         {
             if (string.IsNullOrEmpty(layerName)) return -1;
@@ -139,10 +115,6 @@ namespace UnityEngine
                 for (i = 8; i < 32; i++) if (s_Names[i] == null) { s_Names[i] = layerName; return i; }
                 return -1;
             }
-        }
-        public static int GetMask(params string[] layerNames)
-        {
-            int m = 0; foreach (var n in layerNames) { var l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m;
         }
     }
 
@@ -163,29 +135,14 @@ namespace UnityEngine
             if (ScreenToPlane(rect, screenPoint, cam, out var w)) { localPoint = rect.InverseTransformPoint(w); return true; }
             localPoint = Vector2.zero; return false;
         }
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => RectangleContainsScreenPoint(rect, screenPoint, null);
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
-            => ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var lp) && rect.rect.Contains(lp);
         public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) => cam == null ? new Vector2(worldPoint.x, worldPoint.y) : (Vector2)cam.WorldToScreenPoint(worldPoint);
     }
 
     /// <summary>Android bridge stand-in: there is no Java side here; calls are logged and answer the default.</summary>
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaClass
     {
-        public string ClassName { get; }
-        public AndroidJavaObject(string className, params object[] args) { ClassName = className; }
-        public void Call(string methodName, params object[] args) => Debug.Log("[Android stand-in] " + ClassName + "." + methodName);
-        public T Call<T>(string methodName, params object[] args) { Call(methodName, args); return default; }
-        public void CallStatic(string methodName, params object[] args) => Debug.Log("[Android stand-in] " + ClassName + "." + methodName);
-        public T CallStatic<T>(string methodName, params object[] args) { CallStatic(methodName, args); return default; }
-        public T Get<T>(string fieldName) => default;
-        public void Set<T>(string fieldName, T val) { }
-        public T GetStatic<T>(string fieldName) => default;
-        public void SetStatic<T>(string fieldName, T val) { }
-        public void Dispose() { }
-    }
-    public class AndroidJavaClass : AndroidJavaObject
-    {
-        public AndroidJavaClass(string className) : base(className) { }
+        readonly string m_ClassName;
+        public AndroidJavaClass(string className) { m_ClassName = className; }
+        public void CallStatic(string methodName, params object[] args) => Debug.Log("[Android stand-in] " + m_ClassName + "." + methodName);
     }
 }

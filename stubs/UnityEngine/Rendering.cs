@@ -1,5 +1,7 @@
-// Stands in for Unity's rendering types (Camera, ...): plain holders that keep their values and draw nothing.
-// Camera's point conversions do the maths of an orthographic/perspective camera over Screen's size.
+// Stands in for Unity's rendering types: Camera, Ray, Texture(2D), RenderTexture, Sprite, Shader, Material,
+// MaterialPropertyBlock, Renderer(s), Mesh(Filter), Light, Gradient, UIVertex, BoneWeight, CullingGroupEvent,
+// StaticBatchingUtility, QualitySettings: plain holders that keep their values and draw nothing. Camera's point
+// conversions do the maths of an orthographic/perspective camera over Screen's size; Gradient evaluates its keys.
 using System;
 
 namespace UnityEngine
@@ -16,13 +18,11 @@ namespace UnityEngine
                 return null;
             }
         }
-        public static Camera current => main;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
-        public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
         public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
@@ -89,6 +89,7 @@ namespace UnityEngine
         public virtual int height { get; set; } = 2;
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public int anisoLevel { get; set; }
+        public float mipMapBias { get; set; }
     }
     public enum FilterMode { Point, Bilinear, Trilinear }
 
@@ -97,30 +98,20 @@ namespace UnityEngine
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
         public int depth { get; set; }
         public static RenderTexture active { get; set; }
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0) => new RenderTexture(width, height, depthBuffer);
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) => new RenderTexture(width, height, depthBuffer);
         public static void ReleaseTemporary(RenderTexture temp) { }
-        public bool Create() => true;
-        public void Release() { }
     }
-}
 
-namespace UnityEngine
-{
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, DXT1 = 10, DXT5 = 12, RGBA4444 = 13, BGRA32 = 14, RHalf = 15, RGHalf = 16, RGBAHalf = 17, RFloat = 18, RGFloat = 19, RGBAFloat = 20, ETC_RGB4 = 34, ASTC_4x4 = 48, ASTC_6x6 = 50, ETC2_RGBA8 = 47 }
     public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7, ARGBFloat = 11, R8 = 16 }
 
-    /// <summary>A texture holder: size, format and pixels kept, nothing drawn.</summary>
+    /// <summary>A texture holder: size and format kept, nothing drawn.</summary>
     public class Texture2D : Texture
     {
-        Color32[] m_Pixels;
         public TextureFormat format { get; private set; }
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) { this.width = width; this.height = height; format = textureFormat; m_Pixels = new Color32[Math.Max(0, width * height)]; }
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear) : this(width, height, textureFormat, mipChain) { }
-        Color32[] Pixels => m_Pixels.Length == width * height ? m_Pixels : (m_Pixels = new Color32[width * height]);
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) { this.width = width; this.height = height; format = textureFormat; }
         public void Apply() { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true) { }
         public bool LoadImage(byte[] data) => LoadImage(data, false);
         public bool LoadImage(byte[] data, bool markNonReadable)
@@ -130,7 +121,6 @@ namespace UnityEngine
             {
                 width = data[16] << 24 | data[17] << 16 | data[18] << 8 | data[19];
                 height = data[20] << 24 | data[21] << 16 | data[22] << 8 | data[23];
-                m_Pixels = new Color32[width * height];
                 return true;
             }
             return data != null && data.Length > 0;
@@ -150,9 +140,6 @@ namespace UnityEngine
         public Vector2 pivot { get; internal set; } = new Vector2(50, 50);
         public Vector4 border { get; internal set; }
         public float pixelsPerUnit { get; internal set; } = 100f;
-        public bool packed => false;
-        public Bounds bounds => new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0));
-        public Vector2[] uv => new[] { new Vector2(0, 1), new Vector2(1, 1), new Vector2(1, 0), new Vector2(0, 0) };
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude = 0, SpriteMeshType meshType = SpriteMeshType.Tight, Vector4 border = default)
             => new Sprite(texture != null ? texture.name : "") { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, border = border };
@@ -166,15 +153,9 @@ namespace UnityEngine
         internal Shader(string name) { m_Name = name ?? ""; }
         public static Shader Find(string name) => new Shader(name);
         public static int PropertyToID(string name) { lock (s_Ids) { if (!s_Ids.TryGetValue(name, out var id)) s_Ids[name] = id = s_Ids.Count + 1; return id; } }
-        public static void SetGlobalFloat(string name, float value) => s_Globals[PropertyToID(name)] = value;
         public static void SetGlobalFloat(int id, float value) => s_Globals[id] = value;
-        public static void SetGlobalVector(string name, Vector4 value) => s_Globals[PropertyToID(name)] = value;
         public static void SetGlobalVector(int id, Vector4 value) => s_Globals[id] = value;
-        public static void SetGlobalColor(string name, Color value) => s_Globals[PropertyToID(name)] = value;
         public static void SetGlobalColor(int id, Color value) => s_Globals[id] = value;
-        public static void EnableKeyword(string keyword) { }
-        public static void DisableKeyword(string keyword) { }
-        public int renderQueue => 2000;
     }
 
     /// <summary>Property values set on a material or a block (kept, not drawn).</summary>
@@ -189,7 +170,6 @@ namespace UnityEngine
         readonly PropertyStore m_Store = new PropertyStore();
         readonly System.Collections.Generic.HashSet<string> m_Keywords = new System.Collections.Generic.HashSet<string>();
         public Material(Shader shader) { this.shader = shader; m_Name = shader != null ? shader.name : ""; }
-        public Material(Material source) { shader = source?.shader; m_Name = source?.name ?? ""; if (source != null) { foreach (var kv in source.m_Store.m_Values) m_Store.m_Values[kv.Key] = kv.Value; renderQueue = source.renderQueue; } }
         public Shader shader { get; set; }
         public int renderQueue { get; set; } = 2000;
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
@@ -200,45 +180,21 @@ namespace UnityEngine
         public bool HasProperty(int id) => true;
         public void SetFloat(string name, float v) => m_Store.m_Values[Shader.PropertyToID(name)] = v;
         public void SetFloat(int id, float v) => m_Store.m_Values[id] = v;
-        public float GetFloat(string name) => m_Store.Get(Shader.PropertyToID(name), 0f);
         public float GetFloat(int id) => m_Store.Get(id, 0f);
-        public void SetInt(string name, int v) => SetFloat(name, v);
-        public void SetInt(int id, int v) => SetFloat(id, v);
-        public int GetInt(string name) => (int)GetFloat(name);
-        public int GetInt(int id) => (int)GetFloat(id);
         public void SetColor(string name, Color v) => m_Store.m_Values[Shader.PropertyToID(name)] = v;
-        public void SetColor(int id, Color v) => m_Store.m_Values[id] = v;
         public Color GetColor(string name) => m_Store.Get(Shader.PropertyToID(name), Color.white);
-        public Color GetColor(int id) => m_Store.Get(id, Color.white);
-        public void SetVector(string name, Vector4 v) => m_Store.m_Values[Shader.PropertyToID(name)] = v;
-        public void SetVector(int id, Vector4 v) => m_Store.m_Values[id] = v;
         public void SetTexture(string name, Texture v) => m_Store.m_Values[Shader.PropertyToID(name)] = v;
-        public void SetTexture(int id, Texture v) => m_Store.m_Values[id] = v;
         public Texture GetTexture(string name) => m_Store.Get<Texture>(Shader.PropertyToID(name), null);
-        public Texture GetTexture(int id) => m_Store.Get<Texture>(id, null);
         public void CopyPropertiesFromMaterial(Material m) { if (m != null) foreach (var kv in m.m_Store.m_Values) m_Store.m_Values[kv.Key] = kv.Value; }
     }
 
     public sealed class MaterialPropertyBlock
     {
         readonly PropertyStore m_Store = new PropertyStore();
-        public bool isEmpty => m_Store.m_Values.Count == 0;
-        public void Clear() => m_Store.m_Values.Clear();
-        public void SetFloat(string name, float v) => m_Store.m_Values[Shader.PropertyToID(name)] = v;
-        public void SetFloat(int id, float v) => m_Store.m_Values[id] = v;
-        public float GetFloat(int id) => m_Store.Get(id, 0f);
-        public float GetFloat(string name) => m_Store.Get(Shader.PropertyToID(name), 0f);
-        public void SetInt(int id, int v) => SetFloat(id, v);
         public void SetColor(string name, Color v) => m_Store.m_Values[Shader.PropertyToID(name)] = v;
-        public void SetColor(int id, Color v) => m_Store.m_Values[id] = v;
-        public Color GetColor(int id) => m_Store.Get(id, Color.white);
         public void SetVector(string name, Vector4 v) => m_Store.m_Values[Shader.PropertyToID(name)] = v;
-        public void SetVector(int id, Vector4 v) => m_Store.m_Values[id] = v;
-        public void SetTexture(string name, Texture v) => m_Store.m_Values[Shader.PropertyToID(name)] = v;
-        public void SetTexture(int id, Texture v) => m_Store.m_Values[id] = v;
     }
 
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
 
     /// <summary>A renderer holder: materials, visibility, sorting and property blocks are kept.</summary>
     public class Renderer : Component
@@ -246,7 +202,6 @@ namespace UnityEngine
         Material[] m_Materials = new Material[0];
         MaterialPropertyBlock m_Block;
         public bool enabled { get; set; } = true;
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
         public Material material
         {
             get { if (m_Materials.Length == 0 || m_Materials[0] == null) m_Materials = new[] { new Material((Shader)null) { name = name } }; return m_Materials[0]; }
@@ -255,14 +210,10 @@ namespace UnityEngine
         public Material sharedMaterial { get => m_Materials.Length > 0 ? m_Materials[0] : null; set => material = value; }
         public Material[] materials { get => (Material[])m_Materials.Clone(); set => m_Materials = value ?? new Material[0]; }
         public Material[] sharedMaterials { get => (Material[])m_Materials.Clone(); set => m_Materials = value ?? new Material[0]; }
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public ShadowCastingMode shadowCastingMode { get; set; }
-        public Bounds bounds => new Bounds(transform.position, Vector3.zero);
+        public UnityEngine.Rendering.ShadowCastingMode shadowCastingMode { get; set; }
         public void SetPropertyBlock(MaterialPropertyBlock block) { m_Block = block; }
-        public void SetPropertyBlock(MaterialPropertyBlock block, int materialIndex) { m_Block = block; }
     }
-    public class MeshRenderer : Renderer { public Mesh additionalVertexStreams { get; set; } }
+    public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer
     {
         public Mesh sharedMesh { get; set; }
@@ -271,59 +222,27 @@ namespace UnityEngine
     }
     public sealed class SpriteRenderer : Renderer
     {
-        public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public Vector2 size { get; set; } = Vector2.one;
     }
     public sealed class TrailRenderer : Renderer
     {
-        public float time { get; set; } = 5f;
         public bool emitting { get; set; } = true;
-        public void Clear() { }
-    }
-    public sealed class LineRenderer : Renderer
-    {
-        Vector3[] m_Positions = new Vector3[0];
-        public Vector3 GetPosition(int i) => m_Positions[i];
     }
 
-    public struct BoneWeight
-    {
-        public float weight0, weight1, weight2, weight3;
-        public int boneIndex0, boneIndex1, boneIndex2, boneIndex3;
-    }
+    public struct BoneWeight { }
 
-    /// <summary>A mesh holder: vertex data is kept, nothing drawn.</summary>
-    public sealed class Mesh : Object
-    {
-        public Mesh() { }
-        public Vector3[] vertices { get; set; } = new Vector3[0];
-        public Vector2[] uv { get; set; } = new Vector2[0];
-        public Color[] colors { get; set; } = new Color[0];
-        public int[] triangles { get; set; } = new int[0];
-        public Bounds bounds { get; set; }
-        public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; colors = new Color[0]; }
-        public void RecalculateBounds()
-        {
-            if (vertices.Length == 0) { bounds = new Bounds(); return; }
-            var b = new Bounds(vertices[0], Vector3.zero); foreach (var v in vertices) b.Encapsulate(v); bounds = b;
-        }
-    }
+    /// <summary>A mesh holder.</summary>
+    public sealed class Mesh : Object { }
     public sealed class MeshFilter : Component
     {
         public Mesh mesh { get; set; }
         public Mesh sharedMesh { get => mesh; set => mesh = value; }
     }
-
-    public enum LightType { Spot, Directional, Point, Area }
     public sealed class Light : Behaviour
     {
-        public LightType type { get; set; } = LightType.Point;
         public Color color { get; set; } = Color.white;
         public float intensity { get; set; } = 1f;
-        public float range { get; set; } = 10f;
         public float shadowStrength { get; set; } = 1f;
-        public int cullingMask { get; set; } = -1;
     }
 
     public enum GradientMode { Blend, Fixed }
@@ -358,27 +277,25 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>UI vertex (UnityEngine namespace).</summary>
-    [Serializable]
-    public struct UIVertex
-    {
-        public Vector3 position, normal;
-        public Color32 color;
-        public Vector4 uv0, uv1, uv2, uv3;
-    }
+    public struct UIVertex { }
 
     public struct CullingGroupEvent
     {
-        public int index { get; internal set; }
         public bool isVisible { get; internal set; }
         public bool wasVisible { get; internal set; }
         public bool hasBecomeVisible => isVisible && !wasVisible;
     }
-    /// <summary>Culling group holder: every sphere counts as visible; no state changes are reported.</summary>
-    public class CullingGroup : IDisposable
+
+    /// <summary>Batching holder: nothing is drawn, so combining does nothing.</summary>
+    public static class StaticBatchingUtility
     {
-        public bool enabled { get; set; } = true;
-        public bool IsVisible(int index) => true;
-        public void Dispose() { }
+        public static void Combine(GameObject staticBatchRoot) { }
+    }
+
+    /// <summary>Quality level holder.</summary>
+    public static class QualitySettings
+    {
+        static int s_Level;
+        public static void SetQualityLevel(int index) => s_Level = index;
     }
 }

@@ -12,7 +12,7 @@ namespace Peldatia.Tests
             Assert.Contains("FirmWare start", log);
             Assert.Contains("Loading hotfix assembly HotFix/game.dll", log);
             Assert.Contains("Game--->Android--->Release", log);
-            Assert.Contains("InitialState", log);
+            Assert.Contains("进入状态Initial", log);
         }
     }
 }

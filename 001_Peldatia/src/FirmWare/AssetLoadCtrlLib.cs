@@ -1,11 +1,16 @@
+using System;
 using System.IO;
+using System.Net.Http;
+using Newtonsoft.Json;
 using Peldatia.Base;
 
 namespace Peldatia.FirmWare
 {
     /// <summary>
-    /// Version control of the patch flow. With no version server reachable, the server's record
-    /// is the package itself: its base version is the latest, so nothing is offered for download.
+    /// Version control of the patch flow. The patch server at PackageSetting.CDNAddress holds the
+    /// client's version record (repository/VersionRepositoryID.json, a Repository) and the version
+    /// file of its latest assets (PLATFORM/version.txt, a VersionInfo). With no address set, the
+    /// record is the package itself: the installed version is the latest, so nothing is offered.
     /// </summary>
     public static class AssetLoadCtrlLib
     {
@@ -22,25 +27,60 @@ namespace Peldatia.FirmWare
         public static uint PATCH_VERSION => PackageSetting.Instance.PkgVersionCode;
 
         /// <summary>
-        /// Asset version the installed files are at; with no patch installed, the base version.
+        /// Asset version the installed files are at: the low half of the version file's header
+        /// (see OnlineAssetMgr.InitPatchVersion) while its high half is this base version; with no
+        /// patch installed, the base version.
         /// </summary>
-        public static uint BENCHMARK_ASSET_UP_VERSION => PATCH_VERSION;
+        public static uint BENCHMARK_ASSET_UP_VERSION
+        {
+            get
+            {
+                uint header = File.Exists(VersionFile) && new FileInfo(VersionFile).Length >= 4 ? BitConverter.ToUInt32(File.ReadAllBytes(VersionFile), 0) : 0;
+                return header >> 16 == (PATCH_VERSION & 0xFFFF) ? header & 0xFFFF : PATCH_VERSION;
+            }
+        }
+
+        /// <summary>
+        /// The version file OnlineAssetMgr.InitPatchVersion writes.
+        /// </summary>
+        internal static string VersionFile => PersistentDataPath.GetRootPath() + "/files/Breezeyard.config";
+
+        private static VersionInfo _latestInfo;
+
+        private static readonly HttpClient Http = new HttpClient();
 
         private static string CacheFolder => PersistentDataPath.GetRootPath() + "/files/assets/cache/download";
 
         /// <summary>
-        /// The version record for the given base version.
+        /// The version record for the given base version, read from the patch server; a server
+        /// that can't be read throws.
         /// </summary>
         internal static Repository OverrideVersionValue(uint patchVersion)
         {
-            return new Repository
+            string root = PackageSetting.Instance.CDNAddress;
+            if (string.IsNullOrEmpty(root))
             {
-                patchFrom = (int)patchVersion,
-                latest = (int)patchVersion,
-                downloadRoot = PackageSetting.Instance.CDNAddress,
-                force = false,
-                errcode = 0
-            };
+                return new Repository
+                {
+                    patchFrom = (int)patchVersion,
+                    latest = (int)BENCHMARK_ASSET_UP_VERSION,
+                    downloadRoot = root,
+                    force = false,
+                    errcode = 0
+                };
+            }
+            _latestInfo = JsonConvert.DeserializeObject<VersionInfo>(Fetch(root + "/" + ABundlePath.PlatformString + "/" + PatchConfig.VERSION_FILENAME));
+            return JsonConvert.DeserializeObject<Repository>(Fetch(root + "/repository/" + PackageSetting.Instance.VersionRepositoryID + ".json"));
+        }
+
+        /// <summary>
+        /// A file of the patch server: over HTTP, or from disk for a file:// address or a plain path.
+        /// </summary>
+        private static string Fetch(string url)
+        {
+            if (url.StartsWith("http", StringComparison.OrdinalIgnoreCase))
+                return Http.GetStringAsync(url).GetAwaiter().GetResult();
+            return File.ReadAllText(url.StartsWith("file:", StringComparison.OrdinalIgnoreCase) ? new Uri(url).LocalPath : url);
         }
 
         /// <summary>
@@ -57,7 +97,8 @@ namespace Peldatia.FirmWare
                 patchFrom = repo.patchFrom,
                 downRoot = repo.downloadRoot,
                 forceUpdate = repo.force,
-                errcode = repo.errcode
+                errcode = repo.errcode,
+                PatchingInfo = _latestInfo
             };
             return _current;
         }

@@ -20,7 +20,6 @@ namespace Peldatia.FirmWare
         void Awake()
         {
             _instance = this;
-            DontDestroyOnLoad(gameObject);
         }
 
         void Start()

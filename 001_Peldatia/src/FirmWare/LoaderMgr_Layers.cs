@@ -26,6 +26,11 @@ namespace Peldatia.FirmWare
             LoadAssetAsyn(assetPath, layer, prio, resident, null, onLoadFinish);
         }
 
+        public static void LoadAssetAsyn(string assetPath, int layer, Priority prio, bool resident, Action onLoaded)
+        {
+            LoadAssetAsyn(assetPath, layer, prio, resident, onLoaded, null);
+        }
+
         /// <summary>
         /// Loads the asset into the cache under layer; onLoaded runs once it is cached (read it with
         /// LoadAssetFromCache), then onLoadFinish gets the code.

@@ -224,7 +224,7 @@ namespace Peldatia.FirmWare
 				}
 				// Writes the error to the on-screen debug text when that object exists under the
 				// singleton root.
-				Text text = SingletonRoot.Root.FindByName("LYDebugGui").GetComponent<Text>();
+				Text text = SingletonRoot.Root.FindByName("LYDebugGui")?.GetComponent<Text>();
 				if (text)
 				{
 					StringBuilder sBuilder = SBuilder;

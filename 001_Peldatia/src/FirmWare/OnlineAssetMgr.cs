@@ -203,8 +203,8 @@ namespace Peldatia.FirmWare
 			if (!IsRunning)
 			{
 				IsRunning = true;
-				// Starts the coroutine by name on GameTimer.Self; Stop uses the same name.
-				GameTimer.Self.StartCoroutine("Uy");
+				// LateUpdate runs on the shared adaptor's lateUpdate event; Stop unhooks it.
+				RuntimeThreadStartHelper.GetThreadAdp(-1).lateUpdate += LateUpdate;
 			}
 		}
 
@@ -213,7 +213,7 @@ namespace Peldatia.FirmWare
 			if (IsRunning)
 			{
 				IsRunning = false;
-				GameTimer.Self.StopCoroutine("Uy");
+				RuntimeThreadStartHelper.GetThreadAdp(-1).lateUpdate -= LateUpdate;
 			}
 		}
 
@@ -245,8 +245,23 @@ namespace Peldatia.FirmWare
 			{
 				Directory.CreateDirectory(directory);
 			}
-			// The cache is queried, but no download starts and cb is never called here.
-			AssetLoadCtrlLib.QueryPatchAssetCache(relPath, out var size);
+			// A file already in the cache is used as it is; otherwise it is fetched from the CDN into
+			// the cache, and a failed fetch reports NET_FAILED.
+			if (AssetLoadCtrlLib.QueryPatchAssetCache(relPath, out var size))
+			{
+				cb(0, false);
+			}
+			else
+			{
+				DownloadMinigameFile(path, delegate(byte[] data, uint fileHash)
+				{
+					File.WriteAllBytes(path, data);
+					cb(0, false);
+				}, delegate
+				{
+					cb((int)LocalCode.NET_FAILED, false);
+				});
+			}
 			return () => 2;
 		}
 	}

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json;
 
 namespace Peldatia.FirmWare
@@ -9,14 +10,16 @@ namespace Peldatia.FirmWare
     public static partial class Patcher
     {
         /// <summary>
-        /// version.data of a patch: the extension (install kind) per platform and the name of its
-        /// diff part.
+        /// version.data of a patch: the extension (install kind) per platform, the name of its
+        /// diff part and its files, relative to the patch's folder on the server.
         /// </summary>
         internal class PatchVersionData
         {
             public Dictionary<string, string> extensions;
 
             public string diffName;
+
+            public string[] files;
 
             public string Extension(string platformName)
             {
@@ -44,17 +47,31 @@ namespace Peldatia.FirmWare
             }
 
             /// <summary>
-            /// Waits for the download of version.data, then reports whether it arrived.
+            /// Waits for the download of version.data, downloads the files it lists and gathers
+            /// them in the versioned folder files/patching/VERSION, then reports whether all arrived.
             /// </summary>
             public static void DownloadVersionData(OnlineAssetMgr.ForestallReq req, VersionBrief brief, int version, Action<bool> onDone)
             {
-                EngineCoroutine.StartCo(WaitDownload(req, onDone));
+                EngineCoroutine.StartCo(WaitDownload(req, version, onDone));
             }
 
-            private static IEnumerator WaitDownload(OnlineAssetMgr.ForestallReq req, Action<bool> onDone)
+            private static IEnumerator WaitDownload(OnlineAssetMgr.ForestallReq req, int version, Action<bool> onDone)
             {
                 yield return req;
-                onDone(req.code == 0 && File.Exists(CachePath(req.relPath)));
+                PatchVersionData data = req.code == 0 ? ReadVersionData(req) : null;
+                string[] files = data?.files ?? new string[0];
+                List<OnlineAssetMgr.ForestallReq> reqs = files.Select(file => OnlineAssetMgr.Forestall("patching_" + version + "/" + file)).ToList();
+                foreach (OnlineAssetMgr.ForestallReq fileReq in reqs)
+                    yield return fileReq;
+                bool success = data != null && reqs.All(fileReq => fileReq.code == 0);
+                string versionDir = Path.Combine(PersistentDataPath.GetRootPath(), "files/patching", version.ToString());
+                for (int i = 0; success && i < files.Length; i++)
+                {
+                    string target = Path.Combine(versionDir, files[i]);
+                    Directory.CreateDirectory(Path.GetDirectoryName(target));
+                    File.Copy(CachePath(reqs[i].relPath), target, true);
+                }
+                onDone(success);
             }
 
             public static PatchVersionData ReadVersionData(OnlineAssetMgr.ForestallReq req)
@@ -99,15 +116,20 @@ namespace Peldatia.FirmWare
             }
 
             /// <summary>
-            /// Copies the patch into the hot-update folder, marks it installed and ends the patch
-            /// run; success is passed on as the finish's hashUpdate.
+            /// Copies the patch into the hot-update folder, marks it installed, writes the latest
+            /// version into the version file and ends the patch run; success is passed on as the
+            /// finish's hashUpdate.
             /// </summary>
             public static void InstallPatch(string patchDir, bool success, IPatcherUI ui)
             {
                 CopyFiles(patchDir, ABundlePath.PatcherFolder);
                 File.WriteAllText(Path.Combine(patchDir, InstalledMark), DateTime.UtcNow.ToString("o"));
-                ui.OnStageChange(Stage.UpdateCompleted);
-                OnPatchCompleted(new[] { FirPatchCompleteCode.UpdateSucc }, success);
+                File.Delete(AssetLoadCtrlLib.VersionFile);
+                OnlineAssetMgr.InitPatchVersion((uint)AssetLoadCtrlLib.OverrideVersionValue().latest, delegate
+                {
+                    ui.OnStageChange(Stage.UpdateCompleted);
+                    OnPatchCompleted(new[] { FirPatchCompleteCode.UpdateSucc }, success);
+                });
             }
 
             private static void CopyFiles(string fromDir, string toDir)

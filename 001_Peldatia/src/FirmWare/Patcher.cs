@@ -32,7 +32,6 @@ namespace Peldatia.FirmWare
 			CheckUpdate,
 			UpdateSource,
 			UpdateCompleted,
-			GetServerInfo,
 			DownloadAppConfig,
 			DownloadAb1,
 			LoadAb1,
@@ -68,7 +67,8 @@ namespace Peldatia.FirmWare
 					{
 						latest = (int)AssetLoadCtrlLib.OverrideVersionValue(repo).buildIn,
 						version = (int)AssetLoadCtrlLib.OverrideVersionValue(repo).CurVersion,
-						forceUpdate = repo.force
+						forceUpdate = repo.force,
+						PatchingInfo = AssetLoadCtrlLib.OverrideVersionValue(repo).PatchingInfo
 					};
 					// The current version already equals the latest, so no patch work is done.
 					if (VerBrief.version == (int)AssetLoadCtrlLib.OverrideVersionValue(repo).latest)

@@ -54,7 +54,7 @@ namespace Peldatia.FirmWare
         {
             StageWithTips = new Dictionary<Patcher.Stage, string[]>
             {
-                [Patcher.Stage.GetServerInfo] = new[]
+                [Patcher.Stage.None] = new[]
                     { "加载游戏界面......", "加载游戏界面.........", "加载游戏界面................", "加载游戏界面..........................." },
                 [Patcher.Stage.DownloadAppConfig] = new[]
                     { "加载游戏界面......", "加载游戏界面.........", "加载游戏界面................", "加载游戏界面..........................." },
@@ -97,7 +97,7 @@ namespace Peldatia.FirmWare
 
         /// <summary>
         /// The view is built from children of the EventSystem object, so the loading prefab layout
-        /// must live under it. The frame timer has count -1, so it runs until cancelled.
+        /// must live under it. The frame timer has count int.MaxValue, so it runs until cancelled.
         /// </summary>
         public void Init(Action callback)
         {
@@ -109,9 +109,10 @@ namespace Peldatia.FirmWare
             if (ShowProgressBar)
             {
                 LoadingView = new UILoadingView(UINode.EventSystem.gameObject);
+                LoadingView.LoadingFillSp.fillAmount = InitialProgressBar;
                 this._updateTime = 0.1f;
                 this._tempTargetProgress = 0.0f;
-                this.tid = TimerMgr.StartFrameTick(0, this.Update, null, null, -1).TickId;
+                this.tid = TimerMgr.StartFrameTick(0, this.Update, null, null, int.MaxValue).TickId;
             }
             // Runs even when the progress bar is hidden, so CurStage is always recorded. Without
             // the bar, LoadingView stays null.
@@ -196,7 +197,7 @@ namespace Peldatia.FirmWare
         }
 
         /// <summary>
-        /// Result codes: 1 means update, and 2 or -1 means skip, depending on
+        /// Result codes: 65540 means update, and 2 or -1 means skip, depending on
         /// GetBackTitleDialog.hasSelect. The skip choice is saved only once.
         /// </summary>
         public void OnNotForceUpdate(Action<int> callback)
@@ -209,9 +210,9 @@ namespace Peldatia.FirmWare
             {
                 onClick = () =>
                 {
-                    // 1是更新
+                    // 65540是更新
                     LoadingView.ProcessRoot.SetActive(true);
-                    callback(1);
+                    callback(65540);
                 },
                 onCloseListener = () =>
                 {
@@ -261,7 +262,7 @@ namespace Peldatia.FirmWare
         }
 
         /// <summary>
-        /// callback(false, true) asks the patcher to retry, and button 2 quits the app.
+        /// callback(true, true) asks the patcher to retry, and button 2 quits the app.
         /// </summary>
         public void OnUpdateFaild(Action<bool,bool> callback)
         {
@@ -273,7 +274,7 @@ namespace Peldatia.FirmWare
                     {
                         case 1:
                             // 开始重试
-                            callback(false,true);
+                            callback(true,true);
                             break;
                         case 2:
                             // 退出游戏
