@@ -36,13 +36,20 @@ namespace Peldatia.Host
         {
             if (_booted) return;
             _booted = true;
+            // PELDATIA_ASSETS names a folder whose assets stand before the shipped ones (other settings, say).
+            var extra = Environment.GetEnvironmentVariable("PELDATIA_ASSETS");
+            if (!string.IsNullOrEmpty(extra)) AssetRoots.Add(extra);
             AssetRoots.Add(System.IO.Path.Combine(AppContext.BaseDirectory, "Assets"));
             // The game runs as its Android build, with every log printed.
             Application.platform = RuntimePlatform.Android;
             ULogger.LogLv = ULogger.LogLevel.DEBUG;
-            // The boot scene's root: the UI canvas, and the entry point on it.
+            // The boot scene: its root with the UI canvas and camera, the audio listener, and the
+            // entry point on the root.
             var root = new GameObject("Root");
-            root.AddComponent<Canvas>();
+            var camera = new GameObject("UICamera").AddComponent<Camera>();
+            camera.transform.SetParent(root.transform);
+            root.AddComponent<Canvas>().worldCamera = camera;
+            new GameObject("AudioListener").AddComponent<AudioListener>().transform.SetParent(root.transform);
             root.AddComponent<EntryPoint>();
         }
 

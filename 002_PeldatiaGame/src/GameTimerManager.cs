@@ -6,9 +6,10 @@ using UnityEngine;
 namespace Peldatia.Game
 {
     /// <summary>
-    /// The game clock of the current scene. Its game seconds are kept per scene by GameTimerModel;
-    /// every TimeScale real seconds (times the speed) the clock moves on CurrentTimeStep() *
-    /// TimeScale game seconds. It sends GameTimeHourChangeEvent on each new hour,
+    /// The game clock of the current scene. InitGameTimer reads the scene's game seconds from
+    /// GameTimerModel (the save keeps them per scene); until then the clock reads 0. Every
+    /// TimeScale real seconds (times the speed) the clock moves on CurrentTimeStep() * TimeScale
+    /// game seconds, and the model with it. It sends GameTimeHourChangeEvent on each new hour,
     /// GameTimeNewDayEvent on each new day and SkipGameTimeEvent when the time jumps.
     /// </summary>
     public class GameTimerManager
@@ -31,15 +32,17 @@ namespace Peldatia.Game
         private int _speed = 1;
         private float _tickTimer;
         private bool _running;
-
-        private static GameTimerModel Model => GamePlayer.GetModel<GameTimerModel>();
+        private GameTimerModel _model;
+        private long _gameTime;
 
         /// <summary>
         /// Binds the clock to the current scene and starts it; called on each scene entry.
         /// </summary>
         public void InitGameTimer()
         {
-            Model.SetCurSceneId();
+            _model = GamePlayer.GetModel<GameTimerModel>();
+            _model.SetCurSceneId();
+            _gameTime = _model.GetCurSceneTime();
             _tickTimer = 0;
             if (!_running)
             {
@@ -59,7 +62,8 @@ namespace Peldatia.Game
             {
                 _tickTimer -= TimeScale;
                 var (lastDay, lastHour, _) = GetGameTime();
-                Model.UpdateCurSceneTime((long)(TimeStep * TimeScale));
+                _gameTime += (long)(TimeStep * TimeScale);
+                _model.UpdateCurSceneTime((long)(TimeStep * TimeScale));
                 var (day, hour, minute) = GetGameTime();
                 if (hour != lastHour || day != lastDay)
                 {
@@ -85,7 +89,8 @@ namespace Peldatia.Game
         public void AddCurSceneTime(long seconds)
         {
             var (lastDay, lastHour, _) = GetGameTime();
-            Model.AddCurSceneTime(seconds);
+            _gameTime += seconds;
+            _model.AddCurSceneTime(seconds);
             var (day, hour, _) = GetGameTime();
             var e = EventCollection.SkipGameTimeEvent;
             e.lastDay = lastDay;
@@ -126,7 +131,7 @@ namespace Peldatia.Game
         /// </summary>
         public long GetGameTimeInGameLife()
         {
-            return Model.GetCurSceneTime();
+            return _gameTime;
         }
 
         /// <summary>

@@ -48,7 +48,7 @@ namespace Peldatia.FirmWare
             foreach (var path in Resources.Load<HybridCLRSetting>(nameof(HybridCLRSetting)).hotfixDllPath)
             {
                 Debug.Log("Loading hotfix assembly " + path);
-                game = HybridCLR.LoadAssembly(Path.GetFileNameWithoutExtension(path), Resources.Load<TextAsset>(path).bytes, null);
+                game = HybridCLR.LoadAssembly(Path.GetFileNameWithoutExtension(path), Resources.Load<TextAsset>(path).bytes, Resources.Load<TextAsset>(Path.ChangeExtension(path, "pdb"))?.bytes);
             }
             HybridCLR.InvokeMethod(game, "Peldatia.Game.Entry", "Start");
         }

@@ -147,6 +147,12 @@ namespace Peldatia.Framework
 		/// <param name="onFinsh">加载完成后的回调</param>
 		public static void LoadUIPrivateAtlas(string uiName, string[] atlasNames, Action<int> onFinsh)
 		{
+            // A view with no private atlas is done at once.
+            if (atlasNames == null || atlasNames.Length == 0)
+            {
+                onFinsh(0);
+                return;
+            }
             int loadedCount = 0;
             for (int i = 0; i < atlasNames.Length; i++)
             {

@@ -139,6 +139,10 @@ public static class GameObjectPool
 	private static DoubleMap<int, Pool> ID2Pool => _id2Pool;
 	private static DoubleMap<string, int> Path2ID => _path2ID;
 	private static GameObject PoolRoot => _poolRoot;
+	/// <summary>
+	/// The last pool id given; ids are unique across all pools.
+	/// </summary>
+	private static int counter;
 
 
 	public static void InitPool(string assetPath, int size, AssetFrom assetFrom, LoaderMgr.Priority priority, LoaderMgr.Channel channel, GameObjectPoolInflationType inflationType = GameObjectPoolInflationType.Double, Action<int> callback = null)
@@ -148,7 +152,7 @@ public static class GameObjectPool
 		if (Path2ID.ContainsKey(assetPath) == true)
 			return;
 
-		int counter = 0;
+		int counter_cpy = ++counter;
 		LoaderMgr.LoadAsync(assetPath, assetFrom, channel, priority, false, (code, prefab) =>
 			{
 				GameObject	go = prefab == null ? null : prefab.InstanceSync() as GameObject;
@@ -157,8 +161,6 @@ public static class GameObjectPool
 					Debug.LogWarning($"{assetPath} can't been instantiated");
 					return;
 				}
-
-				int counter_cpy = counter;
 
 				// The loaded instance itself becomes the template for clones, and Pool.Free
 				// destroys it.
@@ -172,11 +174,10 @@ public static class GameObjectPool
 					callback(counter_cpy);
 				}
 			});
-		++counter;
 	}
 
 	/// <summary>
-	/// The pool id of each path is its index in assetPaths.
+	/// Each path gets the next pool id, as a single path does.
 	/// </summary>
 	public static void InitPool(string[] assetPaths, int size, AssetFrom assetFrom, LoaderMgr.Priority priority, LoaderMgr.Channel channel, GameObjectPoolInflationType inflationType = GameObjectPoolInflationType.Double, Action<int> callback = null)
 	{
@@ -186,7 +187,7 @@ public static class GameObjectPool
 			if (Path2ID.ContainsKey(assetPath) == true)
 				continue;
 
-			int counter_cpy = i;
+			int counter_cpy = ++counter;
 			LoaderMgr.LoadAsync(assetPath, assetFrom, channel, priority, false, (code, prefab) =>
 				{
 					GameObject go = prefab == null ? null : prefab.InstanceSync() as GameObject;
