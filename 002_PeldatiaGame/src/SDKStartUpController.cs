@@ -35,10 +35,46 @@ namespace Peldatia.Game
             base.OnStartup(startupParam);
             _sdkmodel = new SDKStartUpModel();
            
-            OnAcceptPrivacy();
+            // A new install (no login platform saved yet) first shows the age notice and the
+            // privacy terms; the SDK starts only once the player agrees.
+            if (_sdkmodel.SDKStartUpData.loginPlaform == 0)
+            {
+                ShowPrivacyView();
+            }
+            else
+            {
+                OnAcceptPrivacy();
+            }
         }
         
         private bool _isShowAccetPrivacy=false;
+
+        /// <summary>
+        /// Declining the terms shows a notice whose button brings the terms back.
+        /// </summary>
+        private void ShowPrivacyView()
+        {
+            _isShowAccetPrivacy = true;
+            UIManager.CreateView(eVIEW_ID.SDKSTARTUP_VIEW, x =>
+            {
+                _sdkview = x as UISDKStartUpView;
+                _uISDKAgeInfoView = new UISDKAgeInfoView();
+                _uISDKAgeInfoView.Init(_sdkview.ViewRoot.FindByPath("AgeInfo"));
+                _uISDKAgeInfoView.BtnClose.onPointerClick += (e, y) => _uISDKAgeInfoView.Root.SetActivate(false);
+                _sdkview.AgreeBtn.onPointerClick += (e, y) =>
+                {
+                    UIManager.HideView(_sdkview.Uuid);
+                    OnAcceptPrivacy();
+                };
+                _sdkview.DisAgreeBtn.onPointerClick += (e, y) =>
+                {
+                    UIManager.HideView(_sdkview.Uuid);
+                    SystemTips.ShowTips(LanguageUtility.ToWords(4046), LanguageUtility.ToWords(4047),
+                        LanguageUtility.ToWords(19), () => { UIManager.ShowView(_sdkview.Uuid); });
+                };
+                UIManager.ShowView(_sdkview.Uuid);
+            });
+        }
       
         /// <summary>
         /// The pause callbacks pause and resume the game while the platform takes over the screen.

@@ -162,7 +162,11 @@ namespace UnityEngine
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             foreach (var g in SelfAndDescendants(includeInactive)) { var c = g.FindComponent(type); if (!(c is null)) return c; }
-            return null;
+            // In a placeholder, a component looked for below is made on a child named after its type.
+            if (!IsPlaceholder || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface) return null;
+            var child = new GameObject(type.Name);
+            child.transform.SetParent(m_Transform, false);
+            return child.AddComponent(type);
         }
         public T GetComponentInChildren<T>(bool includeInactive) => GetComponentInChildren(typeof(T), includeInactive) is T t ? t : default;
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);

@@ -15,6 +15,8 @@ namespace UnityEngine
             get
             {
                 foreach (var o in EngineLoop.FindObjects(typeof(Camera), false)) if (((Camera)o).gameObject.CompareTag("MainCamera")) return (Camera)o;
+                // A placeholder map has no tagged camera: its own camera stands for the main one.
+                foreach (var o in EngineLoop.FindObjects(typeof(Camera), false)) if (((Camera)o).gameObject.IsPlaceholder) return (Camera)o;
                 return null;
             }
         }

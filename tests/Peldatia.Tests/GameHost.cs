@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using Peldatia.Host;
 using Xunit;
@@ -30,6 +31,29 @@ namespace Peldatia.Tests
             var output = "";
             foreach (var command in commands) output += Program.Execute(command);
             return output;
+        }
+
+        /// <summary>
+        /// Starts the host as a program of its own on the save folder `data` (and, if given, the
+        /// assets folder `assets` before the shipped ones), sends it the commands and returns all
+        /// it printed.
+        /// </summary>
+        public static string RunProcess(string data, string assets, params string[] commands)
+        {
+            var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Assembly-CSharp.dll"))
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                WorkingDirectory = AppContext.BaseDirectory,
+            };
+            start.Environment["PELDATIA_DATA"] = data;
+            start.Environment["PELDATIA_ASSETS"] = assets ?? "";
+            using var process = Process.Start(start);
+            var output = process.StandardOutput.ReadToEndAsync();
+            foreach (var command in commands) process.StandardInput.WriteLine(command);
+            process.StandardInput.WriteLine("quit");
+            process.WaitForExit();
+            return output.Result;
         }
     }
 }

@@ -18,10 +18,8 @@ namespace Peldatia.FirmWare
             var dailogInfoType = assembly.GetType("GetBackDailogInfo");
             MethodInfo methodInfo = exportType.GetMethod("Show2Btn", BindingFlags.Static | BindingFlags.Public);
             object info = Activator.CreateInstance(dailogInfoType);
-            // onClick is bound to the dialog info's own Execute method, not to the onClick
-            // parameter.
-            Delegate d = Delegate.CreateDelegate(info.GetType().GetField("onClick").FieldType, info, assembly.GetType("GetBackDailogInfo").GetMethod("Execute"));
-            info.GetType().GetField("onClick").SetValue(info, d);
+            // The dialog's button runs the caller's onClick.
+            info.GetType().GetField("onClick").SetValue(info, onClick);
             info.GetType().GetField("mTitleTxt").SetValue(info, title);
             info.GetType().GetField("mContentTxt").SetValue(info, content);
             info.GetType().GetField("mBtnDesc").SetValue(info, btnContent);

@@ -422,7 +422,7 @@ namespace Peldatia.FirmWare
                     }
 
                     // 已过超过一帧开始时间的
-                    if (timeInfo.CurrentRemainingTime - timeInfo.Start > PreFrameCoast)
+                    if (timeInfo.CurrentRemainingTime - timeInfo.Start >= PreFrameCoast)
                     {
                         // 已经达到次数的
 

@@ -113,7 +113,17 @@ namespace Peldatia.Framework
         {
             var assetPath = AssetPathProxy.GetMapPath(sceneName);
 
-            LoaderMgr.LoadAssetAsyn(assetPath, LayerDefine.Scene, LoaderMgr.Priority.HIGHT_PRIORITY, true, CB);
+            LoaderMgr.LoadAssetAsyn(assetPath, LayerDefine.Scene, LoaderMgr.Priority.HIGHT_PRIORITY, true, code =>
+            {
+                if (code != 0)
+                {
+                    CB?.Invoke(code);
+                    return;
+                }
+                // The map goes into the world; its SceneRoot registers it, and the scene is set up.
+                ((GameObject)LoaderMgr.LoadAssetFromCache<GameObject>(assetPath).InstanceSync()).GetComponent<SceneRoot>();
+                EffectRoot.Instance.StartCoroutine(_InitSceneImpl(quality, CB));
+            });
         }
 
         /// <summary>
