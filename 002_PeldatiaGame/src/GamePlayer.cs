@@ -23,6 +23,9 @@ namespace Peldatia.Game
         {
             this.isRobot = isRobot;
             this.SDKStartUpModel = sDKStartUpModel;
+            // The main player is known while its models load, so a save that fails to load
+            // (LocalDataExtension.GetData) can mark its start-up model.
+            if (!isRobot) _mainPlayer = this;
             // InitModle reads SDKStartUpModel.NewUser, so constructing without a startup model
             // fails here.
             InitModle();

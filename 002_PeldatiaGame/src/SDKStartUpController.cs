@@ -63,14 +63,14 @@ namespace Peldatia.Game
                 _uISDKAgeInfoView.BtnClose.onPointerClick += (e, y) => _uISDKAgeInfoView.Root.SetActivate(false);
                 _sdkview.AgreeBtn.onPointerClick += (e, y) =>
                 {
-                    UIManager.HideView(_sdkview.Uuid);
+                    UIManager.DestroyUI(_sdkview.Uuid);
                     OnAcceptPrivacy();
                 };
                 _sdkview.DisAgreeBtn.onPointerClick += (e, y) =>
                 {
-                    UIManager.HideView(_sdkview.Uuid);
+                    UIManager.DestroyUI(_sdkview.Uuid);
                     SystemTips.ShowTips(LanguageUtility.ToWords(4046), LanguageUtility.ToWords(4047),
-                        LanguageUtility.ToWords(19), () => { UIManager.ShowView(_sdkview.Uuid); });
+                        LanguageUtility.ToWords(19), ShowPrivacyView);
                 };
                 UIManager.ShowView(_sdkview.Uuid);
             });

@@ -146,6 +146,16 @@ namespace UnityEngine
         internal static Object Blank(string path, Type type, string file = null)
         {
             var name = AssetName(path);
+            // Asked as a plain Object, the asset's kind follows its (placeholder) file's extension, as the import does.
+            if (type == typeof(Object))
+                type = Path.GetExtension(file ?? path ?? "").ToLowerInvariant() switch
+                {
+                    ".spriteatlas" => typeof(UnityEngine.U2D.SpriteAtlas),
+                    ".png" or ".jpg" or ".tga" => typeof(Texture2D),
+                    ".mat" => typeof(Material),
+                    ".mp3" or ".wav" or ".ogg" => typeof(AudioClip),
+                    _ => type,
+                };
             if (type == typeof(Object) || type == typeof(GameObject)) return GameObject.CreatePlaceholderAsset(name);
             if (typeof(Component).IsAssignableFrom(type)) return GameObject.CreatePlaceholderAsset(name).GetComponent(type);
             if (type == typeof(Texture) || type == typeof(Texture2D)) return new Texture2D(2, 2) { m_Name = name };

@@ -37,7 +37,7 @@ public class DynamicImage : Image, IDynamicTextureHolder
         gameObject.SetActive(true);
 
         LoaderMgr
-            .LoadAsync(path, Base.AssetFrom.Bundle, LoaderMgr.Channel.UI, LoaderMgr.Priority.UI, false,
+            .LoadAsync(path, Base.LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.UI, LoaderMgr.Priority.UI, false,
                 (_, o) =>
                 {
                     // && binds before ||. The loaded asset is unloaded when a sprite is already

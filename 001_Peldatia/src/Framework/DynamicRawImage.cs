@@ -36,7 +36,7 @@ public class DynamicRawImage : RawImage, IDynamicTextureHolder
         gameObject.SetActive(true);
 
         LoaderMgr
-            .LoadAsync(path, Base.AssetFrom.Bundle, LoaderMgr.Channel.UI, LoaderMgr.Priority.UI, false,
+            .LoadAsync(path, Base.LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.UI, LoaderMgr.Priority.UI, false,
                 (_, o) =>
                 {
                     // && binds before ||. The loaded Texture2D is unloaded when a texture is

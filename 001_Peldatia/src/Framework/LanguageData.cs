@@ -39,7 +39,7 @@ public class LanguageData
             return;
         }
 
-        LoaderMgr.LoadAsync(_tLanguagePath, AssetFrom.Bundle, LoaderMgr.Channel.Data, LoaderMgr.Priority.TABLE, false, (_, o) =>
+        LoaderMgr.LoadAsync(_tLanguagePath, LoadingSetting.Instance.GetLoadDatas, LoaderMgr.Channel.Data, LoaderMgr.Priority.TABLE, false, (_, o) =>
         {
             var textAsset = o as TextAsset;
             // A missing asset or a null JSON list leaves an empty table, which still counts as
