@@ -26,7 +26,8 @@ namespace Peldatia.Host
                 return 0;
             }
             string line;
-            while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
+            // The game may ask to quit (Application.Quit) as well.
+            while (!Application.QuitRequested && (line = Console.ReadLine()) != null && line.Trim() != "quit")
                 Console.Write(Execute(line));
             return 0;
         }
@@ -43,9 +44,9 @@ namespace Peldatia.Host
             // The game runs as its Android build, with every log printed.
             Application.platform = RuntimePlatform.Android;
             ULogger.LogLv = ULogger.LogLevel.DEBUG;
-            // The boot scene: its root with the UI canvas and camera, the audio listener, and the
-            // entry point on the root.
-            var root = new GameObject("Root");
+            // The boot scene (a placeholder, as it has no file here): its root with the UI canvas
+            // and camera, the audio listener, and the entry point on the root.
+            var root = GameObject.CreatePlaceholder("Root");
             var camera = new GameObject("UICamera").AddComponent<Camera>();
             camera.transform.SetParent(root.transform);
             root.AddComponent<Canvas>().worldCamera = camera;

@@ -842,8 +842,8 @@ namespace Peldatia.Game
                 if (bus != null)
                 {
                     bus.BusCreate(busEvent.prisonData);
+                    return;
                 }
-                return;
             }
             
             _prisonModel.buses.TryGetValue(busType, out EntityBus targetBus);
@@ -944,11 +944,6 @@ namespace Peldatia.Game
         private void CreatBus(List<PrisonData> dataList, eBusType busType=eBusType.Normal)
         {
             var sceneCfg = Table<tScene>.FindItemByID(_sceneModel.CurSceneData.sceneId);
-            if (busType == eBusType.Normal)
-            {
-                return;
-            }
-
             string busPrefab = busType == eBusType.Normal ? sceneCfg.bus : sceneCfg.adBus;
             // A null placeholder is stored first so a second call before loading finds the key and
             // does not create a second bus.

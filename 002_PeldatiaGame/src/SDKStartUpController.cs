@@ -50,7 +50,7 @@ namespace Peldatia.Game
         private bool _isShowAccetPrivacy=false;
 
         /// <summary>
-        /// Declining the terms shows a notice whose button brings the terms back.
+        /// Declining the terms shows a notice over them; the game starts only once they are agreed.
         /// </summary>
         private void ShowPrivacyView()
         {
@@ -68,9 +68,8 @@ namespace Peldatia.Game
                 };
                 _sdkview.DisAgreeBtn.onPointerClick += (e, y) =>
                 {
-                    UIManager.DestroyUI(_sdkview.Uuid);
                     SystemTips.ShowTips(LanguageUtility.ToWords(4046), LanguageUtility.ToWords(4047),
-                        LanguageUtility.ToWords(19), ShowPrivacyView);
+                        LanguageUtility.ToWords(19), null);
                 };
                 UIManager.ShowView(_sdkview.Uuid);
             });

@@ -34,7 +34,7 @@ namespace Peldatia.Game
         /// <summary>
         /// 是否首次购买
         /// </summary>
-        [ProtoMember(3)]
+        [ProtoMember(3, IsRequired = true)] // written even when false, or loading would bring back the initializer's true
         public bool firstBuy = true;
         /// <summary>
         /// 购买商品记录  商品ID-购买次数

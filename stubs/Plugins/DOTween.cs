@@ -85,7 +85,8 @@ namespace DG.Tweening
             if (!active) return;
             bool own = callbacks || parent == null;   // a nested tween stays silent when its sequence jumps without callbacks
             bool wasComplete = isComplete;
-            isComplete = loops >= 0 && to >= FullDuration;
+            // Played backwards, a tween completes on reaching its start.
+            isComplete = isBackwards ? to <= 0 : loops >= 0 && to >= FullDuration;
             if (!own) return;
             Call(onUpdate);
             if (fromUpdate)
@@ -330,7 +331,7 @@ namespace DG.Tweening
                 }
                 t.Goto(t.fullPosition + (t.isBackwards ? -dt : dt), true, true);
                 if (!t.active) continue;
-                if (t.isBackwards ? t.fullPosition <= 0 : t.isComplete)
+                if (t.isComplete)
                 {
                     t.isPlaying = false;
                     if (!t.isBackwards && t.autoKill) t.Kill();

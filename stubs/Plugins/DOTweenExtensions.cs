@@ -87,7 +87,7 @@ namespace DG.Tweening
         public static T Play<T>(this T t) where T : Tween
         {
             if (!Alive(t) || t.parent != null || t.isPlaying) return t;
-            if (!t.isBackwards && !t.isComplete || t.isBackwards && t.fullPosition > 0)
+            if (!t.isComplete)
             {
                 t.isPlaying = true;
                 if (t.playedOnce && t.delayComplete) Tween.Call(t.onPlay);
@@ -98,7 +98,14 @@ namespace DG.Tweening
         public static void PlayBackwards(this Tween t)
         {
             if (!Alive(t)) return;
-            t.isBackwards = true;
+            if (!t.isBackwards)
+            {
+                // Backwards, completion is the start: a tween away from it (a zero-length one that
+                // completed forwards too) has it still ahead.
+                bool awayFromStart = t.fullPosition > 0 || t.isComplete;
+                t.isBackwards = true;
+                t.isComplete = !awayFromStart;
+            }
             t.Play();
         }
 

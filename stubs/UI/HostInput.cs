@@ -1,5 +1,6 @@
 // Stand-in infrastructure, not a Unity type: the host's finger on the UI. Click delivers a touch's
-// pointer events the way StandaloneInputModule does; Type types into an input field and ends the
+// pointer events the way StandaloneInputModule does (on a world object: the mouse messages, as Unity
+// sends them to the collider under the pointer); Type types into an input field and ends the
 // edit; Texts lists the texts a person would see.
 using System.Collections.Generic;
 using TMPro;
@@ -16,6 +17,7 @@ namespace UnityEngine.EventSystems
         /// handler), and click fires when the click handler is that same object.</summary>
         public static void Click(GameObject go)
         {
+            if (go.GetComponentInParent<Canvas>() == null) { WorldTap(go); return; }
             var data = new PointerEventData(EventSystem.current)
             {
                 position = go.transform.position, pointerCurrentRaycast = new RaycastResult { gameObject = go },
@@ -35,6 +37,26 @@ namespace UnityEngine.EventSystems
                 foreach (var g in chain) ExecuteEvents.Execute(g, data, ExecuteEvents.pointerExitHandler);
             }
             finally { s_Over = null; }
+        }
+
+        /// <summary>A tap on a world object (none of its parents a Canvas), as Unity's mouse messages
+        /// reach the collider under the pointer: the button goes down and OnMouseDown is sent before
+        /// that frame's Update, then it comes up and OnMouseUp and OnMouseUpAsButton follow likewise.</summary>
+        static void WorldTap(GameObject go)
+        {
+            foreach (var (pressed, messages) in new[] { (true, new[] { "OnMouseDown" }), (false, new[] { "OnMouseUp", "OnMouseUpAsButton" }) })
+            {
+                Input.SetMouse(go.transform.position, pressed);
+                System.Action send = () =>
+                {
+                    foreach (var message in messages)
+                        foreach (var mb in go.GetComponents<MonoBehaviour>())
+                            if (mb != null && mb.isActiveAndEnabled) Messages.Send(mb, message, null);
+                };
+                EngineLoop.BeforeUpdate += send;
+                try { EngineLoop.RunFrame(); }
+                finally { EngineLoop.BeforeUpdate -= send; }
+            }
         }
 
         /// <summary>Types text into the TMP_InputField or InputField on go: selects it (onSelect),

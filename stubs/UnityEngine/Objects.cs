@@ -86,6 +86,8 @@ namespace UnityEngine
         }
         /// <summary>Stand-in: a blank placeholder standing for an asset with no file.</summary>
         internal static GameObject CreatePlaceholderAsset(string name) => new GameObject(name, true, true);
+        /// <summary>A scene object standing for a scene that has no file here (the host's boot scene).</summary>
+        public static GameObject CreatePlaceholder(string name) => new GameObject(name, false, true);
 
         public GameObject gameObject => this;
         public Transform transform => m_Transform;

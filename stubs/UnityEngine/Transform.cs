@@ -1,5 +1,5 @@
 // Stands in for UnityEngine.Transform and RectTransform: hierarchy, local/world position, rotation, scale,
-// Find by path (creating nodes inside an asset placeholder), rect and anchors.
+// Find by path and GetChild (creating nodes inside an asset placeholder), rect and anchors.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,7 +19,13 @@ namespace UnityEngine
         public Transform parent { get => m_Parent; set => SetParent(value, true); }
         public Transform root { get { var t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
         public int childCount => m_Children.Count;
-        public Transform GetChild(int index) => m_Children[index];
+        /// <summary>Inside an asset placeholder a child asked for by index past the last is created, as a node asked for by path is.</summary>
+        public Transform GetChild(int index)
+        {
+            while (index >= m_Children.Count && m_GameObject.IsPlaceholder)
+                new GameObject("Child" + m_Children.Count, false, true).m_Transform.SetParent(this, false);
+            return m_Children[index];
+        }
         public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();
 
         public void SetParent(Transform p) => SetParent(p, true);

@@ -34,12 +34,14 @@ namespace Peldatia.Tests
         [Fact]
         public void EventAdaptorHearsATouch()
         {
+            var canvas = new GameObject("canvas").AddComponent<Canvas>();
             var adaptor = new GameObject("button").AddComponent<EventAdaptor>();
+            adaptor.transform.SetParent(canvas.transform);
             int clicks = 0;
             adaptor.onPointerClick += (_, _) => clicks++;
             HostInput.Click(adaptor.gameObject);
             Assert.Equal(1, clicks);
-            Object.Destroy(adaptor.gameObject);
+            Object.Destroy(canvas.gameObject);
         }
 
         [Fact]

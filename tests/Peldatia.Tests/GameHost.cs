@@ -21,6 +21,8 @@ namespace Peldatia.Tests
             Environment.SetEnvironmentVariable("PELDATIA_DATA", Path.Combine(Path.GetTempPath(), "peldatia-tests-" + Environment.ProcessId));
             Console.SetOut(TextWriter.Synchronized(log));
             Program.Boot();
+            // A first start: the person agrees to the terms and the game goes on into the world.
+            Do("frames 60", "click Anchor/Agree", "frames 240");
         }
 
         /// <summary>Everything logged since the start.</summary>

@@ -16,16 +16,17 @@ namespace Peldatia.Tests
             var output = GameHost.RunProcess(FreshData(), null,
                 "frames 100", "tree UISDKStartUpView",
                 "click AgeInfo/Content/BtnClose", "frames 5", "click AgeInfo/Content/BtnClose",
-                "click Anchor/DisAgree", "frames 10", "click Anchor/Agree",
-                "click GetBackTitleDialog/Button", "frames 30", "click Anchor/Agree", "frames 100");
+                "click Anchor/DisAgree", "frames 10", "show GetBackTitleDialog",
+                "click GetBackTitleDialog/Button", "frames 10", "click GetBackTitleDialog/Button",
+                "click Anchor/Agree", "frames 100");
 
             Assert.Contains("UISDKStartUpView/AgeInfo/Content/BtnClose", output);
             Assert.Contains("UISDKStartUpView/Anchor/Agree", output);
             Assert.Contains("no active object at AgeInfo/Content/BtnClose", output);
-            // While the notice for declining is up the terms are gone; its button brings them back.
-            var declined = output.IndexOf("no active object at Anchor/Agree", StringComparison.Ordinal);
+            // Declining shows the notice; its button closes it and leaves the terms to agree to.
+            var declined = output.IndexOf("GetBackTitleDialog/Content: Please agree", StringComparison.Ordinal);
             Assert.True(declined >= 0);
-            Assert.DoesNotContain("no active object at GetBackTitleDialog/Button", output);
+            Assert.Contains("no active object at GetBackTitleDialog/Button", output);
             // The SDK starts only once the person agrees, and the game goes on into the world.
             Assert.True(output.IndexOf("sdk：初始化", StringComparison.Ordinal) > declined);
             Assert.Contains("进入状态GameWorld", output);

@@ -37,7 +37,10 @@ namespace Peldatia.FirmWare
             {
                 cloubParams = new CloubParams
                 {
-                    dataKey = Convert.ToHexString(sha.ComputeHash(Encoding.UTF8.GetBytes(openId))).Substring(0, 32)
+                    dataKey = Convert.ToHexString(sha.ComputeHash(Encoding.UTF8.GetBytes(openId))).Substring(0, 32),
+                    // The GM switch follows the project's own SystemSetting.EnableGM (off unless a
+                    // settings/SystemSetting asset turns it on).
+                    gm = Peldatia.Framework.SystemSetting.Instance.EnableGM
                 };
             }
             result(platform, true, "1");

@@ -71,6 +71,7 @@ public static class GetBackTitleDialog
     {
         hasSelect = false;
         var dialog = new GameObject(nameof(GetBackTitleDialog));
+        dialog.AddComponent<Canvas>();
         AddText(dialog, "Title", title);
         AddText(dialog, "Content", content);
         return dialog;

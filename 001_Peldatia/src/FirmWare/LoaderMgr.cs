@@ -372,6 +372,12 @@ namespace Peldatia.FirmWare
         /// <param name="finishCallback">完成的回调</param>
         public static void PreloadShaderBundle(Action<int> finishCallback)
         {
+            // Shaders loaded from Resources come through Shader.Find (FindShader): no bundle to preload.
+            if (LoadingSetting.Instance.GetLoadShader == AssetFrom.Resource)
+            {
+                finishCallback?.Invoke(0);
+                return;
+            }
             ABundleLoader.PreloadShaderBundle(finishCallback);
         }
 

@@ -335,7 +335,7 @@ public static class DateTimeExtensions
     public static string FormatNumM(
         this long second)
     {
-        return TimeSpan.FromSeconds(second).ToString(@"dd\dD\ hh\h\ mm\m\ ss\s");
+        return TimeSpan.FromSeconds(second).ToString(@"dd\d\ hh\h\ mm\m\ ss\s");
     }
     
     public static string FormatNumHM(

@@ -216,8 +216,8 @@ public static class GameObjectPool
 	}
 
 	/// <summary>
-	/// Returns null when the path has no pool. The object comes back inactive under PoolRoot, and
-	/// Recycle does not deactivate it again.
+	/// Returns null when the path has no pool. The object comes back active under PoolRoot (its
+	/// callers only reparent it), and Recycle does not deactivate it again.
 	/// </summary>
 	public static GameObject Allocate(string assetPath)
 	{
@@ -231,6 +231,7 @@ public static class GameObjectPool
 		var poolObj = pool.Allocate();
 		poolObj.poolId = id;
 		poolObj.isPooled = false;
+		poolObj.gameObject.SetActive(true);
 
 		return poolObj.gameObject;
 	}

@@ -1,0 +1,55 @@
+using System;
+using System.IO;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Peldatia.Tests
+{
+    /// <summary>Job 27: progress is saved encrypted through PlayerPrefs and comes back after a restart.</summary>
+    public class SaveLoadTest
+    {
+        const string Money = "UIHomePageView/Go_Top/Go_MoneyBg";
+        const string Nurse = "Content/Item0";
+
+        [Fact]
+        public void HiredStaffAndSpentMoneyComeBackAndADamagedSaveShowsTheNotice()
+        {
+            var data = Path.Combine(Path.GetTempPath(), "peldatia-save-" + Guid.NewGuid().ToString("N"));
+            // A new game holds its saves until the first guide is done (GuideModel, DBLiteMgr.SetDontSave);
+            // the system settings asset turns the guide off so this rests on saving alone.
+            var assets = data + "-assets";
+            Directory.CreateDirectory(Path.Combine(assets, "settings"));
+            File.WriteAllText(Path.Combine(assets, "settings", "SystemSetting.json"), "{\"UseGuide\": false}");
+
+            var first = GameHost.RunProcess(data, assets, "frames 100", "click Anchor/Agree", "frames 300",
+                "click Btn_Staff", "frames 30", "click Item0/Tween/btnAdd", "frames 30", "click Item0/Tween/btnAdd",
+                "frames 30", "show " + Nurse, "click UIStaffManagerView/Btn_Close", "frames 60", "show " + Money);
+            var again = GameHost.RunProcess(data, assets, "frames 90", "show " + Money,
+                "click Btn_Staff", "frames 30", "show " + Nurse);
+
+            var money = new Regex("Tx_Money: ([0-9,]+)");
+            Assert.Contains("Item0/Tween/count: 2/4", first);
+            Assert.NotEqual("2,000", money.Match(first).Groups[1].Value);
+            Assert.Equal(money.Match(first).Groups[1].Value, money.Match(again).Groups[1].Value);
+            Assert.Contains("Item0/Tween/count: 2/4", again);
+
+            // Each table is stored as a random IV and AES blocks, never as its plain protobuf.
+            var prefsFile = Path.Combine(data, "PlayerPrefs.json");
+            var prefs = JsonNode.Parse(File.ReadAllText(prefsFile)).AsObject();
+            var staff = Convert.FromBase64String((string)prefs["StaffData10001_101101"]);
+            Assert.True(staff.Length >= 32 && staff.Length % 16 == 0);
+
+            // Damaged settings: flipping the padding byte's source makes the table undecryptable.
+            var setting = Convert.FromBase64String((string)prefs["SettingData10001_0"]);
+            setting[setting.Length - 17] ^= 0xFF;
+            prefs["SettingData10001_0"] = Convert.ToBase64String(setting);
+            File.WriteAllText(prefsFile, prefs.ToJsonString());
+            var damaged = GameHost.RunProcess(data, assets, "frames 90", "show GetBackTitleDialog");
+
+            Assert.Contains("GetBackTitleDialog/Content: Data error, please restart.", damaged);
+            Assert.Contains("sdk：创建玩家 False", damaged);
+            Assert.DoesNotContain("进入状态GameWorld", damaged);
+        }
+    }
+}

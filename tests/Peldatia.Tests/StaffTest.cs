@@ -1,0 +1,34 @@
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Peldatia.Tests
+{
+    /// <summary>Job 10: hiring staff from the home page's staff button.</summary>
+    public class StaffTest
+    {
+        static int Number(string output, string pattern) =>
+            int.Parse(Regex.Match(output, pattern).Groups[1].Value.Replace(",", ""));
+
+        [Fact]
+        public void HiringANurseAddsOneChargesItsPriceAndGivesHerABubble()
+        {
+            GameHost.Do("frames 100", "click Anchor/Agree", "frames 300", "click Btn_Staff", "frames 10");
+            // At the limit the hire button is gone; dismissing one makes room.
+            if (GameHost.Do("show Item0/Tween/count").Contains("4/4"))
+                GameHost.Do("click Item0/Tween/btnReduce", "frames 10");
+            var before = GameHost.Do("show Item0", "show Go_MoneyBg/Tx_Money");
+            var nurses = Number(before, @"Item0/Tween/count: (\d+)/4");
+            var price = Number(before, @"Item0/Tween/btnAdd/value: ([\d,]+)");
+            var money = Number(before, @"Tx_Money: ([\d,]+)");
+
+            var after = GameHost.Do("click Item0/Tween/btnAdd", "show Go_MoneyBg/Tx_Money", "frames 10", "show UIStaffManagerView");
+            Assert.Equal(nurses + 1, Number(after, @"Item0/Tween/count: (\d+)/4"));
+            Assert.Equal(money - price, Number(after, @"Tx_Money: ([\d,]+)"));
+            // Every hired member of staff walks the world with a bubble on the bubble layer.
+            var staff = Number(after, @"Tx_Count: (\d+)/");
+            var bubbles = Regex.Matches(GameHost.Do("tree UIStaffBubbleView/Content"), @"Content/[^/\r\n]+\r?$", RegexOptions.Multiline).Count;
+            Assert.True(bubbles >= staff, $"{bubbles} bubbles for {staff} staff");
+            GameHost.Do("click UIStaffManagerView/Btn_Close", "frames 10");
+        }
+    }
+}
