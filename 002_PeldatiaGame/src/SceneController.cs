@@ -1932,7 +1932,6 @@ namespace Peldatia.Game{
                     if (room.state == BuildStates.Building)
                     {
                         int staffNum = _staffModel.GetNumInBuilding(item);
-                        System.Console.WriteLine("DBGROOMS " + item + " " + staffNum + " " + room.buildTimer + " " + _buildTimer);
                         if (room.buildTimer <= 0)
                         {
                             // stateBefore is written before SetRoomState so listeners see the

@@ -87,12 +87,18 @@ namespace DG.Tweening
         public static T Play<T>(this T t) where T : Tween
         {
             if (!Alive(t) || t.parent != null || t.isPlaying) return t;
-            if (!t.isComplete)
-            {
-                t.isPlaying = true;
-                if (t.playedOnce && t.delayComplete) Tween.Call(t.onPlay);
-            }
+            // One that played backwards to its start plays forwards again (the project's
+            // DOTweenSequence.Play, "play from the start", shows a view again after PlayReverse).
+            if (t.isBackwards && t.isComplete) { t.isBackwards = false; t.isComplete = false; }
+            Run(t);
             return t;
+        }
+
+        static void Run(Tween t)
+        {
+            if (t.parent != null || t.isPlaying || t.isComplete) return;
+            t.isPlaying = true;
+            if (t.playedOnce && t.delayComplete) Tween.Call(t.onPlay);
         }
 
         public static void PlayBackwards(this Tween t)
@@ -106,7 +112,7 @@ namespace DG.Tweening
                 t.isBackwards = true;
                 t.isComplete = !awayFromStart;
             }
-            t.Play();
+            Run(t);
         }
 
         public static T Pause<T>(this T t) where T : Tween

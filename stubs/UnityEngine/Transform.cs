@@ -18,7 +18,8 @@ namespace UnityEngine
 
         public Transform parent { get => m_Parent; set => SetParent(value, true); }
         public Transform root { get { var t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
-        public int childCount => m_Children.Count;
+        internal bool m_Counted;   // the code has counted the children: a lookup no longer invents one (the count stays true)
+        public int childCount { get { m_Counted = true; return m_Children.Count; } }
         /// <summary>Inside an asset placeholder a child asked for by index past the last is created, as a node asked for by path is.</summary>
         public Transform GetChild(int index)
         {
@@ -56,7 +57,8 @@ namespace UnityEngine
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
-        /// <summary>Finds a child by name or path (inactive ones too). Inside an asset placeholder a missing node is created.</summary>
+        /// <summary>Finds a child by name or path (inactive ones too). Inside an asset placeholder a missing node is created,
+        /// unless the code has counted that node's children.</summary>
         public Transform Find(string n)
         {
             if (n == null) return null;
@@ -66,7 +68,7 @@ namespace UnityEngine
                 if (part.Length == 0) continue;
                 Transform next = null;
                 foreach (var c in t.m_Children) if (c.m_GameObject.m_Name == part && !c.m_Destroyed) { next = c; break; }
-                if (next == null && t.m_GameObject.IsPlaceholder)
+                if (next == null && t.m_GameObject.IsPlaceholder && !t.m_Counted)
                 {
                     var g = new GameObject(part, false, true);
                     g.m_Transform.SetParent(t, false);
