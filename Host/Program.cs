@@ -60,6 +60,8 @@ namespace Peldatia.Host
             var parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length == 0) return "";
             var arg = parts.Length > 1 ? parts[1] : null;
+            // A path may hold spaces: all but `type` take the rest of the line.
+            if (parts[0] != "type" && parts.Length > 2) arg += " " + parts[2];
             var output = new StringBuilder();
             switch (parts[0])
             {

@@ -239,6 +239,8 @@ namespace Peldatia.Game
             }
             Match match = Regex.Match(value, @"\w+");
             var cmd = Match.Empty;
+            // No GM server takes the line here, so the unknown command is reported in the log.
+            ULogger.Error(0, "未知GM命令:{0}", match.Value);
         }
 
         private static void LocalMove(string[] arr)

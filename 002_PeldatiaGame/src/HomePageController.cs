@@ -2426,6 +2426,7 @@ namespace Peldatia.Game
         {
             if(!(@event is TaskAdd2WaitingListEvent evt))
                 return;
+            ShowTaskTipsView(evt.taskId);
         }
 
         private void ShowTaskTipsView(uint taskId)

@@ -96,6 +96,7 @@ namespace Peldatia.Game
                     };
                     _settingView.musicToggleBtn.Btn.onPointerClick += ChangeBGM;
                     _settingView.soundToggleBtn.Btn.onPointerClick += ChangeSound;
+                    _settingView.btn_language.onPointerClick += ChangeLanguage;
 
                     _settingView.tx_userId.text = "User ID: " + NativeMgr.Current._openId;
                     ShowView();
@@ -152,6 +153,19 @@ namespace Peldatia.Game
             int newState = _settingModel.SettingData.sound;
             ChangeToggleState(newState, EMusicSound.Sound);
             AudioT.SetEffectChannelState(newState == 1);
+        }
+
+        private void ChangeLanguage(EventAdaptor e, UnityEngine.EventSystems.PointerEventData d)
+        {
+            AudioT.PlayGeneralAudio(4u);
+            // Steps to the next language table; after the last one it comes back to the first.
+            int index = _settingModel.GetLang() + 1;
+            if (!LanguageData.ChangeLanguage(index))
+            {
+                index = 0;
+                LanguageData.ChangeLanguage(index);
+            }
+            _settingModel.SetLanguageIndex(index);
         }
 
         private void ChangeToggleState(int state, EMusicSound type)

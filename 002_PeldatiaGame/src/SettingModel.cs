@@ -3,8 +3,8 @@ using Peldatia.Framework;
 namespace Peldatia.Game
 {
     /// <summary>
-    /// Loads the player's settings and applies the saved audio state to the channels when it is
-    /// created.
+    /// Loads the player's settings and applies the saved audio state to the channels and the saved
+    /// language to the texts when it is created.
     /// </summary>
     public class SettingModel : Model
     {
@@ -39,6 +39,7 @@ namespace Peldatia.Game
 
             AudioT.SetEffectChannelState(sound == 1);
             AudioT.SetBgChannelState(bgm == 1);
+            LanguageData.ChangeLanguage(SettingData.languageId);
         }
 
         public void SetBgmState(int state)

@@ -781,13 +781,14 @@ namespace Peldatia.Game {
                         priceShow = "Loading";
                     }
                     btn.gameObject.FindByType<TextMeshProUGUI>("text").text = LanguageUtility.ToFontNumber(priceShow);
+                    btn.enabled = true;
                     btn.ClearEvent();
                     UIHelper.AddScaleAniAndImageAni2UIEventAdaptor(btn);
                     btn.onPointerClick += (x, y) =>
                     {
                         AudioT.PlayGeneralAudio(AudioIdConst.BtnClick);
                         // The money button is disabled on tap so repeated taps do not start more
-                        // purchases. This handler never enables it again.
+                        // purchases; the shelf's next refresh enables it again.
                         btn.enabled = false;
                         _shopModel.BuyShopItem(tShopItem.id, payInfo);
                     };

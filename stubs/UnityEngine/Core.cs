@@ -7,8 +7,9 @@ namespace UnityEngine
 {
     public static class Time
     {
-        static float s_DeltaTime, s_UnscaledDeltaTime;
-        public static float time { get; private set; }
+        static float s_DeltaTime, s_UnscaledDeltaTime, s_Time;
+        /// <summary>Inside FixedUpdate, as in Unity, the fixed step's time (fixedTime).</summary>
+        public static float time => EngineLoop.s_InFixedUpdate ? fixedTime : s_Time;
         public static float deltaTime => EngineLoop.s_InFixedUpdate ? fixedDeltaTime : s_DeltaTime;
         public static float unscaledDeltaTime => s_UnscaledDeltaTime;
         public static float realtimeSinceStartup { get; private set; }
@@ -22,7 +23,7 @@ namespace UnityEngine
             frameCount++;
             s_UnscaledDeltaTime = step;
             s_DeltaTime = step * timeScale;
-            time += s_DeltaTime;
+            s_Time += s_DeltaTime;
             realtimeSinceStartup += step;
         }
     }

@@ -41,10 +41,11 @@ namespace UnityEngine
 
             RunStarts();
 
+            float now = Time.time;
             s_InFixedUpdate = true;
             try
             {
-                while (Time.fixedTime + Time.fixedDeltaTime <= Time.time)
+                while (Time.fixedTime + Time.fixedDeltaTime <= now)
                 {
                     Time.fixedTime += Time.fixedDeltaTime;
                     CallAll("FixedUpdate");

@@ -9,8 +9,6 @@ namespace Peldatia.Tests
         [Fact]
         public void ANewerVersionIsOfferedAndAppliedThenTheSameVersionGoesStraightOn()
         {
-            var root = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "Peldatia.sln"))) root = Path.GetDirectoryName(root);
             var dir = Path.Combine(Path.GetTempPath(), "peldatia-patch-" + Guid.NewGuid());
             var assets = Directory.CreateDirectory(Path.Combine(dir, "assets")).FullName;
             var data = Path.Combine(dir, "data");
@@ -18,7 +16,7 @@ namespace Peldatia.Tests
             File.WriteAllText(Path.Combine(assets, "PackageSetting.json"),
                 File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Assets", "PackageSetting.json"))
                     .Replace("\"DoPatcher\": false", "\"DoPatcher\": true")
-                    .Replace("\"CDNAddress\": \"\"", "\"CDNAddress\": \"" + new Uri(Path.Combine(root, "stubs", "PatchServer")) + "\""));
+                    .Replace("\"CDNAddress\": \"\"", "\"CDNAddress\": \"" + new Uri(Path.Combine(AppContext.BaseDirectory, "PatchServer")) + "\""));
 
             var first = GameHost.RunProcess(data, assets, "frames 60", "show GetBackTitleDialog", "click GetBackTitleDialog/Button", "frames 200");
             Assert.Contains("GetBackTitleDialog/Title: 版本更新", first);

@@ -17,13 +17,13 @@ namespace Peldatia.Tests
         {
             // A new game's guide talk blocks taps on the world until it ends; skip it if it is up.
             GameHost.Do("frames 60", "click SkipButton", "frames 30", "click SkipButton", "frames 30");
-            var offer = GameHost.Do("click Room_1102/room_1102_1(Clone)", "frames 30", "show UIRoomBuildingView", "show UIHomePageView/Go_Top");
+            var offer = GameHost.Do("click Room_1102/room_1102_1(Clone)", "frames 30", "show UIRoomBuildingView", "show UIHomePageView");
             Assert.Contains("ContentBg/Tx_Name: Ward B", offer);
             Assert.Contains("Tran_Requires/Tx_Time: 5 min", offer);
             var cost = Number(offer, @"Btn_Build/Tx_Value: ([\d,]+)");
             Assert.Equal(500, cost);
 
-            var built = GameHost.Do("click UIRoomBuildingView/ContentBg/Btn_Build", "show UIHomePageView/Go_Top", "frames 30",
+            var built = GameHost.Do("click UIRoomBuildingView/ContentBg/Btn_Build", "show UIHomePageView", "frames 30",
                 "tree Room_1102", "show UIBuildFasterView");
             // Income may land in the same frame, so up to half the cost may come back.
             Assert.InRange(Number(offer, Cash) - Number(built, Cash), cost / 2, cost);
@@ -32,7 +32,7 @@ namespace Peldatia.Tests
             Assert.Contains("UIBuildFasterView/ContentBg/Tx_Name: Ward B", built);
 
             var price = Number(built, @"UIBuildFasterView/ContentBg/Btn_Build/Tx_Value: (\d+)");
-            var open = GameHost.Do("click UIBuildFasterView/ContentBg/Btn_Build", "frames 30", "tree Room_1102", "show UIHomePageView/Go_Top");
+            var open = GameHost.Do("click UIBuildFasterView/ContentBg/Btn_Build", "frames 30", "tree Room_1102", "show UIHomePageView");
             Assert.Equal(Number(built, Diamonds) - price, Number(open, Diamonds));
             Assert.Contains("Room_1102/room_1102_3(Clone)", open);
             Assert.Contains("Room_1102/FurPoint_0/fur_2001(Clone)", open);

@@ -18,11 +18,11 @@ namespace Peldatia.Tests
         {
             // A new game's guide talk blocks taps on the world until it ends; skip it if it is up.
             GameHost.Do("frames 60", "click SkipButton", "frames 30", "click SkipButton", "frames 30");
-            var before = GameHost.Do("click Room_1101/room_1101_3(Clone)", "frames 30", "show UIRoomInfoView", "show UIHomePageView/Go_Top");
+            var before = GameHost.Do("click Room_1101/room_1101_3(Clone)", "frames 30", "show UIRoomInfoView", "show UIHomePageView");
             Assert.Contains("Top/Tx_RoomName: Ward A", before);
             var cost = Number(before, @"Btn_FurUpgrade/Tx_Value: ([\d,]+)");
 
-            var after = GameHost.Do("click UIRoomInfoView/Go_InfoBg/Mid/Info/Btn_FurUpgrade", "show UIHomePageView/Go_Top", "frames 30", "show UIRoomInfoView");
+            var after = GameHost.Do("click UIRoomInfoView/Go_InfoBg/Mid/Info/Btn_FurUpgrade", "show UIHomePageView", "frames 30", "show UIRoomInfoView");
             // Income may land in the same frame, so up to half the cost may come back.
             Assert.InRange(Number(before, Cash) - Number(after, Cash), cost / 2, cost);
             Assert.True(Number(after, RoomIncome) > Number(before, RoomIncome), "room income did not rise");

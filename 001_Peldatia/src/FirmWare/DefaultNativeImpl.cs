@@ -52,14 +52,17 @@ namespace Peldatia.FirmWare
             adCallback?.Invoke(new NativeCallbackObject { adResult = ADResult.AD_Reward_Close, businessId = bussinessId });
         }
 
+        /// <summary>Purchases answer unpaid; only a test's own call sets this to answer paid.</summary>
+        internal static bool AnswerPaid;
+
         public override void Pay(string iapId, int money, Action<NativeCallbackObject> result, string productName = "")
         {
             result(new NativeCallbackObject
             {
-                errorCode = (int)LocalCode.CANCELED,
-                msg = "unpaid",
+                errorCode = (int)(AnswerPaid ? LocalCode.SUCCESS : LocalCode.CANCELED),
+                msg = AnswerPaid ? "paid" : "unpaid",
                 businessId = iapId,
-                iapResult = IapResult.Failed
+                iapResult = AnswerPaid ? IapResult.Success : IapResult.Failed
             });
         }
     }

@@ -485,10 +485,10 @@ namespace Peldatia.FirmWare
                         tickInfo.IsLock = true;
                     }
 
-                    // FristCalled becomes true only when CurCount already equals TotalCount. With
-                    // count 1, the first pass raises CurCount to 1, and the next due pass sets the
-                    // flag.
-                    if (tickInfo.CurCount == tickInfo.TotalCount)
+                    // A time entry goes on to its steps after this first call (OnStepCallBack at
+                    // each interval, or each frame with none); a frame entry calls
+                    // OnStartCallBack again on each due frame until CurCount reaches TotalCount.
+                    if (tickInfo.CurCount == tickInfo.TotalCount || tickInfo is TimeTickInfo)
                     {
                         tickInfo.FristCalled = true;
                     }

@@ -212,6 +212,8 @@ namespace Peldatia.Framework
 						LoaderMgr.ReleaseAsset(AtlasPath(name));
 					}
 				}
+				// The view's names are dropped with its references, so a view made again does not count them twice.
+				ControllerAtlas.Remove(uiName);
 			}
 		}
 

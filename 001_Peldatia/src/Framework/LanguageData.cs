@@ -69,6 +69,41 @@ public class LanguageData
         });
     }
 
+    /// <summary>
+    /// Switches at once to the language of the given index and refreshes the texts: 0 is the
+    /// shipped table, any other index lays the words of language/language_{index} over it, so ids
+    /// that table lacks keep the shipped words. Returns false, changing nothing, when there is no
+    /// such table.
+    /// </summary>
+    public static bool ChangeLanguage(int index)
+    {
+        var table = new Dictionary<uint, tLanguage>();
+        var paths = index == 0 ? new[] { _tLanguagePath } : new[] { _tLanguagePath, $"language/language_{index}.bytes" };
+        foreach (var path in paths)
+        {
+            var textAsset = LoaderMgr.LoadSync(path, LoadingSetting.Instance.GetLoadDatas, typeof(TextAsset)) as TextAsset;
+            if (textAsset == null)
+                return false;
+            foreach (var item in JsonConvert.DeserializeObject<List<tLanguage>>(textAsset.text) ?? new List<tLanguage>())
+            {
+                if (item != null)
+                    table[item.id] = item;
+            }
+        }
+
+        _lanTable = table;
+        foreach (var text in LanguageTexts)
+        {
+            text.Refresh();
+        }
+
+        foreach (var text in language3DTexts)
+        {
+            text.Refresh();
+        }
+        return true;
+    }
+
     internal static Dictionary<uint, tLanguage> LanTable
     {
         get { return _lanTable; }

@@ -1,0 +1,41 @@
+using System.Text.RegularExpressions;
+using System.Threading;
+using Xunit;
+
+namespace Peldatia.Tests
+{
+    /// <summary>Job 19: an ad on the ad stand-in plays to its end and its boost or reward applies.</summary>
+    public class AdTest
+    {
+        static long Number(string output, string pattern) =>
+            long.Parse(Regex.Match(output, pattern).Groups[1].Value.Replace(",", ""));
+
+        [Fact]
+        public void AdsDoubleIncomeForHalfAnHourAndPayTheCashStationsReward()
+        {
+            GameHost.Do("frames 100", "click Anchor/Agree", "frames 300");
+
+            // Double income: the ad adds 30 minutes, the home page marks income x2 and counts down.
+            GameHost.Do("click Go_Bottom/Btn_Ad", "frames 30");
+            var boosted = GameHost.Do("click UIDoubleTimeView/Content/Btn_IconLang", "frames 5",
+                "click UIDoubleTimeView/Content/Btn_Close", "frames 40", "show Btn_AdBg/Tx_DoubleTime", "tree UIHomePageView/Go_Top/Go_MoneyBg");
+            Assert.Contains("Go_MoneyBg/Go_Double", boosted);
+            var left = Regex.Match(boosted, @"Tx_DoubleTime: 00d (\d\d)h (\d\d)m (\d\d)s");
+            Assert.True(left.Success, boosted);
+            int seconds = int.Parse(left.Groups[1].Value) * 3600 + int.Parse(left.Groups[2].Value) * 60 + int.Parse(left.Groups[3].Value);
+            Assert.InRange(seconds, 1790, 2 * 3600);
+            Thread.Sleep(1500);
+            var later = Regex.Match(GameHost.Do("frames 31", "show Btn_AdBg/Tx_DoubleTime"), @"Tx_DoubleTime: 00d (\d\d)h (\d\d)m (\d\d)s");
+            Assert.True(int.Parse(later.Groups[1].Value) * 3600 + int.Parse(later.Groups[2].Value) * 60 + int.Parse(later.Groups[3].Value) < seconds);
+
+            // The cash station: the watched ad pays the reward it shows, at once.
+            GameHost.Do("click Go_MoneyBg/Btn_Money", "frames 30");
+            var offer = GameHost.Do("show UICashStationView/Content/Tx_LoanValue", "show UIHomePageView/Go_Top/Go_MoneyBg/Tx_Money");
+            var reward = Number(offer, @"Tx_LoanValue: \+([\d,]+)");
+            var money = Number(offer, @"Tx_Money: ([\d,]+)");
+            var paid = GameHost.Do("click UICashStationView/Content/Btn_IconLang", "show UIHomePageView/Go_Top/Go_MoneyBg/Tx_Money", "tree UIRoot/#Layer-FullScreen");
+            Assert.Equal(money + reward, Number(paid, @"Tx_Money: ([\d,]+)"));
+            Assert.DoesNotContain("UICashStationView", paid);
+        }
+    }
+}

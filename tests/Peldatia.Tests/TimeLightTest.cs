@@ -1,0 +1,40 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace Peldatia.Tests
+{
+    /// <summary>Job 21: the time screen follows the game clock from day into night.</summary>
+    public class TimeLightTest
+    {
+        [Fact]
+        public void TheTimeScreenShowsTheDaysEventAndAtNightSleep()
+        {
+            var data = Path.Combine(Path.GetTempPath(), "peldatia-time-" + Guid.NewGuid().ToString("N"));
+            // The GM console moves the clock on an hour a tap.
+            Directory.CreateDirectory(Path.Combine(data + "-assets", "settings"));
+            File.WriteAllText(Path.Combine(data + "-assets", "settings", "SystemSetting.json"), "{\"UseGuide\": false, \"EnableGM\": true}");
+            var commands = new System.Collections.Generic.List<string> { "frames 60", "click Anchor/Agree", "frames 240",
+                // A second tap while the screen opens opens no second one.
+                "click Slider_BehaviorBg/Btn_Behavior", "click Slider_BehaviorBg/Btn_Behavior", "frames 30",
+                "show UITimeBehaviorView/ContentBg", "click ContentBg/Btn_Close", "frames 30", "tree #Layer-FullScreen",
+                "click UIHomePageView/Btn_Gm", "frames 10" };
+            for (int i = 0; i < 13; i++) commands.Add("click Content/BtnTimeAdd");
+            commands.AddRange(new[] { "click UIGMView/BtnClose", "frames 60", "show Slider_BehaviorBg/Tx_BehaviorTime",
+                "click Slider_BehaviorBg/Btn_Behavior", "frames 30", "show UITimeBehaviorView/ContentBg" });
+            var output = GameHost.RunProcess(data, data + "-assets", commands.ToArray());
+
+            var night = output.IndexOf("Tx_BehaviorTime: 20h", StringComparison.Ordinal);
+            Assert.True(night > 0);
+            var day = output.Substring(0, night);
+            // A new game starts at seven in the morning, in the patients' rest.
+            Assert.Contains("ContentBg/Tx_TimeRun: 07h", day);
+            Assert.Contains("ContentBg/Tx_EventName: Rest in the ward", day);
+            // Closed, the screen is gone.
+            Assert.DoesNotContain("#Layer-FullScreen/UITimeBehaviorView", day.Substring(day.LastIndexOf("Root/UIRoot/#Layer-FullScreen", StringComparison.Ordinal)));
+            // Thirteen hours on it is night: the patients sleep.
+            Assert.Contains("ContentBg/Tx_TimeRun: 20h", output.Substring(night));
+            Assert.Contains("ContentBg/Tx_EventName: Sleep", output.Substring(night));
+        }
+    }
+}
