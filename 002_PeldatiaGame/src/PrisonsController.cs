@@ -829,7 +829,8 @@ namespace Peldatia.Game
         }
         
         /// <summary>
-        /// Normal buses come from the ad model; other types reuse a cached bus or create one.
+        /// A normal bus's load goes to the ad bus when one is on the map; otherwise, as for other
+        /// types, a cached bus is reused or one is created.
         /// </summary>
         private void OnCreateBus(Event @event)
         {
@@ -939,7 +940,7 @@ namespace Peldatia.Game
         }
         
         /// <summary>
-        /// Normal type returns at once, so busPrefab always resolves to adBus here.
+        /// The normal bus uses the scene's bus prefab, other types its ad bus prefab.
         /// </summary>
         private void CreatBus(List<PrisonData> dataList, eBusType busType=eBusType.Normal)
         {

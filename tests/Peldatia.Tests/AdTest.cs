@@ -15,27 +15,34 @@ namespace Peldatia.Tests
         {
             GameHost.Do("frames 100", "click Anchor/Agree", "frames 300");
 
-            // Double income: the ad adds 30 minutes, the home page marks income x2 and counts down.
+            // The cash station: the watched ad pays the reward it shows, at once.
+            GameHost.Do("click Go_MoneyBg/Btn_Money", "frames 30");
+            var offer = GameHost.Do("show UICashStationView/Content/Tx_LoanValue", "show UIHomePageView/Go_Top/Go_MoneyBg");
+            var reward = Number(offer, @"Tx_LoanValue: \+([\d,]+)");
+            var money = Number(offer, @"Tx_Money: ([\d,]+)");
+            var income = Number(offer, @"Tx_Income: <color=#\w+>\+?(-?[\d,]+)");
+            var paid = GameHost.Do("click UICashStationView/Content/Btn_IconLang", "frames 35",
+                "tree UIRoot/#Layer-FullScreen", "show UIHomePageView/Go_Top/Go_MoneyBg/Tx_Money");
+            Assert.DoesNotContain("UICashStationView", paid);
+            // The count-up takes a second, in which an hour's income may also come in.
+            var gained = Number(paid, @"Tx_Money: ([\d,]+)") - money;
+            Assert.True(gained == reward || gained == reward + income, $"{gained} for a reward of {reward}");
+
+            // Double income: the ad adds half an hour, the home page marks income x2 and counts down.
+            static int Left(string output)
+            {
+                var m = Regex.Match(output, @"Tx_DoubleTime: 00d (\d\d)h (\d\d)m (\d\d)s");
+                Assert.True(m.Success, output);
+                return int.Parse(m.Groups[1].Value) * 3600 + int.Parse(m.Groups[2].Value) * 60 + int.Parse(m.Groups[3].Value);
+            }
             GameHost.Do("click Go_Bottom/Btn_Ad", "frames 30");
             var boosted = GameHost.Do("click UIDoubleTimeView/Content/Btn_IconLang", "frames 5",
                 "click UIDoubleTimeView/Content/Btn_Close", "frames 40", "show Btn_AdBg/Tx_DoubleTime", "tree UIHomePageView/Go_Top/Go_MoneyBg");
             Assert.Contains("Go_MoneyBg/Go_Double", boosted);
-            var left = Regex.Match(boosted, @"Tx_DoubleTime: 00d (\d\d)h (\d\d)m (\d\d)s");
-            Assert.True(left.Success, boosted);
-            int seconds = int.Parse(left.Groups[1].Value) * 3600 + int.Parse(left.Groups[2].Value) * 60 + int.Parse(left.Groups[3].Value);
+            var seconds = Left(boosted);
             Assert.InRange(seconds, 1790, 2 * 3600);
             Thread.Sleep(1500);
-            var later = Regex.Match(GameHost.Do("frames 31", "show Btn_AdBg/Tx_DoubleTime"), @"Tx_DoubleTime: 00d (\d\d)h (\d\d)m (\d\d)s");
-            Assert.True(int.Parse(later.Groups[1].Value) * 3600 + int.Parse(later.Groups[2].Value) * 60 + int.Parse(later.Groups[3].Value) < seconds);
-
-            // The cash station: the watched ad pays the reward it shows, at once.
-            GameHost.Do("click Go_MoneyBg/Btn_Money", "frames 30");
-            var offer = GameHost.Do("show UICashStationView/Content/Tx_LoanValue", "show UIHomePageView/Go_Top/Go_MoneyBg/Tx_Money");
-            var reward = Number(offer, @"Tx_LoanValue: \+([\d,]+)");
-            var money = Number(offer, @"Tx_Money: ([\d,]+)");
-            var paid = GameHost.Do("click UICashStationView/Content/Btn_IconLang", "show UIHomePageView/Go_Top/Go_MoneyBg/Tx_Money", "tree UIRoot/#Layer-FullScreen");
-            Assert.Equal(money + reward, Number(paid, @"Tx_Money: ([\d,]+)"));
-            Assert.DoesNotContain("UICashStationView", paid);
+            Assert.True(Left(GameHost.Do("frames 31", "show Btn_AdBg/Tx_DoubleTime")) < seconds);
         }
     }
 }
