@@ -1,3 +1,4 @@
+using System;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
@@ -24,9 +25,10 @@ namespace Peldatia.Tests
             var paid = GameHost.Do("click UICashStationView/Content/Btn_IconLang", "frames 35",
                 "tree UIRoot/#Layer-FullScreen", "show UIHomePageView/Go_Top/Go_MoneyBg/Tx_Money");
             Assert.DoesNotContain("UICashStationView", paid);
-            // The count-up takes a second, in which an hour's income may also come in.
+            // The count-up takes a second, in which an hour's income and patients' payments may
+            // also come in.
             var gained = Number(paid, @"Tx_Money: ([\d,]+)") - money;
-            Assert.True(gained == reward || gained == reward + income, $"{gained} for a reward of {reward}");
+            Assert.InRange(gained, reward, reward + Math.Max(income, 0) + 200);
 
             // Double income: the ad adds half an hour, the home page marks income x2 and counts down.
             static int Left(string output)

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -11,26 +13,28 @@ namespace Peldatia.Tests
         [Fact]
         public void IncomeStaffAndBedsMatchTheGameDownToTheRooms()
         {
-            GameHost.Do("frames 100", "click Anchor/Agree", "frames 300", "click Btn_Staff", "frames 10");
-            var staff = Value(GameHost.Do("show UIStaffManagerView/Go_StaffPage/Tx_Count"), @"Tx_Count: (\d+/\d+)");
-            GameHost.Do("click UIStaffManagerView/Btn_Close", "frames 10");
+            var data = Path.Combine(Path.GetTempPath(), "peldatia-stats-" + Guid.NewGuid());
+            Directory.CreateDirectory(Path.Combine(data + "-assets", "settings"));
+            File.WriteAllText(Path.Combine(data + "-assets", "settings", "SystemSetting.json"), "{\"UseGuide\": false}");
+            var output = GameHost.RunProcess(data, data + "-assets", "frames 60", "click Anchor/Agree", "frames 900",
+                "click Btn_Staff", "frames 10", "show UIStaffManagerView/Go_StaffPage/Tx_Count", "click UIStaffManagerView/Btn_Close", "frames 10",
+                "show UIHomePageView/Go_Top/Go_MoneyBg/Tx_Income", "show UIHomePageView/Go_Top/Go_PatientBg/Tx_Patient",
+                "click Go_TopBtn/Btn_InCome", "frames 2", "show UIStatisticsView",
+                // The wards' line leads to their list and on to the rooms, with the same beds and income.
+                "click StatisticsItem/Btn_Region", "frames 10", "show UIStatsSecondaryView",
+                "click RegionItem(Clone)/Btn", "frames 10", "show UIStatsThirdlyView",
+                "click UIStatsThirdlyView/Btn_Close", "frames 10", "tree UIRoot/#Layer-FullScreen");
 
-            var main = GameHost.Do("show UIHomePageView/Go_Top/Go_MoneyBg/Tx_Income", "show UIHomePageView/Go_Top/Go_PatientBg/Tx_Patient",
-                "click Go_TopBtn/Btn_InCome", "frames 2", "show UIStatisticsView");
-            Assert.Equal(Value(main, @"Tx_Income: <color=#\w+>([+-][\d,]+)<"), Value(main, @"BgRoot/Tx_InCome: ([+-][\d,]+)"));
-            Assert.Equal(staff, Value(main, @"Tx_StaffCount: (\d+/\d+)"));
-            var beds = Value(main, @"Tx_Bed: \d+/(\d+)");
-            Assert.Equal(Value(main, @"Tx_Patient: \d+/(\d+)"), beds);
+            Assert.Equal(Value(output, @"Tx_Income: <color=#\w+>([+-][\d,]+)<"), Value(output, @"BgRoot/Tx_InCome: ([+-][\d,]+)"));
+            Assert.Equal(Value(output, @"Tx_Count: (\d+/\d+)"), Value(output, @"Tx_StaffCount: (\d+/\d+)"));
+            var beds = Value(output, @"Tx_Bed: \d+/(\d+)");
+            Assert.Equal(Value(output, @"Tx_Patient: \d+/(\d+)"), beds);
             Assert.NotEqual("0", beds);
-
-            // The wards' line leads to their list and on to the rooms, with the same beds and income.
-            var regions = GameHost.Do("click StatisticsItem/Btn_Region", "frames 10", "show UIStatsSecondaryView");
-            Assert.Equal(beds, Value(regions, @"RegionItem\(Clone\)/Count: \d+/(\d+)"));
-            Assert.Equal(Value(main, @"Tx_RoomBonus: (<color=#\w+>[+-][\d,]+)"), Value(regions, @"RegionItem\(Clone\)/Cash: (<color=#\w+>[+-][\d,]+)"));
-            var rooms = GameHost.Do("click RegionItem(Clone)/Btn", "frames 10", "show UIStatsThirdlyView");
-            Assert.Contains("RoomItem(Clone)/Name: Ward A", rooms);
-            GameHost.Do("click UIStatsThirdlyView/Btn_Close", "frames 10");
-            Assert.DoesNotContain("UIStats", GameHost.Do("tree UIRoot/#Layer-FullScreen"));
+            Assert.Equal(beds, Value(output, @"RegionItem\(Clone\)/Count: \d+/(\d+)"));
+            Assert.Equal(Value(output, @"Tx_RoomBonus: (<color=#\w+>[+-][\d,]+)"), Value(output, @"RegionItem\(Clone\)/Cash: (<color=#\w+>[+-][\d,]+)"));
+            Assert.Contains("RoomItem(Clone)/Name: Ward A", output);
+            var lastTree = output.Substring(output.LastIndexOf("Root/UIRoot/#Layer-FullScreen\n"));
+            Assert.DoesNotContain("UIStats", lastTree);
         }
     }
 }
