@@ -13,11 +13,9 @@ namespace Peldatia.Tests
         [Fact]
         public void TheFountainCutScenePlaysOnceEndsAndPays()
         {
-            var data = Path.Combine(Path.GetTempPath(), "peldatia-cg-" + Guid.NewGuid().ToString("N"));
             // The GM console's CG button plays the fountain cut-scene; its end pays 2 diamonds.
-            Directory.CreateDirectory(Path.Combine(data + "-assets", "settings"));
-            File.WriteAllText(Path.Combine(data + "-assets", "settings", "SystemSetting.json"), "{\"UseGuide\": false, \"EnableGM\": true}");
-            var output = GameHost.RunProcess(data, data + "-assets", "frames 60", "click Anchor/Agree", "frames 240",
+            var (data, assets) = GameHost.NewGame("{\"UseGuide\": false, \"EnableGM\": true}");
+            var output = GameHost.RunProcess(data, assets, "frames 60", "click Anchor/Agree", "frames 240",
                 "show Go_DiamondBg/Tx_Diamond", "click UIHomePageView/Btn_Gm", "frames 10",
                 // A second tap while it plays starts no second one.
                 "click Content/BtnCG", "click Content/BtnCG", "frames 2", "tree UICgMaskView",

@@ -12,9 +12,7 @@ namespace Peldatia.Tests
         public void ADayLaterTheNewsTipOpensTheReportOfThatDay()
         {
             // Guide off; the settings' GM switch gives the GM screen, whose button moves the clock an hour.
-            var data = Path.Combine(Path.GetTempPath(), "peldatia-report-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(data + "-assets", "settings"));
-            File.WriteAllText(Path.Combine(data + "-assets", "settings", "SystemSetting.json"), "{\"UseGuide\": false, \"EnableGM\": true}");
+            var (data, assets) = GameHost.NewGame("{\"UseGuide\": false, \"EnableGM\": true}");
 
             var commands = new List<string> { "frames 100", "click Anchor/Agree", "frames 300",
                 // Before any day has ended the statistics' news button has no report to open.
@@ -25,7 +23,7 @@ namespace Peldatia.Tests
                 "click Btn_NewsTipsBg", "frames 30", "show UIDailyReportView", "click UIDailyReportView/Btn_Close",
                 // The tip stays for 8 seconds.
                 "frames 300", "tree Go_InfoTips" });
-            var output = GameHost.RunProcess(data, data + "-assets", commands.ToArray());
+            var output = GameHost.RunProcess(data, assets, commands.ToArray());
 
             Assert.Contains("no active object at UIDailyReportView/Btn_Close", output);
             Assert.Contains("DateTween/Tx_Days: <color=#FFDB4A>1</color> days", output);

@@ -36,6 +36,18 @@ namespace Peldatia.Tests
         }
 
         /// <summary>
+        /// A new save folder and, beside it, an assets folder whose settings/SystemSetting.json
+        /// holds the given settings, for RunProcess.
+        /// </summary>
+        public static (string data, string assets) NewGame(string systemSetting)
+        {
+            var data = Path.Combine(Path.GetTempPath(), "peldatia-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(data + "-assets", "settings"));
+            File.WriteAllText(Path.Combine(data + "-assets", "settings", "SystemSetting.json"), systemSetting);
+            return (data, data + "-assets");
+        }
+
+        /// <summary>
         /// Starts the host as a program of its own on the save folder `data` (and, if given, the
         /// assets folder `assets` before the shipped ones), sends it the commands and returns all
         /// it printed.

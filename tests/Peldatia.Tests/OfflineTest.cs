@@ -50,18 +50,16 @@ namespace Peldatia.Tests
         [Fact]
         public void AnHourAwayPaysOnceAndAShortBreakPaysNothing()
         {
-            var data = Path.Combine(Path.GetTempPath(), "peldatia-offline-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(data + "-assets", "settings"));
-            File.WriteAllText(Path.Combine(data + "-assets", "settings", "SystemSetting.json"), "{\"UseGuide\": false}");
+            var (data, assets) = GameHost.NewGame("{\"UseGuide\": false}");
             const string money = "show UIHomePageView/Go_Top/Go_MoneyBg/Tx_Money";
 
-            GameHost.RunProcess(data, data + "-assets", "frames 100", "click Anchor/Agree", "frames 300");
+            GameHost.RunProcess(data, assets, "frames 100", "click Anchor/Agree", "frames 300");
             // Straight back: under the five minutes the game asks for, nothing is offered.
-            var soon = GameHost.RunProcess(data, data + "-assets", "frames 200", "show UIOfflineView");
+            var soon = GameHost.RunProcess(data, assets, "frames 200", "show UIOfflineView");
             BeAway(data, 3600);
-            var back = GameHost.RunProcess(data, data + "-assets", "frames 200", "show UIOfflineView", money,
+            var back = GameHost.RunProcess(data, assets, "frames 200", "show UIOfflineView", money,
                 "click UIOfflineView/Content/Btn_Close", "frames 60", money, "show UIOfflineView");
-            var again = GameHost.RunProcess(data, data + "-assets", "frames 200", "show UIOfflineView");
+            var again = GameHost.RunProcess(data, assets, "frames 200", "show UIOfflineView");
 
             Assert.Contains("进入状态GameWorld", soon);
             Assert.DoesNotContain("UIOfflineView", soon);

@@ -10,18 +10,16 @@ namespace Peldatia.Tests
         [Fact]
         public void MusicSoundAndLanguageSwitchAndAreKept()
         {
-            var data = Path.Combine(Path.GetTempPath(), "peldatia-settings-" + Guid.NewGuid().ToString("N"));
             // Nothing is saved before the first guide is done; the system settings asset turns it off.
-            Directory.CreateDirectory(Path.Combine(data + "-assets", "settings"));
-            File.WriteAllText(Path.Combine(data + "-assets", "settings", "SystemSetting.json"), "{\"UseGuide\": false}");
-            var first = GameHost.RunProcess(data, data + "-assets", "frames 60", "click Anchor/Agree", "frames 240",
+            var (data, assets) = GameHost.NewGame("{\"UseGuide\": false}");
+            var first = GameHost.RunProcess(data, assets, "frames 60", "click Anchor/Agree", "frames 240",
                 "click UIHomePageView/Go_Mid/Btn_Setting", "frames 30", "tree AudioGroup",
                 // Asking to wipe the game and then saying no leaves it be.
                 "click Go_Reset/Btn_Reset", "click Go_ResetTips/Btn_CloseReset",
                 "click Go_Music/Btn_Music", "click Go_Sound/Btn_Sound", "click Go_Language/Btn_Language", "frames 10",
                 "click UISettingView/Btn_Close", "frames 30",
                 "click Slider_BehaviorBg/Btn_Behavior", "frames 30", "show UITimeBehaviorView/ContentBg/Tx_EventName");
-            var again = GameHost.RunProcess(data, data + "-assets", "frames 300", "show Go_Mid/Btn_MainTask",
+            var again = GameHost.RunProcess(data, assets, "frames 300", "show Go_Mid/Btn_MainTask",
                 "click Slider_BehaviorBg/Btn_Behavior", "frames 30", "show UITimeBehaviorView/ContentBg/Tx_EventName", "tree AudioGroup");
 
             // Music and click sounds played before the switches.

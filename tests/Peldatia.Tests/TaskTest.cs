@@ -12,11 +12,9 @@ namespace Peldatia.Tests
         public void HiringTheNurseTheTaskAsksForFinishesItAndTheAwardIsPaid()
         {
             // A new game with the guide off (settings asset), so the tasks alone lead.
-            var data = Path.Combine(Path.GetTempPath(), "peldatia-task-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(data + "-assets", "settings"));
-            File.WriteAllText(Path.Combine(data + "-assets", "settings", "SystemSetting.json"), "{\"UseGuide\": false}");
+            var (data, assets) = GameHost.NewGame("{\"UseGuide\": false}");
 
-            var output = GameHost.RunProcess(data, data + "-assets", "frames 100", "click Anchor/Agree", "frames 300",
+            var output = GameHost.RunProcess(data, assets, "frames 100", "click Anchor/Agree", "frames 300",
                 "click Btn_Task", "frames 30", "show UITaskView",
                 // Not finished yet: its button goes to the staff screen and pays nothing.
                 "click taskItem0/btn", "frames 30", "show Go_MoneyBg/Tx_Money", "show UIStaffManagerView/Go_StaffPage/Tx_Count",

@@ -10,10 +10,8 @@ namespace Peldatia.Tests
         [Fact]
         public void TheTimeScreenShowsTheDaysEventAndAtNightSleep()
         {
-            var data = Path.Combine(Path.GetTempPath(), "peldatia-time-" + Guid.NewGuid().ToString("N"));
             // The GM console moves the clock on an hour a tap.
-            Directory.CreateDirectory(Path.Combine(data + "-assets", "settings"));
-            File.WriteAllText(Path.Combine(data + "-assets", "settings", "SystemSetting.json"), "{\"UseGuide\": false, \"EnableGM\": true}");
+            var (data, assets) = GameHost.NewGame("{\"UseGuide\": false, \"EnableGM\": true}");
             var commands = new System.Collections.Generic.List<string> { "frames 60", "click Anchor/Agree", "frames 240",
                 // A second tap while the screen opens opens no second one.
                 "click Slider_BehaviorBg/Btn_Behavior", "click Slider_BehaviorBg/Btn_Behavior", "frames 30",
@@ -22,7 +20,7 @@ namespace Peldatia.Tests
             for (int i = 0; i < 13; i++) commands.Add("click Content/BtnTimeAdd");
             commands.AddRange(new[] { "click UIGMView/BtnClose", "frames 60", "show Slider_BehaviorBg/Tx_BehaviorTime",
                 "click Slider_BehaviorBg/Btn_Behavior", "frames 30", "show UITimeBehaviorView/ContentBg" });
-            var output = GameHost.RunProcess(data, data + "-assets", commands.ToArray());
+            var output = GameHost.RunProcess(data, assets, commands.ToArray());
 
             var night = output.IndexOf("Tx_BehaviorTime: 20h", StringComparison.Ordinal);
             Assert.True(night > 0);
