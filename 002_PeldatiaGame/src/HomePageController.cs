@@ -2002,13 +2002,13 @@ namespace Peldatia.Game
             RedPointMgr.Bind("HomepagePatientsRedPoint",_uiHomePageView.img_patientRd);
             // The image starts from the current point status, because binding alone may not apply
             // it until the next change.
-            _uiHomePageView.img_patientRd.enabled = RedPointMgr.GetPointStatusByID("HomepagePatientsRedPoint");
+            _uiHomePageView.img_patientRd.gameObject.SetActive(RedPointMgr.GetPointStatusByID("HomepagePatientsRedPoint"));
         }
 
         private void InitStaffRedPoint()
         {
             RedPointMgr.Bind("StaffManagerViewRedPoint",_uiHomePageView.img_staffRd);
-            _uiHomePageView.img_staffRd.enabled = RedPointMgr.GetPointStatusByID("StaffManagerViewRedPoint");
+            _uiHomePageView.img_staffRd.gameObject.SetActive(RedPointMgr.GetPointStatusByID("StaffManagerViewRedPoint"));
             RefreshStaffRedPoint();
         }
 
@@ -2114,7 +2114,7 @@ namespace Peldatia.Game
         public void InitShopRedPoint()
         {
             RedPointMgr.Bind("HomePageShopRedPoint",_uiHomePageView.img_shopRd);
-            _uiHomePageView.img_shopRd.enabled = RedPointMgr.GetPointStatusByID("HomePageShopRedPoint");
+            _uiHomePageView.img_shopRd.gameObject.SetActive(RedPointMgr.GetPointStatusByID("HomePageShopRedPoint"));
 
             // Each shop tab's dot count is sent with its table index, in table order.
             for (int i = 0; i < Table<tShopTag>.Count; i++)
@@ -2146,7 +2146,7 @@ namespace Peldatia.Game
         private void InitIncomeRedPoint()
         {
             RedPointMgr.Bind("HomePageIncomeRedPoint",_uiHomePageView.img_inComeRd);
-            _uiHomePageView.img_inComeRd.enabled = RedPointMgr.GetPointStatusByID("HomePageIncomeRedPoint");
+            _uiHomePageView.img_inComeRd.gameObject.SetActive(RedPointMgr.GetPointStatusByID("HomePageIncomeRedPoint"));
         }
 
         private void CheckNewsRedPoint(bool showNews)
@@ -2161,7 +2161,7 @@ namespace Peldatia.Game
             // status directly.
             RefreshSignRedDot();
             RedPointMgr.Bind("HomePageBtnSignRePoint",_uiHomePageView.img_signRd);
-            _uiHomePageView.img_signRd.enabled = RedPointMgr.GetPointStatusByID("HomePageBtnSignRePoint");
+            _uiHomePageView.img_signRd.gameObject.SetActive(RedPointMgr.GetPointStatusByID("HomePageBtnSignRePoint"));
         }
         
         private void RefreshSignRedDot()

@@ -50,7 +50,7 @@ namespace Peldatia.Game
             RedPointMgr.SetMatchers(RedPointID.StaffManagerStaffRedPoint,
                 new List<Matcher>
                 {
-                    new Matcher(0, OpType.Equal),
+                    new Matcher(0, OpType.NotEqual),
                 });
         }
 
@@ -67,7 +67,7 @@ namespace Peldatia.Game
                 RedPointMgr.Create(RedPointID.ShopTabRedPoint(i), RedPointID.HomePageShopRedPoint);
                 RedPointMgr.SetMatchers(RedPointID.ShopTabRedPoint(i), new List<Matcher>()
                 {
-                    new Matcher(0, OpType.Equal)
+                    new Matcher(0, OpType.NotEqual)
                 });
             }
 
@@ -78,7 +78,7 @@ namespace Peldatia.Game
             RedPointMgr.Create(RedPointID.PatientsViewSpRedDot, RedPointID.HomepagePatientsRedPoint);
             RedPointMgr.SetMatchers(RedPointID.PatientsViewSpRedDot, new List<Matcher>()
             {
-                new Matcher(0, OpType.Equal)
+                new Matcher(0, OpType.NotEqual)
             });
         }
 
@@ -93,7 +93,7 @@ namespace Peldatia.Game
                 RedPointMgr.Create(RedPointID.PatientTypeListRedDot(i), RedPointID.PatientListRedDot);
                 RedPointMgr.SetMatchers(RedPointID.PatientTypeListRedDot(i), new List<Matcher>()
                 {
-                    new Matcher(0, OpType.Equal)
+                    new Matcher(0, OpType.NotEqual)
                 });
             }
         }
@@ -105,7 +105,7 @@ namespace Peldatia.Game
             RedPointMgr.Create("DailyReportRedDot", RedPointID.HomePageIncomeRedPoint);
             RedPointMgr.SetMatchers("DailyReportRedDot", new List<Matcher>()
             {
-                new Matcher(0, OpType.Equal)
+                new Matcher(0, OpType.NotEqual)
             });
         }
 
@@ -115,7 +115,7 @@ namespace Peldatia.Game
             RedPointMgr.Create(RedPointID.HomePageBtnSignRePoint);
             RedPointMgr.SetMatchers(RedPointID.HomePageBtnSignRePoint, new List<Matcher>()
             {
-                new Matcher(0, OpType.Equal)
+                new Matcher(0, OpType.NotEqual)
             });
         }
     }

@@ -83,7 +83,7 @@ namespace DG.Tweening
             try { Render(from, to, callbacks); }
             catch (Exception e) { Debug.LogWarning("DOTween: tween killed, its target threw: " + e.Message); Kill(); return; }
             if (!active) return;
-            bool own = callbacks || parent == null;   // a nested tween stays silent when its sequence jumps without callbacks
+            bool own = callbacks;   // a jump without callbacks (Complete(false), Rewind, a sequence's) stays silent
             bool wasComplete = isComplete;
             // Played backwards, a tween completes on reaching its start.
             isComplete = isBackwards ? to <= 0 : loops >= 0 && to >= FullDuration;
@@ -98,6 +98,7 @@ namespace DG.Tweening
         {
             if (!active || loops < 0) return;
             delayComplete = true;
+            isBackwards = false;   // its end is ahead going forwards, so PlayBackwards plays it back again
             Goto(FullDuration, false, withCallbacks);
             isPlaying = false;
             if (active && autoKill && parent == null) Kill();
@@ -352,7 +353,7 @@ namespace DG.Tweening
             foreach (var t in TweenManager.Active())
             {
                 if (!Equals(t.target, targetOrId)) continue;
-                if (complete) t.Complete(false);
+                if (complete) t.Complete(true);
                 t.Kill();
                 n++;
             }

@@ -125,7 +125,7 @@ namespace DG.Tweening
         public static void Kill(this Tween t, bool complete = false)
         {
             if (!Alive(t)) return;
-            if (complete) t.Complete(false);
+            if (complete) t.Complete(true);
             t.Kill();
         }
 

@@ -111,15 +111,14 @@ namespace Peldatia.Framework
                 curIndex = matherIndex.Item1 + 2;
             }
 
-            // The result of the test is kept in the matcher's log, not in MatchResult.
-            Matchers[curIndex].IsMatch(value, curIndex);
+            MatchResult = Matchers[curIndex].IsMatch(value, curIndex);
             
             Refresh();
         }
 
         /// <summary>
-        /// When this point's state differs from the parent's MatchResult, the parent re-runs its
-        /// own check using this point's ReferencesCount as the matcher index.
+        /// When this point's state differs from the parent's MatchResult, the parent is lit while
+        /// any of its children is, and passes the change on up.
         /// </summary>
         private void Refresh()
         {
@@ -127,7 +126,8 @@ namespace Peldatia.Framework
            
             if (ParentPoint != null && ParentPoint.MatchResult != curResult)
             {
-                ParentPoint.OnStateChange(0, new System.Tuple<int, int>(ReferencesCount, -1));
+                ParentPoint.MatchResult = ParentPoint.ChildPoint.Exists(child => child.GetCurStatus());
+                ParentPoint.Refresh();
             }
         }
 

@@ -45,6 +45,7 @@ namespace Peldatia.Framework
             }
             // The parent must already exist in this branch; otherwise ParentPoint is null.
             var tmpPoint = RedPoint.Alloc(this, pointID,Points.Count, FindPoint(parentId), null);
+            tmpPoint.ParentPoint?.ChildPoint.Add(tmpPoint);
             
             if (childIds != null)
             {

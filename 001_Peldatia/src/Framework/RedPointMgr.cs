@@ -128,7 +128,8 @@ namespace Peldatia.Framework
                 return;
             }
 
-            var branch = RedPointBranch.Create();
+            // A child joins its parent's branch so it links to the parent.
+            var branch = parentId != null && PointInBranch.ContainsKey(parentId) ? PointInBranch[parentId] : RedPointBranch.Create();
             
             var tmpPoint = branch.AddPoint(pointID, parentId, childIds);
             
@@ -440,6 +441,12 @@ namespace Peldatia.Framework
                             WaitRefreshPoints.UnionWith(childList);
                     }
                     
+                    // 刷新绑定的红点图片（父红点随子红点变化）
+                    foreach (var item in PointWithImages)
+                    {
+                        item.Value.gameObject.SetActive(GetPointStatusByID(item.Key));
+                    }
+
                     var _waitRefreshPointsList = WaitRefreshPoints.ToList();
                     var dir = GetPointStatusByID(_waitRefreshPointsList);
                     var removeList = new Dictionary<int, Performer>();
