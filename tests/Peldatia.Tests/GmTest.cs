@@ -17,10 +17,8 @@ namespace Peldatia.Tests
             // Off by default: the shared game has no GM button.
             Assert.DoesNotContain("UIHomePageView/Btn_Gm", GameHost.Do("tree UIHomePageView"));
 
-            var assets = Path.Combine(Path.GetTempPath(), "peldatia-gm-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(assets, "settings"));
-            File.WriteAllText(Path.Combine(assets, "settings", "SystemSetting.json"), "{ \"EnableGM\": true }");
-            var output = GameHost.RunProcess(assets + "-data", assets, "frames 60", "click Anchor/Agree", "frames 240",
+            var (data, assets) = GameHost.NewGame("{ \"EnableGM\": true }");
+            var output = GameHost.RunProcess(data, assets, "frames 60", "click Anchor/Agree", "frames 240",
                 "show Go_DiamondBg", "click UIHomePageView/Btn_Gm", "frames 10",
                 "type UIGMView/ItemInput 2,100", "click UIGMView/BtnSure", "frames 30", "show Go_DiamondBg",
                 "type UIGMView/ItemInput 0,5", "click UIGMView/BtnSure",

@@ -15,11 +15,9 @@ namespace Peldatia.Tests
         [Fact]
         public void DartsPutDownARiotAndItsPatientsGoToTheBlackHouse()
         {
-            var assets = Path.Combine(Path.GetTempPath(), "peldatia-riot-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(assets, "settings"));
-            File.WriteAllText(Path.Combine(assets, "settings", "SystemSetting.json"), "{ \"EnableGM\": true }");
+            var (data, assets) = GameHost.NewGame("{ \"EnableGM\": true }");
             var darts = Enumerable.Repeat(new[] { "click Tran_Skill/Child00/Btn", "frames 50" }, 6).SelectMany(c => c);
-            var output = GameHost.RunProcess(assets + "-data", assets, new[]
+            var output = GameHost.RunProcess(data, assets, new[]
             {
                 // The guide's two talks, then the first bus brings patients to their beds.
                 "frames 60", "click Anchor/Agree", "frames 240", "click MaskRoot", "frames 90", "click MaskRoot", "frames 3000",

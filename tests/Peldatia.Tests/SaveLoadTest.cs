@@ -15,12 +15,9 @@ namespace Peldatia.Tests
         [Fact]
         public void HiredStaffAndSpentMoneyComeBackAndADamagedSaveShowsTheNotice()
         {
-            var data = Path.Combine(Path.GetTempPath(), "peldatia-save-" + Guid.NewGuid().ToString("N"));
             // A new game holds its saves until the first guide is done (GuideModel, DBLiteMgr.SetDontSave);
             // the system settings asset turns the guide off so this rests on saving alone.
-            var assets = data + "-assets";
-            Directory.CreateDirectory(Path.Combine(assets, "settings"));
-            File.WriteAllText(Path.Combine(assets, "settings", "SystemSetting.json"), "{\"UseGuide\": false}");
+            var (data, assets) = GameHost.NewGame("{\"UseGuide\": false}");
 
             var first = GameHost.RunProcess(data, assets, "frames 100", "click Anchor/Agree", "frames 300",
                 "click Btn_Staff", "frames 30", "click Item0/Tween/btnAdd", "frames 30", "click Item0/Tween/btnAdd",
