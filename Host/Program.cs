@@ -41,8 +41,9 @@ namespace Peldatia.Host
             var extra = Environment.GetEnvironmentVariable("PELDATIA_ASSETS");
             if (!string.IsNullOrEmpty(extra)) AssetRoots.Add(extra);
             AssetRoots.Add(System.IO.Path.Combine(AppContext.BaseDirectory, "Assets"));
-            // The game runs as its Android build, with every log printed.
-            Application.platform = RuntimePlatform.Android;
+            // The game runs as its Android build, or as the build PELDATIA_PLATFORM names (WebGLPlayer for
+            // the mini-game), with every log printed.
+            Application.platform = Enum.TryParse(Environment.GetEnvironmentVariable("PELDATIA_PLATFORM"), out RuntimePlatform platform) ? platform : RuntimePlatform.Android;
             ULogger.LogLv = ULogger.LogLevel.DEBUG;
             // The boot scene (a placeholder, as it has no file here): its root with the UI canvas
             // and camera, the audio listener, and the entry point on the root.

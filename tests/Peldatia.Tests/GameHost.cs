@@ -52,7 +52,12 @@ namespace Peldatia.Tests
         /// assets folder `assets` before the shipped ones), sends it the commands and returns all
         /// it printed.
         /// </summary>
-        public static string RunProcess(string data, string assets, params string[] commands)
+        public static string RunProcess(string data, string assets, params string[] commands) => RunProcess(data, assets, null, commands);
+
+        /// <summary>
+        /// As above, with the host playing the build of the given platform (PELDATIA_PLATFORM).
+        /// </summary>
+        public static string RunProcess(string data, string assets, string platform, string[] commands)
         {
             var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Assembly-CSharp.dll"))
             {
@@ -62,6 +67,7 @@ namespace Peldatia.Tests
             };
             start.Environment["PELDATIA_DATA"] = data;
             start.Environment["PELDATIA_ASSETS"] = assets ?? "";
+            if (platform != null) start.Environment["PELDATIA_PLATFORM"] = platform;
             using var process = Process.Start(start);
             var output = process.StandardOutput.ReadToEndAsync();
             foreach (var command in commands) process.StandardInput.WriteLine(command);

@@ -11,32 +11,31 @@ namespace Peldatia.Tests
         [Fact]
         public void ListCountsThePatientsAndTheDetailFollowsTheirNeeds()
         {
-            // A new game's guide talks first; the bus with the first patients comes after it.
-            GameHost.Do("frames 100", "click Anchor/Agree", "frames 300", "click MaskRoot", "frames 90", "click MaskRoot", "frames 90");
-            var home = "";
-            for (var i = 0; i < 10 && !Regex.IsMatch(home, @"Tx_Patient: [1-9]"); i++)
-                home = GameHost.Do("frames 600", "show Go_PatientBg/Tx_Patient");
-            var patients = Regex.Match(home, @"Tx_Patient: (\d+/\d+)").Groups[1].Value;
+            // A new game of its own, as the patients of the shared game depend on what other tests
+            // did there. Its guide talks first; the bus with the first patients comes after it.
+            // Each part's output ends where the host answers `click part-N`.
+            var (data, assets) = GameHost.NewGame("{}");
+            var parts = GameHost.RunProcess(data, assets, "frames 100", "click Anchor/Agree", "frames 300", "click MaskRoot", "frames 90",
+                "click MaskRoot", "frames 3600", "show Go_PatientBg/Tx_Patient", "click Btn_Patinets", "frames 40", "show UIPatientsView", "click part-1",
+                // Details of the mild cases lead to their list, and a row to that patient.
+                "click Content/Item(Clone)/BtnDetails", "frames 40", "show UIStaffManagerView/Go_PatientPage", "click part-2",
+                "click PatientItem(Clone)/Btn", "frames 60", "show UIPatientDetailView", "click part-3",
+                // The state page shows the lowest needs and keeps them up to date as they fall.
+                "click Tab/Btn_State", "frames 30", "show UIPatientDetailView", "click part-4",
+                "frames 1800", "show UIPatientDetailView").Split("no active object at part-");
 
-            var list = GameHost.Do("click Btn_Patinets", "frames 40", "show UIPatientsView");
-            Assert.Contains("Top/Tx_PatientsCount: " + patients, list);
-            Assert.Contains("Info/PatientCount: " + patients, list);
+            var patients = Regex.Match(parts[0], @"Tx_Patient: ([1-9]\d*/\d+)").Groups[1].Value;
+            Assert.NotEmpty(patients);
+            Assert.Contains("Top/Tx_PatientsCount: " + patients, parts[0]);
+            Assert.Contains("Info/PatientCount: " + patients, parts[0]);
 
-            // Details of the mild cases lead to their list, and a row to that patient.
-            var rows = GameHost.Do("click Content/Item(Clone)/BtnDetails", "frames 40", "show UIStaffManagerView/Go_PatientPage");
-            var name = Regex.Match(rows, @"PatientItem\(Clone\)/Name: (.+)").Groups[1].Value.Trim();
-            var detail = GameHost.Do("click PatientItem(Clone)/Btn", "frames 60", "show UIPatientDetailView");
-            Assert.Contains("Tx_Name: " + name, detail);
-            Assert.Matches(@"Tx_SleepDay: \d+ nights to go", detail);
+            var name = Regex.Match(parts[1], @"PatientItem\(Clone\)/Name: (.+)").Groups[1].Value.Trim();
+            Assert.Contains("Tx_Name: " + name, parts[2]);
+            Assert.Matches(@"Tx_SleepDay: \d+ nights to go", parts[2]);
 
-            // The state page shows the lowest needs and keeps them up to date as they fall.
-            var before = Figures(GameHost.Do("click Tab/Btn_State", "frames 30", "show UIPatientDetailView"));
+            var before = Figures(parts[3]);
             Assert.Matches(@"(Sanity|Mood|Faith) <color=#\w+>\d+%", before);
-            var after = before;
-            for (var i = 0; i < 3 && after == before; i++)
-                after = Figures(GameHost.Do("frames 600", "show UIPatientDetailView"));
-            Assert.NotEqual(before, after);
-            GameHost.Do("click UIPatientDetailView/Btn_Close", "frames 10");
+            Assert.NotEqual(before, Figures(parts[4]));
         }
     }
 }

@@ -23,7 +23,8 @@ namespace Peldatia.Tests
 
             var after = GameHost.Do("click Item0/Tween/btnAdd", "show Go_MoneyBg/Tx_Money", "frames 10", "show UIStaffManagerView");
             Assert.Equal(nurses + 1, Number(after, @"Item0/Tween/count: (\d+)/4"));
-            Assert.Equal(money - price, Number(after, @"Tx_Money: ([\d,]+)"));
+            // Money and price are shown rounded to whole coins, so their difference may be one off.
+            Assert.InRange(Number(after, @"Tx_Money: ([\d,]+)"), money - price - 1, money - price + 1);
             // Every hired member of staff walks the world with a bubble on the bubble layer.
             var staff = Number(after, @"Tx_Count: (\d+)/");
             var bubbles = Regex.Matches(GameHost.Do("tree UIStaffBubbleView/Content"), @"Content/[^/\r\n]+\r?$", RegexOptions.Multiline).Count;

@@ -7,5 +7,7 @@ namespace Peldatia.FirmWare
         public static bool IsAndroid => Application.platform == RuntimePlatform.Android;
 
         public static bool IsIOS => Application.platform == RuntimePlatform.IPhonePlayer;
+
+        public static bool IsWebGL => Application.platform == RuntimePlatform.WebGLPlayer;
     }
 }

@@ -7,8 +7,9 @@ using UnityEngine;
 namespace Peldatia.FirmWare
 {
     /// <summary>
-    /// Native layer on Android. No phone SDK runs here, so it answers as a plain stand-in: a visitor
-    /// login as an adult, every ad played to its end, every purchase unpaid.
+    /// Native layer on Android, and under WebGLNativeImpl on the mini-game. No phone or mini-game SDK
+    /// runs here, so it answers as a plain stand-in: a visitor login as an adult, every ad played to
+    /// its end, every purchase unpaid.
     /// </summary>
     internal class DefaultNativeImpl : NativeImpl
     {

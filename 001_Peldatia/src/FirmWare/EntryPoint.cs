@@ -39,7 +39,22 @@ namespace Peldatia.FirmWare
             }
         }
 
+        /// <summary>
+        /// Starts the loader (and, where some assets come from bundles, reads their manifest) before
+        /// the game; a missing list of bundles to clear leaves the cache as it is.
+        /// </summary>
         static void StartGame()
+        {
+            LoaderMgr.Init(code =>
+            {
+                if (LoadingSetting.Instance.IsAllResources())
+                    StartGameAssembly();
+                else
+                    LoaderMgr.ABundleLoader.TryInit(StartGameAssembly);
+            });
+        }
+
+        static void StartGameAssembly()
         {
             Framework.Entry.Start(
                 (name, dll, pdb) => AssemblyLoadContext.Default.LoadFromStream(new MemoryStream(dll), pdb == null ? null : new MemoryStream(pdb)),

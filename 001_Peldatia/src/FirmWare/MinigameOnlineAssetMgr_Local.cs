@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.IO;
+using Peldatia.Base;
 using UnityEngine;
 
 namespace Peldatia.FirmWare
@@ -44,8 +46,10 @@ namespace Peldatia.FirmWare
         }
 
         /// <summary>
-        /// Loads a bundle at once from its package or downloaded file and returns a finished
-        /// request; the bundle comes out through bundle, the request's abundle and onLoaded.
+        /// Loads a bundle from its package or downloaded file and returns a finished request; a
+        /// mini-game (WebGL) has no such files and downloads the bundle from its platform's CDN
+        /// (PackageSetting.BytegameCDN), finishing the request then. The bundle comes out through
+        /// bundle (local files only), the request's abundle and onLoaded.
         /// </summary>
         public static MinigameForestallReq MinigameForestallRequestCreateAndBegin(string relPath, out AssetBundle bundle, Action<LocalCode, AssetBundle> onLoaded, bool dontCache)
         {
@@ -55,29 +59,65 @@ namespace Peldatia.FirmWare
                 PersistentDataFileFullPath(FileConst.eAccessType.e_readonly, relPath, out fullPath);
             req.relPath = relPath;
             req.url = fullPath;
+            Action<int, AssetBundle> finish = delegate (int responseCode, AssetBundle loaded)
+            {
+                LocalCode code = loaded != null ? LocalCode.SUCCESS : LocalCode.FILE_FAILED;
+                if (loaded != null)
+                    req.abundle = LoaderMgr.ABundleLoader.ABundleHolder.ABundleCache.Alloc(relPath, true, loaded);
+                req.CallBack((int)code);
+                onLoaded?.Invoke(code, loaded);
+            };
+            bundle = null;
+            if (!File.Exists(fullPath) && CommonUtility.IsWebGL)
+            {
+                req.url = PackageSetting.Instance.BytegameCDN + "/" + relPath;
+#if UNITY_WEBGL && WEIXINMINIGAME
+                WechatABDownload.DownloadFile(req, finish);
+#else
+                TiktokAssetDownload.DownloadFile(req.url, finish);
+#endif
+                return req;
+            }
             bundle = AssetBundleLoader.LoadFromFile(fullPath);
-            LocalCode code = bundle != null ? LocalCode.SUCCESS : LocalCode.FILE_FAILED;
-            if (bundle != null)
-                req.abundle = LoaderMgr.ABundleLoader.ABundleHolder.ABundleCache.Alloc(relPath, true, bundle);
-            req.CallBack((int)code);
-            onLoaded?.Invoke(code, bundle);
+            finish(0, bundle);
             return req;
         }
 
         /// <summary>
         /// Reads a text file of the package (or its downloaded copy) into the request's text; the
-        /// text stays null when neither exists.
+        /// text stays null when neither exists. A mini-game (WebGL) first downloads the file into
+        /// the download cache.
         /// </summary>
         public static void LoadTextAssetFileByPath(string relPath, Action<MinigameForestallReq> onLoaded)
         {
-            MinigameForestallReq req = new MinigameForestallReq();
             LocalFileFullPath(relPath, out string fullPath);
             if (!File.Exists(fullPath))
                 PersistentDataFileFullPath(FileConst.eAccessType.e_readonly, relPath, out fullPath);
+            if (!File.Exists(fullPath) && CommonUtility.IsWebGL)
+            {
+                MonoBehaviourInstance.StartCoroutine(ReadDownloadedText(Forestall(relPath), onLoaded));
+                return;
+            }
+            MinigameForestallReq req = new MinigameForestallReq();
             req.relPath = relPath;
             req.url = fullPath;
-            if (File.Exists(fullPath))
-                req.text = new TextAsset(File.ReadAllText(fullPath));
+            ReadText(req, onLoaded);
+        }
+
+        /// <summary>
+        /// Waits for the download; the request's relPath is the file's full path in the cache.
+        /// </summary>
+        private static IEnumerator ReadDownloadedText(MinigameForestallReq req, Action<MinigameForestallReq> onLoaded)
+        {
+            yield return req;
+            req.url = req.relPath;
+            ReadText(req, onLoaded);
+        }
+
+        private static void ReadText(MinigameForestallReq req, Action<MinigameForestallReq> onLoaded)
+        {
+            if (File.Exists(req.url))
+                req.text = new TextAsset(File.ReadAllText(req.url));
             req.CallBack(req.text != null ? (int)LocalCode.SUCCESS : (int)LocalCode.PATH_NOT_FOUND);
             onLoaded?.Invoke(req);
         }

@@ -26,6 +26,10 @@ namespace Peldatia.FirmWare
 				{
 					_impl = new IosNativeImpl();
 				}
+				else if (CommonUtility.IsWebGL)
+				{
+					_impl = new WebGLNativeImpl();
+				}
 				else
 				{
 					_impl = new NativeImpl();

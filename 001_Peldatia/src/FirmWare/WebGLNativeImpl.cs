@@ -11,7 +11,7 @@ namespace Peldatia.FirmWare
     /// <summary>
     /// 独立更新方案部分实现
     /// </summary>
-    internal class WebGLNativeImpl : NativeImpl
+    internal class WebGLNativeImpl : DefaultNativeImpl
     {
 
     }
