@@ -8,9 +8,6 @@ namespace Peldatia.Tests
     /// <summary>Job 19: an ad on the ad stand-in plays to its end and its boost or reward applies.</summary>
     public class AdTest
     {
-        static long Number(string output, string pattern) =>
-            long.Parse(Regex.Match(output, pattern).Groups[1].Value.Replace(",", ""));
-
         [Fact]
         public void AdsDoubleIncomeForHalfAnHourAndPayTheCashStationsReward()
         {
@@ -19,15 +16,15 @@ namespace Peldatia.Tests
             // The cash station: the watched ad pays the reward it shows, at once.
             GameHost.Do("click Go_MoneyBg/Btn_Money", "frames 30");
             var offer = GameHost.Do("show UICashStationView/Content/Tx_LoanValue", "show UIHomePageView/Go_Top/Go_MoneyBg");
-            var reward = Number(offer, @"Tx_LoanValue: \+([\d,]+)");
-            var money = Number(offer, @"Tx_Money: ([\d,]+)");
-            var income = Number(offer, @"Tx_Income: <color=#\w+>\+?(-?[\d,]+)");
+            var reward = GameHost.Number(offer, @"Tx_LoanValue: \+([\d,]+)");
+            var money = GameHost.Number(offer, @"Tx_Money: ([\d,]+)");
+            var income = GameHost.Number(offer, @"Tx_Income: <color=#\w+>\+?(-?[\d,]+)");
             var paid = GameHost.Do("click UICashStationView/Content/Btn_IconLang", "frames 35",
                 "tree UIRoot/#Layer-FullScreen", "show UIHomePageView/Go_Top/Go_MoneyBg/Tx_Money");
             Assert.DoesNotContain("UICashStationView", paid);
             // The count-up takes a second, in which an hour's income and patients' payments may
             // also come in.
-            var gained = Number(paid, @"Tx_Money: ([\d,]+)") - money;
+            var gained = GameHost.Number(paid, @"Tx_Money: ([\d,]+)") - money;
             Assert.InRange(gained, reward, reward + Math.Max(income, 0) + 200);
 
             // Double income: the ad adds half an hour, the home page marks income x2 and counts down.

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text.RegularExpressions;
 using Peldatia.Host;
 using Xunit;
 
@@ -27,6 +28,10 @@ namespace Peldatia.Tests
 
         /// <summary>Everything logged since the start.</summary>
         public static string Log => log.ToString();
+
+        /// <summary>The number the pattern's first group finds in the output, its thousands commas dropped.</summary>
+        public static long Number(string output, string pattern) =>
+            long.Parse(Regex.Match(output, pattern).Groups[1].Value.Replace(",", ""));
 
         public static string Do(params string[] commands)
         {

@@ -8,8 +8,7 @@ namespace Peldatia.Tests
     /// <summary>Job 24: the GM console, shown on the home page when SystemSetting.EnableGM is on.</summary>
     public class GmTest
     {
-        static int Diamonds(string output) =>
-            int.Parse(Regex.Match(output, @"Tx_Diamond: ([\d,]+)").Groups[1].Value.Replace(",", ""));
+        static long Diamonds(string output) => GameHost.Number(output, @"Tx_Diamond: ([\d,]+)");
 
         [Fact]
         public void TypedCommandsChangeTheGameAndUnknownOnesAreReported()

@@ -44,9 +44,6 @@ namespace Peldatia.Tests
             File.WriteAllText(file, prefs.ToJsonString());
         }
 
-        static int Number(string output, string pattern) =>
-            int.Parse(Regex.Match(output, pattern).Groups[1].Value.Replace(",", ""));
-
         [Fact]
         public void AnHourAwayPaysOnceAndAShortBreakPaysNothing()
         {
@@ -66,7 +63,7 @@ namespace Peldatia.Tests
             // An hour away, less the five minutes, is counted.
             Assert.Matches("Tx_OfflineValue: Away 5[5-9] min", back);
             Assert.Contains("Tx_OfflineMax: Max offline time 2 h", back);
-            var reward = Number(back, @"Tx_OfflineMoney: <color=#\w+>\+(\d+)<");
+            var reward = GameHost.Number(back, @"Tx_OfflineMoney: <color=#\w+>\+(\d+)<");
             Assert.True(reward > 0);
             var paid = Regex.Matches(back, @"Tx_Money: ([\d,]+)");
             int before = int.Parse(paid[1].Groups[1].Value.Replace(",", ""));

@@ -1,4 +1,3 @@
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Peldatia.Tests
@@ -6,9 +5,6 @@ namespace Peldatia.Tests
     /// <summary>Job 8: building Ward B from a tap on it in the world, and speeding the build up.</summary>
     public class RoomBuildingTest
     {
-        static int Number(string output, string pattern) =>
-            int.Parse(Regex.Match(output, pattern).Groups[1].Value.Replace(",", ""));
-
         const string Cash = @"UIHomePageView/Go_Top/Go_MoneyBg/Tx_Money: ([\d,]+)";
         const string Diamonds = @"Go_DiamondBg/Tx_Diamond: ([\d,]+)";
 
@@ -20,20 +16,20 @@ namespace Peldatia.Tests
             var offer = GameHost.Do("click Room_1102/room_1102_1(Clone)", "frames 30", "show UIRoomBuildingView", "show UIHomePageView");
             Assert.Contains("ContentBg/Tx_Name: Ward B", offer);
             Assert.Contains("Tran_Requires/Tx_Time: 5 min", offer);
-            var cost = Number(offer, @"Btn_Build/Tx_Value: ([\d,]+)");
+            var cost = GameHost.Number(offer, @"Btn_Build/Tx_Value: ([\d,]+)");
             Assert.Equal(500, cost);
 
             var built = GameHost.Do("click UIRoomBuildingView/ContentBg/Btn_Build", "show UIHomePageView", "frames 30",
                 "tree Room_1102", "show UIBuildFasterView");
             // Income may land in the same frame, so up to half the cost may come back.
-            Assert.InRange(Number(offer, Cash) - Number(built, Cash), cost / 2, cost);
+            Assert.InRange(GameHost.Number(offer, Cash) - GameHost.Number(built, Cash), cost / 2, cost);
             Assert.Contains("Room_1102/room_1102_2(Clone)", built);
             Assert.DoesNotContain("room_1102_1(Clone)", built);
             Assert.Contains("UIBuildFasterView/ContentBg/Tx_Name: Ward B", built);
 
-            var price = Number(built, @"UIBuildFasterView/ContentBg/Btn_Build/Tx_Value: (\d+)");
+            var price = GameHost.Number(built, @"UIBuildFasterView/ContentBg/Btn_Build/Tx_Value: (\d+)");
             var open = GameHost.Do("click UIBuildFasterView/ContentBg/Btn_Build", "frames 30", "tree Room_1102", "show UIHomePageView");
-            Assert.Equal(Number(built, Diamonds) - price, Number(open, Diamonds));
+            Assert.Equal(GameHost.Number(built, Diamonds) - price, GameHost.Number(open, Diamonds));
             Assert.Contains("Room_1102/room_1102_3(Clone)", open);
             Assert.Contains("Room_1102/FurPoint_0/fur_2001(Clone)", open);
             Assert.DoesNotContain("room_1102_2(Clone)", open);

@@ -1,4 +1,3 @@
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Peldatia.Tests
@@ -6,9 +5,6 @@ namespace Peldatia.Tests
     /// <summary>Job 9: Ward A's figures from a tap on it in the world, and a furniture upgrade.</summary>
     public class RoomInfoTest
     {
-        static int Number(string output, string pattern) =>
-            int.Parse(Regex.Match(output, pattern).Groups[1].Value.Replace(",", ""));
-
         const string Cash = @"UIHomePageView/Go_Top/Go_MoneyBg/Tx_Money: ([\d,]+)";
         const string RoomIncome = @"Go_Money/Tx_Money: (\d+)";
         const string FurIncome = @"Tran_Ability/ability_1/text: (\d+)";
@@ -20,13 +16,13 @@ namespace Peldatia.Tests
             GameHost.Do("frames 60", "click SkipButton", "frames 30", "click SkipButton", "frames 30");
             var before = GameHost.Do("click Room_1101/room_1101_3(Clone)", "frames 30", "show UIRoomInfoView", "show UIHomePageView");
             Assert.Contains("Top/Tx_RoomName: Ward A", before);
-            var cost = Number(before, @"Btn_FurUpgrade/Tx_Value: ([\d,]+)");
+            var cost = GameHost.Number(before, @"Btn_FurUpgrade/Tx_Value: ([\d,]+)");
 
             var after = GameHost.Do("click UIRoomInfoView/Go_InfoBg/Mid/Info/Btn_FurUpgrade", "show UIHomePageView", "frames 30", "show UIRoomInfoView");
             // Income may land in the same frame, so up to half the cost may come back.
-            Assert.InRange(Number(before, Cash) - Number(after, Cash), cost / 2, cost);
-            Assert.True(Number(after, RoomIncome) > Number(before, RoomIncome), "room income did not rise");
-            Assert.True(Number(after, FurIncome) > Number(before, FurIncome), "furniture figure did not rise");
+            Assert.InRange(GameHost.Number(before, Cash) - GameHost.Number(after, Cash), cost / 2, cost);
+            Assert.True(GameHost.Number(after, RoomIncome) > GameHost.Number(before, RoomIncome), "room income did not rise");
+            Assert.True(GameHost.Number(after, FurIncome) > GameHost.Number(before, FurIncome), "furniture figure did not rise");
 
             var closed = GameHost.Do("click UIRoomInfoView/Btn_Close", "frames 30", "tree #Layer-FullScreen");
             Assert.DoesNotContain("UIRoomInfoView", closed);

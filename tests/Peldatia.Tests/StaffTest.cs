@@ -6,9 +6,6 @@ namespace Peldatia.Tests
     /// <summary>Job 10: hiring staff from the home page's staff button.</summary>
     public class StaffTest
     {
-        static int Number(string output, string pattern) =>
-            int.Parse(Regex.Match(output, pattern).Groups[1].Value.Replace(",", ""));
-
         [Fact]
         public void HiringANurseAddsOneChargesItsPriceAndGivesHerABubble()
         {
@@ -17,16 +14,16 @@ namespace Peldatia.Tests
             if (GameHost.Do("show Item0/Tween/count").Contains("4/4"))
                 GameHost.Do("click Item0/Tween/btnReduce", "frames 10");
             var before = GameHost.Do("show Item0", "show Go_MoneyBg/Tx_Money");
-            var nurses = Number(before, @"Item0/Tween/count: (\d+)/4");
-            var price = Number(before, @"Item0/Tween/btnAdd/value: ([\d,]+)");
-            var money = Number(before, @"Tx_Money: ([\d,]+)");
+            var nurses = GameHost.Number(before, @"Item0/Tween/count: (\d+)/4");
+            var price = GameHost.Number(before, @"Item0/Tween/btnAdd/value: ([\d,]+)");
+            var money = GameHost.Number(before, @"Tx_Money: ([\d,]+)");
 
             var after = GameHost.Do("click Item0/Tween/btnAdd", "show Go_MoneyBg/Tx_Money", "frames 10", "show UIStaffManagerView");
-            Assert.Equal(nurses + 1, Number(after, @"Item0/Tween/count: (\d+)/4"));
+            Assert.Equal(nurses + 1, GameHost.Number(after, @"Item0/Tween/count: (\d+)/4"));
             // Money and price are shown rounded to whole coins, so their difference may be one off.
-            Assert.InRange(Number(after, @"Tx_Money: ([\d,]+)"), money - price - 1, money - price + 1);
+            Assert.InRange(GameHost.Number(after, @"Tx_Money: ([\d,]+)"), money - price - 1, money - price + 1);
             // Every hired member of staff walks the world with a bubble on the bubble layer.
-            var staff = Number(after, @"Tx_Count: (\d+)/");
+            var staff = GameHost.Number(after, @"Tx_Count: (\d+)/");
             var bubbles = Regex.Matches(GameHost.Do("tree UIStaffBubbleView/Content"), @"Content/[^/\r\n]+\r?$", RegexOptions.Multiline).Count;
             Assert.True(bubbles >= staff, $"{bubbles} bubbles for {staff} staff");
             GameHost.Do("click UIStaffManagerView/Btn_Close", "frames 10");

@@ -35,6 +35,18 @@ namespace Peldatia.FirmWare
         }
 
         /// <summary>
+        /// The file's full path in the package where it is there, else under the persistent data
+        /// root (which may not hold it either).
+        /// </summary>
+        internal static string PackageOrPersistentPath(string relPath)
+        {
+            LocalFileFullPath(relPath, out string fullPath);
+            if (!File.Exists(fullPath))
+                PersistentDataFileFullPath(FileConst.eAccessType.e_readonly, relPath, out fullPath);
+            return fullPath;
+        }
+
+        /// <summary>
         /// The file's downloaded copy, when it has one: the file of the same relative path in the
         /// download cache.
         /// </summary>
@@ -54,9 +66,7 @@ namespace Peldatia.FirmWare
         public static MinigameForestallReq MinigameForestallRequestCreateAndBegin(string relPath, out AssetBundle bundle, Action<LocalCode, AssetBundle> onLoaded, bool dontCache)
         {
             MinigameForestallReq req = new MinigameForestallReq();
-            LocalFileFullPath(relPath, out string fullPath);
-            if (!File.Exists(fullPath))
-                PersistentDataFileFullPath(FileConst.eAccessType.e_readonly, relPath, out fullPath);
+            string fullPath = PackageOrPersistentPath(relPath);
             req.relPath = relPath;
             req.url = fullPath;
             Action<int, AssetBundle> finish = delegate (int responseCode, AssetBundle loaded)
@@ -90,9 +100,7 @@ namespace Peldatia.FirmWare
         /// </summary>
         public static void LoadTextAssetFileByPath(string relPath, Action<MinigameForestallReq> onLoaded)
         {
-            LocalFileFullPath(relPath, out string fullPath);
-            if (!File.Exists(fullPath))
-                PersistentDataFileFullPath(FileConst.eAccessType.e_readonly, relPath, out fullPath);
+            string fullPath = PackageOrPersistentPath(relPath);
             if (!File.Exists(fullPath) && CommonUtility.IsWebGL)
             {
                 MonoBehaviourInstance.StartCoroutine(ReadDownloadedText(Forestall(relPath), onLoaded));

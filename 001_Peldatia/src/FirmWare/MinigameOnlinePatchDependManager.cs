@@ -9,8 +9,7 @@ namespace Peldatia.FirmWare
     {
         public static bool IsAssetBundleExist(string bundleName)
         {
-            return MinigameOnlineAssetMgr.LocalFileFullPath(bundleName, out string localPath) == LocalCode.SUCCESS && File.Exists(localPath)
-                || MinigameOnlineAssetMgr.PersistentDataFileFullPath(FileConst.eAccessType.e_readonly, bundleName, out string dataPath) == LocalCode.SUCCESS && File.Exists(dataPath);
+            return File.Exists(MinigameOnlineAssetMgr.PackageOrPersistentPath(bundleName));
         }
     }
 }
