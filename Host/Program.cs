@@ -46,12 +46,14 @@ namespace Peldatia.Host
             Application.platform = Enum.TryParse(Environment.GetEnvironmentVariable("PELDATIA_PLATFORM"), out RuntimePlatform platform) ? platform : RuntimePlatform.Android;
             ULogger.LogLv = ULogger.LogLevel.DEBUG;
             // The boot scene (a placeholder, as it has no file here): its root with the UI canvas
-            // and camera, the audio listener, and the entry point on the root.
+            // and camera, the audio listener, and the entry point on the root; beside the root, the
+            // splash image that SplashManager finds by name and keeps across scenes.
             var root = GameObject.CreatePlaceholder("Root");
             var camera = new GameObject("UICamera").AddComponent<Camera>();
             camera.transform.SetParent(root.transform);
             root.AddComponent<Canvas>().worldCamera = camera;
             new GameObject("AudioListener").AddComponent<AudioListener>().transform.SetParent(root.transform);
+            new GameObject("SplashNode").AddComponent<UnityEngine.UI.Image>();
             root.AddComponent<EntryPoint>();
         }
 

@@ -25,12 +25,12 @@ namespace UnityEngine.EventSystems
         protected override void OnEnable() { base.OnEnable(); s_Systems.Add(this); }
         protected override void OnDisable() { s_Systems.Remove(this); base.OnDisable(); }
 
-        /// <summary>The object the pointer is on and its ancestors with a raycast-target Graphic,
-        /// nearest first (children draw over their parents).</summary>
+        /// <summary>The object the pointer is on (the event's, else the one HostInput touches) and its
+        /// ancestors with a raycast-target Graphic, nearest first (children draw over their parents).</summary>
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             raycastResults.Clear();
-            var go = eventData.pointerCurrentRaycast.gameObject;
+            var go = eventData.pointerCurrentRaycast.gameObject ?? HostInput.s_Over;
             for (var t = go != null && go.activeInHierarchy ? go.transform : null; t != null; t = t.parent)
             {
                 bool hit = t.gameObject == go;
@@ -39,7 +39,7 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        /// <summary>True while the pointer is on a UI object (HostInput sets it during a tap).</summary>
+        /// <summary>True while the pointer is on a UI object (HostInput sets it while a tap lasts).</summary>
         public bool IsPointerOverGameObject() => HostInput.s_Over != null;
     }
 

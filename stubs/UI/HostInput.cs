@@ -14,7 +14,9 @@ namespace UnityEngine.EventSystems
 
         /// <summary>A tap on go: enter (go and its ancestors), down, up, click, exit. Down bubbles to
         /// the first ancestor that handles it, up goes to that object (or, with none, to the click
-        /// handler), and click fires when the click handler is that same object.</summary>
+        /// handler), and click fires when the click handler is that same object. Input sees the touch
+        /// too: the pointer is pressed on go, so the next frame's Update sees it go down over the UI,
+        /// and it lifts after that Update.</summary>
         public static void Click(GameObject go)
         {
             if (go.GetComponentInParent<Canvas>() == null) { WorldTap(go); return; }
@@ -25,18 +27,24 @@ namespace UnityEngine.EventSystems
             var chain = new List<GameObject>();
             for (var t = go.transform; t != null; t = t.parent) chain.Add(t.gameObject);
             s_Over = go;
-            try
-            {
-                foreach (var g in chain) ExecuteEvents.Execute(g, data, ExecuteEvents.pointerEnterHandler);
-                var press = ExecuteEvents.GetEventHandler<IPointerDownHandler>(go);
-                ExecuteEvents.Execute(press, data, ExecuteEvents.pointerDownHandler);
-                press ??= ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
-                ExecuteEvents.Execute(press, data, ExecuteEvents.pointerUpHandler);
-                if (press != null && press == ExecuteEvents.GetEventHandler<IPointerClickHandler>(go))
-                    ExecuteEvents.Execute(press, data, ExecuteEvents.pointerClickHandler);
-                foreach (var g in chain) ExecuteEvents.Execute(g, data, ExecuteEvents.pointerExitHandler);
-            }
-            finally { s_Over = null; }
+            Input.SetMouse(data.position, true);
+            EngineLoop.AfterUpdate -= Lift;
+            EngineLoop.AfterUpdate += Lift;
+            foreach (var g in chain) ExecuteEvents.Execute(g, data, ExecuteEvents.pointerEnterHandler);
+            var press = ExecuteEvents.GetEventHandler<IPointerDownHandler>(go);
+            ExecuteEvents.Execute(press, data, ExecuteEvents.pointerDownHandler);
+            press ??= ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+            ExecuteEvents.Execute(press, data, ExecuteEvents.pointerUpHandler);
+            if (press != null && press == ExecuteEvents.GetEventHandler<IPointerClickHandler>(go))
+                ExecuteEvents.Execute(press, data, ExecuteEvents.pointerClickHandler);
+            foreach (var g in chain) ExecuteEvents.Execute(g, data, ExecuteEvents.pointerExitHandler);
+        }
+
+        static void Lift()
+        {
+            EngineLoop.AfterUpdate -= Lift;
+            Input.SetMouse(Input.mousePosition, false);
+            s_Over = null;
         }
 
         /// <summary>A tap on a world object (none of its parents a Canvas), as Unity's mouse messages

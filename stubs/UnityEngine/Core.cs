@@ -94,7 +94,7 @@ namespace UnityEngine
         public static bool runInBackground { get; set; }
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
-        /// <summary>Stand-in: Quit only records the request (the host decides when to stop).</summary>
+        /// <summary>Stand-in: Quit records the request; the frame loop ends the game at the end of the frame.</summary>
         public static bool QuitRequested { get; private set; }
         public static void Quit() => Quit(0);
         public static void Quit(int exitCode)

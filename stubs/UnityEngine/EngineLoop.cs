@@ -1,6 +1,8 @@
 // Stand-in infrastructure (not a Unity name): the player loop that Unity runs and the host drives.
 // One frame: Time, Start, FixedUpdate, BeforeUpdate, Update, coroutines, AfterUpdate,
-// LateUpdate, end-of-frame coroutines, destruction of the objects Destroy queued.
+// LateUpdate, end-of-frame coroutines, destruction of the objects Destroy queued. Once the game asks
+// to quit, the frame ends and no other runs: every behaviour gets OnApplicationQuit, then every object
+// is disabled and destroyed, as when the player quits.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,12 +29,13 @@ namespace UnityEngine
         static readonly List<(Object obj, float at)> s_DestroyQueue = new List<(Object, float)>();
         internal static bool s_InFixedUpdate;
 
-        public static void RunFrames(int n) { for (int i = 0; i < n; i++) RunFrame(); }
+        public static void RunFrames(int n) { for (int i = 0; i < n && !Application.QuitRequested; i++) RunFrame(); }
         /// <summary>Every root GameObject in the scene, DontDestroyOnLoad ones included, in creation order (for the host's tree/click).</summary>
         public static GameObject[] GetRootObjects() => SceneRoots().ToArray();
 
         public static void RunFrame()
         {
+            if (Application.QuitRequested) { End(); return; }
             FrameCount++;
             Time.Advance(FrameStep);
 
@@ -60,6 +63,18 @@ namespace UnityEngine
             CallAll("LateUpdate");
             RunCoroutines(true);
             RunDestroyQueue();
+            if (Application.QuitRequested) End();
+        }
+
+        static bool s_Ended;
+
+        /// <summary>The player quits: OnApplicationQuit to every behaviour, then every object is disabled and destroyed.</summary>
+        static void End()
+        {
+            if (s_Ended) return;
+            s_Ended = true;
+            CallAll("OnApplicationQuit");
+            foreach (var go in SceneRoots().ToArray()) DestroyNow(go);
         }
 
         static void Raise(Action a)

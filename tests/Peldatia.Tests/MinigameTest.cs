@@ -41,7 +41,8 @@ namespace Peldatia.Tests
             var (_, output) = StartMinigame(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "peldatia-emptycdn-" + Guid.NewGuid())).FullName,
                 "frames 300", "tree Root");
             Assert.Contains("[PlayerLog] assetFault", output);
-            // The host stops taking commands once the game has quit.
+            // Nothing of the game runs once it has quit, and the host stops taking commands.
+            Assert.DoesNotContain("进入状态Initial", output);
             Assert.DoesNotContain("Root/UICamera", output);
         }
     }
