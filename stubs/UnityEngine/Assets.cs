@@ -4,6 +4,9 @@
 // "Resources/" folders and an "Assets/" prefix are looked through). A ScriptableObject is read from its JSON
 // file with Unity's field rules; a TextAsset holds a file's bytes; a prefab/GameObject is a blank placeholder
 // named after the asset; sprites, textures, clips, materials, ... are blank objects with their names.
+// Files under a StreamingAssets folder are no assets (as in Unity): they are the package's files, read as such.
+// An AssetBundle is its file (or downloaded bytes); the manifest bundle's file is a JSON object naming each
+// bundle with the list of all its dependencies, e.g. {"BundleAssets/ttableroot.ab": []}.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -51,8 +54,8 @@ namespace UnityEngine
                 if (!Directory.Exists(root)) continue;
                 foreach (var f in Directory.EnumerateFiles(root, "*", SearchOption.AllDirectories))
                 {
-                    if (f.EndsWith(".meta", StringComparison.OrdinalIgnoreCase)) continue;
                     var rel = Norm(Path.GetRelativePath(root, f));
+                    if (f.EndsWith(".meta", StringComparison.OrdinalIgnoreCase) || rel.StartsWith("streamingassets/", StringComparison.Ordinal)) continue;
                     var keys = new List<string> { rel, "assets/" + rel };
                     var r = rel.LastIndexOf("resources/", StringComparison.Ordinal);
                     if (r == 0 || r > 0 && rel[r - 1] == '/') keys.Add(rel.Substring(r + 10));
@@ -324,38 +327,52 @@ namespace UnityEngine
         public override int GetHashCode() => m_A.GetHashCode() ^ m_B.GetHashCode();
     }
 
-    /// <summary>Manifest holder: no bundle lists dependencies here.</summary>
+    /// <summary>The manifest, read from its bundle's file (see the file comment).</summary>
     public class AssetBundleManifest : Object
     {
-        public string[] GetAllAssetBundles() => new string[0];
-        public string[] GetAllDependencies(string assetBundleName) => new string[0];
+        readonly Dictionary<string, string[]> m_Bundles;
+        internal AssetBundleManifest(byte[] json)
+        {
+            m_Name = "AssetBundleManifest";
+            m_Bundles = JsonConvert.DeserializeObject<Dictionary<string, string[]>>(Encoding.UTF8.GetString(json)) ?? new Dictionary<string, string[]>();
+        }
+        public string[] GetAllAssetBundles() => m_Bundles.Keys.ToArray();
+        public string[] GetAllDependencies(string assetBundleName) => m_Bundles.TryGetValue(assetBundleName, out var deps) ? deps : new string[0];
         public Hash128 GetAssetBundleHash(string assetBundleName) => Hash128.Compute(assetBundleName);
     }
 
-    /// <summary>A bundle stand-in: any bundle "loads", and its assets are found through AssetRoots by name/path.</summary>
+    /// <summary>A bundle stand-in: a bundle file (or downloaded bytes) loads, and its assets are found through AssetRoots by
+    /// name/path; the manifest bundle's manifest is read from its bytes.</summary>
     public class AssetBundle : Object
     {
         static readonly Dictionary<string, AssetBundle> s_Loaded = new Dictionary<string, AssetBundle>();
         internal string m_Path;
+        byte[] m_Bytes;
         internal AssetBundle() { }
-        internal static AssetBundle Open(string path)
+        internal static AssetBundle Open(string path, byte[] bytes = null)
         {
             var key = (path ?? "").Replace('\\', '/');
             lock (s_Loaded)
             {
                 if (s_Loaded.TryGetValue(key, out var b) && b) return b;
-                b = new AssetBundle { m_Path = key, m_Name = Path.GetFileName(key) };
+                b = new AssetBundle { m_Path = key, m_Name = Path.GetFileName(key), m_Bytes = bytes };
                 s_Loaded[key] = b;
                 return b;
             }
         }
-        public static AssetBundle LoadFromFile(string path) => Open(path);
+        /// <summary>As Unity's: null where no file is; the stand-in logs the file it opens.</summary>
+        public static AssetBundle LoadFromFile(string path)
+        {
+            if (!File.Exists(path)) return null;
+            Debug.Log("[assets] bundle " + path);
+            return Open(path);
+        }
         public static AssetBundleCreateRequest LoadFromFileAsync(string path) { Open(path); var r = new AssetBundleCreateRequest(); r.FinishNextFrame(); return r; }
-        public static AssetBundle LoadFromMemory(byte[] binary) => Open("memory:" + (binary?.Length ?? 0) + ":" + Guid.NewGuid());
+        public static AssetBundle LoadFromMemory(byte[] binary) => Open("memory:" + (binary?.Length ?? 0) + ":" + Guid.NewGuid(), binary);
 
         public bool Contains(string name) => true;
         public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
-        public Object LoadAsset(string name, Type type) => AssetStore.Load(name, type ?? typeof(Object));
+        public Object LoadAsset(string name, Type type) => type == typeof(AssetBundleManifest) ? new AssetBundleManifest(m_Bytes ?? File.ReadAllBytes(m_Path)) : AssetStore.Load(name, type ?? typeof(Object));
         public T LoadAsset<T>(string name) where T : Object => LoadAsset(name, typeof(T)) as T;
         public AssetBundleRequest LoadAssetAsync(string name) => LoadAssetAsync(name, typeof(Object));
         public AssetBundleRequest LoadAssetAsync(string name, Type type)

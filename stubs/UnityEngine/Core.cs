@@ -86,7 +86,10 @@ namespace UnityEngine
             set { s_PersistentDataPath = value; }
         }
         public static string dataPath { get; set; } = AppContext.BaseDirectory.TrimEnd('/', '\\');
-        public static string streamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+        /// <summary>Stand-in: the shipped Assets/StreamingAssets folder (the package's files); a WebGL build has it, as in
+        /// Unity, as a URL, so no package file is found on disk there.</summary>
+        public static string streamingAssetsPath => platform == RuntimePlatform.WebGLPlayer ? new Uri(s_StreamingAssetsPath).AbsoluteUri : s_StreamingAssetsPath;
+        static readonly string s_StreamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "Assets", "StreamingAssets");
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
         public static bool isPlaying => true;
         public static string version { get; set; } = "1.0.0";

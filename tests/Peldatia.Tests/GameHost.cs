@@ -52,6 +52,11 @@ namespace Peldatia.Tests
             return (data, data + "-assets");
         }
 
+        /// <summary>Writes into the assets folder a LoadingSetting.json that loads the tables from their bundle.</summary>
+        public static void TablesFromBundle(string assets) =>
+            File.WriteAllText(Path.Combine(assets, "LoadingSetting.json"), File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Assets", "LoadingSetting.json"))
+                .Replace("\"_loadTable\": \"Resource\"", "\"_loadTable\": \"Bundle\""));
+
         /// <summary>
         /// Starts the host as a program of its own on the save folder `data` (and, if given, the
         /// assets folder `assets` before the shipped ones), sends it the commands and returns all

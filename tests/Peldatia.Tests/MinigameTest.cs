@@ -7,8 +7,8 @@ namespace Peldatia.Tests
     public class MinigameTest
     {
         /// <summary>
-        /// A mini-game (WebGL) start whose CDN and bundle CDN are the given folders, with its audio
-        /// from bundles; returns the save folder and what the host printed.
+        /// A mini-game (WebGL) start whose CDN and bundle CDN are the given folders, with its tables
+        /// from their bundle; returns the save folder and what the host printed.
         /// </summary>
         static (string data, string output) StartMinigame(string cdn, params string[] commands)
         {
@@ -18,20 +18,20 @@ namespace Peldatia.Tests
             File.WriteAllText(Path.Combine(assets, "PackageSetting.json"), File.ReadAllText(Path.Combine(shipped, "PackageSetting.json"))
                 .Replace("\"CDNAddress\": \"\"", "\"CDNAddress\": \"" + new Uri(cdn) + "\"")
                 .Replace("\"BytegameCDN\": \"\"", "\"BytegameCDN\": \"" + new Uri(Path.Combine(cdn, "bytegame")) + "\""));
-            File.WriteAllText(Path.Combine(assets, "LoadingSetting.json"), File.ReadAllText(Path.Combine(shipped, "LoadingSetting.json"))
-                .Replace("\"_loadAudio\": \"Resource\"", "\"_loadAudio\": \"Bundle\""));
+            GameHost.TablesFromBundle(assets);
             var data = Path.Combine(dir, "data");
             return (data, GameHost.RunProcess(data, assets, "WebGLPlayer", commands));
         }
 
         [Fact]
-        public void TheMinigameDownloadsItsFilesAndBundleManifestAndPlays()
+        public void TheMinigameDownloadsItsFilesBundleManifestAndTableBundleAndPlays()
         {
             var (data, output) = StartMinigame(Path.Combine(AppContext.BaseDirectory, "PatchServer"),
                 "frames 300", "click Anchor/Agree", "frames 300", "show UIHomePageView/Go_Top/Go_MoneyBg");
             Assert.True(File.Exists(Path.Combine(data, "files", "assets", "cache", "download", "CommonData", "bag_ranged_clear.txt")));
             Assert.Contains("The download url is " + new Uri(Path.Combine(AppContext.BaseDirectory, "PatchServer", "bytegame", "Windows")), output);
             Assert.Contains("ManifestAsset check success:True", output);
+            Assert.Contains("The download url is " + new Uri(Path.Combine(AppContext.BaseDirectory, "PatchServer", "bytegame", "BundleAssets", "ttableroot.ab")), output);
             Assert.Contains("Go_MoneyBg/Tx_Money: 2,000", output);
         }
 

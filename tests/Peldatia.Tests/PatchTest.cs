@@ -8,7 +8,7 @@ namespace Peldatia.Tests
     {
         /// <summary>
         /// An assets folder whose PackageSetting turns the patch check on, with the patch server at
-        /// the given folder.
+        /// the given folder, and whose tables load from their bundle.
         /// </summary>
         static string PatchSettings(string dir, string server)
         {
@@ -17,6 +17,7 @@ namespace Peldatia.Tests
                 File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Assets", "PackageSetting.json"))
                     .Replace("\"DoPatcher\": false", "\"DoPatcher\": true")
                     .Replace("\"CDNAddress\": \"\"", "\"CDNAddress\": \"" + new Uri(server) + "\""));
+            GameHost.TablesFromBundle(assets);
             return assets;
         }
 
@@ -31,7 +32,8 @@ namespace Peldatia.Tests
             var first = GameHost.RunProcess(data, assets, "frames 60", "show GetBackTitleDialog", "click GetBackTitleDialog/Button", "frames 200");
             Assert.Contains("GetBackTitleDialog/Title: 版本更新", first);
             Assert.Contains("进入状态Initial", first);
-            Assert.True(File.Exists(Path.Combine(data, "Resources", "Windows", "BundleAssets", "tables.ab")));
+            // The patched table bundle is the one loaded.
+            Assert.Contains("[assets] bundle " + Path.Combine(data, "Resources", "Windows", "BundleAssets", "ttableroot.ab"), first);
 
             var second = GameHost.RunProcess(data, assets, "frames 60", "show GetBackTitleDialog");
             Assert.DoesNotContain("GetBackTitleDialog/Title", second);

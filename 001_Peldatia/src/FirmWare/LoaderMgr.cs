@@ -504,10 +504,10 @@ namespace Peldatia.FirmWare
             /// <summary>
             /// ab包依赖包管理
             /// </summary>
-            private static AssetBundleManifest Mainfest
+            internal static AssetBundleManifest Mainfest
             {
                 get;
-                set;
+                private set;
             }
 
             /// <summary>

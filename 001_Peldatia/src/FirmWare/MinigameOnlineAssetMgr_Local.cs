@@ -8,7 +8,8 @@ namespace Peldatia.FirmWare
 {
     /// <summary>
     /// Local file side of MinigameOnlineAssetMgr that LoaderMgr uses: package files live under
-    /// the platform folder of StreamingAssets, downloaded ones under the persistent data root.
+    /// the platform folder of StreamingAssets, patched ones under the same folder of the hot-update
+    /// folder (ABundlePath.PatcherFolder).
     /// </summary>
     public static partial class MinigameOnlineAssetMgr
     {
@@ -30,19 +31,19 @@ namespace Peldatia.FirmWare
 
         public static LocalCode PersistentDataFileFullPath(FileConst.eAccessType accessType, string relPath, out string fullPath)
         {
-            fullPath = Path.Combine(PersistentDataPath.GetRootPath(), relPath);
+            fullPath = Path.Combine(ABundlePath.PatcherFolder, ABundlePath.StreamingFolderNameInPlatform, relPath);
             return LocalCode.SUCCESS;
         }
 
         /// <summary>
-        /// The file's full path in the package where it is there, else under the persistent data
-        /// root (which may not hold it either).
+        /// The file's full path where a patch brought it, else in the package (which may not hold
+        /// it either).
         /// </summary>
-        internal static string PackageOrPersistentPath(string relPath)
+        internal static string PatchedOrPackagePath(string relPath)
         {
-            LocalFileFullPath(relPath, out string fullPath);
+            PersistentDataFileFullPath(FileConst.eAccessType.e_readonly, relPath, out string fullPath);
             if (!File.Exists(fullPath))
-                PersistentDataFileFullPath(FileConst.eAccessType.e_readonly, relPath, out fullPath);
+                LocalFileFullPath(relPath, out fullPath);
             return fullPath;
         }
 
@@ -58,7 +59,7 @@ namespace Peldatia.FirmWare
         }
 
         /// <summary>
-        /// Loads a bundle from its package or downloaded file and returns a finished request; a
+        /// Loads a bundle from its patched or package file and returns a finished request; a
         /// mini-game (WebGL) has no such files and downloads the bundle from its platform's CDN
         /// (PackageSetting.BytegameCDN), finishing the request then. The bundle comes out through
         /// bundle (local files only), the request's abundle and onLoaded.
@@ -66,7 +67,7 @@ namespace Peldatia.FirmWare
         public static MinigameForestallReq MinigameForestallRequestCreateAndBegin(string relPath, out AssetBundle bundle, Action<LocalCode, AssetBundle> onLoaded, bool dontCache)
         {
             MinigameForestallReq req = new MinigameForestallReq();
-            string fullPath = PackageOrPersistentPath(relPath);
+            string fullPath = PatchedOrPackagePath(relPath);
             req.relPath = relPath;
             req.url = fullPath;
             Action<int, AssetBundle> finish = delegate (int responseCode, AssetBundle loaded)
@@ -94,13 +95,13 @@ namespace Peldatia.FirmWare
         }
 
         /// <summary>
-        /// Reads a text file of the package (or its downloaded copy) into the request's text; the
+        /// Reads a text file of a patch or the package into the request's text; the
         /// text stays null when neither exists. A mini-game (WebGL) first downloads the file into
         /// the download cache.
         /// </summary>
         public static void LoadTextAssetFileByPath(string relPath, Action<MinigameForestallReq> onLoaded)
         {
-            string fullPath = PackageOrPersistentPath(relPath);
+            string fullPath = PatchedOrPackagePath(relPath);
             if (!File.Exists(fullPath) && CommonUtility.IsWebGL)
             {
                 MonoBehaviourInstance.StartCoroutine(ReadDownloadedText(Forestall(relPath), onLoaded));

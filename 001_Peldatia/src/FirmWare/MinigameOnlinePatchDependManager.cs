@@ -1,15 +1,17 @@
-using System.IO;
+using System.Linq;
+using UnityEngine;
 
 namespace Peldatia.FirmWare
 {
     /// <summary>
-    /// Which bundles of the manifest are present on their own, in the package or downloaded.
+    /// Which bundles of the manifest are independent: those no other bundle depends on.
     /// </summary>
     public static class MinigameOnlinePatchDependManager
     {
         public static bool IsAssetBundleExist(string bundleName)
         {
-            return File.Exists(MinigameOnlineAssetMgr.PackageOrPersistentPath(bundleName));
+            AssetBundleManifest manifest = LoaderMgr.ABundleLoader.Mainfest;
+            return !manifest.GetAllAssetBundles().Any(bundle => manifest.GetAllDependencies(bundle).Contains(bundleName));
         }
     }
 }
