@@ -15,7 +15,7 @@ namespace Peldatia.Tests
         {
             // The GM console's CG button plays the fountain cut-scene; its end pays 2 diamonds.
             var (data, assets) = GameHost.NewGame("{\"UseGuide\": false, \"EnableGM\": true}");
-            var output = GameHost.RunProcess(data, assets, "frames 60", "click Anchor/Agree", "frames 240",
+            var output = GameHost.RunProcess(data, assets, "frames 60", "click Anchor/Agree", GameHost.LogIn, "frames 240",
                 "show Go_DiamondBg/Tx_Diamond", "click UIHomePageView/Btn_Gm", "frames 10",
                 // A second tap while it plays starts no second one.
                 "click Content/BtnCG", "click Content/BtnCG", "frames 2", "tree UICgMaskView",

@@ -14,7 +14,7 @@ namespace Peldatia.Tests
             // Guide off; the settings' GM switch gives the GM screen, whose button moves the clock an hour.
             var (data, assets) = GameHost.NewGame("{\"UseGuide\": false, \"EnableGM\": true}");
 
-            var commands = new List<string> { "frames 100", "click Anchor/Agree", "frames 300",
+            var commands = new List<string> { "frames 100", "click Anchor/Agree", GameHost.LogIn, "frames 300",
                 // Before any day has ended the statistics' news button has no report to open.
                 "click Go_TopBtn/Btn_InCome", "frames 10", "click BgRoot/Btn_News", "frames 10", "click UIDailyReportView/Btn_Close",
                 "click UIStatisticsView/Btn_Close", "frames 10", "click Btn_Gm", "frames 10" };

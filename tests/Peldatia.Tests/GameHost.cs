@@ -22,9 +22,15 @@ namespace Peldatia.Tests
             Environment.SetEnvironmentVariable("PELDATIA_DATA", Path.Combine(Path.GetTempPath(), "peldatia-tests-" + Environment.ProcessId));
             Console.SetOut(TextWriter.Synchronized(log));
             Program.Boot();
-            // A first start: the person agrees to the terms and the game goes on into the world.
-            Do("frames 60", "click Anchor/Agree", "frames 240");
+            // A first start: the person agrees to the terms, logs in and the game goes on into the world.
+            Do("frames 60", "click Anchor/Agree", LogIn, "frames 240");
         }
+
+        /// <summary>
+        /// A first start's log-in, right after the terms are agreed to: Google, with which a restart
+        /// logs straight in (a visitor is asked again, SDKStartUpController.CheckLogin).
+        /// </summary>
+        public const string LogIn = "click UILoginView/Content/Google";
 
         /// <summary>Everything logged since the start.</summary>
         public static string Log => log.ToString();

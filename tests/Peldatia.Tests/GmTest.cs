@@ -17,12 +17,16 @@ namespace Peldatia.Tests
             Assert.DoesNotContain("UIHomePageView/Btn_Gm", GameHost.Do("tree UIHomePageView"));
 
             var (data, assets) = GameHost.NewGame("{ \"EnableGM\": true }");
-            var output = GameHost.RunProcess(data, assets, "frames 60", "click Anchor/Agree", "frames 240",
+            var output = GameHost.RunProcess(data, assets, "frames 60", "click Anchor/Agree", GameHost.LogIn, "frames 240",
                 "show Go_DiamondBg", "click UIHomePageView/Btn_Gm", "frames 10",
                 "type UIGMView/ItemInput 2,100", "click UIGMView/BtnSure", "frames 30", "show Go_DiamondBg",
                 "type UIGMView/ItemInput 0,5", "click UIGMView/BtnSure",
                 "type UIGMView/ItemInput closenode Btn_Shop", "click UIGMView/BtnSure",
                 "type UIGMView/ItemInput frobnicate 3", "click UIGMView/BtnSure",
+                // `openview 10` opens the gift-code screen (job 18); its code goes through the SDK's text check.
+                "type UIGMView/ItemInput openview 10", "click UIGMView/BtnSure", "frames 10",
+                "type MidPanel/input PELDATIA1", "click SelectPanel/btn_Confirm", "frames 10", "show UITipsView", "tree UIRoot/UISystemLoadingView(Clone)",
+                "click SelectPanel/btn_Quit",
                 "tree Go_Bottom", "click UIGMView/BtnClose", "frames 30", "tree #Layer-GM");
 
             // "id,count" adds that many of the item (2 is diamonds); a zero is refused.
@@ -34,6 +38,9 @@ namespace Peldatia.Tests
             Assert.Contains("UIHomePageView/Go_Bottom/Btn_Staff", output);
             Assert.DoesNotContain("Go_Bottom/Btn_Shop", output);
             Assert.Contains("未知GM命令:frobnicate", output);
+            // The checked code goes on to the exchange, whose answer shows as a tip, and input is unlocked.
+            Assert.Contains("content: " + Peldatia.FirmWare.Language.InvalidExchangeCode, output);
+            Assert.DoesNotContain("UISystemLoadingView(Clone)/Content", output);
             Assert.DoesNotContain("#Layer-GM/UIGMView", output.Substring(output.LastIndexOf("Root/UIRoot/#Layer-GM", StringComparison.Ordinal)));
         }
     }

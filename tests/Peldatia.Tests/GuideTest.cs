@@ -11,7 +11,7 @@ namespace Peldatia.Tests
         public void NewGameRunsItsTalksOneTapEachAndNeverAgain()
         {
             var data = Path.Combine(Path.GetTempPath(), "peldatia-guide-" + Guid.NewGuid().ToString("N"));
-            var first = GameHost.RunProcess(data, null, "frames 60", "click Anchor/Agree", "frames 240",
+            var first = GameHost.RunProcess(data, null, "frames 60", "click Anchor/Agree", GameHost.LogIn, "frames 240",
                 "show #Layer-Guide", "frames 60", "show #Layer-Guide",
                 "click MaskRoot", "frames 90", "show #Layer-Guide", "click MaskRoot", "frames 90", "tree #Layer-Guide");
             var again = GameHost.RunProcess(data, null, "frames 300", "tree #Layer-Guide");

@@ -12,7 +12,7 @@ namespace Peldatia.Tests
         {
             // The guide is off and the GM console on: its button cures a hundred patients at once.
             var (data, assets) = GameHost.NewGame("{\"UseGuide\": false, \"EnableGM\": true}");
-            var output = GameHost.RunProcess(data, assets, "frames 60", "click Anchor/Agree", "frames 240",
+            var output = GameHost.RunProcess(data, assets, "frames 60", "click Anchor/Agree", GameHost.LogIn, "frames 240",
                 "click Go_TopBtn/Btn_Map", "frames 60", "show MapItem1",
                 "click MapItem1/BtnOpen", "frames 60", "tree ScrollEx_Map", "click UIMapView/Content/Btn_Close", "frames 30",
                 "click UIHomePageView/Btn_Gm", "frames 10", "click Content/BtnPetExp", "click UIGMView/BtnClose", "frames 30",

@@ -50,7 +50,7 @@ namespace Peldatia.Tests
             var (data, assets) = GameHost.NewGame("{\"UseGuide\": false}");
             const string money = "show UIHomePageView/Go_Top/Go_MoneyBg/Tx_Money";
 
-            GameHost.RunProcess(data, assets, "frames 100", "click Anchor/Agree", "frames 300");
+            GameHost.RunProcess(data, assets, "frames 100", "click Anchor/Agree", GameHost.LogIn, "frames 300");
             // Straight back: under the five minutes the game asks for, nothing is offered.
             var soon = GameHost.RunProcess(data, assets, "frames 200", "show UIOfflineView");
             BeAway(data, 3600);

@@ -12,7 +12,7 @@ namespace Peldatia.Tests
         public void TheStaffButtonsRedPointGoesOutWhenANurseIsHiredAndBackWhenSheIsDismissed()
         {
             var data = Path.Combine(Path.GetTempPath(), "peldatia-" + Guid.NewGuid().ToString("N"));
-            var output = GameHost.RunProcess(data, null, "frames 100", "click Anchor/Agree", "frames 300",
+            var output = GameHost.RunProcess(data, null, "frames 100", "click Anchor/Agree", GameHost.LogIn, "frames 300",
                 "tree Btn_Staff",
                 "click Btn_Staff", "frames 10", "click Item0/Tween/btnAdd", "frames 10",
                 "click UIStaffManagerView/Btn_Close", "frames 10", "tree Btn_Staff",

@@ -12,7 +12,7 @@ namespace Peldatia.Tests
         {
             // Nothing is saved before the first guide is done; the system settings asset turns it off.
             var (data, assets) = GameHost.NewGame("{\"UseGuide\": false}");
-            var first = GameHost.RunProcess(data, assets, "frames 60", "click Anchor/Agree", "frames 240",
+            var first = GameHost.RunProcess(data, assets, "frames 60", "click Anchor/Agree", GameHost.LogIn, "frames 240",
                 "click UIHomePageView/Go_Mid/Btn_Setting", "frames 30", "tree AudioGroup",
                 // Asking to wipe the game and then saying no leaves it be.
                 "click Go_Reset/Btn_Reset", "click Go_ResetTips/Btn_CloseReset",

@@ -21,7 +21,7 @@ namespace Peldatia.Tests
             var (data, assets) = GameHost.NewGame("{\"UseGuide\": false}");
             var closeRewards = new[] { "click UIRewardShowView/Btn_Close", "frames 5", "click UIRewardShowView/Btn_Close", "frames 5",
                 "click UIRewardShowView/Btn_Close", "frames 5", "click UIRewardShowView/Btn_Close", "frames 5" };
-            var parts = GameHost.RunProcess(data, assets, new[] { "frames 60", "click Anchor/Agree", "frames 240",
+            var parts = GameHost.RunProcess(data, assets, new[] { "frames 60", "click Anchor/Agree", GameHost.LogIn, "frames 240",
                     "click Go_Bottom/Btn_Staff", "frames 30", "click Item0/Tween/btnAdd", "frames 10",
                     "click UIStaffManagerView/Btn_Close", "frames 60", "click RootFinish/Btn_Award", "frames 60",
                     "show UISignView", "click part-1" }

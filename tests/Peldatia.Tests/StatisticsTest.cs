@@ -14,7 +14,7 @@ namespace Peldatia.Tests
         public void IncomeStaffAndBedsMatchTheGameDownToTheRooms()
         {
             var (data, assets) = GameHost.NewGame("{\"UseGuide\": false}");
-            var output = GameHost.RunProcess(data, assets, "frames 60", "click Anchor/Agree", "frames 900",
+            var output = GameHost.RunProcess(data, assets, "frames 60", "click Anchor/Agree", GameHost.LogIn, "frames 900",
                 "click Btn_Staff", "frames 10", "show UIStaffManagerView/Go_StaffPage/Tx_Count", "click UIStaffManagerView/Btn_Close", "frames 10",
                 "show UIHomePageView/Go_Top/Go_MoneyBg/Tx_Income", "show UIHomePageView/Go_Top/Go_PatientBg/Tx_Patient",
                 "click Go_TopBtn/Btn_InCome", "frames 2", "show UIStatisticsView",

@@ -14,7 +14,7 @@ namespace Peldatia.Tests
             // A new game with the guide off (settings asset), so the tasks alone lead.
             var (data, assets) = GameHost.NewGame("{\"UseGuide\": false}");
 
-            var output = GameHost.RunProcess(data, assets, "frames 100", "click Anchor/Agree", "frames 300",
+            var output = GameHost.RunProcess(data, assets, "frames 100", "click Anchor/Agree", GameHost.LogIn, "frames 300",
                 "click Btn_Task", "frames 30", "show UITaskView",
                 // Not finished yet: its button goes to the staff screen and pays nothing.
                 "click taskItem0/btn", "frames 30", "show Go_MoneyBg/Tx_Money", "show UIStaffManagerView/Go_StaffPage/Tx_Count",

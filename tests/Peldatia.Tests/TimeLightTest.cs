@@ -12,7 +12,7 @@ namespace Peldatia.Tests
         {
             // The GM console moves the clock on an hour a tap.
             var (data, assets) = GameHost.NewGame("{\"UseGuide\": false, \"EnableGM\": true}");
-            var commands = new System.Collections.Generic.List<string> { "frames 60", "click Anchor/Agree", "frames 240",
+            var commands = new System.Collections.Generic.List<string> { "frames 60", "click Anchor/Agree", GameHost.LogIn, "frames 240",
                 // A second tap while the screen opens opens no second one.
                 "click Slider_BehaviorBg/Btn_Behavior", "click Slider_BehaviorBg/Btn_Behavior", "frames 30",
                 "show UITimeBehaviorView/ContentBg", "click ContentBg/Btn_Close", "frames 30", "tree #Layer-FullScreen",

@@ -14,7 +14,7 @@ namespace Peldatia.Tests
         {
             var data = Path.Combine(Path.GetTempPath(), "peldatia-tips-" + Guid.NewGuid().ToString("N"));
             var buy = new[] { "click Btn_Patient", "frames 20", "click UICashStationView/Content/Btn_Diamond", "frames 10" };
-            var commands = new List<string> { "frames 60", "click Anchor/Agree", "frames 240" };
+            var commands = new List<string> { "frames 60", "click Anchor/Agree", GameHost.LogIn, "frames 240" };
             commands.AddRange(buy);
             commands.AddRange(new[] { "show #Layer-Tip", "frames 150", "show #Layer-Tip", "show Go_DiamondBg" });
             // A new game's 50 diamonds pay for ten buses at 5 each; the eleventh is one too many.

@@ -15,7 +15,7 @@ namespace Peldatia.Tests
         public void TheShopAndTheRewardPopUpOpenAndCloseTwice()
         {
             var data = Path.Combine(Path.GetTempPath(), "peldatia-" + Guid.NewGuid().ToString("N"));
-            var output = GameHost.RunProcess(data, null, "frames 60", "click Anchor/Agree", "frames 240",
+            var output = GameHost.RunProcess(data, null, "frames 60", "click Anchor/Agree", GameHost.LogIn, "frames 240",
                 "click Go_Bottom/Btn_Shop", "frames 30", "tree UIRoot/#Layer-FullScreen",
                 "click UIShopView/Content/Btn_Close", "frames 30", "tree UIRoot/#Layer-FullScreen",
                 "click Go_Bottom/Btn_Shop", "frames 30", "tree UIRoot/#Layer-FullScreen",

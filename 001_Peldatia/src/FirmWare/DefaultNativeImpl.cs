@@ -8,8 +8,8 @@ namespace Peldatia.FirmWare
 {
     /// <summary>
     /// Native layer on Android, and under WebGLNativeImpl on the mini-game. No phone or mini-game SDK
-    /// runs here, so it answers as a plain stand-in: a visitor login as an adult, every ad played to
-    /// its end, every purchase unpaid.
+    /// runs here, so it answers as a plain stand-in: a visitor login (on Android also Google, no real
+    /// account) as an adult, every ad played to its end, every purchase unpaid, every text passed.
     /// </summary>
     internal class DefaultNativeImpl : NativeImpl
     {
@@ -17,13 +17,14 @@ namespace Peldatia.FirmWare
 
         public DefaultNativeImpl()
         {
-            LoginPlatorm = new[] { LoginPlatform.Visitor };
+            // An Android phone's SDK offers a Google log-in beside the visitor one.
+            LoginPlatorm = CommonUtility.IsAndroid ? new[] { LoginPlatform.Visitor, LoginPlatform.Google } : new[] { LoginPlatform.Visitor };
             serviceStatus = true;
         }
 
         /// <summary>
-        /// The visitor id is made once and kept in PlayerPrefs; the save key is derived from it.
-        /// The "1" message is what the game reads as a finished login.
+        /// The player id, the same for either platform, is made once and kept in PlayerPrefs; the
+        /// save key is derived from it. The "1" message is what the game reads as a finished login.
         /// </summary>
         public override void Login(LoginPlatform platform, Action<LoginPlatform, bool, string> result)
         {
@@ -45,6 +46,12 @@ namespace Peldatia.FirmWare
                 };
             }
             result(platform, true, "1");
+        }
+
+        /// <summary>Plain text passes the moderation check unchanged.</summary>
+        public override void CheckText(string txt, Action onFail, Action<string> onComplete)
+        {
+            onComplete(txt);
         }
 
         public override void PlayAdvertising(int adType, string adCfg, string callbackObjectName, string bussinessId)
