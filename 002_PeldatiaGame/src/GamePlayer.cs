@@ -175,9 +175,22 @@ namespace Peldatia.Game
             SaveToRemote(cb);
         }
         
+        /// <summary>
+        /// Uploads every saved table under the next data version; a successful upload is recorded
+        /// as the local data's version, so the next start keeps the local data.
+        /// </summary>
         private void SaveToRemote(Action<LocalCode,long> cb)
         {
-            DBLiteMgr.LoadAllData(LocalDataExtension.GetAllGameDataKeys(playerID));
+            var data = DBLiteMgr.LoadAllData(LocalDataExtension.GetAllGameDataKeys(playerID));
+            var ver = SDKStartUpModel.GetNewRemoteVersion((int)Peldatia.Base.PackageSetting.Instance.PkgVersionCode);
+            RemoteDataMgr.SaveToRemote(data, ver, Rotate(), (code, time) =>
+            {
+                if (code == LocalCode.SUCCESS)
+                {
+                    SDKStartUpModel.ReadRemoteData(ver, time, true);
+                }
+                cb?.Invoke(code, time);
+            });
         }
         
         public long Rotate()

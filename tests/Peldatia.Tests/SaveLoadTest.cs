@@ -6,22 +6,28 @@ using Xunit;
 
 namespace Peldatia.Tests
 {
-    /// <summary>Job 27: progress is saved encrypted through PlayerPrefs and comes back after a restart.</summary>
+    /// <summary>
+    /// Job 27: progress is saved encrypted through PlayerPrefs and comes back after a restart; a
+    /// damaged save is replaced by the cloud copy.
+    /// </summary>
     public class SaveLoadTest
     {
         const string Money = "UIHomePageView/Go_Top/Go_MoneyBg";
         const string Nurse = "Content/Item0";
 
         [Fact]
-        public void HiredStaffAndSpentMoneyComeBackAndADamagedSaveShowsTheNotice()
+        public void HiredStaffAndSpentMoneyComeBackAndADamagedSaveIsRestoredFromTheCloudCopy()
         {
             // A new game holds its saves until the first guide is done (GuideModel, DBLiteMgr.SetDontSave);
             // the system settings asset turns the guide off so this rests on saving alone.
             var (data, assets) = GameHost.NewGame("{\"UseGuide\": false}");
 
-            var first = GameHost.RunProcess(data, assets, "frames 100", "click Anchor/Agree", "frames 300",
+            var first = GameHost.RunProcess(data, assets, "frames 100", "click Anchor/Agree", GameHost.LogIn, "frames 300",
                 "click Btn_Staff", "frames 30", "click Item0/Tween/btnAdd", "frames 30", "click Item0/Tween/btnAdd",
-                "frames 30", "show " + Nurse, "click UIStaffManagerView/Btn_Close", "frames 60", "show " + Money);
+                "frames 30", "show " + Nurse, "click UIStaffManagerView/Btn_Close", "frames 60",
+                // A purchase uploads the save: the cloud copy (ShopModel.PayResult).
+                "click Go_Bottom/Btn_Shop", "frames 30", "click sale/temp_0/shopBtn/dBtn", "frames 10", "click UIShopView/Content/Btn_Close",
+                "frames 60", "show " + Money);
             var again = GameHost.RunProcess(data, assets, "frames 90", "show " + Money,
                 "click Btn_Staff", "frames 30", "show " + Nurse);
 
@@ -42,11 +48,16 @@ namespace Peldatia.Tests
             setting[setting.Length - 17] ^= 0xFF;
             prefs["SettingData10001_0"] = Convert.ToBase64String(setting);
             File.WriteAllText(prefsFile, prefs.ToJsonString());
-            var damaged = GameHost.RunProcess(data, assets, "frames 90", "show GetBackTitleDialog");
+            var damaged = GameHost.RunProcess(data, assets, "frames 90", "show GetBackTitleDialog", "click GetBackTitleDialog/Button");
+            var restored = GameHost.RunProcess(data, assets, "frames 90", "click Btn_Staff", "frames 30", "show " + Nurse);
 
             Assert.Contains("GetBackTitleDialog/Content: Data error, please restart.", damaged);
             Assert.Contains("sdk：创建玩家 False", damaged);
             Assert.DoesNotContain("进入状态GameWorld", damaged);
+            // Its OK asks for the cloud copy on the next start, which then plays on.
+            Assert.Contains("sdk：将存档保存到本地成功", restored);
+            Assert.Contains("进入状态GameWorld", restored);
+            Assert.Contains("Item0/Tween/count: 2/4", restored);
         }
     }
 }
