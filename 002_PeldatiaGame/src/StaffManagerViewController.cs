@@ -589,7 +589,7 @@ namespace Peldatia.Game
                 foreach (var otherState in otherStateList)
                 {
                     var otherStateValue = entityPrison.GetProperty(otherState.type);
-                    var max = otherStateValue.Item2;
+                    float max = otherStateValue.Item2;
                     // An attribute counts as low when value divided by max falls below the model's
                     // lowAttrTips threshold. Each low attribute gets one icon and lights the red
                     // point.

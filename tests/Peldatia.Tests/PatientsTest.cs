@@ -15,10 +15,10 @@ namespace Peldatia.Tests
             // did there. Its guide talks first; the bus with the first patients comes after it.
             // Each part's output ends where the host answers `click part-N`.
             var (data, assets) = GameHost.NewGame("{}");
-            var parts = GameHost.RunProcess(data, assets, "frames 100", "click Anchor/Agree", "frames 300", "click MaskRoot", "frames 90",
+            var parts = GameHost.RunProcess(data, assets, "frames 100", "click Anchor/Agree", GameHost.LogIn, "frames 300", "click MaskRoot", "frames 90",
                 "click MaskRoot", "frames 3600", "show Go_PatientBg/Tx_Patient", "click Btn_Patinets", "frames 40", "show UIPatientsView", "click part-1",
                 // Details of the mild cases lead to their list, and a row to that patient.
-                "click Content/Item(Clone)/BtnDetails", "frames 40", "show UIStaffManagerView/Go_PatientPage", "click part-2",
+                "click Content/Item(Clone)/BtnDetails", "frames 40", "show UIStaffManagerView/Go_PatientPage", "tree ScrollEx_Patients", "click part-2",
                 "click PatientItem(Clone)/Btn", "frames 60", "show UIPatientDetailView", "click part-3",
                 // The state page shows the lowest needs and keeps them up to date as they fall.
                 "click Tab/Btn_State", "frames 30", "show UIPatientDetailView", "click part-4",
@@ -30,6 +30,10 @@ namespace Peldatia.Tests
             Assert.Contains("Info/PatientCount: " + patients, parts[0]);
 
             var name = Regex.Match(parts[1], @"PatientItem\(Clone\)/Name: (.+)").Groups[1].Value.Trim();
+            // A need is low below a fraction of its maximum: the rows' low-need icons (three needs
+            // each) are no more than the header's count of low patients allows.
+            var low = (int)GameHost.Number(parts[1], @"Tx_PatientLowCount: \w+: (\d+) low");
+            Assert.InRange(Regex.Matches(parts[1], @"/Attribute/Child").Count, 0, 3 * low);
             Assert.Contains("Tx_Name: " + name, parts[2]);
             Assert.Matches(@"Tx_SleepDay: \d+ nights to go", parts[2]);
 
