@@ -21,7 +21,7 @@ namespace Peldatia.Tests
         {
             var (data, assets) = GameHost.NewGame("{}");
             GameHost.TablesFromBundle(assets);
-            var output = GameHost.RunProcess(data, assets, "frames 60", "click Anchor/Agree", "frames 300", "show UIHomePageView/Go_Top/Go_MoneyBg");
+            var output = GameHost.RunProcess(data, assets, "frames 60", "click Anchor/Agree", GameHost.LogIn, "frames 300", "show UIHomePageView/Go_Top/Go_MoneyBg");
             Assert.Contains("[assets] bundle " + Path.Combine(AppContext.BaseDirectory, "Assets", "StreamingAssets", "Windows", "BundleAssets", "ttableroot.ab"), output);
             Assert.Contains("Go_MoneyBg/Tx_Money: 2,000", output);
         }

@@ -48,6 +48,13 @@ namespace Peldatia.FirmWare
             result(platform, true, "1");
         }
 
+        /// <summary>The cloud copy (kept by NativeImpl.SaveData under PLAYER_DATA) is deleted.</summary>
+        public override void DeleteRemoteData(Action<bool> onFinish)
+        {
+            PlayerPrefs.DeleteKey("PLAYER_DATA");
+            onFinish(true);
+        }
+
         /// <summary>Plain text passes the moderation check unchanged.</summary>
         public override void CheckText(string txt, Action onFail, Action<string> onComplete)
         {
