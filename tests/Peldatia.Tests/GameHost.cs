@@ -39,6 +39,9 @@ namespace Peldatia.Tests
         public static long Number(string output, string pattern) =>
             long.Parse(Regex.Match(output, pattern).Groups[1].Value.Replace(",", ""));
 
+        /// <summary>The player's cash, read from the game (the home page's figure may still be counting up to it).</summary>
+        public static long Cash() => (long)Type.GetType("Peldatia.Game.BagController, game").GetMethod("GetCashNum").Invoke(null, null);
+
         public static string Do(params string[] commands)
         {
             var output = "";

@@ -5,7 +5,6 @@ namespace Peldatia.Tests
     /// <summary>Job 8: building Ward B from a tap on it in the world, and speeding the build up.</summary>
     public class RoomBuildingTest
     {
-        const string Cash = @"UIHomePageView/Go_Top/Go_MoneyBg/Tx_Money: ([\d,]+)";
         const string Diamonds = @"Go_DiamondBg/Tx_Diamond: ([\d,]+)";
 
         [Fact]
@@ -19,10 +18,11 @@ namespace Peldatia.Tests
             var cost = GameHost.Number(offer, @"Btn_Build/Tx_Value: ([\d,]+)");
             Assert.Equal(500, cost);
 
-            var built = GameHost.Do("click UIRoomBuildingView/ContentBg/Btn_Build", "show UIHomePageView", "frames 30",
-                "tree Room_1102", "show UIBuildFasterView");
+            var cash = GameHost.Cash();
+            GameHost.Do("click UIRoomBuildingView/ContentBg/Btn_Build");
             // Income may land in the same frame, so up to half the cost may come back.
-            Assert.InRange(GameHost.Number(offer, Cash) - GameHost.Number(built, Cash), cost / 2, cost);
+            Assert.InRange(cash - GameHost.Cash(), cost / 2, cost);
+            var built = GameHost.Do("show UIHomePageView", "frames 30", "tree Room_1102", "show UIBuildFasterView");
             Assert.Contains("Room_1102/room_1102_2(Clone)", built);
             Assert.DoesNotContain("room_1102_1(Clone)", built);
             Assert.Contains("UIBuildFasterView/ContentBg/Tx_Name: Ward B", built);

@@ -5,7 +5,6 @@ namespace Peldatia.Tests
     /// <summary>Job 9: Ward A's figures from a tap on it in the world, and a furniture upgrade.</summary>
     public class RoomInfoTest
     {
-        const string Cash = @"UIHomePageView/Go_Top/Go_MoneyBg/Tx_Money: ([\d,]+)";
         const string RoomIncome = @"Go_Money/Tx_Money: (\d+)";
         const string FurIncome = @"Tran_Ability/ability_1/text: (\d+)";
 
@@ -18,9 +17,11 @@ namespace Peldatia.Tests
             Assert.Contains("Top/Tx_RoomName: Ward A", before);
             var cost = GameHost.Number(before, @"Btn_FurUpgrade/Tx_Value: ([\d,]+)");
 
-            var after = GameHost.Do("click UIRoomInfoView/Go_InfoBg/Mid/Info/Btn_FurUpgrade", "show UIHomePageView", "frames 30", "show UIRoomInfoView");
+            var cash = GameHost.Cash();
+            GameHost.Do("click UIRoomInfoView/Go_InfoBg/Mid/Info/Btn_FurUpgrade");
             // Income may land in the same frame, so up to half the cost may come back.
-            Assert.InRange(GameHost.Number(before, Cash) - GameHost.Number(after, Cash), cost / 2, cost);
+            Assert.InRange(cash - GameHost.Cash(), cost / 2, cost);
+            var after = GameHost.Do("frames 30", "show UIRoomInfoView");
             Assert.True(GameHost.Number(after, RoomIncome) > GameHost.Number(before, RoomIncome), "room income did not rise");
             Assert.True(GameHost.Number(after, FurIncome) > GameHost.Number(before, FurIncome), "furniture figure did not rise");
 

@@ -13,15 +13,16 @@ namespace Peldatia.Tests
             // At the limit the hire button is gone; dismissing one makes room.
             if (GameHost.Do("show Item0/Tween/count").Contains("4/4"))
                 GameHost.Do("click Item0/Tween/btnReduce", "frames 10");
-            var before = GameHost.Do("show Item0", "show Go_MoneyBg/Tx_Money");
+            var before = GameHost.Do("show Item0");
             var nurses = GameHost.Number(before, @"Item0/Tween/count: (\d+)/4");
             var price = GameHost.Number(before, @"Item0/Tween/btnAdd/value: ([\d,]+)");
-            var money = GameHost.Number(before, @"Tx_Money: ([\d,]+)");
+            var money = GameHost.Cash();
 
-            var after = GameHost.Do("click Item0/Tween/btnAdd", "show Go_MoneyBg/Tx_Money", "frames 10", "show UIStaffManagerView");
+            GameHost.Do("click Item0/Tween/btnAdd");
+            // The price is shown rounded to whole coins, so the difference may be one off.
+            Assert.InRange(GameHost.Cash(), money - price - 1, money - price + 1);
+            var after = GameHost.Do("frames 10", "show UIStaffManagerView");
             Assert.Equal(nurses + 1, GameHost.Number(after, @"Item0/Tween/count: (\d+)/4"));
-            // Money and price are shown rounded to whole coins, so their difference may be one off.
-            Assert.InRange(GameHost.Number(after, @"Tx_Money: ([\d,]+)"), money - price - 1, money - price + 1);
             // Every hired member of staff walks the world with a bubble on the bubble layer.
             var staff = GameHost.Number(after, @"Tx_Count: (\d+)/");
             var bubbles = Regex.Matches(GameHost.Do("tree UIStaffBubbleView/Content"), @"Content/[^/\r\n]+\r?$", RegexOptions.Multiline).Count;
