@@ -208,7 +208,11 @@ namespace Peldatia.FirmWare
                     return check;
 
                 //包内AB没有Patcher中 == e包内直接加载
+#if UNITY_ANDROID && !UNITY_EDITOR
                 return "jar:file://" + StreammingFolder + "/" + StreamingFolderNameInPlatform + "/" + checkSample;
+#else
+                return StreammingFolder + "/" + StreamingFolderNameInPlatform + "/" + checkSample;
+#endif
             }
             catch (Exception ex)
             {
@@ -254,6 +258,8 @@ namespace Peldatia.FirmWare
         {
             IO.DeleteFolder(PatcherCacheFolder_Field, null);
             Directory.CreateDirectory(PatcherCacheFolder_Field);
+            AllFilesInPatcher.Clear();
+            PatcherFilesScanFinished = false;
         }
 
         public static System.Collections.IEnumerator ScanPatcherFiles()
