@@ -117,7 +117,7 @@ namespace Peldatia.FirmWare
 
         private void ResetLongPressClick()
         {
-            _longPressStartTime = 0;
+            _longPressStartTime = float.MaxValue;
             if (LongPressTicker > 0)
             {
                 TimerMgr.CancelTicker(LongPressTicker);
