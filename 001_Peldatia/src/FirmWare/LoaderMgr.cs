@@ -779,8 +779,8 @@ namespace Peldatia.FirmWare
             }
             internal static void ReleaseAsset(string assetPath)
             {
-                if (ABundleLoader._asset2bundle.TryGetValue(assetPath, out string bundlePath))
-                    ABundleLoader._asset2bundle.Remove(assetPath);
+                // A bundle loaded for a non-resident asset is released when its load finishes; the
+                // asset keeps its lookup entry so it can be loaded again.
             }
             internal static void ClearInit()
             {
@@ -946,7 +946,9 @@ namespace Peldatia.FirmWare
                 yield return content;
                 if (content.Failed)
                 {
-                    onLoadFinishCallBack?.Invoke((int)content.Code, null);
+                    int failCode = (int)content.Code;
+                    content.Release();
+                    onLoadFinishCallBack?.Invoke(failCode, null);
                     yield break;
                 }
                 if (content.Deps != null)
@@ -992,7 +994,9 @@ namespace Peldatia.FirmWare
                 yield return content;
                 if (content.Failed)
                 {
-                    onLoadFinishCallBack?.Invoke((int)content.Code, null);
+                    int failCode = (int)content.Code;
+                    content.Release();
+                    onLoadFinishCallBack?.Invoke(failCode, null);
                     yield break;
                 }
                 if (content.Deps != null)
@@ -1034,7 +1038,9 @@ namespace Peldatia.FirmWare
                 yield return content;
                 if (content.Failed)
                 {
-                    onLoadFinishCallBack?.Invoke((int)content.Code);
+                    int failCode = (int)content.Code;
+                    content.Release();
+                    onLoadFinishCallBack?.Invoke(failCode);
                     yield break;
                 }
                 if (content.Deps != null)
