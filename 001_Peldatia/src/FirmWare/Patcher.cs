@@ -65,7 +65,7 @@ namespace Peldatia.FirmWare
 				{
 					VerBrief = new VersionBrief
 					{
-						latest = (int)AssetLoadCtrlLib.OverrideVersionValue(repo).buildIn,
+						latest = (int)AssetLoadCtrlLib.OverrideVersionValue(repo).latest,
 						version = (int)AssetLoadCtrlLib.OverrideVersionValue(repo).CurVersion,
 						forceUpdate = repo.force,
 						PatchingInfo = AssetLoadCtrlLib.OverrideVersionValue(repo).PatchingInfo
