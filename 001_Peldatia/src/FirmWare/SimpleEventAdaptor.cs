@@ -167,8 +167,9 @@ namespace Peldatia.FirmWare
         }
 
         /// <summary>
-        /// Decides whether a release counts as a click. A release within 0.25 seconds of the end of
-        /// a long press is ignored, as is any release that moved 50 or more units on either axis.
+        /// Decides whether a release counts as a click. A release that ends a long press, or comes
+        /// within 0.25 seconds of one, is ignored, as is any release that moved 50 or more units on
+        /// either axis.
         /// </summary>
         private void CheckClickType(PointerEventData evt)
         {
@@ -178,7 +179,8 @@ namespace Peldatia.FirmWare
                 ResetDoubleClick();
             }
 
-            if (Time.realtimeSinceStartup - this.LongPressStartTime < ClickInterval)
+            if (Time.realtimeSinceStartup - this.LongPressStartTime < ClickInterval
+                || (_lastPointerDownTime > 0 && this.LongPressStartTime > _lastPointerDownTime))
                 return;
 
             if(Mathf.Abs(Input.mousePosition.x - PointX) < ClickMaxOffset 
