@@ -46,7 +46,7 @@ namespace Peldatia.FirmWare
                 var uiGo = new GameObject("UIRoot");
                 uiGo.layer = LayerDefine.UI;
                 UiRoot = uiGo.AddComponent<RectTransform>();
-                UiRoot.SetParent(root.transform);
+                UiRoot.SetParent(root.transform, false);
                 UiRoot.anchorMin = Vector2.zero;
                 UiRoot.anchorMax = Vector2.one;
                 UiRoot.sizeDelta = Vector2.zero;
