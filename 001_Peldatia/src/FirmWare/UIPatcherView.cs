@@ -211,7 +211,8 @@ namespace Peldatia.FirmWare
                 onClick = () =>
                 {
                     // 65540是更新
-                    LoadingView.ProcessRoot.SetActive(true);
+                    if (LoadingView != null)
+                        LoadingView.ProcessRoot.SetActive(true);
                     callback(65540);
                 },
                 onCloseListener = () =>
@@ -287,7 +288,8 @@ namespace Peldatia.FirmWare
                 btnString1 = "继续加载",
                 btnString2 = "退出加载",
             });
-            LoadingView.ProcessRoot.SetActive(false);
+            if (LoadingView != null)
+                LoadingView.ProcessRoot.SetActive(false);
         }
 
         #endregion
@@ -385,12 +387,14 @@ namespace Peldatia.FirmWare
                 if (texture)
                 {
                     RawImageBg1.texture = texture;
+                    RawImageBg1.color = Color.white;
                 }
 
                 texture = SplashManager.LoadingBg2;
                 if (texture)
                 {
                     RawImageBg2.texture = texture;
+                    RawImageBg2.color = Color.white;
                 }
             }
 
