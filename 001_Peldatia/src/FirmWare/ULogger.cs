@@ -25,11 +25,13 @@ namespace Peldatia.FirmWare
         static LogLevel llv = LogLevel.NONE;
         public static LogLevel LogLv { get { return llv; } set { llv = value; } }
 
+        [System.ThreadStatic]
+        private static StringBuilder _threadBuilder;
+
         /// <summary>
-        /// The pick depends on Thread.IsBackground, so two background threads still share one
-        /// buffer.
+        /// Each thread gets its own buffer, created on first use.
         /// </summary>
-        private static StringBuilder Builder { get { return System.Threading.Thread.CurrentThread.IsBackground ? _subThreadBuilder : _mainThreadBuilder; } }
+        private static StringBuilder Builder { get { return _threadBuilder ?? (_threadBuilder = new StringBuilder(1024)); } }
 
         #region 配置样式
 
@@ -308,12 +310,12 @@ namespace Peldatia.FirmWare
         }
 
         /// <summary>
-        /// Channels are each scaled to 0-255 and written as two hex digits; for example, red 1,
-        /// green 0.5, blue 0, alpha 1 gives "ff7f00ff".
+        /// Channels are each scaled to 0-255 and written as two hex digits after a '#'; for example, red 1,
+        /// green 0.5, blue 0, alpha 1 gives "#ff7f00ff".
         /// </summary>
         private static string ColorToHex(this Color color)
         {
-            return string.Format("{0}{1}{2}{3}",
+            return string.Format("#{0}{1}{2}{3}",
                 ((int)(color.r * 255)).ToString("x2"),
                 ((int)(color.g * 255)).ToString("x2"),
                 ((int)(color.b * 255)).ToString("x2"),
