@@ -19,7 +19,7 @@ namespace Peldatia.FirmWare
                 h = highIndex;
                 l = lowIndex;
                 ++lowIndex;
-                if (0 == ++lowIndex)
+                if (0 == lowIndex)
                 {
                     ++lowIndex;
                     ++highIndex;
