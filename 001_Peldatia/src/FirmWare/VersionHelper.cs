@@ -100,7 +100,10 @@ namespace Peldatia.FirmWare
                 , commit
                 , resStr =>
                 {
-                    NetPatchVersion resBind = JsonConvert.DeserializeObject<NetPatchVersion>(resStr) as NetPatchVersion;
+                    NetPatchVersion resBind = null;
+                    try { resBind = JsonConvert.DeserializeObject<NetPatchVersion>(resStr) as NetPatchVersion; }
+                    catch (JsonException e) { Debug.LogError(e.Message); }
+                    if (resBind == null) return;
                     data.localStages.Add(resBind.stages);
                     //第一层存储的是计算完毕的包内数据与本地缓存数据的交集
 
@@ -142,7 +145,7 @@ namespace Peldatia.FirmWare
             {
                 data = last;//已经有记录数据
             }
-            string commit = "";
+            string commit = JsonConvert.SerializeObject(data);
             CurVersionName = "CurVersionName";
             Debug.Log($"103010{commit}漂亮饭101010");
             WebGLLoadManager.fetchJson(
@@ -150,7 +153,10 @@ namespace Peldatia.FirmWare
                 , commit
                 , resStr =>
                 {
-                    if (JsonConvert.DeserializeObject(resStr, typeof(NetPatchVersion)) is NetPatchVersion info)
+                    NetPatchVersion info = null;
+                    try { info = JsonConvert.DeserializeObject(resStr, typeof(NetPatchVersion)) as NetPatchVersion; }
+                    catch (JsonException) { }
+                    if (info != null)
                     {
                         NetPatchInfo rd = info.data;
                         CurVersionNumber = (uint)rd.verCode;
@@ -277,7 +283,7 @@ namespace Peldatia.FirmWare
                     {
                         downIndx += 1;
                         if (index + 1 < patchNeedFilesCount) DownFile(url, index + 1);
-                        else callback(0);
+                        else { LocalDataUtils.SaveVersionBuild(); callback(0); }
                     }
                     else if (result == 2)
                     {
@@ -322,6 +328,8 @@ namespace Peldatia.FirmWare
                                 catch (Exception)
                                 {
                                     Debug.Log($"data.zip下文件:{Path.Combine(destFileDir, hashParNm)} 是否存在:{File.Exists(Path.Combine(destFileDir, hashCompleteNm))}");
+                                    callback((int)ComLoadState.Error);
+                                    return;
                                 }
                                 fullProgress = downIndx / patchNeedFilesCount;
                                 downIndx += 1;
@@ -331,7 +339,7 @@ namespace Peldatia.FirmWare
                                     Debug.LogWarning($"{downIndx}/{patchNeedFilesCount},{index + 1}/{patchNeedFilesCount}下一目录继续");
                                     DownFile(url, index + 1);
                                 }
-                                else callback(0);
+                                else { LocalDataUtils.SaveVersionBuild(); callback(0); }
                             }
                             catch (Exception e)
                             {
@@ -355,7 +363,7 @@ namespace Peldatia.FirmWare
             }
 
             if (patchNeedFilesCount > 0) DownFile(DownRoot, 0);
-            LocalDataUtils.SaveVersionBuild();
+            else LocalDataUtils.SaveVersionBuild();
         }
 
 
