@@ -37,7 +37,7 @@ namespace Peldatia.FirmWare
                     }
                 }
 
-                callback(-1, null);
+                if (retryCount >= DownloadRetryCount) callback(-1, null);
                 ++retryCount;
 
                 yield return new WaitForSeconds(0.5f);
