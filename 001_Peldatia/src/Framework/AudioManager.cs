@@ -199,7 +199,7 @@ namespace Peldatia.Framework
             };//生成声音实例之后，很难知道物体是否已经销毁或者被清除 
             var source = AudioChannelFreeSource[channel].Count > 0
                 ? AudioChannelFreeSource[channel].Pop()
-                : CreateInternalAudioSource(channel, soundData.playObject);
+                : CreateInternalAudioSource(channel, self);
 
 
             if (!PlayingChanneles[channel].Contains(soundData.PlayId))
@@ -227,7 +227,7 @@ namespace Peldatia.Framework
 
                 if (loop > 0)
                 {
-                    soundData.areadlyPlayCount = 1;
+                    soundData.areadlyPlayCount = 0;
                     soundData.TickerId = TimerMgr.StartTimeTick(0f, null, _ =>
                     {
                         soundData.areadlyPlayCount += 1;
@@ -271,11 +271,11 @@ namespace Peldatia.Framework
                 if (kv.Value.PlayId == ulong.MaxValue)
                     break;
                 //是玩家
-                var gameObject = kv.Value.AudioSource.transform.parent.gameObject;
+                var gameObject = kv.Value.playObject;
                 if (gameObject != monoAdaptor.gameObject)
                     continue;
 
-                if (kv.Value.areadlyPlayCount == 0)
+                if (kv.Value.AudioSource != null)
                 {
                     //没有自动结束，结束本声音
                     Stop(kv.Key);
@@ -293,17 +293,22 @@ namespace Peldatia.Framework
             var needRemove = PlayingSoundDatas.Keys.ToList().Where(x => x == playId);
             foreach (var key in needRemove)
             {
-                if (!PlayingSoundDatas.TryGetValue(key, out var soundData))
+                if (!PlayingSoundDatas.TryGetValue(key, out var soundData) || soundData.AudioSource == null)
                     continue;
 
                 //处理资源信息
                 if (runFinishCallback)
+                {
                     soundData.Callback();
+                    continue;
+                }
 
+                TimerMgr.CancelTicker(soundData.TickerId);
                 soundData.AudioSource.Stop();
                 soundData.playObject = null;
 
                 AudioChannelFreeSource[soundData.Channel].Add(soundData.AudioSource);
+                soundData.Reset();
 
                 if (PlayingChanneles.TryGetValue(soundData.Channel, out var value))
                     value.Remove(key);
@@ -335,7 +340,7 @@ namespace Peldatia.Framework
         /// <returns></returns>
         public static bool SoundIsPlaying(ulong playId)
         {
-            return PlayingSoundDatas.ContainsKey(playId) && PlayingSoundDatas[playId].playObject != null;
+            return PlayingSoundDatas.ContainsKey(playId) && PlayingSoundDatas[playId].AudioSource != null;
         }
 
         /// <summary>
