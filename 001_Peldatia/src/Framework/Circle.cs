@@ -34,7 +34,7 @@ namespace Peldatia.Framework
         /// <returns></returns>
         public Vector2 GetInnerPoint()
         {
-            Vector2 point = Center + new Vector2(Random.Range(-Radius, Radius), Random.Range(-Radius, Radius)).normalized * Radius;
+            Vector2 point = Center + Random.insideUnitCircle * Radius;
             return point;
         }
     }
