@@ -87,11 +87,17 @@ namespace DG.Tweening
         public static T Play<T>(this T t) where T : Tween
         {
             if (!Alive(t) || t.parent != null || t.isPlaying) return t;
-            // One that played backwards to its start plays forwards again (the project's
-            // DOTweenSequence.Play, "play from the start", shows a view again after PlayReverse).
-            if (t.isBackwards && t.isComplete) { t.isBackwards = false; t.isComplete = false; }
             Run(t);
             return t;
+        }
+
+        /// <summary>Rewinds and plays forwards from the start.</summary>
+        public static void Restart(this Tween t, bool includeDelay = true)
+        {
+            if (!Alive(t) || t.parent != null) return;
+            t.Rewind(includeDelay);
+            t.isBackwards = false;
+            Run(t);
         }
 
         static void Run(Tween t)

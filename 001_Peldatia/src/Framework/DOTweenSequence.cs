@@ -456,7 +456,7 @@ public class DOTweenSequence : MonoBehaviour
     /// </summary>
     public void Play()
     {
-        DOPlay();
+        m_Tween.Restart();
     }
 
     /// <summary>
