@@ -62,8 +62,14 @@ namespace Peldatia.Framework
             get => _vk[val];
             set
             {
-                // Setting through the value indexer does not remove the value's old key, nor the
-                // key's old value, from the other map.
+                // Setting through the value indexer first removes the value's old key and the
+                // key's old value from the other map.
+                TK oldKey;
+                if (_vk.TryGetValue(val, out oldKey))
+                    _kv.Remove(oldKey);
+                TV oldVal;
+                if (_kv.TryGetValue(value, out oldVal))
+                    _vk.Remove(oldVal);
                 _vk[val] = value;
                 _kv[value] = val;
             }
@@ -74,7 +80,14 @@ namespace Peldatia.Framework
             get => _kv[key];
             set
             {
-                // Overwriting a key leaves its previous value still mapped back to it in _vk.
+                // Overwriting a key first removes its previous value from _vk and the value's
+                // previous key from _kv.
+                TV oldVal;
+                if (_kv.TryGetValue(key, out oldVal))
+                    _vk.Remove(oldVal);
+                TK oldKey;
+                if (_vk.TryGetValue(value, out oldKey))
+                    _kv.Remove(oldKey);
                 _kv[key] = value;
                 _vk[value] = key;
             }
