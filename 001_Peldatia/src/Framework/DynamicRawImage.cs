@@ -21,8 +21,8 @@ public class DynamicRawImage : RawImage, IDynamicTextureHolder
     private bool loadingFlag = false;
     public void LoadTexture(string assetPath, Action<int> callBack)
     {
-        // A call made while a load is pending is dropped, not queued, and its callback never runs.
-        if (loadingFlag)
+        // A call for the path already pending is dropped, not queued, and its callback never runs.
+        if (loadingFlag && assetPath == path)
             return;
 
         loadingFlag = true;
