@@ -214,7 +214,7 @@ public class Effect : WorldEventAdaptor
                 }
             }
 
-            _canvas.enabled = false;
+            if (_canvas != null) _canvas.enabled = false;
             // Parked under EffectRoot with worldPositionStays false.
             transform.SetParent(EffectRoot.Instance.transform, false);
             transform.position = Vector3.zero;
@@ -255,6 +255,12 @@ public class Effect : WorldEventAdaptor
         AutoFree = autoFree;
         DoFilter = doFilter;
         AutoStop = autoStop;
+        if (DoFilter && _canvas == null)
+        {
+            _canvas = GetComponent<Canvas>();
+            if (_canvas == null)
+                _canvas = gameObject.AddComponent<Canvas>();
+        }
     }
 
     protected override void Awake()
@@ -304,7 +310,7 @@ public class Effect : WorldEventAdaptor
     {
         if (!DoFilter || DoFilterCount >= 10)
         {
-            _canvas.enabled = false;
+            if (_canvas != null) _canvas.enabled = false;
             gameObject.SetActive(true);
         }
 
@@ -335,10 +341,11 @@ public class Effect : WorldEventAdaptor
 
     protected override void OnDestroy()
     {
-        // Cached decides which collection still holds this effect.
+        // Cached means the effect has been in the free cache; it may have been reused since.
         if (Cached)
         {
             EffectManager.FreeCache[pathCode].Remove(this); //destroy from cache table
+            EffectManager.ActivateEffects.Remove(this);
         }
         else
         {
