@@ -72,7 +72,7 @@ public static class EffectManager
         int count = ActivateEffects.Count;
         for (int i = count - 1; i >= 0; i--)
         {
-            if (ActivateEffects[i] == null)
+            if (i >= ActivateEffects.Count || ActivateEffects[i] == null)
                 continue;
 
             ActivateEffects[i].Free();
@@ -132,7 +132,7 @@ public static class EffectManager
         foreach (var item in toPrealloc) //路径{key  加载数量{Value
         {
             int alreadyLoad;//已加载数量
-            if (FreeCache.TryGetValue(item.Key, out CapList<Effect> list))
+            if (FreeCache.TryGetValue(Assets.GetAssetPath(Assets.FX_ROOT, "fx_" + item.Key).GetHashCode(), out CapList<Effect> list))
             {
                 alreadyLoad = list.Count;
             }
@@ -147,6 +147,7 @@ public static class EffectManager
                 {
                     effect.gameObject.SetActive(false);
                 });
+                alreadyLoad = 1;
             }
 
             if (alreadyLoad <= item.Value)
