@@ -19,9 +19,9 @@ namespace Peldatia.Framework
                 return;
             }
 
-            // T must match the element type. A collection of another vector type fails this cast
-            // and is written as null, even though CanConvert accepted it.
-            var list = (value as IEnumerable<T>)?.ToArray();
+            // Elements are written by their own vector type, so any collection CanConvert
+            // accepts is written, whatever T is.
+            var list = (value as System.Collections.IEnumerable)?.Cast<object>().ToArray();
             if (list == null)
             {
                 writer.WriteNull();
