@@ -31,7 +31,7 @@ public struct Fan
     public Line[] GetEdges()
     {
         // All three Lines start at Center. The first two end Radius away along tRight and p0, and
-        // the third ends at the point tBack itself.
+        // the third ends Radius away along tBack.
         var tCenter = this.Center;
         var tAngle = this.Angle;
         var tRadius = this.Radius;
@@ -44,7 +44,7 @@ public struct Fan
         return new Line[] {
             new Line(tCenter, p1), 
             new Line(tCenter, p2),
-            new Line(tCenter, tBack)
+            new Line(tCenter, tCenter + tBack * tRadius)
         };
     }
 }
