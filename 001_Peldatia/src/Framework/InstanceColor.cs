@@ -35,8 +35,9 @@ public sealed class InstanceColor : MonoBehaviour
 
     void Awake()
     {
-        // The starting colour is read from the shared material's main colour.
-        _color = self.sharedMaterial.color;
+        // When no colour is stored, the starting colour is read from the shared material's main colour.
+        if (_color == default)
+            _color = self.sharedMaterial.color;
     }
 
     void OnEnable()
