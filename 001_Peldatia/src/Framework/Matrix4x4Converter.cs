@@ -84,11 +84,11 @@ namespace Peldatia.Framework
         }
 
         /// <summary>
-        /// False means Json.NET never calls ReadJson, so this converter only affects writing.
+        /// True means Json.NET calls ReadJson, so this converter affects both reading and writing.
         /// </summary>
         public override bool CanRead
         {
-            get { return false; }
+            get { return true; }
         }
 
         /// <summary>
