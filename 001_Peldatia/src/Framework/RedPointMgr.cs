@@ -378,8 +378,9 @@ namespace Peldatia.Framework
                         var index1 = item2.Item3;
                         var fisrtPointID = pointList[0];
                         
-                        // The first id must have been created, or the dictionary lookup throws.
-                        var tmpBranch = PointInBranch[fisrtPointID];
+                        // Ids that have not been created yet are skipped.
+                        if (!PointInBranch.TryGetValue(fisrtPointID, out var tmpBranch))
+                            continue;
                         tmpBranch.RefreshAssignPoint(fisrtPointID, new Tuple<int, int>(index0, -1), currentMatchValue);
                         
                         if (pointList.Count > 1)
@@ -452,7 +453,7 @@ namespace Peldatia.Framework
                     var removeList = new Dictionary<int, Performer>();
                     // Each observer gets only the ids it listens to that changed; observers with
                     // none are skipped and those with a null caller are removed afterwards.
-                    foreach (var item in ObserversHashCodes)
+                    foreach (var item in ObserversHashCodes.ToList())
                     {
                         if (item.Value.Caller == null)
                         {
