@@ -175,6 +175,7 @@ namespace Peldatia.Framework
             {
                 LogProxy.LogError("主场景Root 没有找到!");
                 errorCode = -1;
+                onInitScene?.Invoke(errorCode);
             }
             else
             {
