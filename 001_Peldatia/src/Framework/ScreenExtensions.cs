@@ -96,15 +96,15 @@ namespace Peldatia.Framework
             var horizontalByScreen = resolutionSliceHMax / resolutionSliceHMin;
 
 
-            StrangeWidth = resolutionSliceHMax * ((screenSliceHMax / screenSliceHMin) / horizontalByResolution -
-                                                  horizontalByScreen / horizontalByScreen);
+            StrangeWidth = resolutionSliceHMax * (horizontalByResolution / horizontalByScreen -
+                                                  1f);
 
             var verticalByResolution = Mathf.Abs(resolutionSliceHMax / resolutionSliceHMin);
 
             var verticalByScreen = screenSliceHMax / screenSliceHMin;
 
             StrangeHeight = resolutionSliceHMin *
-                            (verticalByScreen / verticalByResolution - verticalByScreen / verticalByResolution);
+                            (verticalByResolution / verticalByScreen - 1f);
         }
 
         public static Vector2 AdjustScreenPos(this Vector2 screenPoint)
