@@ -23,6 +23,7 @@ public class GridLayoutGroupEx : GridLayoutGroup
     {
         // Clearing the flag on each enable lets the next ResetSize recompute the cell size.
         m_selfAdaption = false;
+        base.OnEnable();
     }
 
     public void ResetSize()
