@@ -692,7 +692,7 @@ namespace Peldatia.Game
                         //情况2：满足条件，且游戏内一天内已经推送过一次
                         if (hasGameTimePush[_sceneModel.CurSceneData.sceneId].Contains(adPushCfg.id))
                         {
-                            result = false;
+                            return false;
                         }
                         return true;
                     }
@@ -933,7 +933,7 @@ namespace Peldatia.Game
             var path = adCfg.carPrefab;
             if (_adCarItems.ContainsKey(adId))
             {
-                if (_adCarItems[adId].IsVisible)
+                if (_adCarItems[adId] == null || _adCarItems[adId].IsVisible)
                     return false;
                 _adCarItems[adId].Start();
             }
@@ -1136,9 +1136,10 @@ namespace Peldatia.Game
         {
             foreach (var adCar in _adCarItems)
             {
-                // Free is called on every value, including a null placeholder left by a creation
-                // still in progress.
-                adCar.Value.Free();
+                // Free is called on every created car; a null placeholder left by a creation still
+                // in progress is skipped.
+                if (adCar.Value != null)
+                    adCar.Value.Free();
             }
 
             _adCarItems.Clear();
