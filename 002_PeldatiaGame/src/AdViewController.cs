@@ -203,7 +203,8 @@ namespace Peldatia.Game
                 _uiAdView.tx_loanValue.text = tAttribute.AttributeValueConverToOperatorString(Attributes.AddCash, _adIncome);
                 (uint showId, long adaward) = _adModel.CheckAdReward(_adId, adCfg.GetDiamondAwards(sceneId), adCfg.GetDiamondLimitMin(sceneId), true);
                 _uiAdView.tx_payDiamond.text = LanguageUtility.ToFontNumber(adCfg.GetDiamond(sceneId).ToString());
-                _uiAdView.tx_diamondAward.text = tAttribute.AttributeValueConverToOperatorString(Attributes.AddCash, adaward);
+                _diamondIncome = adaward;
+                _uiAdView.tx_diamondAward.text = tAttribute.AttributeValueConverToOperatorString(Attributes.AddCash, _diamondIncome);
             }
             else if (adCfg.rewardType == eAdRewardType.Patients)
             {
@@ -660,7 +661,8 @@ namespace Peldatia.Game
                 _uiCashStationView.tx_loanValue.text = tAttribute.AttributeValueConverToOperatorString(Attributes.AddCash, _adIncome);
                 (uint showId, long adaward) = _adModel.CheckAdReward(_adId, adCfg.GetDiamondAwards(sceneId), adCfg.GetDiamondLimitMin(sceneId), true);
                 _uiCashStationView.tx_payDiamond.text = LanguageUtility.ToFontNumber(adCfg.GetDiamond(sceneId).ToString());
-                _uiCashStationView.tx_diamondAward.text = tAttribute.AttributeValueConverToOperatorString(Attributes.AddCash, adaward);
+                _diamondIncome = adaward;
+                _uiCashStationView.tx_diamondAward.text = tAttribute.AttributeValueConverToOperatorString(Attributes.AddCash, _diamondIncome);
                 _uiCashStationView.langtx_stationDesc.lang = 99999;
             }
             else if (adCfg.rewardType == eAdRewardType.Patients)
