@@ -42,9 +42,9 @@ namespace Peldatia.Game
                         }
                     }
 
-                    // GetComponentsInChildren returns an empty array rather than null, so this is
-                    // true even when the cutscene holds no camera.
-                    hideMainCam = cameraComponet != null;
+                    // GetComponentsInChildren returns an empty array rather than null, so the
+                    // length is checked to keep the main camera when the cutscene holds no camera.
+                    hideMainCam = cameraComponet != null && cameraComponet.Length > 0;
                     if (hideMainCam)
                     {
                         EventCollection.MainCamEnableEvent.isEnable = false;
