@@ -30,7 +30,8 @@ namespace Peldatia.Game
                 cgInfo.isPlaying = false;
                 LoaderMgr.DestorySync(cgInfo.cgController.gameObject);
                 cgInfo.endCallback?.Invoke();
-                cgDict.Remove(cgAssetName);
+                if (cgDict.TryGetValue(cgAssetName, out var current) && current == cgInfo)
+                    cgDict.Remove(cgAssetName);
             }
         }
         
@@ -61,7 +62,7 @@ namespace Peldatia.Game
             }
             // The entry is added before the async load so a second request for the same name
             // during loading is refused.
-            cgDict.Add(cgAssetName, cgInfo);
+            cgDict[cgAssetName] = cgInfo;
 
             LoaderMgr.LoadAsync($"{cgAssetName}", LoadingSetting.Instance.GetLoadAppearence,
                 LoaderMgr.Channel.Generic, LoaderMgr.Priority.SCENE_DATA, false,
