@@ -186,8 +186,17 @@ namespace Peldatia.Game
             // Grows from zero to 2000 by 2000 over the animation time while the hidden cutscene is
             // shown and played.
             _maskRect.DOSizeDelta(Vector2.one * 2000, _maskAnimDuration).SetAutoKill();
-            _cgInfo.cgController.gameObject.SetActivate(true);
-            _cgInfo.cgController.Play();
+            if (_cgInfo != null)
+            {
+                _cgInfo.cgController.gameObject.SetActivate(true);
+                _cgInfo.cgController.Play();
+            }
+            else
+            {
+                _closeCallback?.Invoke();
+                _closeCallback = null;
+                DoClose();
+            }
         }
         
         private void DoClose()
