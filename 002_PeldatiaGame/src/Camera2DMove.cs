@@ -25,6 +25,7 @@ public class Camera2DMove : MonoBehaviour
     [SerializeField] private float _stopVelocity = 20f;
     [SerializeField] private float _velocityOffset = 0.8f;
     private Vector3 _onDragVelocity = Vector3.zero;
+    private Coroutine _inertiaRoutine;
     private float _camHitDistance = 10f;
 
     private BoxCollider _boxCollider;
@@ -225,7 +226,11 @@ public class Camera2DMove : MonoBehaviour
         {
             if (Camera.main != null)
             {
-                StopCoroutine("ApplyInertia");
+                if (_inertiaRoutine != null)
+                {
+                    StopCoroutine(_inertiaRoutine);
+                    _inertiaRoutine = null;
+                }
                 var cam = Camera.main;
                 var moveWorldPos = cam.ScreenToWorldPoint(new Vector3(Input.mousePosition.x,
                     Input.mousePosition.y,
@@ -259,7 +264,7 @@ public class Camera2DMove : MonoBehaviour
             // Compared as a squared length, so the 200 threshold means a speed of about 14.1.
             if (_onDragVelocity.sqrMagnitude > _minVelocity)
             {
-                StartCoroutine(ApplyInertia());
+                _inertiaRoutine = StartCoroutine(ApplyInertia());
             }
         }
     }
@@ -316,9 +321,8 @@ public class Camera2DMove : MonoBehaviour
     {
         var ret = Vector3.zero;
         var cameraBounds = _moveBounds;
-        // Half-size plus center gives the box's max corner; min and max below are then taken as
-        // center ∓ that value, not center ∓ extents.
-        var boundToWorld = _moveBounds.extents + _moveBounds.center;
+        // Half-size of the box; min and max below are taken as center ∓ that value.
+        var boundToWorld = _moveBounds.extents;
 
         if (_2DFollow.CameraSizeInfoStep == 0)
         {
