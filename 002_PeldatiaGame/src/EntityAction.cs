@@ -140,6 +140,7 @@ namespace Peldatia.Game
                         void FindInRegion()
                         {
                             //选择区域增加一个值，并设置在staff身上
+                            region = null;
                             var regionList = EntityManager.GetEntitiesByType(Entity.EntityType.Region);
                             var scene = GamePlayer.MainPlayer.GetModel(typeof(SceneModel)) as SceneModel;
                             List<EntityRegion> nurseRegionList = new List<EntityRegion>(4);
@@ -185,7 +186,7 @@ namespace Peldatia.Game
                         if (findRoomtype == eRoomType.None) return null;
                         var rooms = EntityManager.GetEntitysRoomByType(findRoomtype);
                         _room = GetMinStaffRoom(rooms);
-                        if (_room != null)
+                        if (_room != null && _room.RoomData.state == BuildStates.Open)
                         {
                             // Adds one idle staff to the chosen room. Free removes it again, but
                             // only for this takeway with a non-null _room.
