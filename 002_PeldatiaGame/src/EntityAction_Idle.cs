@@ -286,6 +286,11 @@ namespace Peldatia.Game
                     {
                         // A random region is picked and then a random starting point within it.
                         // The walk goes around and must end on the point just before the start.
+                        if (IdlePoints.Count == 0)
+                        {
+                            suc = false;
+                            return Vector3.zero;
+                        }
                         _rootIndex = GameKits.Math.GetRandomUniqueNumbers(0, IdlePoints.Count - 1, 1)[0]; //跟随数一格之中
                         _posIndex = GameKits.Math.GetRandomUniqueNumbers(0, IdlePoints[_rootIndex].Length - 1, 1)[0];
                         // The end point wraps backward. Starting at 0 with 4 points ends at index
