@@ -78,9 +78,12 @@ namespace Peldatia.Game
                             }
                             else
                             {
-                                // On failure _movePos stays at Vector3.zero and the actor is still
-                                // sent there.
+                                // With no free point the step fails instead of sending the actor
+                                // to Vector3.zero.
                                 ULogger.Error(1, $"进入到家具交互但是没有取到空闲的交互点位 {EventStepConfig.id}");
+                                EActionCode = eActionCode.Failure;
+                                EAction = eAction.End;
+                                return base.OnUpdate(dt);
                             }
 
                             break;
@@ -89,7 +92,7 @@ namespace Peldatia.Game
                             break;
                     }
 
-                    // Runs for every target type, including the error paths.
+                    // Runs for every target type, including an unknown one.
                     Actor.MoveTo(_movePos, EventStepConfig.go_way, EventStepConfig.moveAct);
                     EAction = eAction.Move;
                     // For BeSendTo the actor does not walk on its own; a nurse is requested to
