@@ -138,19 +138,23 @@ namespace Peldatia.Game
         {
             // Takes the first nurse row of the staff table; an empty match would throw here.
             var _tStaff = Table<tStaff>.FinItemsByMatch("type", (long)eCharacterType.Nurse)[0];
-            // Creation is asynchronous; if the bus has been stopped or freed before the callback,
-            // the nurse is released at once instead of being tracked.
+            // Creation is asynchronous; if the bus has been stopped, freed or is already leaving
+            // before the callback, the nurse is released at once instead of being tracked.
             EntityManager.CreatEntity(EntityType.Staff, _tStaff.prefab, _tStaff.id, (code, entity) =>
             {
                 var staff = entity as EntityStaff;
                 staff.GameObject.transform.position = GameObject.transform.position;
                 staff.Start(0);
-                if (_busStep == BusStep.empty)
+                if (_busStep == BusStep.empty || _busStep == BusStep.leaveMove)
                 {
                     staff.Free();
                     return;
                 }
                 _entityStaffs.Add(staff);
+                if (_busStep == BusStep.waitStaff)
+                {
+                    staff.ChangeToState(eState.FollowCheckInReturn, true);
+                }
             });
         }
 
