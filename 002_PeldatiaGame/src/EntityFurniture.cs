@@ -309,6 +309,7 @@ namespace Peldatia.Game
             }
 
             StopFurEffect();
+            RecycleBubble();
             _animator = null;
             _parent = null;
             _interactPointStates.Clear();
