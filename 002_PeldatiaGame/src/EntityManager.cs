@@ -373,6 +373,11 @@ namespace Peldatia.Game
 			// Any call that returns true claims the staff point, so a caller that gives up must
 			// release it again.
 			var furnitures = GetEntitiesByType(Entity.EntityType.Furniture);
+			if (furnitures == null)
+			{
+				return false;
+			}
+
 			foreach (var item in furnitures)
 			{
 				if (!(item is EntityFurniture tmp)) continue;
