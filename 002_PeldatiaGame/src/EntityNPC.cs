@@ -572,6 +572,10 @@ namespace Peldatia.Game
             LoaderMgr.LoadAsync(modelPath, LoadingSetting.Instance.GetLoadAppearence, LoaderMgr.Channel.Appearence, LoaderMgr.Priority.ENTITY, true,
                 delegate(int code, UnityEngine.Object o)
                 {
+                    if (_skinnedMesh == null || _animator == null || _inOriginalMesh)
+                    {
+                        return;
+                    }
                     GameObject newGo  = o as  GameObject;
                 
                     if (newGo != null)
@@ -1148,6 +1152,12 @@ namespace Peldatia.Game
                         }
                     }
                 }
+                if (_pickAnimationPose && list.Count == 0)
+                {
+                    _pickAnimationPose = false;
+                    RunNoneBuff();
+                    return;
+                }
                 _pickAnimationPose = false;
             }
 
@@ -1192,9 +1202,9 @@ namespace Peldatia.Game
 
             if (_buffEffect != null)
             {
-                // The old effect is freed but the field is not cleared, so a later call frees it
-                // again unless a new effect replaces it.
+                // The old effect is freed and the field is cleared, so it is freed only once.
                 _buffEffect.Free();
+                _buffEffect = null;
             }
             if (effectID != 0)
             {
