@@ -700,6 +700,9 @@ namespace Peldatia.Game
         public override void Free()
         {
             EndAlarmEvent(false);
+            foreach (var tickInfo in _lowerAttributes.Values)
+                TimerMgr.CancelTicker(tickInfo.TickId);
+            _lowerAttributes.Clear();
             base.Free();
         }
 
