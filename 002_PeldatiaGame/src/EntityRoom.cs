@@ -742,6 +742,7 @@ namespace Peldatia.Game
 				_redLightEffect.Free();
 				_redLightEffect = null;
 			}
+			_redLightState = 0;
 			base.Free();
 			// Reset after base.Free.
 			_blackHouseCount = 0;
@@ -786,12 +787,14 @@ namespace Peldatia.Game
 		EntityStaff[] _residentStaffs;
 		protected void OnRoomOpen()
         {
+			FreeResidentStaff();
 			// residentStaff is read as [staff type, count]. Any other length means the room has no
 			// resident staff.
 			if (RoomData.RoomConfig().residentStaff != null && RoomData.RoomConfig().residentStaff.Length == 2)
             {
 				tStaff staff = Table<tStaff>.FinItemsByMatch("type", RoomData.RoomConfig().residentStaff[0])[0];
 				_residentStaffs = new EntityStaff[RoomData.RoomConfig().residentStaff[1]];
+				EntityStaff[] staffs = _residentStaffs;
 				for (int i = 0; i < RoomData.RoomConfig().residentStaff[1]; i++)
 				{
 					// The index is copied so each async callback writes to its own slot.
@@ -799,13 +802,17 @@ namespace Peldatia.Game
 					EntityManager.CreatEntity(EntityType.Staff, staff.prefab, staff.id, (code, entity) =>
 					{
 						var sc = entity as EntityStaff;
+						if (staffs != _residentStaffs)
+						{
+							sc.Free();
+							return;
+						}
 						sc.GameObject.transform.position = transform.position;
 						sc.Start(RoomData.roomId);
 						_residentStaffs[index] = sc;
-						// Update and event hooks are attached when the callback for the last index
-						// arrives. If callbacks finish out of order, some slots may still be null
-						// at that point.
-						if (index == _residentStaffs.Length - 1)
+						// Update and event hooks are attached once every slot has been filled,
+						// whatever order the callbacks finish in.
+						if (Array.IndexOf(_residentStaffs, null) < 0)
 						{
 							SingletonBehaviour<GlobalAdaptor>.Instance.monoAdaptor.update += OnUpdateResidentStaff;
 							EventEmitter.Register(typeof(PatientStaffEventEvent), OnReceivePatientEvent);
@@ -849,7 +856,7 @@ namespace Peldatia.Game
 				SingletonBehaviour<GlobalAdaptor>.Instance.monoAdaptor.update -= OnUpdateResidentStaff;
 				for (int i = 0; i < _residentStaffs.Length; i++)
 				{
-					_residentStaffs[i].Free();
+					_residentStaffs[i]?.Free();
 					_residentStaffs[i] = null;
 				}
 				_residentStaffs = null;
