@@ -11,21 +11,42 @@ namespace Peldatia.Game
         {
             public int Count { get { return events.Count; } }
             private readonly List<OnEvent> events = new List<OnEvent>();
+            private readonly List<int> cursors = new List<int>();
             /// <summary>
             /// Adding the same handler twice calls it twice, and one removal removes every copy.
             /// </summary>
             public event OnEvent reactor
             {
                 add { events.Add(value); }
-                remove { while (events.Remove(value)) { } }
+                remove
+                {
+                    for (int j = events.Count - 1; j >= 0; j--)
+                    {
+                        if (!Equals(events[j], value)) continue;
+                        events.RemoveAt(j);
+                        for (int k = 0; k < cursors.Count; k++)
+                        {
+                            if (j <= cursors[k]) cursors[k]--;
+                        }
+                    }
+                }
             }
             public void Call(Event ev)
             {
                 // Uses the live count, so handlers added during a call are also invoked in the
                 // same pass.
-                for (int i = 0; i < events.Count; i++)
+                int depth = cursors.Count;
+                cursors.Add(0);
+                try
                 {
-                    events[i](ev);
+                    for (; cursors[depth] < events.Count; cursors[depth]++)
+                    {
+                        events[cursors[depth]](ev);
+                    }
+                }
+                finally
+                {
+                    cursors.RemoveAt(depth);
                 }
             }
         }
