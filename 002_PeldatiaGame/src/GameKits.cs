@@ -110,9 +110,9 @@ namespace Peldatia.Game
                 // This is the squared length of n, so n need not be unit length; a zero vector
                 // divides by zero.
                 float tmp = n.x * n.x + n.y * n.y + n.z * n.z;
-                result.x = (n.x * n.y * a.y + n.y * n.y * p.x - n.x * n.y * p.y + n.x * n.z * a.z + n.z * n.z * p.x - n.x * n.z * p.z + n.x * n.x * a.x) / tmp;
-                result.y = (n.y * n.z * a.z + n.z * n.z * p.y - n.y * n.z * p.z + n.y * n.x * a.x + n.x * n.x * p.y - n.x * n.y * p.x + n.y * n.y * a.y) / tmp;
-                result.z = (n.x * a.x * n.z + n.x * n.x * p.z - n.x * p.x * n.z + n.y * a.y * n.z + n.y * n.y * p.z - n.y * p.y * n.z + n.z * n.z * a.z) / tmp;
+                result.x = (n.x * n.y * p.y + n.y * n.y * a.x - n.x * n.y * a.y + n.x * n.z * p.z + n.z * n.z * a.x - n.x * n.z * a.z + n.x * n.x * p.x) / tmp;
+                result.y = (n.y * n.z * p.z + n.z * n.z * a.y - n.y * n.z * a.z + n.y * n.x * p.x + n.x * n.x * a.y - n.x * n.y * a.x + n.y * n.y * p.y) / tmp;
+                result.z = (n.x * p.x * n.z + n.x * n.x * a.z - n.x * a.x * n.z + n.y * p.y * n.z + n.y * n.y * a.z - n.y * a.y * n.z + n.z * n.z * p.z) / tmp;
                 return result;
             }
             /// <summary>
