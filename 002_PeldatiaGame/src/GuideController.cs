@@ -11,6 +11,7 @@ namespace Peldatia.Game
     {
         GuideModel GuideModel { get; set; }
         PrisonModel _prisonModel;
+        bool _startupDone;
 
         public override void OnRegisterPersistentEvent()
         {
@@ -30,6 +31,7 @@ namespace Peldatia.Game
             _prisonModel = GamePlayer.MainPlayer.GetModel(typeof(PrisonModel)) as PrisonModel;
             
             GuideModel.LoadGuideData();
+            _startupDone = false;
             GameObjectPool.InitPool(new []{
                 GuideLogicFactory.GetGuidePrefabPath(typeof(GuideLogic_UIClikDrag)),
                 GuideLogicFactory.GetGuidePrefabPath(typeof(GuideLogic_SceneClick)),
@@ -37,8 +39,8 @@ namespace Peldatia.Game
                 GuideLogicFactory.GetGuidePrefabPath(typeof(GuideLogic_SceneCg)),
                 GuideLogicFactory.GetGuidePrefabPath(typeof(GuideLogic_UITalk)),
             },1,LoadingSetting.Instance.GetLoadUi, LoaderMgr.Priority.UI, LoaderMgr.Channel.UI, GameObjectPoolInflationType.Double, Startup);
-            // Startup is also passed to the pool as its completion callback, so it can run a
-            // second time; after the first pass the running set holds only replacement ids.
+            // Startup is also passed to the pool as its completion callback, so a flag keeps it
+            // from running a second time.
             Startup(0);
         }
 
@@ -49,6 +51,11 @@ namespace Peldatia.Game
         /// </summary>
         void Startup(int code)
         {
+            if (_startupDone)
+            {
+                return;
+            }
+            _startupDone = true;
             if (GuideModel.GuideData.runningGuideGroupIds.Count > 0)
             {
                 // The ids are copied before clearing because the loop rebuilds the same set that
@@ -132,12 +139,15 @@ namespace Peldatia.Game
         {
             // The group may have been removed while the coroutine waited; in that case nothing is
             // shown.
-            if(GuideModel.GuideData.runningGuideGroupIds.Contains(ev.EventRecord.TableData.id) && ev.EventRecord.TableData.hideModule != null)
+            if(GuideModel.GuideData.runningGuideGroupIds.Contains(ev.EventRecord.TableData.id))
             {
                 // Modules listed in hideModule are exited so they do not cover the guide.
-                foreach (int ehr in ev.EventRecord.TableData.hideModule)
+                if (ev.EventRecord.TableData.hideModule != null)
                 {
-                    ControllerManager.ExitSystem((SystemEntry)ehr);
+                    foreach (int ehr in ev.EventRecord.TableData.hideModule)
+                    {
+                        ControllerManager.ExitSystem((SystemEntry)ehr);
+                    }
                 }
                 GuideLogicFactory.RunGuideGroup(ev.EventRecord, ev.FinishCallback);
 
