@@ -92,8 +92,8 @@ namespace Peldatia.Game
 
 							cb.Invoke(logicRetCode);
 						});
-						// Input is unlocked once the first step of the group starts running.
-						if (logicIndex == 0)
+						// Input is unlocked once the first step run for the group starts running.
+						if (logicIndex == startIndex)
 							UIManager.UnlockInput("guide");
 					};
 					// An already loaded pool runs the step synchronously; otherwise it runs after
