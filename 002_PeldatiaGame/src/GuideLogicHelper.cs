@@ -110,7 +110,7 @@ namespace Peldatia.Game
                 TargetMaskerUICom = UINode.UiRoot.gameObject.FindByType<EventAdaptor>(CurLogicData.uiComPath);
             }
 
-            // A missing target is logged but not returned on, so the loop below then reads
+            // A missing target is logged and setup stops here, before the loop below reads
             // TargetMaskerUICom.gameObject.
             if (!TargetMaskerUICom)
             {
@@ -121,6 +121,7 @@ namespace Peldatia.Game
                     AssginView.ViewRoot.transform.GetTransformPath(),
                     startFindNodePoint.transform.GetTransformPath(AssginView.ViewRoot.transform), 
                     CurLogicData.uiComPath);
+                return;
             }
 
             // Collects every EventAdaptor under the target except the target itself; these are the

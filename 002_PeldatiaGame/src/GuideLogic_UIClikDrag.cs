@@ -134,6 +134,7 @@ namespace Peldatia.Game
                     "@策划 GuideGroup:{0}.{1} UICom Notfound. viewRoot:{2},findNode: {3} ,uiComPath: {4} ",
                     GuideGroupEventData.TableData.id, CurLogicData.id, AssginView.ViewRoot.transform.GetTransformPath(),
                     changedUINode.transform.GetTransformPath(AssginView.ViewRoot.transform), CurLogicData.uiComPath);
+                return;
             }
 
             SetRaycastArgs();
