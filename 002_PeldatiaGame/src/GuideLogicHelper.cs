@@ -137,7 +137,7 @@ namespace Peldatia.Game
             //引导区域设置
             SetRaycastArgs();
 
-            if (VisualMask.enabled)
+            if (VisualMask.gameObject.activeSelf)
             {
                 //可视遮罩
                 if (CurLogicData.uiClikCondition == 0)

@@ -38,6 +38,7 @@ namespace Peldatia.Game
 
 		private GuideLogicConditionEvent _conditionResult;
 		private int _clickTimes;
+		private readonly List<int> _effectIndexes = new List<int>();
 
 		public override void BindComponent(GameObject root)
 		{
@@ -93,7 +94,7 @@ namespace Peldatia.Game
 			//4.射线检测处理
 			SetRaycastArgs();
 			//5.生成遮罩贴图
-			if (VisualMask.enabled)
+			if (VisualMask.gameObject.activeSelf)
 			{
 				Masker.gameObject.SetActive(true);
 				LoaderMgr.LoadAsync(CurLogicData.maskImg, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.UI,
@@ -139,7 +140,11 @@ namespace Peldatia.Game
 									effect.transform.localPosition = GetEffectLocalPos(CurLogicData.effectPosArray[effectIndex],
 										CurLogicData.effectPosType[effectIndex]);
 
-								Effectes.Add(effect);
+								var pos = 0;
+								while (pos < _effectIndexes.Count && _effectIndexes[pos] < effectIndex)
+									pos++;
+								_effectIndexes.Insert(pos, effectIndex);
+								Effectes.Insert(pos, effect);
 								cb(0);
 							});
 					});
@@ -265,11 +270,14 @@ namespace Peldatia.Game
 		{
 			ULogger.Log(ULogModule.None, "对焦方式未补充");
 			var entity = EntityManager.GetEntityByConfigId(CurLogicData.roomAregionId);
-			EventCollection.CameraZoomTargetEvent.targetPos = entity.GameObject.transform.position;
-			EventCollection.CameraZoomTargetEvent.zoomType =
-				CameraZoomType.NormalZoom;
-			EventCollection.CameraZoomTargetEvent.keepOffset = true;
-			EventEmitter.Emit(EventCollection.CameraZoomTargetEvent);
+			if (entity != null)
+			{
+				EventCollection.CameraZoomTargetEvent.targetPos = entity.GameObject.transform.position;
+				EventCollection.CameraZoomTargetEvent.zoomType =
+					CameraZoomType.NormalZoom;
+				EventCollection.CameraZoomTargetEvent.keepOffset = true;
+				EventEmitter.Emit(EventCollection.CameraZoomTargetEvent);
+			}
 
 			//直接取RaycastAdaptor的Rect属性，做遮罩掩码从大变小动画
 			var maskRect = RaycastAdaptor.GetComponent<RectTransform>();
@@ -400,6 +408,7 @@ namespace Peldatia.Game
 			}
 
 			Effectes.Clear();
+			_effectIndexes.Clear();
 
 			CancelFollowTween();
 			MaskEventAdaptor.ClearEvent();

@@ -42,6 +42,7 @@ namespace Peldatia.Game
 
         private GuideLogicConditionEvent _conditionResult;
         private int _clickTimes = 0;
+        private readonly List<int> _effectIndexes = new List<int>();
 
 
         public override void BindComponent(GameObject root)
@@ -195,7 +196,11 @@ namespace Peldatia.Game
                                     effect.transform.localPosition = GetEffectLocalPos(CurLogicData.effectPosArray[effectIndex],
                                     CurLogicData.effectPosType[effectIndex]);
                                 }
-                                Effectes.Add(effect);
+                                var pos = 0;
+                                while (pos < _effectIndexes.Count && _effectIndexes[pos] < effectIndex)
+                                    pos++;
+                                _effectIndexes.Insert(pos, effectIndex);
+                                Effectes.Insert(pos, effect);
                                 cb((int)eGuideRetCode.Success);
                             });
                     });
@@ -578,6 +583,7 @@ namespace Peldatia.Game
             }
 
             Effectes.Clear();
+            _effectIndexes.Clear();
 
             // Before the mask is reset for reuse, its material tween is killed, its handlers are
             // cleared and the dimming image is shown again.
