@@ -77,10 +77,11 @@ namespace Peldatia.Game
 
             // The target is scaled to 1.3 over 0.4s only when the dim mask is enabled and a path
             // is set; Free undoes it under the same test.
-            if (VisualMask.enabled && !string.IsNullOrEmpty(CurLogicData.uiComPath))
+            if (CurLogicData.maskStatus == 0 && !string.IsNullOrEmpty(CurLogicData.uiComPath))
             {
                 var uicom = UIManager.GetView((eVIEW_ID)GuideGroupEventData.TableData.guideViewId).ViewRoot.FindByType<EventAdaptor>(CurLogicData.uiComPath);
-                uicom.transform.DOScale(new Vector3(1.3f, 1.3f, 1.3f), 0.4f);
+                if (uicom != null)
+                    uicom.transform.DOScale(new Vector3(1.3f, 1.3f, 1.3f), 0.4f);
             }
             else
             {
@@ -152,11 +153,14 @@ namespace Peldatia.Game
         public override void Free()
         {
             // 将不透明遮罩降低透贴恢复
-            if (VisualMask.enabled && !string.IsNullOrEmpty(CurLogicData.uiComPath))
+            if (CurLogicData.maskStatus == 0 && !string.IsNullOrEmpty(CurLogicData.uiComPath))
             {
                 var uicom = UIManager.GetView((eVIEW_ID)GuideGroupEventData.TableData.guideViewId).ViewRoot.FindByType<EventAdaptor>(CurLogicData.uiComPath);
-                uicom.DOKill();
-                uicom.transform.DOScale(Vector3.one, 0.2f);
+                if (uicom != null)
+                {
+                    uicom.DOKill();
+                    uicom.transform.DOScale(Vector3.one, 0.2f);
+                }
             }
             MaskEventAdaptor.ClearEvent();
             // Reset to enabled so the next reuse from the pool starts from a known state.
