@@ -319,6 +319,9 @@ namespace Peldatia.Game
                 case SpPatientCheckInEvent:
                     flag = true;
                     break;
+                case EnoughToBuild:
+                    flag = true;
+                    break;
                 case PrisonGraduateCountChangeEvent prisonGraduateCountChangeEvent:
                     // For this event, roomId is read as a threshold: at a total of 3 or more, a
                     // group with roomId 3 triggers.
