@@ -678,7 +678,13 @@ namespace Peldatia.Game
                 {
                     // NextCarHour is in hours and game time is in seconds. Hour 9 becomes 32400.
                     long nextCarTime = _prisonModel.NextCarHour * 60 * 60;
-                    _busTimer = nextCarTime - GameTimerManager.Instance.GetGameTimeInSeconds();
+                    var nowTime = GameTimerManager.Instance.GetGameTimeInSeconds();
+                    // A countdown started after today's bus hour targets the same hour tomorrow.
+                    if (nextCarTime < nowTime && nextCarTime + 24 * 60 * 60 - nowTime <= _busMaxTime)
+                    {
+                        nextCarTime += 24 * 60 * 60;
+                    }
+                    _busTimer = nextCarTime - nowTime;
                 }
                 else
                 {
