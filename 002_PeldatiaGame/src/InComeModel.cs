@@ -132,7 +132,7 @@ namespace Peldatia.Game
                 //支付不足扣除会变为0
                 if (cashNum < -TotalInCome)
                 {
-                    addValue = cashNum;
+                    addValue = -cashNum;
                     if (cashNum > 0 && !multiple)
                     {
                         BagController.TryPurchase(ItemChangeWay.Earn10, BagController.GetCashSourceId(), cashNum);
