@@ -247,6 +247,10 @@ namespace Peldatia.Game
                     var currentTimeFrom = allConfigs[i].Time[0][0] * 3600 + allConfigs[i].Time[0][1] * 60;
                     var currentTimeTo = allConfigs[i].Time[1][0] * 3600 + allConfigs[i].Time[1][1] * 60;
                     var firstTimeFrom = allConfigs[0].Time[0][0] * 3600 + allConfigs[0].Time[0][1] * 60;
+                    if (currentTimeTo < currentTimeFrom)
+                    {
+                        currentTimeTo += 24*3600;
+                    }
 
                     // The last row wraps around midnight, covering times after its start or before
                     // the first row's start.
