@@ -471,7 +471,7 @@ namespace Peldatia.Game
                 return;
             }
 
-            var offlineTime = Table<tGlobal>.FindItemByID(20403).intValue;
+            var offlineTime = Table<tGlobal>.FindItemByID(20404).intValue;
             // Only collects ids whose countdown has reached zero. The redraw and removal happen in
             // the next loop.
             foreach (var pair in _updateScrollItems)
