@@ -935,7 +935,7 @@ namespace Peldatia.Game
                     return;
                 }
                 // 离线系统没打开
-                if (!ControllerManager.SystemIsOpened(SystemEntry.OfflineViewController))
+                if (_uiOfflineView == null || !_uiOfflineView.IsShowed)
                 {
                     _offlineTime = _entrySystemOfflineTime - offlineSevenDayTime;
                     // 需要再次打开离线界面
