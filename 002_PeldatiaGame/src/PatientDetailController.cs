@@ -98,17 +98,19 @@ namespace Peldatia.Game
 			_uiPatientDetailView.btn_left.onPointerClick += (a, b) =>
 			{
 				AudioT.PlayGeneralAudio(4, AudioChannel.Ui);
-				// PreviousPatient may exit the system when no residents remain, yet
-				// RefreshUIPatientDetailView still runs and reads _patient.
+				// PreviousPatient may exit the system when no residents remain, so
+				// RefreshUIPatientDetailView runs only while the system is still open.
 				this.PreviousPatient();
-				this.RefreshUIPatientDetailView();
+				if (ControllerManager.SystemIsOpened(SystemEntry.PatientDetailController))
+					this.RefreshUIPatientDetailView();
             };
             UIHelper.AddScaleAniAndImageAni2UIEventAdaptor(_uiPatientDetailView.btn_right);
             _uiPatientDetailView.btn_right.onPointerClick += (a, b) =>
             {
 				AudioT.PlayGeneralAudio(4, AudioChannel.Ui);
 				this.NextPatient();
-                this.RefreshUIPatientDetailView();
+				if (ControllerManager.SystemIsOpened(SystemEntry.PatientDetailController))
+					this.RefreshUIPatientDetailView();
             };
 			
 
@@ -372,7 +374,12 @@ namespace Peldatia.Game
 		{
 			// Switches to another resident when the current one is gone or its GameObject was
 			// destroyed, before any of its data is read.
+			EntityPrison previousPatient = _patient;
 			CheckPatientNull();
+			if (ControllerManager.SystemIsOpened(SystemEntry.PatientDetailController) == false)
+				return;
+			if (_patient != previousPatient)
+				RefreshUIPatientDetailView();
 
 			float lowestProperty = _patient.GetLowestProperty();
 			// Lowest attribute thresholds: below 0.2, below 0.7, otherwise the third icon.
@@ -474,7 +481,7 @@ namespace Peldatia.Game
 			var entities = EntityManager.GetEntitiesByType(Entity.EntityType.Prison);
 			if (entities != null && entities.Count > 0)
             {
-                if (_index > 0)
+                if (_index > 0 && _index <= entities.Count)
                 {
                     _index--;
                 }
