@@ -454,26 +454,25 @@ namespace Peldatia.Game
             foreach (var item in tPatient.GetSpecialPatientsByScene(_sceneModel.CurSceneData.sceneId))
             {
                 var patientCfg = tPatient.FindItemByID(item);
-                // Index counts completed loads, not the roster position. The nth load to finish
-                // refreshes scroll item n, whichever patient it belonged to.
+                // Each load refreshes the scroll item at its own roster position.
+                int itemIndex = index++;
                 LoaderMgr.LoadAsync(patientCfg.icon, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.UI, LoaderMgr.Priority.HIGHT_PRIORITY, false, (code, obj) =>
                 {
                     if (null != obj)
                     {
                         // A failed load is still recorded, with a null texture, so SetSpPic later
                         // assigns null to that item's icon.
-                        _spPatientPicPaths.Add(patientCfg.icon, obj as Texture2D);
+                        _spPatientPicPaths[patientCfg.icon] = obj as Texture2D;
                     }
                     else
                     {
-                        _spPatientPicPaths.Add(patientCfg.icon, null);
+                        _spPatientPicPaths[patientCfg.icon] = null;
                     }
                     //刷新滑动组件
                     if (_scrollSpLoaded)
                     {
-                        _uiPatientsView.scrollex_special.UpdateItem(index);
+                        _uiPatientsView.scrollex_special.UpdateItem(itemIndex);
                     }
-                    index++;
                 });
             }
         }
