@@ -132,8 +132,7 @@ namespace Peldatia.Framework
             IsNeedUpdatePos = true;
             // Child lookups and the news click handler are set up only once per instance. Every
             // later Init only re-enables position following and hides all children.
-            if (_viewRect == null) {
-                _viewRect = transform.GetComponentInParent<RectTransform>();
+            if (!Inited) {
                 _bubbleRect = transform.GetComponent<RectTransform>();
                 
                 _objLoading = transform.Find("Loading").gameObject;
@@ -338,6 +337,9 @@ namespace Peldatia.Framework
 
         private void SetBubblePos(Vector3 target)
         {
+            // The bubble is attached to its view only after SetData, so the rect it is placed in
+            // is its parent at the time of placing.
+            _viewRect = transform.parent as RectTransform;
             if (_viewRect == null) return;
             // The anchor sits 3 world units above the target's pivot, so the bubble floats over
             // its head.
@@ -483,7 +485,7 @@ namespace Peldatia.Framework
             {
                 _objPoppingIcon.SetActivate(isActive);
                 // The stored reference is the caller's list, so this empties that list too.
-                _attributes.Clear();
+                _attributes?.Clear();
             }
         }
         
