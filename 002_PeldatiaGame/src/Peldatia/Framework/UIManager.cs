@@ -436,6 +436,7 @@ namespace Peldatia.Framework
             }
 
             CachedView.Remove(viewUuid);
+            _openList.Remove(viewUuid);
         }
 
         public static void DestroyUIWithout(eCachePriority stet)
