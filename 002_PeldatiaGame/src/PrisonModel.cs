@@ -592,7 +592,8 @@ namespace Peldatia.Game
 
                 // Each special slot is kept when a roll in 0..100 is not above regionCfg.rate. A
                 // rate of 100 keeps every slot.
-                for (int j = 0; j < nextSpCountArr[n]; j++)
+                int spSlots = nextSpCountArr[n];
+                for (int j = 0; j < spSlots; j++)
                 {
                     if (Random.Range(0, 101) > regionCfg.rate)
                     {
@@ -1373,12 +1374,13 @@ namespace Peldatia.Game
             {
                 foreach (var regionKey in AverageAttributes.Keys.ToList())
                 {
+                    int regionCount = prisons.Count(p => p.PatientRegion == regionKey);
                     foreach (var attrKey in AverageAttributes[regionKey].Keys.ToList())
                     {
                         var value = AverageAttributes[regionKey][attrKey];
                         long curVal = value.Item1;
                         long maxValue = value.Item2;
-                        AverageAttributes[regionKey][attrKey] = (curVal / prisons.Count, maxValue / prisons.Count);
+                        AverageAttributes[regionKey][attrKey] = (curVal / regionCount, maxValue / regionCount);
                     }
                 }
             }
@@ -1402,6 +1404,7 @@ namespace Peldatia.Game
                 }
                 if (!cnts.ContainsKey(region))
                 {
+                    AverageAttributes[region].Remove(attrType);
                     cnts.Add(region,0);
                 }
                 cnts[region]++;
