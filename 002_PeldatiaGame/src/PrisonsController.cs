@@ -847,13 +847,13 @@ namespace Peldatia.Game
                 }
             }
             
-            _prisonModel.buses.TryGetValue(busType, out EntityBus targetBus);
+            bool hasBus = _prisonModel.buses.TryGetValue(busType, out EntityBus targetBus);
             
-            if (targetBus == null)
+            if (!hasBus)
             {
                 CreatBus(busEvent.prisonData, busType);
             }
-            else
+            else if (targetBus != null)
             {
                 StartBus(targetBus, busEvent.prisonData);
             }
@@ -1471,6 +1471,7 @@ namespace Peldatia.Game
             if (_skill4Effect != null)
             {
                 _skill4Effect.Free();
+                _skill4Effect = null;
             }
 
             if (_skill4Audio != 0)
