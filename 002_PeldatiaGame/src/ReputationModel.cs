@@ -133,10 +133,10 @@ public class ReputationModel : Model
         // before the amount is added.
         if (!IsDailyMax(furnitureReputation, limit))
         {
-            // When the new total would go past the limit, the whole limit is passed in rather than
-            // the remainder, so today's amount can grow by more than the furniture can actually
+            // When the new total would go past the limit, only the remainder up to the limit is
+            // passed in, so today's amount grows by no more than the furniture can actually
             // hold; the total is clamped again inside AddReputation.
-            var realReputation =  furnitureReputation.totalReputation + reputation > furnitureReputation.reputationLimit ? furnitureReputation.reputationLimit : reputation;
+            var realReputation =  furnitureReputation.totalReputation + reputation > furnitureReputation.reputationLimit ? furnitureReputation.reputationLimit - furnitureReputation.totalReputation : reputation;
             furnitureReputation.AddReputation(realReputation, GameTimerManager.Instance.GetGameTime().Item1);
             _reputationData.SaveData(false);
             ULogger.DbgWithColor(2, Color.green, $"roomId:{roomId},furIndex:{furIndex},{furnitureReputation.totalReputation}/{furnitureReputation.reputationLimit}");
