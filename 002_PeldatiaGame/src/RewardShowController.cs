@@ -120,12 +120,10 @@ namespace Peldatia.Game
                 if (!_templateImages.ContainsKey(itemConfig.big_icon))
                 {
                     _templateImages.Add(itemConfig.big_icon, null);
-                    var curCount = textureCount;
                     LoaderMgr.LoadAsync(itemConfig.big_icon, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.UI, LoaderMgr.Priority.HIGHT_PRIORITY, false, (code, tex) =>
                     {
-                        // Callbacks may arrive in any order; each one sets the counter from its
-                        // own captured position rather than incrementing it.
-                        textureCount = curCount + 1;
+                        // Callbacks may arrive in any order; each one increments the counter.
+                        textureCount++;
                         // A failed load still counts toward completion, so one missing icon cannot
                         // keep input locked; the icon simply stays empty.
                         if (tex == null)
@@ -144,6 +142,7 @@ namespace Peldatia.Game
                 else
                 {
                     textureCount++;
+                    NextTask();
                 }
             }
         }
@@ -160,13 +159,15 @@ namespace Peldatia.Game
                     _uiRewardShowView = v as UIRewardShowView;
                     _uiRewardShowView.btn_close.onPointerClick += OnClickClose;
                     SetShow();
-                    UIManager.ShowView(_uiRewardShowView.Uuid);
+                    if (_valuesToShow.Count > 0)
+                        UIManager.ShowView(_uiRewardShowView.Uuid);
                 });
             }
             else if (_loaded && !_uiRewardShowView.IsShowed)
             {
                 SetShow();
-                UIManager.ShowView(_uiRewardShowView.Uuid);
+                if (_valuesToShow.Count > 0)
+                    UIManager.ShowView(_uiRewardShowView.Uuid);
             }
         }
         private void StartShow(bool isByClick = false)
@@ -484,8 +485,7 @@ namespace Peldatia.Game
             {
                 _hadViewShow = false;
                 KillAllSequence();
-                // Loaded icons are forgotten here, so a later event loads its icons again.
-                _templateImages.Clear();
+                // Loaded icons are forgotten by the hide handler, so a later event loads its icons again.
                 UIManager.HideView(_uiRewardShowView.Uuid);
                 _actCallBack?.Invoke();
             }
@@ -543,6 +543,7 @@ namespace Peldatia.Game
                     {
                         LoaderMgr.ReleaseAsset(tex.Key);
                     }
+                    _templateImages.Clear();
                 }
                 // Showing starts only when the view is visible and every icon has loaded;
                 // whichever of this event or the load event comes second starts it, and
