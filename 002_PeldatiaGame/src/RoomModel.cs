@@ -596,10 +596,25 @@ namespace Peldatia.Game
                 foreach (var childRegionId in region.room_list)
                 {
                     var childRegion = Table<tRegion>.FindItemByID(childRegionId);
-                    foreach (var roomId in childRegion.room_list)  
+                    if (childRegion.level == RegionType.RoomContainer)//房间大厅
                     {
-                        cur += GerAllFurLvInRoom(roomId);
-                        max += GetRoomMaxLv(roomId);
+                        foreach (var roomId in childRegion.room_list)  
+                        {
+                            cur += GerAllFurLvInRoom(roomId);
+                            max += GetRoomMaxLv(roomId);
+                        }
+                    }
+                    else
+                    {
+                        foreach (var roomContainerId in childRegion.room_list)
+                        {
+                            var roomContainer = Table<tRegion>.FindItemByID(roomContainerId);
+                            foreach (var roomId in roomContainer.room_list)
+                            {
+                                cur += GerAllFurLvInRoom(roomId);
+                                max += GetRoomMaxLv(roomId);
+                            }
+                        }
                     }
                 }
             }
