@@ -351,6 +351,7 @@ namespace Peldatia.Game
         {
             // The chosen platform is saved before the player is created, so the next start can log
             // in automatically.
+            var storedPlatform = _sdkmodel.SDKStartUpData.loginPlaform;
             _sdkmodel.SetLoginPlatform((int)_loginPlatform);
              var success = GamePlayer.CreatMainPlayer(_sdkmodel);
              ULogger.Log(ULogModule.None, $"sdk：创建玩家 {success}");
@@ -359,8 +360,8 @@ namespace Peldatia.Game
                  // The upload is forced for a new cloud user. It is also forced when an existing
                  // install switches away from stored platform 1 to another platform.
                  if (_uploadData || (!_isNewInstall &&
-                                     (int) _loginPlatform != _sdkmodel.SDKStartUpData.loginPlaform &&
-                                     1 == _sdkmodel.SDKStartUpData.loginPlaform))
+                                     (int) _loginPlatform != storedPlatform &&
+                                     1 == storedPlatform))
                  {
                      GamePlayer.MainPlayer.ForceUploadLocalData(null);
                  }
