@@ -97,7 +97,7 @@ namespace Peldatia.Game
             if (!ControllerManager.SystemIsOpened(SystemEntry.SceneController))
             {
                 ControllerManager.OpenSystem(SystemEntry.SceneController);
-                UIPatcherView.InitialProgressBar = 50;
+                UIPatcherView.InitialProgressBar = 0;
             }
         }
 
