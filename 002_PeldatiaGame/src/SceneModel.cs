@@ -685,9 +685,16 @@ namespace Peldatia.Game
 
                 if (roomData.listFurData == null)
                 {
-                    // The rebuild goes through this same method, and the remainder of the outer
-                    // call then runs on the rebuilt list.
+                    // The rebuild goes through this same method, which counts the room's costs on
+                    // the rebuilt list, so the outer call takes back its build cost and stops.
+                    if (roomData.state > BuildStates.UnBuilt)
+                    {
+                        TokenWater -= roomConfig.build_water;
+                        TokenPower -= roomConfig.build_power;
+                    }
+
                     CreatOrCheckRoomFur(roomData);
+                    return;
                 }
             }
 
