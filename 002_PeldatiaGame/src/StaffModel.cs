@@ -357,7 +357,7 @@ namespace Peldatia.Game
         
         /// <summary>
         /// Removing a missing id still emits the event; the type bucket is dropped once it is
-        /// empty. Nothing is saved here.
+        /// empty. The result is saved.
         /// </summary>
         public void RemoveManager(uint managerId)
         {
@@ -376,6 +376,7 @@ namespace Peldatia.Game
             {
                 PlayerStaffData.managers.Remove(tShopEmployee.type);
             }
+            PlayerStaffData.SaveData(false);
         }
         
         public bool HasManager(uint managerId)
