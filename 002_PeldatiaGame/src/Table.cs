@@ -45,10 +45,20 @@ namespace Peldatia.Game
 
             LoaderMgr.LoadAsync(loadPath, LoadingSetting.Instance.GetLoadTable, LoaderMgr.Channel.Data, LoaderMgr.Priority.TABLE, false, (code, tDatas) =>
             {
-                // On a nonzero load code nothing is parsed and the callback never fires.
+                // On a nonzero load code nothing is parsed; every table gets a null result.
                 if (code == 0)
                 {
                     ParseTables(tDatas, readTypes, types, onFinishes, callback);
+                }
+                else
+                {
+                    ULogger.Error(0, "Load table group error!!! errorCode:{0}", code);
+                    for (var i = 0; i < onFinishes.Length; i++)
+                    {
+                        onFinishes[i](null);
+                    }
+
+                    callback();
                 }
             }, float.MaxValue);
         }
@@ -65,12 +75,16 @@ namespace Peldatia.Game
             for (var i = 0; i < tDatas.Count; ++i)
             {
                 var t = types[i];
-                // A table that failed to load gets a null result but does not increment
-                // finishCount, so allFinish is never called when any file is missing.
+                // A table that failed to load gets a null result and still counts toward
+                // finishCount.
                 if (tDatas[i] == null)
                 {
                     ULogger.Error(0, "Load table[{0}] from disk error!!!", t.FullName);
                     cbs[i](null);
+                    if (++finishCount == tDatas.Count)
+                    {
+                        allFinish();
+                    }
                 }
                 else
                 {
