@@ -162,7 +162,11 @@ namespace Peldatia.Game.Tables
 
 			long result = 0;
 
-			// cfg is null when no row matches, and this line then throws.
+			// cfg is null when no row matches.
+			if(cfg == null)
+			{
+				return result;
+			}
 			long[][] statusList = cfg.GetAddStatus1();
 			if(statusList == null || statusList.Length == 0)
             {
