@@ -223,12 +223,11 @@ namespace Peldatia.Game
                 case TaskType.CureCountTotal:
                     updateTaskCopy = string.Format(LanguageUtility.ToWords(task.Config.taskCopy),task.GetProcess());
                     break;
-                // The scene name is passed to the template raw, without going through ToWords like
-                // the other names.
+                // The scene name is passed to the template through ToWords like the other names.
                 case TaskType.UnLockScene:
                 case TaskType.FinishScene:
                     var sceneNameid=Table<tScene>.FindItemByID(task.Config.taskRequire[0]).name;
-                    updateTaskCopy = string.Format(LanguageUtility.ToWords(task.Config.taskCopy), sceneNameid);
+                    updateTaskCopy = string.Format(LanguageUtility.ToWords(task.Config.taskCopy), LanguageUtility.ToWords(sceneNameid));
                     break;
                 // Unknown task types show localized word 99999 instead of throwing.
                 default:
