@@ -265,11 +265,14 @@ namespace Peldatia.Game
                 // depend on the enum order of eTaskType.
                 var taskList = _taskModel.GetTaskListByType((eTaskType)index+1);
 
-                // A type with no tasks left shows its finished marker, but the row stays active
-                // and keeps its old text and click handler.
+                // A type with no tasks left shows its finished marker. The row stays active and
+                // keeps its old text, but its button is cleared and disabled.
                 if (taskList == null || taskList.Count <= 0)
                 {
-                    subIdx.finish.SetActivate(true);continue;
+                    subIdx.finish.SetActivate(true);
+                    subIdx.taskBtn.ClearEvent();
+                    subIdx.taskBtn.enabled = false;
+                    continue;
                 }
                 subIdx.finish.SetActivate(false);
                 // Only the head task of each type is shown.
