@@ -28,7 +28,7 @@ namespace Peldatia.Game
             _sceneCfg = Table<tScene>.FindItemByID(Config.taskRequire[0]);
 
 
-            _count = GetCount();
+            _count = GetCount() < _sceneCfg.cure_need ? 0 : 1;
             EventEmitter.Register(typeof(PatientCheckDoneEvent), UpdateValue);
         }
 
