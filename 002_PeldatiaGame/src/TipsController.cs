@@ -158,7 +158,11 @@ namespace Peldatia.Game
             }
             else if (tipsType == 1)
             {
-                ShowTips(1, tipsLanID);
+                EarnParams.Add(new TipParam
+                {
+                    Content = LanguageUtility.ToWords(tipsLanID)
+                });
+                ShowTips(1);
             }
 
             ULogger.Dbg(0, "OnTipsViewAdaptorSDKCall tipsType:{0},tipsLanID:{1}", tipsType, tipsLanID);
