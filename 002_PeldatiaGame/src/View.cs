@@ -98,20 +98,21 @@ namespace Peldatia.Game
         {
             GameAnalytics.NewBusinessEvent("page_open", "{\"name\":\"" + ViewRoot.transform.name + "\"}");
             IsShowed = true;
+            // Completing the previous transition first means a running hide tween finishes (and
+            // its callback fires) before the new show starts.
+            _transitionTween?.Kill(true);
             ViewRoot.transform.Attach(UIManager.UILayerRoot[LayerType]);
             // Only one pending callback is kept; a show or hide started before the previous one
             // finishes replaces the earlier callback, which is then never invoked.
             _tempCallback = callback;
             ViewRoot.SetActivate(true);
-            // Completing the previous transition first means a running hide tween finishes (and
-            // its callback fires) before the new show starts.
-            _transitionTween?.Kill(true);
             OnBeginShow(OnEndShow);
         }
 
         public virtual void OnHide(Action<int> callback)
         {
             GameAnalytics.NewBusinessEvent("page_close", "{\"name\":\"" + ViewRoot.transform.name + "\"}");
+            _transitionTween?.Kill(true);
             IsShowed = false;
             IsReady = false;
             _tempCallback = callback;
