@@ -12,6 +12,8 @@ namespace Peldatia.Tests
         public void AdsDoubleIncomeForHalfAnHourAndPayTheCashStationsReward()
         {
             GameHost.Do("frames 100", "click Anchor/Agree", "frames 300");
+            // The first start's home page shows the ad button's glow without a fault.
+            Assert.DoesNotContain("at Peldatia.Framework.Effect.OnEnable", GameHost.Log);
 
             // The cash station: the watched ad pays the reward it shows, at once.
             GameHost.Do("click Go_MoneyBg/Btn_Money", "frames 30");
