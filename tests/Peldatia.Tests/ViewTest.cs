@@ -18,7 +18,7 @@ namespace Peldatia.Tests
             var output = GameHost.RunProcess(data, null, "frames 60", "click Anchor/Agree", GameHost.LogIn, "frames 240",
                 "click Go_Bottom/Btn_Shop", "frames 30", "tree UIRoot/#Layer-FullScreen",
                 "click UIShopView/Content/Btn_Close", "frames 30", "tree UIRoot/#Layer-FullScreen",
-                "click Go_Bottom/Btn_Shop", "frames 30", "tree UIRoot/#Layer-FullScreen",
+                "click Go_Bottom/Btn_Shop", "frames 30", "tree UIRoot/#Layer-FullScreen", "tree UIRoot/UISystemLoadingView(Clone)",
                 "click UIShopView/Content/Btn_Close", "frames 30", "tree UIRoot/#Layer-FullScreen",
                 "click Go_Bottom/Btn_Shop", "frames 30",
                 "click sale/temp_0/shopBtn/dBtn", "frames 60", "tree UIRoot/#Layer-Tip",
@@ -28,6 +28,8 @@ namespace Peldatia.Tests
             // Shown on each opening only, gone after each close.
             Assert.Equal(2, Lines(output, "Root/UIRoot/#Layer-FullScreen/UIShopView"));
             Assert.Equal(2, Lines(output, "Root/UIRoot/#Layer-Tip/UIRewardShowView"));
+            // Opened again, the shop shows without a loading spinner left over it.
+            Assert.DoesNotContain("UISystemLoadingView(Clone)/UIShopView", output);
         }
     }
 }
