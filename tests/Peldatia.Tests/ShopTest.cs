@@ -25,8 +25,10 @@ namespace Peldatia.Tests
             int diamonds = DiamondCount(), bought = 0;
             for (; diamonds >= 20 && bought < 10; bought++)
             {
-                var shown = GameHost.Do("click " + CashCrate, "frames 10", "show UIRewardShowView");
+                var shown = GameHost.Do("click " + CashCrate, "frames 10", "show UIRewardShowView", "tree UIRoot/UISystemLoadingView(Clone)");
                 Assert.Matches(@"tx_commonDesc4: Cash +<color=#\w+>\+[\d,]+</color>", shown);
+                // Bought while the last crate's reward still shows, no loading spinner is left on screen.
+                Assert.DoesNotContain("UISystemLoadingView", shown);
                 Assert.Equal(diamonds - 20, DiamondCount());
                 diamonds -= 20;
             }
