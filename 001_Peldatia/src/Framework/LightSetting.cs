@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace MyNamespace
+namespace Peldatia.Framework
 {
     
     [CreateAssetMenu(fileName = "LightSetting", menuName = "ScriptableObjects/LightSetting", order = 0)]
