@@ -169,8 +169,8 @@ namespace Peldatia.Game
         }
 
         /// <summary>
-        /// FireStaff does not decrement, so every call in this loop sees the same count and num
-        /// events go out even when fewer staff exist.
+        /// FireStaff's event is handled at once (StaffController calls RealFire), so the count falls
+        /// inside this loop and FireStaff stops firing at 0.
         /// </summary>
         public void FireStaffs(eCharacterType type, int num)
         {
