@@ -256,11 +256,7 @@ public class Effect : WorldEventAdaptor
         DoFilter = doFilter;
         AutoStop = autoStop;
         if (DoFilter && _canvas == null)
-        {
-            _canvas = GetComponent<Canvas>();
-            if (_canvas == null)
-                _canvas = gameObject.AddComponent<Canvas>();
-        }
+            _canvas = gameObject.GetOrAddComponent<Canvas>();
     }
 
     protected override void Awake()
