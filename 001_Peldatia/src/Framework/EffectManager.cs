@@ -132,7 +132,8 @@ public static class EffectManager
         foreach (var item in toPrealloc) //路径{key  加载数量{Value
         {
             int alreadyLoad;//已加载数量
-            if (FreeCache.TryGetValue(Assets.GetAssetPath(Assets.FX_ROOT, "fx_" + item.Key).GetHashCode(), out CapList<Effect> list))
+            var path = Assets.GetAssetPath(Assets.FX_ROOT, "fx_" + item.Key);
+            if (FreeCache.TryGetValue(path.GetHashCode(), out CapList<Effect> list))
             {
                 alreadyLoad = list.Count;
             }
@@ -143,7 +144,7 @@ public static class EffectManager
 
             if (alreadyLoad < 0)
             {
-                EffectManager.CreateEffect(Assets.GetAssetPath(Assets.FX_ROOT, "fx_" + item.Key), (int)DrawLayer.eBattle, LoaderMgr.Priority.HIGHT_PRIORITY, true, false, false, false, (effect) =>
+                EffectManager.CreateEffect(path, (int)DrawLayer.eBattle, LoaderMgr.Priority.HIGHT_PRIORITY, true, false, false, false, (effect) =>
                 {
                     effect.gameObject.SetActive(false);
                 });
@@ -154,7 +155,7 @@ public static class EffectManager
             {
                 for (int i = 0, m = item.Value - alreadyLoad; i < m; i++)
                 {
-                    EffectManager.CreateEffect(Assets.GetAssetPath(Assets.FX_ROOT, "fx_" + item.Key), (int)DrawLayer.eBattle, LoaderMgr.Priority.HIGHT_PRIORITY, true, false, false, false, (effect) =>
+                    EffectManager.CreateEffect(path, (int)DrawLayer.eBattle, LoaderMgr.Priority.HIGHT_PRIORITY, true, false, false, false, (effect) =>
                     {
                         effect.gameObject.SetActive(false);
                     });
