@@ -66,5 +66,13 @@ namespace Peldatia.Tests
             Assert.True(completed);
             Object.Destroy(go);
         }
+
+        [Fact]
+        public void PlayedSoundsLeaveTheSceneListenerOn()
+        {
+            // The shared game is in the world, whose music plays through AudioManager.
+            Assert.Contains("Audio/bgm_hospital", GameHost.Do("tree AudioGroup"));
+            Assert.True(GameObject.Find("AudioListener").GetComponent<AudioListener>().enabled);
+        }
     }
 }

@@ -394,6 +394,8 @@ namespace Peldatia.Framework
                 AudioChannelSources[channel].Add(playSource);
 
                 //AudioListener
+                _audioListener = GameObject.Find("AudioListener").GetComponent<AudioListener>();
+                _audioListener.enabled = false;//暂时关闭掉主相机的监听器，  
                 _defaultAudioListener = new GameObject("AudioListener").AddComponent<AudioListener>();
                 AudioListener audioListener = _defaultAudioListener;
                 var defaultAudioListenerTransform = audioListener.transform;
@@ -410,10 +412,6 @@ namespace Peldatia.Framework
             source.transform.parent = gameObject.transform;
             source.transform.localPosition = Vector3.zero;
             AudioChannelSources[channel].Add(source);
-
-            //AudioListener
-            _audioListener = GameObject.Find("AudioListener").GetComponent<AudioListener>();
-            _audioListener.enabled = false;//暂时关闭掉主相机的监听器，  
 
             return source;
         }
