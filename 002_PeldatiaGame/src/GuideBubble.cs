@@ -131,24 +131,23 @@ namespace Peldatia.Game
 
 
 
-            tRole curRole = tRole.GetRoleConfig(_guideLogic.bubbleRoleId[_bubbleIndex]);
-            var IconPath = curRole.icon;
             // The portrait is hidden only for the first line. Later lines keep showing the
-            // previous portrait until the new texture loads.
+            // previous portrait until the new texture loads. A step without a role shows none.
             if (_bubbleIndex == 0)
             {
                 RoleIcon.enabled = false;
             }
-            LoaderMgr.LoadAsync(IconPath, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.UI,
-                LoaderMgr.Priority.UI, true,
-                (x, o) =>
-                {
-                    RoleIcon.texture = o as Texture2D;
-                    RoleIcon.enabled = true;
-                });
             if (_guideLogic.bubbleRoleId != null && _guideLogic.bubbleRoleId.Length != 0)
             {
-                curRole = tRole.GetRoleConfig(_guideLogic.bubbleRoleId[_bubbleIndex]);
+                tRole curRole = tRole.GetRoleConfig(_guideLogic.bubbleRoleId[_bubbleIndex]);
+                var IconPath = curRole.icon;
+                LoaderMgr.LoadAsync(IconPath, LoadingSetting.Instance.GetLoadUi, LoaderMgr.Channel.UI,
+                    LoaderMgr.Priority.UI, true,
+                    (x, o) =>
+                    {
+                        RoleIcon.texture = o as Texture2D;
+                        RoleIcon.enabled = true;
+                    });
                 NameBg.SetActivate(true);
                 RoleNameText.text = curRole.name.ToWords();
             }
