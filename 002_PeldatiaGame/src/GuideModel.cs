@@ -299,7 +299,7 @@ namespace Peldatia.Game
                     if (tgg.viewId != (uint)changeEvent.viewId)break;
                     var view = UIManager.GetView((eVIEW_ID)tgg.viewId);
                     if (view == null || !view.IsShowed || tgg.keepUINode!= changeEvent.changedUINode.name)break;
-                    if (tgg.keepEvent == GuideEvent.OpenUINode && changeEvent.status)
+                    if ((tgg.keepEvent == GuideEvent.OpenUINode || tgg.keepEvent == GuideEvent.EnoughMoneyToMove) && changeEvent.status)
                         flag = true;
                     else if (tgg.keepEvent == GuideEvent.CloseUINode && !changeEvent.status)
                         flag = true;
