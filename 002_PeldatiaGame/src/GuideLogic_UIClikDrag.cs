@@ -470,8 +470,8 @@ namespace Peldatia.Game
                 TimerMgr.StartTimeTick(CurLogicData.delay, (a) =>
                 {
                     if (Effectes == null || Effectes.Count <= 0) return;
-                    // Effects are indexed in their order in Effectes. Loads finish in parallel, so
-                    // this order can differ from the order in effectIdArray.
+                    // Effects are indexed in their order in Effectes, which the load callback keeps
+                    // in effectIdArray order however the parallel loads finish.
                     for (int i = 0, n = Effectes.Count; i < n; i++)
                     {
                         Effectes[i].transform.localPosition = GetEffectLocalPos(CurLogicData.effectPosArray[i],
