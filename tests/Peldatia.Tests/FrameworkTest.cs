@@ -74,5 +74,23 @@ namespace Peldatia.Tests
             Assert.Contains("Audio/bgm_hospital", GameHost.Do("tree AudioGroup"));
             Assert.True(GameObject.Find("AudioListener").GetComponent<AudioListener>().enabled);
         }
+
+        [Fact]
+        public void DOTweenSequenceValueEndsOnItsToValue()
+        {
+            var go = new GameObject("value");
+            go.SetActive(false);
+            var image = go.AddComponent<UnityEngine.UI.Image>();
+            var sequence = go.AddComponent<DOTweenSequence>();
+            typeof(DOTweenSequence).GetField("m_Sequence", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(sequence, new[]
+            {
+                new DOTweenSequence.SequenceAnimation { AnimationType = DOTweenSequence.DOTweenType.DOValue, Target = image, ToValue = new Vector4(1, 0, 0, 1), DurationOrSpeed = 0.2f, Ease = Ease.Linear },
+            });
+            go.SetActive(true);
+            sequence.Play();
+            EngineLoop.RunFrames(10);
+            Assert.Equal(Color.red, image.color);
+            Object.Destroy(go);
+        }
     }
 }

@@ -288,13 +288,12 @@ public class DOTweenSequence : MonoBehaviour
                         if (target is Graphic graphic)
                             graphic.color = value;
                     }, ToValue, DurationOrSpeed)
-                    : DOTween.To(() => ToValue, value =>
+                    : DOTween.To(() => target is Graphic graphic ? (Vector4)graphic.color : ToValue, value =>
                     {
-                        // Without UseFromValue, this runs the other way, from ToValue to
-                        // FromValue.
+                        // Without UseFromValue, a Graphic goes from its current colour to ToValue.
                         if (target is Graphic graphic)
                             graphic.color = value;
-                    }, FromValue, DurationOrSpeed),
+                    }, ToValue, DurationOrSpeed),
 
                 DOTweenType.DORawImageUVX => UseFromValue
                     ? ((RawImage)target).DORawImageUVX(FromValue.x, DurationOrSpeed)
