@@ -275,7 +275,9 @@ namespace Peldatia.FirmWare
                     FileStream fs = new FileStream(zipFilePath, FileMode.Create);//文件的写入对象
                     webRequest.downloadHandler = new DownloadFileHandler(fs);
                     webRequest.timeout = 20;
-                    return 2;
+                    webRequest.SendWebRequest();
+                    while (!webRequest.isDone) System.Threading.Thread.Sleep(10);//在工作线程上等待下载完成
+                    return webRequest.result == UnityWebRequest.Result.Success ? 2 : 0;//下载失败则重试
                 },
                 async result =>
                 {
@@ -353,6 +355,7 @@ namespace Peldatia.FirmWare
                         {
                             DownFile(url, index, retry - 1);
                         }
+                        else callback((int)ComLoadState.Error);
                     }
                     else
                     {
