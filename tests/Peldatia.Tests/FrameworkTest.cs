@@ -92,5 +92,15 @@ namespace Peldatia.Tests
             Assert.Equal(Color.red, image.color);
             Object.Destroy(go);
         }
+
+        [Fact]
+        public void GameObjectPoolHidesWhatIsRecycled()
+        {
+            // The running game's tip pool hands out a tip; back in the pool it is inactive again.
+            GameHost.Do("frames 1");
+            var tip = GameObjectPool.Allocate("UI/Unit/Tip/tip_item.prefab");
+            GameObjectPool.Recycle(tip);
+            Assert.False(tip.activeSelf);
+        }
     }
 }

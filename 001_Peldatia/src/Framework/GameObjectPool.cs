@@ -217,7 +217,7 @@ public static class GameObjectPool
 
 	/// <summary>
 	/// Returns null when the path has no pool. The object comes back active under PoolRoot (its
-	/// callers only reparent it), and Recycle does not deactivate it again.
+	/// callers only reparent it), and Recycle deactivates it again.
 	/// </summary>
 	public static GameObject Allocate(string assetPath)
 	{
@@ -247,11 +247,12 @@ public static class GameObjectPool
 		if (pool == null)
 			return;
 
-		// Reset to identity under PoolRoot before it returns to the stack.
+		// Reset to identity under PoolRoot and deactivated before it returns to the stack.
 		poolObj.transform.SetParent(PoolRoot.transform, false);
 		poolObj.transform.localPosition = Vector3.zero;
 		poolObj.transform.localRotation = new Quaternion(0,0,0,1);
 		poolObj.transform.localScale = Vector3.one;
+		poolObj.gameObject.SetActive(false);
 		poolObj.isPooled = true;
 		pool.Recycle(poolObj);
 	}
