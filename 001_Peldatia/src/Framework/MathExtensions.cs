@@ -90,7 +90,8 @@ namespace Peldatia.Framework
 
         /// <summary>
         /// First keeps only targets inside a 90 degree fan of radius length in front of startPt,
-        /// then tests their dot product with forward against half the width.
+        /// then tests their sideways offset from the line through startPt along forward against
+        /// half the width.
         /// </summary>
         public static bool PointInXZLineBox(Vector3 startPt, Vector3 lineDir, float width, float length, Vector3 target)
         {
@@ -103,8 +104,7 @@ namespace Peldatia.Framework
 
             float halfWidth = width * 0.5f;
 
-            // The dot product uses the world-space target, not its offset from startPt.
-            return Vector3.Dot(forward, target) < halfWidth;
+            return Mathf.Abs(Vector3.Dot(Vector3.Cross(Vector3.up, forward), target - startPt)) < halfWidth;
         }
 
         /// <summary>
