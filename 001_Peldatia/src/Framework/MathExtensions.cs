@@ -121,7 +121,7 @@ namespace Peldatia.Framework
 
             float halfWidth = width * 0.5f;
 
-            return Vector3.Dot(forward, target) < halfWidth;
+            return Mathf.Abs(Vector3.Dot(Vector3.Cross(Vector3.up, forward), target - startPt)) < halfWidth;
         }
 
         /// <summary>
