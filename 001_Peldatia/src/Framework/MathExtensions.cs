@@ -191,12 +191,9 @@ namespace Peldatia.Framework
         {
             //相对于扇形中心，此圆的位置
             Vector2 rangeCenter = target.Center-range.Center;
-            //圆到中心线的距离
-            //先求此圆原点的在扇形中心线的投影点
-            Vector2 closestPoint = Vector3.Project(rangeCenter, range.Forward);
-            //判断投影点到原点的距离是否小于扇形半径+圆半径
+            //判断此圆原点到扇形中心的距离是否小于扇形半径+圆半径
            
-            if ((closestPoint - rangeCenter).magnitude <= range.Radius + target.Radius)
+            if (rangeCenter.magnitude <= range.Radius + target.Radius)
             {
                 //判断中心点是否在扇形包围区中
                 if (Vector2.Angle(range.Forward, target.Center - range.Center) - target.Radius <= range.Angle / 2)
@@ -235,11 +232,8 @@ namespace Peldatia.Framework
         {
             //相对于扇形中心，此圆的位置
             Vector2 rangeCenter = point - range.Center;
-            //圆到中心线的距离
-            //先求此圆原点的在扇形中心线的投影点
-            Vector2 closestPoint = Vector3.Project(rangeCenter, range.Forward);
-            //判断投影点到原点的距离是否小于扇形半径+圆半径
-            if ((closestPoint - rangeCenter).magnitude <= range.Radius)
+            //判断此点到扇形中心的距离是否小于扇形半径
+            if (rangeCenter.magnitude <= range.Radius)
             {
                 //判断中心点是否在扇形包围区中
                 if (Vector2.Angle(range.Forward, point - range.Center) <= range.Angle / 2)
