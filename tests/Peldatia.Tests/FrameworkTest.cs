@@ -102,5 +102,20 @@ namespace Peldatia.Tests
             GameObjectPool.Recycle(tip);
             Assert.False(tip.activeSelf);
         }
+
+        [Fact]
+        public void HitTestsHoldWhatLiesInsideTheirShape()
+        {
+            // A box or rectangle 2 wide and 5 long from (10,0,0) holds the point 3 ahead, not one 1.5 aside.
+            Assert.True(MathExtensions.PointInXZLineBox(new Vector3(10, 0, 0), Vector3.forward, 2, 5, new Vector3(10, 0, 3)));
+            Assert.False(MathExtensions.PointInXZLineBox(new Vector3(10, 0, 0), Vector3.forward, 2, 5, new Vector3(11.5f, 0, 3)));
+            Assert.True(MathExtensions.PointInRect(new Vector3(10, 0, 0), Vector3.forward, 2, 5, new Vector3(10, 0, 3)));
+            Assert.False(MathExtensions.PointInRect(new Vector3(10, 0, 0), Vector3.forward, 2, 5, new Vector3(11.5f, 0, 3)));
+            Assert.True(MathExtensions.PointInXZLineBox(new Vector3(10, 0, 0), new Vector3(-1, 0, 0), 2, 5, new Vector3(7, 0, 0)));
+            // A 90 degree fan of radius 5 along x holds a point 3 ahead, but neither a point nor a small circle 20 ahead.
+            Assert.True(MathExtensions.PointInFan(new Fan(Vector2.zero, Vector2.right, 5, 90), new Vector2(3, 1)));
+            Assert.False(MathExtensions.PointInFan(new Fan(Vector2.zero, Vector2.right, 5, 90), new Vector2(20, 0)));
+            Assert.False(MathExtensions.OverlapWithFan(new Fan(Vector2.zero, Vector2.right, 5, 90), new Circle(new Vector2(20, 0), 1)));
+        }
     }
 }

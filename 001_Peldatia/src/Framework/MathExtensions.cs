@@ -64,15 +64,16 @@ namespace Peldatia.Framework
 
         /// <summary>
         /// Builds an XZ forward vector by rotating Vector3.forward about the up axis by the
-        /// unsigned angle to dir, with an extra turn when x or z is negative.
+        /// unsigned angle to dir, first turned back by twice that angle when x is negative, so it
+        /// ends on dir's side.
         /// </summary>
         public static Vector3 XZForward(this Vector3 dir)
         {
             Vector3 forward = Vector3.forward;
 
-            if (dir.z < 0 || dir.x < 0)
+            if (dir.x < 0)
             {
-                forward = Quaternion.AngleAxis(Vector3.Angle(Vector3.one, dir) + 180, Vector3.up) * Vector3.forward;
+                forward = Quaternion.AngleAxis(-2 * Vector3.Angle(Vector3.forward, dir), Vector3.up) * Vector3.forward;
             }
 
             forward = Quaternion.AngleAxis(Vector3.Angle(Vector3.forward, dir), Vector3.up) * forward;
