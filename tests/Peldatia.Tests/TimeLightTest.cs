@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using Peldatia.FirmWare;
+using UnityEngine;
 using Xunit;
 
 namespace Peldatia.Tests
@@ -33,6 +35,16 @@ namespace Peldatia.Tests
             // Thirteen hours on it is night: the patients sleep.
             Assert.Contains("ContentBg/Tx_TimeRun: 20h", output.Substring(night));
             Assert.Contains("ContentBg/Tx_EventName: Sleep", output.Substring(night));
+        }
+
+        [Fact]
+        public void AFrameTimerThatHasRunItsCountIsRemoved()
+        {
+            int calls = 0;
+            var id = TimerMgr.StartFrameTick(0, _ => calls++).TickId;
+            EngineLoop.RunFrames(10);
+            Assert.Equal(1, calls);
+            Assert.Null(TimerMgr.GetTicker(id));
         }
     }
 }

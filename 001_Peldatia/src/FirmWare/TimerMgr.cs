@@ -401,7 +401,8 @@ namespace Peldatia.FirmWare
                     // 不是第一次目前已达到
                     if (!frameInfo.FristCalled && frameInfo.CurCount == frameInfo.TotalCount)
                     {
-                        // 跳出
+                        // 跳出，待删
+                        WaitRemoveTicker[frameInfo] = false;
                         continue;
                     }
                 }
