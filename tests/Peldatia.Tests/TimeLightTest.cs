@@ -46,5 +46,24 @@ namespace Peldatia.Tests
             Assert.Equal(1, calls);
             Assert.Null(TimerMgr.GetTicker(id));
         }
+
+        [Fact]
+        public void ARealTimeTimerKeepsRealTimeWhileTheGameRunsThreeTimesAsFast()
+        {
+            // The manager takes its first step at normal speed.
+            _ = TimerMgr.RealtimeSinceStartup;
+            EngineLoop.RunFrames(1);
+            bool fired = false;
+            Time.timeScale = 3;
+            var tick = TimerMgr.StartTimeTick(1f, _ => fired = true, true);
+            // Half a second (15 frames of 1/30 s): not yet; a second and a half: done.
+            EngineLoop.RunFrames(15);
+            bool early = fired;
+            EngineLoop.RunFrames(30);
+            Time.timeScale = 1;
+            TimerMgr.CancelTicker(tick.TickId);
+            Assert.False(early);
+            Assert.True(fired);
+        }
     }
 }

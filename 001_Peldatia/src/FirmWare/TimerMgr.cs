@@ -351,10 +351,13 @@ namespace Peldatia.FirmWare
                 _tempFpsTimer = 0;
             }
 
-            // PreFrameCoast comes from Time.time, so the real-time counter also advances by
-            // timescaled time, except across a pause.
+            // PreFrameCoast comes from Time.time and follows timescale. The real-time counter
+            // advances by that step divided by timescale, so it keeps real time when the game is
+            // slowed or sped up (at timescale 0 no step runs); real-time timers take that real
+            // step as their frame.
             PreFrameCoast = tempNowTime - LastFrameUpdateTime;
-            RealtimeSinceStartup = realtimeSinceStartup + PreFrameCoast;
+            float realFrameCoast = Time.timeScale > 0f ? PreFrameCoast / Time.timeScale : 0f;
+            RealtimeSinceStartup = realtimeSinceStartup + realFrameCoast;
             LastFrameUpdateTime = tempNowTime;
             TotalFrameCount++;
             _tmpFrameUpdate++;
@@ -414,6 +417,7 @@ namespace Peldatia.FirmWare
                     timeInfo.CurrentRemainingTime = timeInfo.IsRealTime
                         ? realtimeSinceStartup
                         : tempNowTime;
+                    float frameCoast = timeInfo.IsRealTime ? realFrameCoast : PreFrameCoast;
 
                     // 在开始之前
                     if (timeInfo.CurrentRemainingTime - timeInfo.Start < 0)
@@ -423,7 +427,7 @@ namespace Peldatia.FirmWare
                     }
 
                     // 已过超过一帧开始时间的
-                    if (timeInfo.CurrentRemainingTime - timeInfo.Start >= PreFrameCoast)
+                    if (timeInfo.CurrentRemainingTime - timeInfo.Start >= frameCoast)
                     {
                         // 已经达到次数的
 
@@ -457,7 +461,7 @@ namespace Peldatia.FirmWare
                             // 计时器算下一时刻
                             float diffTime = timeInfo.CurrentRemainingTime - timeInfo.Start;
                             int num = (int)(diffTime / timeInfo.IntervalSecond);
-                            if (diffTime - num * timeInfo.IntervalSecond < PreFrameCoast)
+                            if (diffTime - num * timeInfo.IntervalSecond < frameCoast)
                             {
                                 // 看下不是从第一次开始的
                                 if (!timeInfo.FristCalled)
