@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
+using Peldatia.Framework;
 using Xunit;
 
 namespace Peldatia.Tests
@@ -24,6 +27,30 @@ namespace Peldatia.Tests
                 .Select(line => line.EndsWith("Img_StaffRd") ? "R" : "|"));
             // No nurse at the start: lit; one hired: out; dismissed again: lit.
             Assert.Equal("|R||R", marks);
+        }
+
+        [Fact]
+        public void PointsCreatedWhileTheWorkerRefreshesEventsAllLightUp()
+        {
+            // The main thread creates points while the worker refreshes the events of those made
+            // just before; each event lights its point.
+            string root = "Race" + Guid.NewGuid().ToString("N");
+            RedPointMgr.Create(root);
+            for (int i = 0; i < 20000; i++)
+            {
+                RedPointMgr.Create(root + i, root);
+                RedPointMgr.SetMatchers(root + i, new List<Matcher> { new Matcher(0, OpType.NotEqual) });
+                if (i >= 10)
+                    RedPointMgr.AddRedpointEventData(Tuple.Create("Race", new List<Tuple<List<Tuple<List<string>, int, int>>, long>>
+                        { Tuple.Create(new List<Tuple<List<string>, int, int>> { Tuple.Create(new List<string> { root + (i - 10) }, 0, -1) }, 1L) }));
+            }
+            int unlit = -1;
+            for (int wait = 0; wait < 100 && unlit != 0; wait++)
+            {
+                Thread.Sleep(100);
+                unlit = Enumerable.Range(0, 19990).Count(i => !RedPointMgr.GetPointStatusByID(root + i));
+            }
+            Assert.Equal(0, unlit);
         }
     }
 }

@@ -122,22 +122,25 @@ namespace Peldatia.Framework
         ///
         public static void Create([NotNull] string pointID, string parentId = null, List<string> childIds = null)
         {
-            if (PointInBranch.ContainsKey(pointID))
+            lock (PointInBranch)
             {
-                LogProxy.Log("这个红点已存在", pointID);
-                return;
-            }
+                if (PointInBranch.ContainsKey(pointID))
+                {
+                    LogProxy.Log("这个红点已存在", pointID);
+                    return;
+                }
 
-            // A child joins its parent's branch so it links to the parent.
-            var branch = parentId != null && PointInBranch.ContainsKey(parentId) ? PointInBranch[parentId] : RedPointBranch.Create();
+                // A child joins its parent's branch so it links to the parent.
+                var branch = parentId != null && PointInBranch.ContainsKey(parentId) ? PointInBranch[parentId] : RedPointBranch.Create();
             
-            var tmpPoint = branch.AddPoint(pointID, parentId, childIds);
+                var tmpPoint = branch.AddPoint(pointID, parentId, childIds);
             
-            PointInBranch.Add(pointID, branch);
+                PointInBranch.Add(pointID, branch);
 
-            if (PointWithImages.ContainsKey(pointID))
-            {
-                PointWithImages[pointID].gameObject.SetActive(tmpPoint.GetCurStatus());
+                if (PointWithImages.ContainsKey(pointID))
+                {
+                    PointWithImages[pointID].gameObject.SetActive(tmpPoint.GetCurStatus());
+                }
             }
         }
 
@@ -183,14 +186,17 @@ namespace Peldatia.Framework
         /// <param name="matchers"></param>
         public static void SetMatchers([NotNull] string pointID, [NotNull] List<Matcher> matchers)
         {
-            if (!PointInBranch.ContainsKey(pointID))
+            lock (PointInBranch)
             {
-                LogProxy.LogError("红点不存在", pointID);
-                return;
-            }
+                if (!PointInBranch.ContainsKey(pointID))
+                {
+                    LogProxy.LogError("红点不存在", pointID);
+                    return;
+                }
 
-            var redPoint = PointInBranch[pointID].GetPoint(pointID);
-            redPoint.SetMatchers(matchers);
+                var redPoint = PointInBranch[pointID].GetPoint(pointID);
+                redPoint.SetMatchers(matchers);
+            }
         }
 
         public static bool RedPointIsExist([NotNull] string redpointID)
@@ -217,22 +223,25 @@ namespace Peldatia.Framework
             var pointStatus = new Dictionary<string, bool>();
             if (pointIdList == null) // 当监听列表为列表时返回空字典
                 return pointStatus;
-            for (int i = 0; i < pointIdList.Count; i++)
+            lock (PointInBranch)
             {
-                string redpointId = pointIdList[i];
-                var branch = default(RedPointBranch);
-                var ret = PointInBranch.TryGetValue(redpointId, out branch);
-                if (ret)
+                for (int i = 0; i < pointIdList.Count; i++)
                 {
-                    var point = branch.GetPoint(redpointId);
-                    var redpointStatus = point != null;
-                    redpointStatus = redpointStatus && (point.GetCurStatus());
-                    pointStatus.Add(redpointId, redpointStatus);
+                    string redpointId = pointIdList[i];
+                    var branch = default(RedPointBranch);
+                    var ret = PointInBranch.TryGetValue(redpointId, out branch);
+                    if (ret)
+                    {
+                        var point = branch.GetPoint(redpointId);
+                        var redpointStatus = point != null;
+                        redpointStatus = redpointStatus && (point.GetCurStatus());
+                        pointStatus.Add(redpointId, redpointStatus);
+                    }
+                    else
+                    {
+                        pointStatus.Add(redpointId, false);
+                    }                
                 }
-                else
-                {
-                    pointStatus.Add(redpointId, false);
-                }                
             }
             return pointStatus;
         }
@@ -256,11 +265,14 @@ namespace Peldatia.Framework
         /// <param name="pointID"></param>
         public static void ResetSingle([NotNull] string pointID)
         {
-            var branch = default(RedPointBranch);
-            if (PointInBranch.TryGetValue(pointID, out branch))
+            lock (PointInBranch)
             {
-                var redPoint = GetPoint(pointID);
-                redPoint.ResetStatus();
+                var branch = default(RedPointBranch);
+                if (PointInBranch.TryGetValue(pointID, out branch))
+                {
+                    var redPoint = GetPoint(pointID);
+                    redPoint.ResetStatus();
+                }
             }
         }
 
@@ -367,37 +379,42 @@ namespace Peldatia.Framework
             {
                 var pointRefreshList=new List<Tuple<string, long>>();
                 var eventData = dataPack.Item2;
-                foreach (var item3 in eventData)
+                // The main thread creates, sets and reads points too, so both sides hold this lock
+                // while they work on points.
+                lock (PointInBranch)
                 {
-                    var currentMatchValue = item3.Item2;
-                    var list2 = item3.Item1;
-                    foreach (var item2 in list2)
+                    foreach (var item3 in eventData)
                     {
-                        var pointList = item2.Item1;
-                        var index0 = item2.Item2;
-                        var index1 = item2.Item3;
-                        var fisrtPointID = pointList[0];
-                        
-                        // Ids that have not been created yet are skipped.
-                        if (!PointInBranch.TryGetValue(fisrtPointID, out var tmpBranch))
-                            continue;
-                        tmpBranch.RefreshAssignPoint(fisrtPointID, new Tuple<int, int>(index0, -1), currentMatchValue);
-                        
-                        if (pointList.Count > 1)
+                        var currentMatchValue = item3.Item2;
+                        var list2 = item3.Item1;
+                        foreach (var item2 in list2)
                         {
-                            var tmpID = pointList[1];
-                            tmpBranch.RefreshAssignPoint(tmpID, new Tuple<int, int>(index0, index1), currentMatchValue);
-                        }
-
-                        // Each first point is added to the refresh list once per event, and only
-                        // while its matcher at index0 has not settled.
-                        if (pointRefreshList.All(item => item.Item1 != fisrtPointID))
-                        {
-                            if (tmpBranch.GetPoint(fisrtPointID).Matchers != null &&
-                                tmpBranch.GetPoint(fisrtPointID).Matchers.Count > index0 &&
-                                tmpBranch.GetPoint(fisrtPointID).Matchers[index0].Status != true)
+                            var pointList = item2.Item1;
+                            var index0 = item2.Item2;
+                            var index1 = item2.Item3;
+                            var fisrtPointID = pointList[0];
+                        
+                            // Ids that have not been created yet are skipped.
+                            if (!PointInBranch.TryGetValue(fisrtPointID, out var tmpBranch))
+                                continue;
+                            tmpBranch.RefreshAssignPoint(fisrtPointID, new Tuple<int, int>(index0, -1), currentMatchValue);
+                        
+                            if (pointList.Count > 1)
                             {
-                                pointRefreshList.Add(new Tuple<string, long>(fisrtPointID, currentMatchValue));
+                                var tmpID = pointList[1];
+                                tmpBranch.RefreshAssignPoint(tmpID, new Tuple<int, int>(index0, index1), currentMatchValue);
+                            }
+
+                            // Each first point is added to the refresh list once per event, and only
+                            // while its matcher at index0 has not settled.
+                            if (pointRefreshList.All(item => item.Item1 != fisrtPointID))
+                            {
+                                if (tmpBranch.GetPoint(fisrtPointID).Matchers != null &&
+                                    tmpBranch.GetPoint(fisrtPointID).Matchers.Count > index0 &&
+                                    tmpBranch.GetPoint(fisrtPointID).Matchers[index0].Status != true)
+                                {
+                                    pointRefreshList.Add(new Tuple<string, long>(fisrtPointID, currentMatchValue));
+                                }
                             }
                         }
                     }
@@ -407,39 +424,42 @@ namespace Peldatia.Framework
                 // own list.
                 ThreadList.Queue(() =>
                 {
-                    foreach (var item in pointRefreshList)
+                    lock (PointInBranch)
                     {
-                        var childList = new List<string>();
-                        var findPoint = GetPoint(item.Item1);
-                        if(findPoint == null)
-                            continue;
-                        if (findPoint.Matchers.Count > findPoint.Index && findPoint.Matchers[findPoint.Index].Status != true)
+                        foreach (var item in pointRefreshList)
                         {
-                            findPoint.OnStateChange(item.Item2,
-                                new Tuple<int, int>(findPoint.Index, -1));
-                        }
+                            var childList = new List<string>();
+                            var findPoint = GetPoint(item.Item1);
+                            if(findPoint == null)
+                                continue;
+                            if (findPoint.Matchers.Count > findPoint.Index && findPoint.Matchers[findPoint.Index].Status != true)
+                            {
+                                findPoint.OnStateChange(item.Item2,
+                                    new Tuple<int, int>(findPoint.Index, -1));
+                            }
                         
-                        childList.Add(findPoint.ID);
-                        for (int i = 0; i < findPoint.ChildPoint.Count; i++)
-                        {
-                            childList.Add(findPoint.ChildPoint[i].ID);
-                        }
-                        
-                        // 数值变了，尝试刷新红点
-                        WaitRefreshPoints.UnionWith(childList);
-                        
-                        // UnionWith has already run, so this branch is reached only when childList
-                        // adds nothing.
-                        if (WaitRefreshPoints.Count == 0)
-                        {
-                            WaitRefreshPoints.Add(item.Item1);
+                            childList.Add(findPoint.ID);
                             for (int i = 0; i < findPoint.ChildPoint.Count; i++)
                             {
-                                WaitRefreshPoints.Add(findPoint.ChildPoint[i].ID);
+                                childList.Add(findPoint.ChildPoint[i].ID);
                             }
-                        }
-                        else
+                        
+                            // 数值变了，尝试刷新红点
                             WaitRefreshPoints.UnionWith(childList);
+                        
+                            // UnionWith has already run, so this branch is reached only when childList
+                            // adds nothing.
+                            if (WaitRefreshPoints.Count == 0)
+                            {
+                                WaitRefreshPoints.Add(item.Item1);
+                                for (int i = 0; i < findPoint.ChildPoint.Count; i++)
+                                {
+                                    WaitRefreshPoints.Add(findPoint.ChildPoint[i].ID);
+                                }
+                            }
+                            else
+                                WaitRefreshPoints.UnionWith(childList);
+                        }
                     }
                     
                     // 刷新绑定的红点图片（父红点随子红点变化）
