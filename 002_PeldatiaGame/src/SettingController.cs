@@ -86,12 +86,12 @@ namespace Peldatia.Game
                     _settingView.btn_sureReset.onPointerClick += (x, y) =>
                     {
                         AudioT.PlayGeneralAudio(4u);
-                        // Exit is delayed half a second after the wipe finishes, giving the clear
-                        // time to complete before the app restarts.
+                        // The wipe pauses the game (timescale 0), so no timer would run: the app
+                        // leaves as soon as the wipe finishes.
                         GamePlayer.MainPlayer.ClearAllData(()=>
                         {
                             // 重启
-                            TimerMgr.StartTimeTick(0.5f, tick => { NativeMgr.Exit(true); });
+                            NativeMgr.Exit(true);
                         });
                     };
                     _settingView.musicToggleBtn.Btn.onPointerClick += ChangeBGM;

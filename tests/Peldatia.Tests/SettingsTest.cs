@@ -22,7 +22,7 @@ namespace Peldatia.Tests
             var again = GameHost.RunProcess(data, assets, "frames 300", "show Go_Mid/Btn_MainTask",
                 "click Slider_BehaviorBg/Btn_Behavior", "frames 30", "show UITimeBehaviorView/ContentBg/Tx_EventName", "tree AudioGroup",
                 // Saying yes wipes the game, its cloud copy included.
-                "click UIHomePageView/Go_Mid/Btn_Setting", "frames 30", "click Go_Reset/Btn_Reset", "click Go_ResetTips/Btn_SureReset", "frames 30");
+                "click UIHomePageView/Go_Mid/Btn_Setting", "frames 30", "click Go_Reset/Btn_Reset", "click Go_ResetTips/Btn_SureReset", "frames 30", "show Go_MoneyBg");
 
             // Music and click sounds played before the switches.
             Assert.Contains("Audio/bgm_hospital", first);
@@ -34,6 +34,8 @@ namespace Peldatia.Tests
             Assert.DoesNotContain("Audio/", again);
             Assert.Matches(@"Btn_MainTask/Tx_Task: \p{IsCJKUnifiedIdeographs}", again);
             Assert.Contains("Tx_EventName: 在病房休息", again);
+            // Then the game leaves (to restart) and takes no more commands.
+            Assert.DoesNotContain("Tx_Money", again);
             Assert.Equal("{}", File.ReadAllText(Path.Combine(data, "PlayerPrefs.json")).Trim());
         }
     }
