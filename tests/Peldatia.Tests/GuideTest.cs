@@ -37,13 +37,13 @@ namespace Peldatia.Tests
         public void ATalkWithoutARoleStillMovesOnAtATap()
         {
             // The first talk names no role (an empty bubbleRoleId).
-            var data = Path.Combine(Path.GetTempPath(), "peldatia-guide-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(data + "-assets", "Table"));
+            var (data, assets) = GameHost.NewGame("{}");
+            Directory.CreateDirectory(Path.Combine(assets, "Table"));
             var table = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Assets", "Table", "tTableRoot.json"));
-            var first = table.IndexOf("\"bubbleRoleId\": [1]", StringComparison.Ordinal);
-            File.WriteAllText(Path.Combine(data + "-assets", "Table", "tTableRoot.json"),
-                table.Remove(first, "\"bubbleRoleId\": [1]".Length).Insert(first, "\"bubbleRoleId\": []"));
-            var output = GameHost.RunProcess(data, data + "-assets", "frames 60", "click Anchor/Agree", GameHost.LogIn, "frames 240",
+            var role = "\"bubbleRoleId\": [1]";
+            var first = table.IndexOf(role, StringComparison.Ordinal);
+            File.WriteAllText(Path.Combine(assets, "Table", "tTableRoot.json"), table.Remove(first, role.Length).Insert(first, "\"bubbleRoleId\": []"));
+            var output = GameHost.RunProcess(data, assets, "frames 60", "click Anchor/Agree", GameHost.LogIn, "frames 240",
                 "click MaskRoot", "frames 90", "show #Layer-Guide");
 
             Assert.Contains("BubbleText: Tap a room to build it or upgrade its furniture.", output);
