@@ -853,7 +853,9 @@ namespace Peldatia.Game{
                         {
                             for (int i = 0; i < room.Value.listFurData.Count; i++)
                             {
-                                var furData = room.Value.listFurData[i];
+                                // A missing slot index is skipped, as in the loading loop below.
+                                if (!room.Value.listFurData.TryGetValue(i, out var furData))
+                                    continue;
                                 // This counting condition must match the loading loop below.
                                 // Otherwise count never reaches maxCount.
                                 if (furData.level != 0 || Tables.tFurnitureType.FindItemByID(furData.typeId).ifExistLv0 != 0)

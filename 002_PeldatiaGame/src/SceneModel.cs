@@ -665,8 +665,9 @@ namespace Peldatia.Game
             }
             else
             {
-                // A change in count or in type at any position discards all saved furniture,
-                // including levels and upgrade counts, and recreates it from config.
+                // A change in count, a missing position or a change in type at any position
+                // discards all saved furniture, including levels and upgrade counts, and recreates
+                // it from config.
                 if (roomData.listFurData.Count != roomConfig.GetFurList.Length)
                 {
                     roomData.listFurData = null;
@@ -675,7 +676,7 @@ namespace Peldatia.Game
                 {
                     for (int i = 0; i < roomConfig.GetFurList.Length; i++)
                     {
-                        if (roomConfig.GetFurList[i][0] != roomData.listFurData[i].typeId)
+                        if (!roomData.listFurData.TryGetValue(i, out var fur) || roomConfig.GetFurList[i][0] != fur.typeId)
                         {
                             roomData.listFurData = null;
                             break;

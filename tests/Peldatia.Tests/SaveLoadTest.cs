@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
+using Peldatia.FirmWare;
 using Xunit;
 
 namespace Peldatia.Tests
@@ -14,6 +16,7 @@ namespace Peldatia.Tests
     {
         const string Money = "UIHomePageView/Go_Top/Go_MoneyBg";
         const string Nurse = "Content/Item0";
+        const int Open = 3; // BuildStates.Open
 
         [Fact]
         public void HiredStaffAndSpentMoneyComeBackAndADamagedSaveIsRestoredFromTheCloudCopy()
@@ -58,6 +61,42 @@ namespace Peldatia.Tests
             Assert.Contains("sdk：将存档保存到本地成功", restored);
             Assert.Contains("进入状态GameWorld", restored);
             Assert.Contains("Item0/Tween/count: 2/4", restored);
+        }
+
+        [Fact]
+        public void ARoomWhoseSaveLacksAFurnitureSlotStillLoads()
+        {
+            // The save takes this process's player id, so its key reads the tables here.
+            var (data, assets) = GameHost.NewGame("{\"UseGuide\": false}");
+            var prefsFile = Path.Combine(data, "PlayerPrefs.json");
+            Directory.CreateDirectory(data);
+            File.WriteAllText(prefsFile, new JsonObject { ["NATIVE_OPEN_ID"] = NativeMgr.Current._openId }.ToJsonString());
+            GameHost.RunProcess(data, assets, "frames 100", "click Anchor/Agree", GameHost.LogIn, "frames 300");
+
+            // The scene table is read and written with the game's own decryption and protobuf.
+            var prefs = JsonNode.Parse(File.ReadAllText(prefsFile)).AsObject();
+            var key = prefs.Select(pair => pair.Key).First(name => name.StartsWith("SceneData"));
+            var crypt = Type.GetType("Peldatia.FirmWare.DataEncryExtension, game");
+            var protobuf = Type.GetType("Peldatia.Game.JsonExtensions, game");
+            var bytes = crypt.GetMethod("DecryData").Invoke(null, new object[] { (string)prefs[key] });
+            dynamic scene = protobuf.GetMethod("ToObjectProtoBuf", new[] { typeof(byte[]) })
+                .MakeGenericMethod(Type.GetType("Peldatia.Game.SceneData, game")).Invoke(null, new[] { bytes });
+            uint roomId = 0;
+            foreach (dynamic region in scene.regions.Values)
+                foreach (dynamic room in region.rooms.Values)
+                    if (roomId == 0 && (int)region.state == Open && (int)room.state == Open && room.listFurData?.Count > 1)
+                    {
+                        // Slot 0 moves to a key past the last slot: the count stays, slot 0 is missing.
+                        room.listFurData[room.listFurData.Count] = room.listFurData[0];
+                        room.listFurData.Remove(0);
+                        roomId = room.roomId;
+                    }
+            bytes = protobuf.GetMethods().First(method => method.Name == "ToProtobuf").MakeGenericMethod(typeof(object)).Invoke(null, new object[] { scene });
+            prefs[key] = (string)crypt.GetMethod("EncryData").Invoke(null, new[] { bytes });
+            File.WriteAllText(prefsFile, prefs.ToJsonString());
+            var output = GameHost.RunProcess(data, assets, "frames 300", "show " + Money);
+
+            Assert.Contains("Go_MoneyBg/Tx_Money", output);
         }
     }
 }
