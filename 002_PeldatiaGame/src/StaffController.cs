@@ -83,14 +83,15 @@ namespace Peldatia.Game
                 }
             }
 
+            // A manager or effect still loading, or whose load returned nothing, holds a null placeholder.
             foreach (var pair in _managerEffects)
             {
-                pair.Value.Free();
+                pair.Value?.Free();
             }
 
             foreach (var pair in _managers)
             {
-                pair.Value.Free();
+                pair.Value?.Free();
             }
 
             _staffs.Clear();
