@@ -48,6 +48,16 @@ namespace Peldatia.Tests
         }
 
         [Fact]
+        public void ACancelledTimerNoLongerFires()
+        {
+            int calls = 0;
+            var id = TimerMgr.StartFrameTick(0, _ => calls++).TickId;
+            TimerMgr.CancelTicker(id);
+            EngineLoop.RunFrames(3);
+            Assert.Equal(0, calls);
+        }
+
+        [Fact]
         public void ARealTimeTimerKeepsRealTimeWhileTheGameRunsThreeTimesAsFast()
         {
             // The manager takes its first step at normal speed.

@@ -223,7 +223,7 @@ namespace Peldatia.FirmWare
             if (runEndCallBack)
             {
                 // The end callback runs right away. The entry itself is removed only at the end of
-                // the next Updating pass, so it can still fire once more in that pass.
+                // the next Updating pass, which skips it.
                 SafeCall(ticker, ticker.OnEndCallBack);
             }
 
@@ -365,7 +365,7 @@ namespace Peldatia.FirmWare
             for (int i = 0; i < TickerList.Count; i++)
             {
                 var tickInfo = TickerList[i];
-                if (tickInfo.IsPause)
+                if (tickInfo.IsPause || WaitRemoveTicker.ContainsKey(tickInfo))
                     continue;
 
                 if (tickInfo is FrameTickInfo frameInfo)
