@@ -52,5 +52,29 @@ namespace Peldatia.Tests
             }
             Assert.Equal(0, unlit);
         }
+
+        [Fact]
+        public void TwoObserversOnOneTargetBothHearTheirPoint()
+        {
+            // Both lambdas share one closure, so the runtime gives them the same hash code.
+            string point = "Watch" + Guid.NewGuid().ToString("N");
+            RedPointMgr.Create(point);
+            RedPointMgr.SetMatchers(point, new List<Matcher> { new Matcher(0, OpType.NotEqual) });
+            var heard = new List<string>();
+            Action<Dictionary<string, bool>> first = _ => heard.Add("first"), second = _ => heard.Add("second");
+            RedPointMgr.RegisterObserver(first, new List<string> { point });
+            RedPointMgr.RegisterObserver(second, new List<string> { point });
+            RedPointMgr.UnRegisterObserver(first);
+            RedPointMgr.AddRedpointEventData(Tuple.Create("Watch", new List<Tuple<List<Tuple<List<string>, int, int>>, long>>
+                { Tuple.Create(new List<Tuple<List<string>, int, int>> { Tuple.Create(new List<string> { point }, 0, -1) }, 1L) }));
+            for (int wait = 0; wait < 100 && heard.Count == 0; wait++)
+            {
+                Thread.Sleep(20);
+                UnityEngine.EngineLoop.RunFrames(1);
+            }
+            // The second still hears after the first has gone.
+            Assert.Equal(new[] { "second" }, heard);
+            RedPointMgr.UnRegisterObserver(second);
+        }
     }
 }

@@ -56,7 +56,7 @@ namespace Peldatia.Framework
         private static readonly ConcurrentQueue<Tuple<string, List<Tuple<List<Tuple<List<string>, int, int>>, long>>>> _eventQueue =
             new ConcurrentQueue<Tuple<string, List<Tuple<List<Tuple<List<string>, int, int>>, long>>>>();
 
-        private static readonly Dictionary<int, Performer> _observersHashCodes = new Dictionary<int, Performer>();
+        private static readonly Dictionary<Action<Dictionary<string, bool>>, Performer> _observersHashCodes = new Dictionary<Action<Dictionary<string, bool>>, Performer>();
         
         private static readonly HashSet<string> _pendingRefreshPoints = new HashSet<string>();
         
@@ -79,7 +79,7 @@ namespace Peldatia.Framework
         /// </summary>
         private static ConcurrentQueue<Tuple<string, List<Tuple<List<Tuple<List<string>, int, int>>, long>>>> EventQueue => _eventQueue;
 
-        private static Dictionary<int, Performer> ObserversHashCodes => _observersHashCodes;
+        private static Dictionary<Action<Dictionary<string, bool>>, Performer> ObserversHashCodes => _observersHashCodes;
 
         /// <summary>
         /// 待刷新红点(用于存储有变化还没有被刷新的红点)
@@ -289,14 +289,14 @@ namespace Peldatia.Framework
         public static void RegisterObserver([NotNull] Action<Dictionary<string, bool>> performer,
             [NotNull] List<string> redpointIds)
         {
-            // Observers are keyed by delegate hash, so two delegates with the same hash count as
-            // one and the second is ignored.
-            if (ObserversHashCodes.ContainsKey(performer.GetHashCode()))
+            // Observers are keyed by delegate, so only the same method on the same target counts as
+            // one already registered.
+            if (ObserversHashCodes.ContainsKey(performer))
             {
                 return;
             }
 
-            ObserversHashCodes.Add(performer.GetHashCode(),
+            ObserversHashCodes.Add(performer,
                 new Performer {Caller = performer, KeepRedpointIds = redpointIds ?? new List<string>()});
         }
         
@@ -311,7 +311,7 @@ namespace Peldatia.Framework
         /// <param name="performer"></param>
         public static void UnRegisterObserver([NotNull] Action<Dictionary<string, bool>> performer)
         {
-            if (!ObserversHashCodes.ContainsKey(performer.GetHashCode()))
+            if (!ObserversHashCodes.ContainsKey(performer))
             {
                 return;
             }
@@ -324,7 +324,7 @@ namespace Peldatia.Framework
                 _current2CallPerformers.TryRemove(performerHash, out _);
             }
 
-            ObserversHashCodes.Remove(performerHash);
+            ObserversHashCodes.Remove(performer);
         }
 
         /// <summary>
@@ -470,7 +470,7 @@ namespace Peldatia.Framework
 
                     var _waitRefreshPointsList = WaitRefreshPoints.ToList();
                     var dir = GetPointStatusByID(_waitRefreshPointsList);
-                    var removeList = new Dictionary<int, Performer>();
+                    var removeList = new Dictionary<Action<Dictionary<string, bool>>, Performer>();
                     // Each observer gets only the ids it listens to that changed; observers with
                     // none are skipped and those with a null caller are removed afterwards.
                     foreach (var item in ObserversHashCodes.ToList())
