@@ -116,6 +116,10 @@ namespace Peldatia.Tests
             Assert.True(MathExtensions.PointInFan(new Fan(Vector2.zero, Vector2.right, 5, 90), new Vector2(3, 1)));
             Assert.False(MathExtensions.PointInFan(new Fan(Vector2.zero, Vector2.right, 5, 90), new Vector2(20, 0)));
             Assert.False(MathExtensions.OverlapWithFan(new Fan(Vector2.zero, Vector2.right, 5, 90), new Circle(new Vector2(20, 0), 1)));
+            // Just outside its angle, a circle touching the edge overlaps, near the apex or off the origin; one 1.5 off a long edge does not.
+            Assert.True(MathExtensions.OverlapWithFan(new Fan(Vector2.zero, Vector2.right, 10, 90), new Circle(new Vector2(2, 2.5f), 1)));
+            Assert.True(MathExtensions.OverlapWithFan(new Fan(new Vector2(10, 0), Vector2.right, 5, 90), new Circle(new Vector2(13, 3.6f), 1)));
+            Assert.False(MathExtensions.OverlapWithFan(new Fan(Vector2.zero, Vector2.right, 100, 90), new Circle(new Vector2(62.6f, 64.6f), 1)));
         }
     }
 }

@@ -197,23 +197,23 @@ namespace Peldatia.Framework
             if (rangeCenter.magnitude <= range.Radius + target.Radius)
             {
                 //判断中心点是否在扇形包围区中
-                if (Vector2.Angle(range.Forward, target.Center - range.Center) - target.Radius <= range.Angle / 2)
+                if (Vector2.Angle(range.Forward, target.Center - range.Center) <= range.Angle / 2)
                 {
                     return true;
                 }
                 else
                 {
-                    // Here the angle and magnitude use target.Center as is, not its offset from
-                    // range.Center as the earlier branch does.
-                    float number = (Mathf.Sin((Vector2.Angle(range.Forward, target.Center) - target.Radius - (range.Angle / 2)) * Mathf.PI / 180)) * target.Center.magnitude;
+                    // The circle's centre lies outside the fan's angle: number is its distance from
+                    // the nearer edge's line and ifoever how far along that edge it lies.
+                    float number = (Mathf.Sin((Vector2.Angle(range.Forward, rangeCenter) - (range.Angle / 2)) * Mathf.PI / 180)) * rangeCenter.magnitude;
                     if (Mathf.Abs(number) > target.Radius)
                     {
                         return false;
                     }
                     else if (Mathf.Abs(number) <= target.Radius)
                     {
-                        float ifoever = target.Center.magnitude * Mathf.Cos(Mathf.Asin(number));
-                        if (Mathf.Abs(target.Center.magnitude - range.Radius) <= Mathf.Abs(ifoever))
+                        float ifoever = rangeCenter.magnitude * Mathf.Cos((Vector2.Angle(range.Forward, rangeCenter) - (range.Angle / 2)) * Mathf.PI / 180);
+                        if (new Vector2(Mathf.Clamp(ifoever, 0, range.Radius) - ifoever, number).magnitude <= target.Radius)
                         {
                             return true;
                         }else
