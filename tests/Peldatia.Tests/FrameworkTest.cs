@@ -120,6 +120,9 @@ namespace Peldatia.Tests
             Assert.True(MathExtensions.OverlapWithFan(new Fan(Vector2.zero, Vector2.right, 10, 90), new Circle(new Vector2(2, 2.5f), 1)));
             Assert.True(MathExtensions.OverlapWithFan(new Fan(new Vector2(10, 0), Vector2.right, 5, 90), new Circle(new Vector2(13, 3.6f), 1)));
             Assert.False(MathExtensions.OverlapWithFan(new Fan(Vector2.zero, Vector2.right, 100, 90), new Circle(new Vector2(62.6f, 64.6f), 1)));
+            // A square 2 wide and 5 long facing up holds the point 3 ahead, not one 10 aside.
+            Assert.True(MathExtensions.PointInSquare(new Square(Vector2.zero, new Vector2(0, 1), 5, 2), new Vector2(0, 3)));
+            Assert.False(MathExtensions.PointInSquare(new Square(Vector2.zero, new Vector2(0, 1), 5, 2), new Vector2(-10, 3)));
         }
     }
 }

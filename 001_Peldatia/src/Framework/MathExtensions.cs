@@ -260,7 +260,7 @@ namespace Peldatia.Framework
         public static bool PointInSquare(Square range, Vector2 point)
         {
             // Forward must compare equal to exactly right or left for the first two cases; any
-            // other direction uses the third set of bounds.
+            // other direction takes the box between PivotSide and End.
             if (range.Forward == Vector2.right)
             {
                 if (range.PivotSide.y <= point.y && range.PivotSide.x <= point.x && range.End.x >= point.x &&
@@ -279,8 +279,8 @@ namespace Peldatia.Framework
             }
             else
             {
-                if (range.PivotSide.y <= point.y && range.End.x >= point.x && range.PivotSide.x >= point.x &&
-                    range.End.y >= point.y)
+                if (Mathf.Min(range.PivotSide.y, range.End.y) <= point.y && Mathf.Min(range.PivotSide.x, range.End.x) <= point.x &&
+                    Mathf.Max(range.PivotSide.x, range.End.x) >= point.x && Mathf.Max(range.PivotSide.y, range.End.y) >= point.y)
                 {
                     return true;
                 }
