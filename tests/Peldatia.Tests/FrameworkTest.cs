@@ -123,6 +123,8 @@ namespace Peldatia.Tests
             // A square 2 wide and 5 long facing up holds the point 3 ahead, not one 10 aside.
             Assert.True(MathExtensions.PointInSquare(new Square(Vector2.zero, new Vector2(0, 1), 5, 2), new Vector2(0, 3)));
             Assert.False(MathExtensions.PointInSquare(new Square(Vector2.zero, new Vector2(0, 1), 5, 2), new Vector2(-10, 3)));
+            // Past a segment's end, far to its side, the end is the closest point.
+            Assert.Equal(new Vector2(1, 0), MathExtensions.ClosestPoint(Vector2.zero, new Vector2(1, 0), new Vector2(3, 5)));
         }
     }
 }

@@ -315,7 +315,6 @@ namespace Peldatia.Framework
             {
                 if ((relativeTar.magnitude * relativeTar.magnitude) - (number * number) >= 0f)
                 {
-                    float onNumber = Mathf.Sqrt((relativeTar.magnitude * relativeTar.magnitude) - (number * number));
                     Vector2 result = norDir * number;
                     float distance = (end - start).magnitude;
                     if (result.magnitude <= distance)
@@ -323,12 +322,8 @@ namespace Peldatia.Framework
                         return start + result;
                     }
 
-                    // Past the far end, end is returned only when the perpendicular distance is
-                    // within the segment length; otherwise start is returned.
-                    if (onNumber <= distance)
-                    {
-                        return end;
-                    }
+                    // Past the far end, end is the closest point.
+                    return end;
                 }
             }
             return start;
