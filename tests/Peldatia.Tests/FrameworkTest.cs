@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using System.Reflection;
 using DG.Tweening;
 using Peldatia.FirmWare;
@@ -125,6 +126,24 @@ namespace Peldatia.Tests
             Assert.False(MathExtensions.PointInSquare(new Square(Vector2.zero, new Vector2(0, 1), 5, 2), new Vector2(-10, 3)));
             // Past a segment's end, far to its side, the end is the closest point.
             Assert.Equal(new Vector2(1, 0), MathExtensions.ClosestPoint(Vector2.zero, new Vector2(1, 0), new Vector2(3, 5)));
+        }
+
+        [Fact]
+        public void LogColoursAreRichTextColours()
+        {
+            var colours = new System.Collections.Generic.List<string>();
+            Application.LogCallback hear = (message, stack, type) =>
+                colours.AddRange(System.Text.RegularExpressions.Regex.Matches(message, "<color=([^>]*)>").Select(match => match.Groups[1].Value));
+            ULogger.LogLv = ULogger.LogLevel.DEBUG;
+            Application.logMessageReceived += hear;
+            ULogger.Dbg(1, "dbg");
+            ULogger.Log(1, "log");
+            ULogger.Warn(1, "warn");
+            ULogger.Error(1, "error");
+            Application.logMessageReceived -= hear;
+            // Each is a '#' and six hex digits, with an opaque alpha where one is given.
+            Assert.Equal(12, colours.Count);
+            Assert.All(colours, colour => Assert.Matches("^#[0-9a-f]{6}(ff)?$", colour));
         }
     }
 }

@@ -40,7 +40,7 @@ namespace Peldatia.FirmWare
         /// Error.
         /// </summary>
         static readonly System.Tuple<string, string, string, string> _logDefaultColor = new System.Tuple<string, string, string, string>(
-            "0x88888800", "", "6f6f3f00", "7f3f4f00"
+            "#888888ff", "#ffffffff", "#6f6f3fff", "#7f3f4fff"
             );
 
         private static System.Tuple<string, string, string, string> LogDefaultColor { get { return _logDefaultColor; } }
@@ -50,7 +50,7 @@ namespace Peldatia.FirmWare
         /// </summary>
         static readonly Dictionary<int, System.Tuple<string, string>> _logAuthorColor = new Dictionary<int, System.Tuple<string, string>>()
         {
-            { 1, new System.Tuple<string, string>("0x7f72b0","0xffffff") },
+            { 1, new System.Tuple<string, string>("#7f72b0","#ffffff") },
         };
 
         public static Dictionary<int, System.Tuple<string, string>> LogAuthorColor { get { return _logAuthorColor; } }
