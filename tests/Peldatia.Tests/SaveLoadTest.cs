@@ -81,15 +81,15 @@ namespace Peldatia.Tests
             var bytes = crypt.GetMethod("DecryData").Invoke(null, new object[] { (string)prefs[key] });
             dynamic scene = protobuf.GetMethod("ToObjectProtoBuf", new[] { typeof(byte[]) })
                 .MakeGenericMethod(Type.GetType("Peldatia.Game.SceneData, game")).Invoke(null, new[] { bytes });
-            uint roomId = 0;
+            bool moved = false;
             foreach (dynamic region in scene.regions.Values)
                 foreach (dynamic room in region.rooms.Values)
-                    if (roomId == 0 && (int)region.state == Open && (int)room.state == Open && room.listFurData?.Count > 1)
+                    if (!moved && (int)region.state == Open && (int)room.state == Open && room.listFurData?.Count > 1)
                     {
                         // Slot 0 moves to a key past the last slot: the count stays, slot 0 is missing.
                         room.listFurData[room.listFurData.Count] = room.listFurData[0];
                         room.listFurData.Remove(0);
-                        roomId = room.roomId;
+                        moved = true;
                     }
             bytes = protobuf.GetMethods().First(method => method.Name == "ToProtobuf").MakeGenericMethod(typeof(object)).Invoke(null, new object[] { scene });
             prefs[key] = (string)crypt.GetMethod("EncryData").Invoke(null, new[] { bytes });

@@ -205,14 +205,15 @@ namespace Peldatia.Framework
                 {
                     // The circle's centre lies outside the fan's angle: number is its distance from
                     // the nearer edge's line and ifoever how far along that edge it lies.
-                    float number = (Mathf.Sin((Vector2.Angle(range.Forward, rangeCenter) - (range.Angle / 2)) * Mathf.PI / 180)) * rangeCenter.magnitude;
+                    float beyondEdge = (Vector2.Angle(range.Forward, rangeCenter) - (range.Angle / 2)) * Mathf.PI / 180;
+                    float number = Mathf.Sin(beyondEdge) * rangeCenter.magnitude;
                     if (Mathf.Abs(number) > target.Radius)
                     {
                         return false;
                     }
                     else if (Mathf.Abs(number) <= target.Radius)
                     {
-                        float ifoever = rangeCenter.magnitude * Mathf.Cos((Vector2.Angle(range.Forward, rangeCenter) - (range.Angle / 2)) * Mathf.PI / 180);
+                        float ifoever = rangeCenter.magnitude * Mathf.Cos(beyondEdge);
                         if (new Vector2(Mathf.Clamp(ifoever, 0, range.Radius) - ifoever, number).magnitude <= target.Radius)
                         {
                             return true;
